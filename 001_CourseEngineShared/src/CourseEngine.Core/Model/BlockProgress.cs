@@ -1,0 +1,91 @@
+namespace CourseEngine.Core.Models
+{
+    using System;
+    using System.Runtime.Serialization;
+
+    using SQLite;
+    using Services;
+
+    using System.Runtime.CompilerServices;
+
+    [DataContract]
+    [Table("BlockReferenceStatus")]
+    public class BlockReferenceStatusV2
+    {
+        private string _id ;
+        private string _parentId ;
+        private string _address ;
+        private int _sequenceNumber ;
+        private string _jsonData ;
+        private string _status ;
+        private DateTime _studyDate ;
+        private DateTime _audioStudyDate ;
+        private int _studyEffort ;
+        private int _unseenSlideCount ;
+        private int _unseenAudioSlideCount ;
+        private string _currentChildID ;
+        private string _currentSlideID ;
+        private int _currentChildIndex ;
+        private int _currentSlideIndex ;
+        private int _currentAudioIndex ;
+        private DateTime _timestamp;
+
+        [PrimaryKey]
+        [DataMember]
+        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        [DataMember]
+        public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
+
+        [DataMember]
+        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
+        
+        [DataMember]
+        public int SequenceNumber { [MethodImpl(MethodImplOptions.NoInlining)] set { _sequenceNumber = value; } }
+                
+        [DataMember]
+        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
+
+        [Ignore]
+        public string Status { [MethodImpl(MethodImplOptions.NoInlining)] get { return _status; } }
+
+        [DataMember]
+        public DateTime StudyDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyDate = value; } }
+        [DataMember]
+        public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
+
+        [Ignore]
+        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
+        [Ignore]
+        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
+        
+        [Ignore]
+        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
+               
+        [DataMember]
+        public string CurrentChildID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildID = value; } }
+        [DataMember]
+        public string CurrentSlideID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideID = value; } }
+       
+        [DataMember]
+        public int CurrentChildIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildIndex = value; } }
+        [DataMember]
+        public int CurrentSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideIndex = value; } }
+        [DataMember]
+        public int CurrentAudioIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioIndex = value; }  }
+
+        [DataMember]
+        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public BlockReferenceStatusV2()
+        {
+        }
+        /// <summary>
+        /// Clear status
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Clear()
+        {
+        }
+    }
+}

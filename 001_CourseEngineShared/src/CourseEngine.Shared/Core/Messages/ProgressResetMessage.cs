@@ -1,0 +1,14 @@
+using TinyMessenger;
+
+namespace CourseEngine.Core.Messages
+{
+    public class ProgressResetMessage : ITinyMessage
+    {
+        private object _sender;
+
+        public object Sender
+        {
+            set => _sender = value;
+        }
+    }
+}

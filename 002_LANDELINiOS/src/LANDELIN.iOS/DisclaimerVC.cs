@@ -1,0 +1,74 @@
+using Foundation;
+using System;
+using System.CodeDom.Compiler;
+using UIKit;
+using WebKit;
+using CourseEngine.Core;
+using CourseEngine.Core.Platforms;
+
+namespace LANDELIN.iOS
+{
+	[Register ("DisclaimerVC")]
+	public class DisclaimerVC : UIViewController
+	{
+        bool configured;
+
+        [Outlet]
+        UIView laySafe { get; set; }
+
+        [Outlet]
+        [GeneratedCode ("iOS Designer", "1.0")]
+        UIButton btnAccept { get; set; }
+
+        [Outlet]
+        [GeneratedCode ("iOS Designer", "1.0")]
+        WKWebView webView { get; set; }
+
+        public DisclaimerVC () {
+            
+        }
+
+        public override void DidReceiveMemoryWarning () {
+            base.DidReceiveMemoryWarning ();
+        }
+
+        public override void ViewDidLoad () {
+            base.ViewDidLoad ();
+
+            btnAccept.TouchUpInside += gc;
+            LayoutSafe();
+        }
+
+        public override void ViewDidLayoutSubviews () {
+            base.ViewDidLayoutSubviews ();
+        }
+
+        private void LayoutSafe () {
+            var v = UIApplication.SharedApplication.KeyWindow;
+            if (v != null) {
+                var top = v.SafeAreaInsets.Top;
+                if (top > 0) {
+                    var frame = laySafe.Frame;
+                    frame.Y = top - 4;
+                    laySafe.Frame = frame;
+                }
+            }
+        }
+
+        void ReleaseDesignerOutlets () {
+            if (btnAccept != null) {
+                btnAccept.Dispose ();
+                btnAccept = null;
+            }
+
+            if (webView != null) {
+                webView.Dispose ();
+                webView = null;
+            }
+        }
+
+        void gc (object sender, EventArgs e) {
+            DismissViewController (true, null);
+        }
+    }
+}

@@ -1,0 +1,185 @@
+using Foundation;
+using System;
+using UIKit;
+using CourseEngine.Core.Interfaces;
+using CourseEngine.Core.Models;
+using System.Collections.Generic;
+using System.Linq;
+using CourseEngine.Core.Enums;
+using CourseEngine.Core.Helpers;
+using Xamarin.Essentials;
+
+namespace LANDELIN.iOS
+{
+    [Register("SearchQuestionsVC")]
+    public partial class SearchQuestionsVC : UIViewController, IRefresh
+    {
+        List<QuestionV2> _questions;
+
+        public List<QuestionV2> Questions
+        {
+            get
+            {
+                string searchTerm = barSearch.Text;
+
+                if (AppSettings.SelectedCourse == null || string.IsNullOrEmpty(searchTerm))
+                {
+                    return null;
+                }
+
+                List<QuestionV2> results = ((CourseV2)AppSettings.SelectedCourse).Search(searchTerm);
+                return results;
+            }
+        }
+
+        public static int FooterHeight { get { return 50; } }
+
+        private static bool UserInterfaceIdiomIsPhone
+        {
+            get
+            {
+                return UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone;
+            }
+        }
+
+        // MARK: UIViewController
+
+        public override void DidReceiveMemoryWarning()
+        {
+            base.DidReceiveMemoryWarning();
+        }
+
+        public override void ViewDidLoad()
+        {
+            base.ViewDidLoad();
+            NSNotificationCenter.DefaultCenter.AddObserver(
+                UIApplication.WillEnterForegroundNotification,
+                new Action<NSNotification>(HandleAppWillEnterForeground));
+            btnBack.UserInteractionEnabled = (true);
+            btnBack.TouchUpInside += new EventHandler(HandleBackTouched);
+            barSearch.TextChanged += HandleSearchTextChanged;
+
+
+
+
+            tv.Source = new SlideSearchTableSource(this);
+        }
+
+
+        public override void ViewWillAppear(bool animated)
+        {
+            base.ViewWillAppear(animated);
+
+            ColorSearchBar(barSearch);
+
+            Refresh();
+        }
+
+        public override void ViewDidLayoutSubviews()
+        {
+            base.ViewDidLayoutSubviews();
+
+            AppSettings.CurrentOrientation = Core.Enums.Orientation.all;
+        }
+
+
+        public override void ViewWillDisappear(bool animated)
+        {
+            base.ViewWillDisappear(animated);
+
+            NSNotificationCenter.DefaultCenter.RemoveObserver(UIApplication.WillEnterForegroundNotification);
+        }
+
+        public void Refresh()
+        {
+            lblBack.Text = StringsHelper.Translate("NAVBAR_TITLE_SR", "NAVBAR_TITLE_SR");
+            btnBack.SetTitle(StringsHelper.Translate("Slidemenu_cmd_Back", "Slidemenu_cmd_Back"), UIControlState.Normal);
+            tv.ReloadData();
+        }
+
+        private void ColorSearchBar(UIView v)
+        {
+            switch (v)
+            {
+                case UITextField _:
+                    {
+                        if (v.Tag == 0)
+                            ThemeHelper.ApplyBackgroundColor(v);
+                        else
+                            v.BackgroundColor = (UIColor.Clear);
+                        break;
+                    }
+                case UIButton _:
+                    {
+                        var uic_blue = UIColor.FromRGB(0, 155, 255);
+                        var uic = (UIButton)v;
+                        uic.SetTitleColor(uic_blue, UIControlState.Normal);
+                        break;
+                    }
+                case UIView _ when v.Subviews != null && v.Subviews.Length != 0:
+                    {
+                        foreach (UIView i in v.Subviews)
+                        {
+                            ColorSearchBar(i);
+                        }
+
+                        break;
+                    }
+            }
+        }
+
+        private void HandleAppWillEnterForeground(NSNotification notification)
+        {
+        }
+
+        private void InitPadUI()
+        {
+        }
+
+        private partial class SlideSearchTableSource : UITableViewSource
+        {
+            protected string cellIdentifier;
+            protected SearchQuestionsVC vc;
+
+            public SlideSearchTableSource(SearchQuestionsVC c)
+            {
+                cellIdentifier = "SlideSearchTableCell";
+                vc = c;
+            }
+
+            public override void WillDisplay(UITableView tableView, UITableViewCell cell, Foundation.NSIndexPath indexPath)
+            {
+                cell.SelectionStyle = UITableViewCellSelectionStyle.None;
+            }
+
+            public override void RowSelected(UITableView tableView, Foundation.NSIndexPath indexPath)
+            {
+                vc.Refresh();
+                if (indexPath.Row < vc.Questions.Count)
+                {
+                    var qnum = vc.Questions[indexPath.Row].Block.NavigationOrder;
+                    var utype = vc.Questions[indexPath.Row].UnitType;
+
+                    Core.Navigation.Navigator nav = new Core.Navigation.Navigator();
+                    nav.HandleHyperlink(new Uri("app://jump?" + utype.ToString() + "=" + qnum));
+                }
+            }
+        }
+
+        // MARK: Outlets
+        [Outlet]
+        private UISearchBar barSearch { get; set; }
+
+        [Outlet]
+        private UIButton btnBack { get; set; }
+
+        [Outlet]
+        private UILabel lblBack { get; set; }
+
+        [Outlet]
+        private UILabel lblTitle { get; set; }
+
+        [Outlet]
+        private UITableView tv { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace LANDELIN.iOS
+{
+    public enum StudySortModeTypes
+    {
+        Lessons,
+        Units,
+        Adtc,
+        Readiness
+    }
+}

@@ -1,0 +1,9 @@
+namespace LANDELIN.iOS
+{
+    public enum StudyViewModeTypes
+    {
+        Bullets,
+        Flashcards,
+        Reference
+    }
+}
