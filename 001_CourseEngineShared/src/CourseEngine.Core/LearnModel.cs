@@ -1,7 +1,6 @@
 using CourseEngine.Core.Models;
 using CourseEngine.Core.VFS;
 using Microsoft.AppCenter.Crashes;
-using FenriTia.PackageFormat;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SQLite;
@@ -38,6 +37,10 @@ namespace CourseEngine.Core
 
         protected LearnModel()
         {
+            Units = new List<LearnBlockV2>();
+            Mkts1Units = new List<LearnBlockV2>();
+            Mkts2Units = new List<LearnBlockV2>();
+            Mkts3Units = new List<LearnBlockV2>();
         }
 
         // Singleton instance
@@ -72,10 +75,12 @@ namespace CourseEngine.Core
 
             _folders = new List<LearnBlockV2>();
             _resources = new List<ContentV2>();
+            LoadCourses();
 
             ResetStudyProgress();
             ResetTestProgress();
             ApplyPatchV1();
+            RollupCourseStats();
         }
 
         public void StopModel()
@@ -217,9 +222,9 @@ namespace CourseEngine.Core
                 int lockState = lesson.LockState;
                 int score;
                 if (lockState == 9 || lockState == 99)
-                    score = (lesson.TestHistory[0].Score / 99) * 99;
+                    score = ((int)lesson.TestHistory[0].Score / 99) * 99;
                 else
-                    score = lesson.TestHistory[0].Score;
+                    score = (int)Math.Round(lesson.TestHistory[0].Score);
 
                 //  Roll into course stats
                 lesson.ExamScore = score;
@@ -227,39 +232,58 @@ namespace CourseEngine.Core
                 while (category.Parent != null)
                     category = category.Parent;
                 category.ExamScores[lesson.Id] = score;
+                SaveLearnBlockToDisk1(lesson);
             }
         }
 
         public void BookmarkSlide(SlideV2 slide)
         {
             if (IsStudySlide(slide))
+            {
                 slide.Bookmarked = true;
+                SaveSlideStatusToDisk(slide);
+            }
         }
         public void BookmarkReference(ReferenceV2 reference)
         {
             if (IsReferenceSlide(reference))
+            {
                 reference.Bookmarked = true;
+                SaveReferenceStatusToDisk(reference);
+            }
         }
         public void BookmarkQuestion(QuestionV2 question)
         {
             if (IsFlashcardSlide(question))
+            {
                 question.Bookmarked = true;
+                SaveQuestionStatusToDisk(question);
+            }
         }
 
         public void ClearSlideBookmark(SlideV2 slide)
         {
             if (IsStudySlide(slide))
+            {
                 slide.Bookmarked = false;
+                SaveSlideStatusToDisk(slide);
+            }
         }
         public void ClearReferenceBookmark(ReferenceV2 reference)
         {
             if (IsReferenceSlide(reference))
+            {
                 reference.Bookmarked = false;
+                SaveReferenceStatusToDisk(reference);
+            }
         }
         public void ClearQuestionBookmark(QuestionV2 question)
         {
             if (IsFlashcardSlide(question))
+            {
                 question.Bookmarked = false;
+                SaveQuestionStatusToDisk(question);
+            }
         }
         public void ClearAllSlideBookmarks()
         {
@@ -275,6 +299,7 @@ namespace CourseEngine.Core
                     slide.Bookmarked = false;
                 }
             });
+            SaveStatusesToDisk();
         }
         public void ClearAllReferenceBookmarks()
         {
@@ -290,6 +315,7 @@ namespace CourseEngine.Core
                     reference.Bookmarked = false;
                 }
             });
+            SaveStatusesToDisk();
         }
         public void ClearAllQuestionBookmarks()
         {
@@ -301,12 +327,16 @@ namespace CourseEngine.Core
                     question.Bookmarked = false;
                 }
             });
+            SaveStatusesToDisk();
         }
 
-        public void SetSlideNotes(SlideV2 slide)
+        public void SetSlideNotes(SlideV2 slide, string notes)
         {
             if (IsStudySlide(slide))
-                slide.Note = "Bingo";
+            {
+                slide.Note = notes;
+                SaveSlideStatusToDisk(slide);
+            }
         }
         public void ClearAllSlideNotes()
         {
@@ -322,11 +352,15 @@ namespace CourseEngine.Core
                     slide.Note = null;
                 }
             });
+            SaveStatusesToDisk();
         }
-        public void SetReferenceNotes(ReferenceV2 slide)
+        public void SetReferenceNotes(ReferenceV2 slide, string notes)
         {
             if (IsReferenceSlide(slide))
-                slide.Note = "Bongo";
+            {
+                slide.Note = notes;
+                SaveReferenceStatusToDisk(slide);
+            }
         }
         public void ClearAllReferenceNotes()
         {
@@ -342,11 +376,15 @@ namespace CourseEngine.Core
                     reference.Note = null;
                 }
             });
+            SaveStatusesToDisk();
         }
-        public void SetQuestionNotes(QuestionV2 slide)
+        public void SetQuestionNotes(QuestionV2 slide, string notes)
         {
             if (IsFlashcardSlide(slide))
-                slide.Note = "Bozo";
+            {
+                slide.Note = notes;
+                SaveQuestionStatusToDisk(slide);
+            }
         }
         public void ClearAllQuestionNotes()
         {
@@ -358,6 +396,7 @@ namespace CourseEngine.Core
                     question.Note = null;
                 }
             });
+            SaveStatusesToDisk();
         }
 
         public void UpdateSlideSeenCount(SlideV2 slide, bool updateUnseen)
@@ -372,6 +411,7 @@ namespace CourseEngine.Core
                     else
                         return;
                 }
+                SaveStudyStatusToDisk(status);
                 var block = _folders.FirstOrDefault(f => f.Id == slide.BlockId);
                 var course = _activeContent as ContentV2;
                 var rules = course.Rules;
@@ -504,19 +544,19 @@ namespace CourseEngine.Core
                     _mkts1Lesson.ExamScore = session.ExamScore;
                     _mkts1TestScore = session.ExamScore;
                     _mkts1Lesson.Completed = category.TestCompleted;
-                    SaveLearnBlockToDisk(_mkts1Lesson);   // save the lesson
+                    SaveLearnBlockToDisk1(_mkts1Lesson);   // save the lesson
                 } else if (category.Id == Constants.Capabilities.MKTS2_ID)
                 {
                     _mkts2Lesson.ExamScore = session.ExamScore;
                     _mkts2TestScore = session.ExamScore;
                     _mkts2Lesson.Completed = category.TestCompleted;
-                    SaveLearnBlockToDisk(_mkts2Lesson);   // save the lesson
+                    SaveLearnBlockToDisk1(_mkts2Lesson);   // save the lesson
                 } else if (category.Id == Constants.Capabilities.MKTS3_ID)
                 {
                     _mkts3Lesson.ExamScore = session.ExamScore;
                     _mkts3TestScore = session.ExamScore;
                     _mkts3Lesson.Completed = category.TestCompleted;
-                    SaveLearnBlockToDisk(_mkts3Lesson);   // save the lesson
+                    SaveLearnBlockToDisk1(_mkts3Lesson);   // save the lesson
                 }
                 else if (category.IsOldHire)
                 {
@@ -579,6 +619,7 @@ namespace CourseEngine.Core
                 MessagingCenter.Current.Send<string>(lesson.Id, "StudyProgress");
                 MessagingCenter.Current.Send<string>(course.Id, "StudyProgress");
             }
+            SaveStudyStatusToDisk(status);
         }
 
         public void UpdateBlockReferenceStatus(BlockReferenceStatusV2 status)
@@ -622,7 +663,7 @@ namespace CourseEngine.Core
                 MessagingCenter.Current.Send<string>(lesson.Id, "ReferenceProgress");
                 MessagingCenter.Current.Send<string>(course.Id, "ReferenceProgress");
             }
-            Task.Run(() => SaveStudyStatusToDisk(status));
+            Task.Run(() => SaveReferenceStatusToDisk(status));
         }
 
         public void UpdateBlockTestStatus(BlockTestStatusV2 status)

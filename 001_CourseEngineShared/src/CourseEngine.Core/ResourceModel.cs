@@ -1,7 +1,6 @@
 using CourseEngine.Core.Models;
 using CourseEngine.Core.VFS;
 using Microsoft.AppCenter.Crashes;
-using FenriTia.PackageFormat;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SQLite;

@@ -42,6 +42,10 @@ namespace CourseEngine.Core.VFS
         long Length { [MethodImpl(MethodImplOptions.NoInlining)] get; }
     }
 
+    public interface IDirectoryInfo : IVfsElement
+    {
+    }
+
     public interface IVfsElement
     {
         string Name { [MethodImpl(MethodImplOptions.NoInlining)] get; }

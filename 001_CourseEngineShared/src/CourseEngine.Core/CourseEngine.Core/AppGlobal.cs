@@ -1,6 +1,4 @@
 using System.Runtime.CompilerServices;
-using CourseEngine.Core.Helpers;
-using CourseEngine.Core.Managers.Analytics;
 using CourseEngine.Core.Managers.Logging;
 
 namespace CourseEngine.Core
@@ -26,6 +24,8 @@ namespace CourseEngine.Core
 
         public static int MasteredQuestionCutoff {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => MasteredQuestionCutoffValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _masteredQuestionCutoff = value;
@@ -34,6 +34,8 @@ namespace CourseEngine.Core
             }
         }
         public static bool InstantGradeQuestions {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => IstantGradeQuestionsValue.Value;
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
@@ -44,6 +46,8 @@ namespace CourseEngine.Core
         }
         public static bool ShuffleQuestions {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => ShuffleQuestionsValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _shuffleQuestions = value;
@@ -53,21 +57,27 @@ namespace CourseEngine.Core
         }
         public static bool ShuffleAudio {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => ShuffleAudioValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                IstantGradeQuestionsValue.Value = value;
-                Log.Current.Information("Shuffle Audio changed.", new { shuffleAudio = IstantGradeQuestionsValue.Value });
+                ShuffleAudioValue.Value = value;
+                Log.Current.Information("Shuffle Audio changed.", new { shuffleAudio = ShuffleAudioValue.Value });
             }
         }
         public static bool ShowNavBar {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => ShowNavBarValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                IstantGradeQuestionsValue.Value = value;
-                Log.Current.Information("Show Nav Bar changed.", new { showNavBar = IstantGradeQuestionsValue.Value });
+                ShowNavBarValue.Value = value;
+                Log.Current.Information("Show Nav Bar changed.", new { showNavBar = ShowNavBarValue.Value });
             }
         }
         public static bool ShowHints {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => ShowHintsValue.Value;
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
@@ -78,6 +88,8 @@ namespace CourseEngine.Core
         }
         public static bool UseDarkTheme {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => UseDarkThemeValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _useDarkTheme = value;
@@ -87,6 +99,8 @@ namespace CourseEngine.Core
         }
         public static bool UseLargeFonts {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => UseLargeFontsValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _useLargeFonts = value;
@@ -95,27 +109,33 @@ namespace CourseEngine.Core
             }
         }
 
-        public static string DefaultFontSize { [MethodImpl(MethodImplOptions.NoInlining)] get => _useLargeFonts ? "14" : "12"; }
+        public static string DefaultFontSize { [MethodImpl(MethodImplOptions.NoInlining)] get => UseLargeFonts ? "14" : "12"; }
 
         public static bool AutoShowAnswers {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => AutoShowAnswersValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                IstantGradeQuestionsValue.Value = value;
-                Log.Current.Information("Auto Show Answers Changed.", new { isAutoShowAnswers = IstantGradeQuestionsValue.Value });
+                AutoShowAnswersValue.Value = value;
+                Log.Current.Information("Auto Show Answers Changed.", new { isAutoShowAnswers = AutoShowAnswersValue.Value });
             }
         }
 
         public static bool AdvancedStudyMode {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get => AdvancedStudyModeValue.Value;
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                IstantGradeQuestionsValue.Value = value;
-                Log.Current.Information("Advanced Study Mode Changed.", new { isAdvancedsStudyMode = IstantGradeQuestionsValue.Value });
+                AdvancedStudyModeValue.Value = value;
+                Log.Current.Information("Advanced Study Mode Changed.", new { isAdvancedsStudyMode = AdvancedStudyModeValue.Value });
             }
         }
 
         public static int StudyRate {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => StudyRateValue.Value;
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {

@@ -34,6 +34,12 @@ namespace CourseEngine.Core.Models
         public bool UsesLocation { [MethodImpl(MethodImplOptions.NoInlining)] set { _usesLocation = value; } }
         public AppletStateType AppletState  { [MethodImpl(MethodImplOptions.NoInlining)] set { _state = value; } }
 
+        public string Id => _id;
+        public int V => _version;
+        public string Description { get; set; }
+        public string ImgSrc { get; set; }
+        public string NavTo { get; set; }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AppletItem()
         {

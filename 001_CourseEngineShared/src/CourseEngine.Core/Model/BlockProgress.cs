@@ -1,10 +1,10 @@
 namespace CourseEngine.Core.Models
 {
     using System;
+    using System.Collections.Generic;
     using System.Runtime.Serialization;
 
     using SQLite;
-    using Services;
 
     using System.Runtime.CompilerServices;
 
@@ -32,7 +32,7 @@ namespace CourseEngine.Core.Models
 
         [PrimaryKey]
         [DataMember]
-        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
         public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
 
@@ -75,6 +75,13 @@ namespace CourseEngine.Core.Models
 
         [DataMember]
         public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+
+        [Ignore]
+        public string BlockId { get => _id; set => _id = value; }
+        [DataMember, Ignore]
+        public List<string> UnseenSlideIds { get; set; } = new List<string>();
+        [DataMember, Ignore]
+        public List<string> UnseenAudioSlideIds { get; set; } = new List<string>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlockReferenceStatusV2()

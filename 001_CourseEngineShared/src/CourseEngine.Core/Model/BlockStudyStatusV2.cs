@@ -1,9 +1,9 @@
 namespace CourseEngine.Core.Models
 {
     using System;
+    using System.Collections.Generic;
 
     using SQLite;
-    using Services;
 
     using System.Runtime.CompilerServices;
 
@@ -32,7 +32,7 @@ namespace CourseEngine.Core.Models
         private DateTime _timestamp;
 
         [PrimaryKey]
-        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
 
         public string Address { [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
@@ -66,6 +66,20 @@ namespace CourseEngine.Core.Models
         public int CurrentAudioFlashcardIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioFlashIndex = value; }  }
 
         public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+
+        [Ignore]
+        public string BlockId { get => _id; set => _id = value; }
+        public string CourseId { get; set; }
+        [Ignore]
+        public int CompletedPct { get; set; }
+        [Ignore]
+        public List<string> UnseenSlideIds { get; set; } = new List<string>();
+        [Ignore]
+        public List<string> UnseenAudioSlideIds { get; set; } = new List<string>();
+        [Ignore]
+        public List<string> UnseenFlashcardIds { get; set; } = new List<string>();
+        [Ignore]
+        public List<string> UnseenAudioFlashcardIds { get; set; } = new List<string>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlockStudyStatusV2()

@@ -5,7 +5,6 @@ namespace CourseEngine.Core.Models
     using System.Runtime.Serialization;
 
     using SQLite;
-    using Services;
 
     using System.Runtime.CompilerServices;
 
@@ -38,7 +37,7 @@ namespace CourseEngine.Core.Models
 
         [PrimaryKey]
         [DataMember]
-        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
         public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
 
@@ -89,6 +88,9 @@ namespace CourseEngine.Core.Models
         public List<QuestionStatusV2> PendingTestQuestions { [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestQuestions = value; } }
         [DataMember]
         public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+
+        [Ignore]
+        public string BlockId { get => _id; set => _id = value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlockTestStatusV2()

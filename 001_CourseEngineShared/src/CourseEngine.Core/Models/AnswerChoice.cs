@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using SQLite;
-using CourseEngine.Core.Components;
 
 namespace CourseEngine.Core.Models
 {

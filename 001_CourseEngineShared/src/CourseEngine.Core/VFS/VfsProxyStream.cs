@@ -33,6 +33,9 @@ namespace CourseEngine.Core.VFS
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Dispose( bool disposing )
         {
+            if (disposing)
+                _Stream?.Dispose();
+            base.Dispose(disposing);
         }
 
         public override string Name
@@ -77,10 +80,24 @@ namespace CourseEngine.Core.VFS
         public override long Position
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return Stream.Position; }
+            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 Stream.Position = value;
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            return Stream.Read(buffer, offset, count);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override long Seek(long offset, SeekOrigin origin)
+        {
+            return Stream.Seek(offset, origin);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

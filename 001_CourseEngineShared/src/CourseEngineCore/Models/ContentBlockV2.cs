@@ -1,10 +1,10 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SQLite;
 using System.Runtime.Serialization;
-using System.Web.Services.Description;
 
 namespace CourseEngine.Core.Models
 {
@@ -72,5 +72,23 @@ namespace CourseEngine.Core.Models
         [DataMember]
         [Ignore]
         public BlockTestStatusV2 TestStatus { get; set; }
+
+        [DataMember]
+        public string CourseId { get; set; }
+
+        [DataMember]
+        [Ignore]
+        public Audience Audience { get; set; }
+
+        [DataMember]
+        [Ignore]
+        public ContentRules Rules { get; set; } = new ContentRules();
+
+        /// <summary>
+        /// The course's lessons (its top blocks below the course block)
+        /// </summary>
+        [JsonIgnore]
+        [Ignore]
+        public List<LearnBlockV2> Blocks { get; set; } = new List<LearnBlockV2>();
     }
 }

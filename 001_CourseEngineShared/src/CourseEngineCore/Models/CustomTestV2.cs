@@ -8,6 +8,9 @@ namespace CourseEngine.Core.Models
     public class CustomTest
     {
         [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
         public string Name { get; set; }
 
         [DataMember]

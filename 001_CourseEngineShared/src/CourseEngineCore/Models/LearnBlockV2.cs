@@ -1,5 +1,8 @@
 using Microsoft.AppCenter.Crashes;
 using SQLite;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using System.Runtime.Serialization;
 
@@ -77,5 +80,135 @@ namespace CourseEngine.Core.Models
 
         [Ignore]
         public BlockTestStatusV2 TestStatus { get; set;  }
+
+        [Ignore, JsonIgnore]
+        public string BlockId { get => Id; set => Id = value; }
+
+        [Ignore, JsonIgnore]
+        public int OrderId { get => SequenceNumber; set => SequenceNumber = value; }
+
+        [DataMember]
+        public string CourseId { get; set; }
+
+        [DataMember]
+        public string BlockType { get; set; }
+
+        [DataMember]
+        [Ignore]
+        public BlockSummary Summary { get; set; } = new BlockSummary();
+
+        [DataMember]
+        [Ignore]
+        public Audience Audience { get; set; }
+
+        [DataMember]
+        public bool IsExam { get; set; }
+
+        [DataMember]
+        public bool IsNewHire { get; set; }
+
+        [DataMember]
+        public bool IsOldHire { get; set; }
+
+        [DataMember]
+        public int LockState { get; set; }
+
+        [DataMember]
+        [Ignore]
+        public List<string> CheckBoxes { get; set; } = new List<string>();
+
+        [DataMember]
+        public DateTime CreateDate { get; set; }
+
+        [DataMember]
+        public bool Completed { get; set; }
+
+        [DataMember]
+        public DateTime CompletionDate { get; set; }
+
+        [DataMember]
+        public bool TestCompleted { get; set; }
+
+        [DataMember]
+        public DateTime TestCompletionDate { get; set; }
+
+        [DataMember]
+        public int ExamScore { get; set; }
+
+        [DataMember]
+        [Ignore]
+        public Dictionary<string, int> ExamScores { get; set; } = new Dictionary<string, int>();
+
+        /// <summary>
+        /// The last five test results, newest first
+        /// </summary>
+        [DataMember]
+        [Ignore]
+        public List<TestHistory> TestHistory { get; set; } = Enumerable.Range(0, 5).Select(i => new TestHistory()).ToList();
+
+        [Ignore, JsonIgnore]
+        public int TestSlidesTotal { get; set; }
+
+        [Ignore, JsonIgnore]
+        public int CompletedPct { get; set; }
+
+        [Ignore, JsonIgnore]
+        public int ReferenceSlidesCompletionPct { get; set; }
+
+        [Ignore, JsonIgnore]
+        public LearnBlockV2 Parent { get; set; }
+
+        [Ignore, JsonIgnore]
+        public List<LearnBlockV2> Children { get; set; } = new List<LearnBlockV2>();
+
+        /// <summary>
+        /// The block's own slides
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<SlideV2> Blocks { get; set; } = new List<SlideV2>();
+
+        /// <summary>
+        /// The slides of the block's children
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public IEnumerable<SlideV2> Oblocks => Children.SelectMany(c => c.Blocks.Concat(c.Oblocks));
+
+        /// <summary>
+        /// The block's own references
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<ReferenceV2> Sblocks { get; set; } = new List<ReferenceV2>();
+
+        /// <summary>
+        /// The references of the block's children
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public IEnumerable<ReferenceV2> Loblocks => Children.SelectMany(c => c.Sblocks.Concat(c.Loblocks));
+
+        /// <summary>
+        /// The questions of the block and its children
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<QuestionV2> Meblocks => Questions.Concat(Children.SelectMany(c => c.Meblocks)).ToList();
+
+        /// <summary>
+        /// The block's own questions
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<QuestionV2> Questions { get; set; } = new List<QuestionV2>();
+
+        [Ignore, JsonIgnore]
+        public int StudySlides => Blocks.Count + Oblocks.Count();
+
+        [Ignore, JsonIgnore]
+        public int StudySlidesPct => Percent(Blocks.Concat(Oblocks).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
+
+        [Ignore, JsonIgnore]
+        public int ReferenceSlides => Sblocks.Count + Loblocks.Count();
+
+        [Ignore, JsonIgnore]
+        public int ReferenceSlidesPct => Percent(Sblocks.Concat(Loblocks).Count(r => r.Entry?.ReferenceStatus != null && !r.Entry.ReferenceStatus.UnseenSlideIds.Contains(r.SlideId)), ReferenceSlides);
+
+        static int Percent(int part, int total) => total == 0 ? 0 : 100 * part / total;
     }
 }

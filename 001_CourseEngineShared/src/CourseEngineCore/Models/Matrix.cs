@@ -11,6 +11,8 @@ namespace CourseEngine.Core.Models
         string _name;
         public string Name { get; set; }
 
+        public string RawPath { get; set; }
+
         string _file;
         public string File { get; set; }
     }

@@ -37,7 +37,7 @@ namespace CourseEngine.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StartModel(AppletItem applet)
         {
-            _fileHelper = VFSFactory.Initialize(applet);
+            _fileHelper = VirtualFileSystem.Current;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

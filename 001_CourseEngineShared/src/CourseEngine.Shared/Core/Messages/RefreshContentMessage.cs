@@ -8,6 +8,7 @@ namespace CourseEngine.Core.Messages
 
         public object Sender
         {
+            get => _sender;
             set => _sender = value;
         }
     }

@@ -28,6 +28,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string ParentId
         {
+            get => _parentId;
             set
             {
                 if (_parentId != value)
@@ -40,6 +41,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Address
         {
+            get => _address;
             set
             {
                 if (_address != value)
@@ -53,6 +55,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Id
         {
+            get => _id;
             set
             {
                 if (_id != value)
@@ -65,6 +68,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public int SequenceNumber
         {
+            get => _sequenceNumber;
             set
             {
                 if (_sequenceNumber != value)
@@ -77,6 +81,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string JsonData
         {
+            get => _jsonData;
             set
             {
                 if (_jsonData != value)
@@ -95,6 +100,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public int SeenCount
         {
+            get => _seenCount;
             set
             {
                 if (_seenCount != value)
@@ -113,6 +119,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public int AudioSeenCount
         {
+            get => _audioSeenCount;
             set
             {
                 if (_audioSeenCount != value)
@@ -125,6 +132,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public bool Bookmarked
         {
+            get => _bookmarked;
             set
             {
                 if (_bookmarked != value)
@@ -137,6 +145,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string BookmarkLabel
         {
+            get => _bookmarkLabel;
             set
             {
                 if (_bookmarkLabel != value)
@@ -152,6 +161,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string UserNotes
         {
+            get => _userNotes;
             set
             {
                 if (_userNotes != value)
@@ -167,6 +177,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public bool Hidden
         {
+            get => _hidden;
             set
             {
                 if (_hidden != value)
@@ -204,6 +215,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public DateTime Timestamp
         {
+            get => _timestamp;
             set
             {
                 if (_timestamp != value)

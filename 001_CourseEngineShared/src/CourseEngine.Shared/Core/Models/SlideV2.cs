@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System.Runtime.Serialization;
 using SQLite;
+using CourseEngine.Core.Extensions;
 
 namespace CourseEngine.Core.Models
 {
@@ -32,37 +33,43 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Id
         {
+            get => _id;
             set { if (_id != value) _id = value; }
         }
 
         [DataMember]
         public string ParentId
         {
+            get => _parentId;
             set { if (_parentId != value) _parentId = value; }
         }
 
         [DataMember]
         public string Address
         {
+            get => _address;
             set { if (_address != value) _address = value; }
         }
 
         [DataMember]
         public int SequenceNumber
         {
+            get => _sequenceNumber;
             set { if (_sequenceNumber != value) _sequenceNumber = value; }
         }
 
         [DataMember]
         public string ReferenceID
         {
+            get => _refId;
             set { if (_refId != value) _refId = value; }
         }
 
         [DataMember]
         public string Html
         {
-            set { if (_html != value) _html = value; }
+            get => _html;
+            set { if (_html != value) { _html = value; _text = value.StripSpaces(); } }
         }
 
         [JsonIgnore]
@@ -72,6 +79,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Notes
         {
+            get => _notes;
             set { if (_notes != value) _notes = value; }
         }
 
@@ -82,68 +90,97 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public int ImageHeight
         {
+            get => _imageHeight;
             set { if (_imageHeight != value) _imageHeight = value; }
         }
 
         [DataMember]
         public string ImageUrl
         {
+            get => _imageUrl;
             set { if (_imageUrl != value) _imageUrl = value; }
         }
 
         [DataMember]
         public string AudioUrl
         {
+            get => _audioUrl;
             set { if (_audioUrl != value) _audioUrl = value; }
         }
 
         [DataMember]
         public string VideoUrl
         {
+            get => _videoUrl;
             set { if (_videoUrl != value) _videoUrl = value; }
         }
 
         [DataMember]
         public string LinkName
         {
+            get => _linkName;
             set { if (_linkName != value) _linkName = value; }
         }
 
         [DataMember]
         public string JsonData
         {
+            get => _jsonData;
             set { if (_jsonData != value) _jsonData = value; }
         }
 
         [DataMember]
         public string GrandParentName
         {
+            get => _grandParentName;
             set { if (_grandParentName != value) _grandParentName = value; }
         }
 
         [DataMember]
         public int GrandParentIndex
         {
+            get => _grandParentIndex;
             set { if (_grandParentIndex != value) _grandParentIndex = value; }
         }
 
         [DataMember]
         public string ParentName
         {
+            get => _parentName;
             set { if (_parentName != value) _parentName = value; }
         }
 
         [DataMember]
         public int ParentIndex
         {
+            get => _parentIndex;
             set { if (_parentIndex != value) _parentIndex = value; }
         }
 
         [Ignore]
         public SlideStatusV2 Status
         {
+            get => _status;
             set { if (_status != value) _status = value; }
         }
+
+        [Ignore, JsonIgnore]
+        public string SlideId { get => _id; set => Id = value; }
+
+        [Ignore, JsonIgnore]
+        public string BlockId { get => _parentId; set => ParentId = value; }
+
+        /// <summary>
+        /// The block (unit) that holds the slide
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public LearnBlockV2 Entry { get; set; }
+
+        [Ignore, JsonIgnore]
+        public bool Bookmarked { get => _status.Bookmarked; set => _status.Bookmarked = value; }
+
+        [Ignore, JsonIgnore]
+        public string Note { get => _status.UserNotes; set => _status.UserNotes = value; }
 
         public SlideV2()
         {

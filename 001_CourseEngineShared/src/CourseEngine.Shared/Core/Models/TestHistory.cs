@@ -21,6 +21,7 @@ namespace CourseEngine.Core.Models
         [PrimaryKey]
         public string Id
         {
+            get => _id;
             set { if (value != _id) _id = value; }
         }
 
@@ -29,6 +30,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public string FolderId
         {
+            get => _folderId;
             set { if (value != _folderId) _folderId = value; }
         }
 
@@ -37,6 +39,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public int QuestionCount
         {
+            get => _questionCount;
             set { if (value != _questionCount) _questionCount = value; }
         }
 
@@ -45,6 +48,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public int NumberCorrect
         {
+            get => _numberCorrect;
             set { if (value != _numberCorrect) _numberCorrect = value; }
         }
 
@@ -53,7 +57,18 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public DateTime Date
         {
+            get => _date;
             set { if(value!=_date) _date = value; }
+        }
+
+        /// <summary>
+        /// Block to which the test history applies (the folder)
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string BlockId
+        {
+            get => _folderId;
+            set => FolderId = value;
         }
 
         /// <summary>

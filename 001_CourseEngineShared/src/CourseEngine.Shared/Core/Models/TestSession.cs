@@ -27,6 +27,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Id
         {
+            get => _Id;
             set => _Id = value;
         }
 
@@ -36,6 +37,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public TestLevelTypes Level
         {
+            get => _level;
             set => _level = value;
         }
 
@@ -45,6 +47,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public TestSessionStates State
         {
+            get => _state;
             set => _state = value;
         }
 
@@ -56,6 +59,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public List<LearnBlockV2> Folders
         {
+            get => _folders;
             set => _folders = value;
         }
 
@@ -64,6 +68,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public List<QuestionV2> Questions
         {
+            get => _all;
             set { _all = value; _missed = value; }
         }
 
@@ -73,6 +78,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public List<QuestionV2> AllQuestions
         {
+            get => _all;
             set => _all = value;
         }
 
@@ -82,6 +88,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public List<QuestionV2> MissedQuestions
         {
+            get => _missed;
             set => _missed = value;
         }
 
@@ -91,8 +98,36 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public int Index
         {
+            get => _index;
             set => _index = value;
         }
+
+        /// <summary>
+        /// Id of the session as saved
+        /// </summary>
+        public string SessionGuid => _Id;
+
+        /// <summary>
+        /// Block (unit or lesson) that is assessed
+        /// </summary>
+        [DataMember]
+        public string AssessmentUnitId { get; set; }
+
+        /// <summary>
+        /// Course (top block) of the assessed block
+        /// </summary>
+        [DataMember]
+        public string CourseId { get; set; }
+
+        /// <summary>
+        /// Score of the graded session, as a percentage
+        /// </summary>
+        [DataMember]
+        public int ExamScore { get; set; }
+
+        public bool IsComplete => _state == TestSessionStates.Graded;
+
+        public int SlideCount => _all?.Count ?? 0;
 
         public TestSession()
         {

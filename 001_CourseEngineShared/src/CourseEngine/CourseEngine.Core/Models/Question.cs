@@ -1,5 +1,4 @@
-using CourseEngine.Core.Components;
-using CourseEngine.Core.Helper;
+using CourseEngine.Core.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -17,7 +16,7 @@ namespace CourseEngine.Core.Models
         private string _slideID = "";
         private string _id = "";
         private int _sequenceNumber = 0;
-        private MediaTypes _mediaType = MediaTypes.Standard;
+        private MediaTypes _mediaType = MediaTypes.TextOnly;
         private string _html = "";
         private string _text = "";
         private string _hints = "";

@@ -3,8 +3,6 @@ using System.Text;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using SQLite;
-using CourseEngine.Core.Helper;
-using CourseEngine.Core.Components;
 using CourseEngine.Core.Models;
 
 namespace CourseEngine.Core.Models

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using CourseEngine.Core.Extensions;
-using CourseEngine.Core.Utils;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -92,6 +91,7 @@ namespace CourseEngine.Core.Models
         [Ignore]
         public List<AnswerChoice> AnswerChoices { get; set; } // = ANSWERCHOICE
 
+        [DataMember]
         public string AnswerChoicesJson { get; set; }
 
         [DataMember]
@@ -119,6 +119,18 @@ namespace CourseEngine.Core.Models
         [DataMember]
         [Ignore]
         public QuestionStatusV2 Status { get; set; }
+
+        [JsonIgnore, Ignore]
+        public string QuestionId { get => Id; set => Id = value; }
+
+        [JsonIgnore, Ignore]
+        public string BlockId { get => ParentId; set => ParentId = value; }
+
+        [JsonIgnore, Ignore]
+        public bool Bookmarked { get => Status.Bookmarked; set => Status.Bookmarked = value; }
+
+        [JsonIgnore, Ignore]
+        public string Note { get => Status.UserNotes; set => Status.UserNotes = value; }
 
         #region -- Public Methods: --
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using CourseEngine.Core.Extensions;
-using CourseEngine.Core.Utils;
 using Newtonsoft.Json;
 using SQLite;
 

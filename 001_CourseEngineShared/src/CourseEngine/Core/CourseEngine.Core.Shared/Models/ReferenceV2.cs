@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using CourseEngine.Core.Extensions;
-using CourseEngine.Core.Utils;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -102,6 +101,24 @@ namespace CourseEngine.Core.Models
             get { return _status; }
             set { _status = value; }
         }
+
+        /// <summary>
+        /// The block that holds the reference
+        /// </summary>
+        [JsonIgnore, Ignore]
+        public LearnBlockV2 Entry { get; set; }
+
+        [JsonIgnore, Ignore]
+        public string SlideId { get => _id; set => _id = value; }
+
+        [JsonIgnore, Ignore]
+        public string BlockId { get => _parentId; set => _parentId = value; }
+
+        [JsonIgnore, Ignore]
+        public bool Bookmarked { get => _status.Bookmarked; set => _status.Bookmarked = value; }
+
+        [JsonIgnore, Ignore]
+        public string Note { get => _status.UserNotes; set => _status.UserNotes = value; }
 
         #endregion
 

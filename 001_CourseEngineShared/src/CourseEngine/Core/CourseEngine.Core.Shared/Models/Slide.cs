@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using CourseEngine.Core.Extensions;
-using CourseEngine.Core.Utils;
 using Newtonsoft.Json;
 using SQLite;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using CourseEngine.Core.Utils;
 using Newtonsoft.Json;
 
 namespace CourseEngine.Core.Models
