@@ -17,8 +17,39 @@ namespace LANDELIN.Tests
 
         public TestHome()
         {
-            Directory.CreateDirectory(Path);
+            Directory.CreateDirectory(System.IO.Path.Combine(Path, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Path);
+        }
+
+        /// <summary>
+        /// Puts the app's bundled sample course in the data folder (as the home screen does on first start)
+        /// and starts the course model on it through the app's own file system provider.
+        /// </summary>
+        public CourseEngine.Core.LearnModel StartCourse(bool copyContent = true)
+        {
+            if (copyContent)
+                CourseEngine.Core.Utilities.FileUtility.CopyDirectory(System.IO.Path.Combine(AppContext.BaseDirectory, "Content"), System.IO.Path.Combine(LANDELIN.iOS.Providers.FileSystemProvider.DataDirectory, "Content"), false);
+            CourseEngine.Core.VirtualFileSystem.SetCurrent(new LANDELIN.iOS.Providers.FileSystemProvider());
+            return Restart();
+        }
+
+        /// <summary>
+        /// Stops the course model and starts it again, as a new run of the app does.
+        /// </summary>
+        public CourseEngine.Core.LearnModel Restart()
+        {
+            CourseEngine.Core.LearnModel.Current.StopModel();
+            CourseEngine.Core.LearnModel.Current.StartModel();
+            return CourseEngine.Core.LearnModel.Current;
+        }
+
+        /// <summary>
+        /// Starts the app as iOS does (UIApplication.Main without its input loop) and returns the first screen.
+        /// </summary>
+        public string Launch()
+        {
+            UIKit.StandIn.Reset();
+            return UIKit.StandIn.Launch(typeof(LANDELIN.iOS.AppDelegate));
         }
 
         public void Dispose()

@@ -36,6 +36,8 @@ namespace CourseEngine.Core
                 return _current;
             }
         }
+        public List<MatrixItem> Matrix => _matrix;
+
         public void StartModel(AppletItem applet)
         {
             _fileHelper = VirtualFileSystem.Current;

@@ -209,6 +209,7 @@ namespace LANDELIN.iOS
 			btnBgView.TouchUpOutside += (sender, e) => CloseMenu(SafeBottom.ActualSafeAreaInsets.Bottom);
 
 			btnBgView.TouchDown += (sender, e) => CloseMenu(SafeBottom.ActualSafeAreaInsets.Bottom);
+			btnPopup.TouchUpInside += (sender, e) => OnTap();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;
@@ -269,18 +270,18 @@ namespace LANDELIN.iOS
 			SaveNews(News);
 
 			// Handle
-			if (STAppDelegate.Notifications?.ItemsToDelete?.Count > 0)
+			if (AppDelegate.Notifications?.ItemsToDelete?.Count > 0)
 			{
-				var filtered = News.FindAll(x => STAppDelegate.Notifications.ItemsToDelete.Contains(x.CreateDate));
+				var filtered = News.FindAll(x => AppDelegate.Notifications.ItemsToDelete.Contains(x.CreateDate));
 				foreach (var nr1 in filtered)
 				{
 					News.Remove(nr1);
 				}
 			}
 
-			if (STAppDelegate.Notifications?.NewsToDelete > 0)
+			if (AppDelegate.Notifications?.NewsToDelete > 0)
 			{
-				News.RemoveAt(STAppDelegate.Notifications.NewsToDelete - 1);
+				News.RemoveAt(AppDelegate.Notifications.NewsToDelete - 1);
 			}
 
 			if (News.Count < 1)
@@ -289,24 +290,24 @@ namespace LANDELIN.iOS
 			}
 			else
 			{
-				if (STAppDelegate.Notifications != null) // Not a new entry
+				if (AppDelegate.Notifications != null) // Not a new entry
 				{
-					var newsRead = STAppDelegate.Notifications.NewsRead;
+					var newsRead = AppDelegate.Notifications.NewsRead;
 					if (newsRead > 0) // Tapping on a notification
 					{
 						NewsItem item = News[News.Count - newsRead];
-						item.Read = true;
+						item.IsRead = true;
 						lblBadge.Text = (Int32.Parse(lblBadge.Text) - 1).ToString();
 						lblBadge.Hidden = Int32.Parse(lblBadge.Text) < 1;
 					}
 					else // Receiving new notification
 					{
-						lblBadge.Text = News.ToList().FindAll(x => !x.Read).Count.ToString();
+						lblBadge.Text = News.ToList().FindAll(x => !x.IsRead).Count.ToString();
 					}
 				}
 				else
 				{
-					lblBadge.Text = News.ToList().FindAll(x => !x.Read).Count.ToString();
+					lblBadge.Text = News.ToList().FindAll(x => !x.IsRead).Count.ToString();
 				}
 				lblBadge.Hidden = false;
 			}
@@ -557,7 +558,7 @@ namespace LANDELIN.iOS
 		// Go home
 		public void GoHome(int footerHeight)
 		{
-			var control = Controller.Instance.Controllers.First();
+			var control = Controller.Controllers.First();
 			UIViewController vc = _controllers.First();
 			var nav = vc as UINavigationController;
 
@@ -597,22 +598,6 @@ namespace LANDELIN.iOS
 
 				switch (vc)
 				{
-					case CourseLevelTVC tvc:
-						tvc.CleanupForViewDisappear();
-						break;
-
-					case CourseCompassViewController cvc:
-						cvc.CleanupForViewDisappear();
-						break;
-
-					case TestPrepListTVC tplvc:
-						tplvc.CleanupForViewDisappear();
-						break;
-
-					case ActiveTestManager activeTestManagerVc:
-						activeTestManagerVc.CleanupForViewDisappear();
-						break;
-
 					default:
 						break;
 				}

@@ -18,5 +18,9 @@ namespace CourseEngine.Core.Managers.Logging
                 Entries.Add(entry);
             System.Diagnostics.Debug.WriteLine(entry);
         }
+
+        public static void Debug(string message) => Current.Information(message);
+
+        public static void Message(string message) => Current.Information(message);
     }
 }

@@ -19,6 +19,9 @@ namespace CourseEngine.Core.Models
         string _url;
 
         [DataMember]
+        public string CreateDate { get; set; }
+
+        [DataMember]
         public bool IsRead { get; set; }
         bool _isRead;
     }

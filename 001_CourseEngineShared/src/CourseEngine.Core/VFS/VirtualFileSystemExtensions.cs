@@ -62,6 +62,7 @@ namespace CourseEngine.Core.VFS
     {
         const string DatabaseName = "learn.db";
         static readonly Dictionary<string, SQLiteConnection> _connections = new Dictionary<string, SQLiteConnection>();
+        static readonly JsonSerializerSettings _settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
 
         extension(IVirtualFileSystem vfs)
         {
@@ -114,14 +115,14 @@ namespace CourseEngine.Core.VFS
                     return default;
                 json = File.ReadAllText(path);
             }
-            return JsonConvert.DeserializeObject<T>(json);
+            return JsonConvert.DeserializeObject<T>(json, _settings);
         }
 
         public static List<T> GetObjects<T>(this IVirtualFileSystem vfs, SQLiteConnection db, FolderType type, string extension, string parentId)
         {
             lock (db)
                 return db.Table<VfsObject>().Where(o => o.Folder == type && o.ParentId == parentId).ToList()
-                    .Where(o => o.Name.EndsWith(extension)).Select(o => JsonConvert.DeserializeObject<T>(o.Json)).ToList();
+                    .Where(o => o.Name.EndsWith(extension)).Select(o => JsonConvert.DeserializeObject<T>(o.Json, _settings)).ToList();
         }
 
         public static void SaveObject(this IVirtualFileSystem vfs, SQLiteConnection db, FolderType type, string name, string parentId, object obj)

@@ -9,7 +9,9 @@ using CourseEngine;
 using Foundation;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using TinyIoC;
 using TinyMessenger;
+using CourseEngine.Core;
 using UIKit;
 using UserNotifications;
 
@@ -23,13 +25,33 @@ namespace LANDELIN.iOS
         public UITabBarController tabBarController;
         private TinyMessengerHub messageHub;
         private Providers.FileSystemProvider _vfs;
-        private Providers.JavascriptProvider _javascriptProvider;
+        private Providers.SlideJavascriptProvider _javascriptProvider;
         static AppDelegate instance;
         Action backgroundSessionCompletionHandler;
         UIApplicationShortcutItem launchedShortcutItem;
-        public static AppDelegate Instance { set { instance = value; } }
+        public static AppDelegate Instance { get { return instance; } set { instance = value; } }
+        public static NotificationState Notifications { get; set; }
         public Action BackgroundSessionCompletionHandler { set { backgroundSessionCompletionHandler = value; } }
         public UIApplicationShortcutItem LaunchedShortcutItem { set { launchedShortcutItem = value; } }
+        public override bool FinishedLaunching (UIApplication application, NSDictionary launchOptions)
+        {
+            Instance = this;
+            RegisterImplementations ();
+            messageHub = new TinyMessengerHub ();
+            TinyIoCContainer.Current.Register<ITinyMessengerHub> (messageHub);
+            _vfs = new Providers.FileSystemProvider ();
+            VirtualFileSystem.SetCurrent (_vfs);
+            _javascriptProvider = new Providers.SlideJavascriptProvider ();
+            AppConfig.VERSION = NSBundle.MainBundle.ObjectForInfoDictionary ("CFBundleShortVersionString")?.ToString ();
+
+            vcHome = new RootVC ();
+            MainWindow = new UIWindow (UIScreen.MainScreen.Bounds) { RootViewController = new UINavigationController (vcHome) };
+            MainWindow.MakeKeyAndVisible ();
+
+            CheckRegisterNotifications (true);
+            ProcessNotification (launchOptions, true);
+            return true;
+        }
         public override void PerformActionForShortcutItem (UIApplication application, UIApplicationShortcutItem shortcutItem, UIOperationHandler completionHandler)
         {
             completionHandler (false);
@@ -109,6 +131,12 @@ namespace LANDELIN.iOS
                     System.Diagnostics.Debug.WriteLine (alert);
                 }
 #endif
+                // Tell the home screen which kind of notification came (its category bell-1..4)
+                var payload = options.ObjectForKey (new NSString ("aps")) as NSDictionary;
+                var category = payload?.ObjectForKey (new NSString ("category"))?.ToString ();
+                var index = Array.IndexOf (new [] { "bell-1", "bell-2", "bell-3", "bell-4" }, category);
+                var names = new [] { "notifytest", "notifyupgrade", "notifyadmin", "notifynews" };
+                NSNotificationCenter.DefaultCenter.PostNotificationName (index < 0 ? "notifyrefresh" : names [index], null);
             }
         }
         public void RegisterImplementations ()
@@ -138,7 +166,7 @@ namespace LANDELIN.iOS
             });
             Task.Factory.StartNew (() =>
             {
-                for (int i = 0; File.Exists (LANDELIN.Core.FileSystemProvider.LocalDataDatabase + ".lock"); i++)
+                for (int i = 0; File.Exists (Providers.FileSystemProvider.LocalDataDatabase + ".lock"); i++)
                 {
                     if (i > 2000)
                         throw new Exception ("Waited a long time for database write to complete but it's taking too long.");

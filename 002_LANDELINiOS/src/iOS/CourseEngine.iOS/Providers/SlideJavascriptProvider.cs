@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using CourseEngine.Core.Interfaces;
 using System.Threading.Tasks;
-using CourseEngine.Core.Diagnostics;
+using CourseEngine.Core.Managers.Logging;
 using WebKit;
 using Foundation;
 using CourseEngine.Core;
@@ -23,8 +23,8 @@ namespace LANDELIN.iOS.Providers
         static bool UserInterfaceIdiomIsPhone => UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone;
 
 
-        public IJavascriptListener Listener { set { _listener = value; } }
-        public object WebObject { set { _webObject = value as WKWebView; } }
+        public IJavascriptListener Listener { get { return _listener; } set { _listener = value; } }
+        public object WebObject { get { return _webObject; } set { _webObject = value as WKWebView; } }
         public object MapsVC { set { _mapsVc = value; } }
 
 
@@ -71,7 +71,7 @@ namespace LANDELIN.iOS.Providers
 
         public override void DidReceiveScriptMessage(WKUserContentController userContentController, WKScriptMessage message)
         {
-            Console.WriteLine(message);
+            _listener?.CalledFromScript(message.Name, message.Body?.ToString());
         }
 
         [Export("webView:didFinishNavigation:")]
@@ -94,7 +94,7 @@ namespace LANDELIN.iOS.Providers
         {
         }
 
-        public async Task<string> ExecuteScript(string script, string args)
+        public async Task<string> ExecuteScriptAsync(string script, string args)
         {
             Debug.WriteLine($"SlideJavascriptProvider.ExecuteScript(web): {script}");
 
@@ -117,6 +117,16 @@ namespace LANDELIN.iOS.Providers
                 result = (await tcs.Task)?.ToString() ?? string.Empty;
             }
             return result;
+        }
+
+        public void ExecuteScript(string script, string args)
+        {
+            _ = ExecuteScriptAsync(script, args);
+        }
+
+        public async Task<string> ExecuteJsonScriptAsync(string script, string args)
+        {
+            return await ExecuteScriptAsync(script, args);
         }
 
 		void OnWebViewEvalJsCallback (NSObject result, NSError err)
