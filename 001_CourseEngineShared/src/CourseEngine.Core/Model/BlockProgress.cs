@@ -10,7 +10,7 @@ namespace CourseEngine.Core.Models
 
     [DataContract]
     [Table("BlockReferenceStatus")]
-    public class BlockReferenceStatusV2
+    public partial class BlockReferenceStatusV2
     {
         private string _id ;
         private string _parentId ;
@@ -34,47 +34,47 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
-        public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
+        public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] get { return _parentId; } [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
 
         [DataMember]
-        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
+        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] get { return _address; } [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
         
         [DataMember]
-        public int SequenceNumber { [MethodImpl(MethodImplOptions.NoInlining)] set { _sequenceNumber = value; } }
+        public int SequenceNumber { [MethodImpl(MethodImplOptions.NoInlining)] get { return _sequenceNumber; } [MethodImpl(MethodImplOptions.NoInlining)] set { _sequenceNumber = value; } }
                 
         [DataMember]
-        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
+        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] get { return _jsonData; } [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
 
         [Ignore]
         public string Status { [MethodImpl(MethodImplOptions.NoInlining)] get { return _status; } }
 
         [DataMember]
-        public DateTime StudyDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyDate = value; } }
+        public DateTime StudyDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyDate = value; } }
         [DataMember]
-        public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
+        public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _audioStudyDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
 
         [Ignore]
-        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
+        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenSlideCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
         [Ignore]
-        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
+        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenAudioSlideCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
         
         [Ignore]
-        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
+        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyEffort; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
                
         [DataMember]
-        public string CurrentChildID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildID = value; } }
+        public string CurrentChildID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentChildID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildID = value; } }
         [DataMember]
-        public string CurrentSlideID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideID = value; } }
+        public string CurrentSlideID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentSlideID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideID = value; } }
        
         [DataMember]
-        public int CurrentChildIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildIndex = value; } }
+        public int CurrentChildIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentChildIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildIndex = value; } }
         [DataMember]
-        public int CurrentSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideIndex = value; } }
+        public int CurrentSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentSlideIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideIndex = value; } }
         [DataMember]
-        public int CurrentAudioIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioIndex = value; }  }
+        public int CurrentAudioIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentAudioIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioIndex = value; } }
 
         [DataMember]
-        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] get { return _timestamp; } [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
 
         [Ignore]
         public string BlockId { get => _id; set => _id = value; }

@@ -13,11 +13,11 @@ namespace CourseEngine.Core.Models
         private DateTime _dueDate ;
 
         [DataMember]
-        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
-        public bool Required { [MethodImpl(MethodImplOptions.NoInlining)] set { _required = value; } }
+        public bool Required { [MethodImpl(MethodImplOptions.NoInlining)] get { return _required; } [MethodImpl(MethodImplOptions.NoInlining)] set { _required = value; } }
         [DataMember]
-        public DateTime DueDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _dueDate = value; } }
+        public DateTime DueDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _dueDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _dueDate = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlockStudyConfig()

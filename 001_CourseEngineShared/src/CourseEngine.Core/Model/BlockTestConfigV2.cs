@@ -22,21 +22,21 @@ namespace CourseEngine.Core.Models
 
         [DataMember]
         [PrimaryKey]
-        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
-        public int QuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _questionCount = value; } }
+        public int QuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _questionCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _questionCount = value; } }
         [DataMember]
-        public int MinScore { [MethodImpl(MethodImplOptions.NoInlining)] set { _minScore = value; } }
+        public int MinScore { [MethodImpl(MethodImplOptions.NoInlining)] get { return _minScore; } [MethodImpl(MethodImplOptions.NoInlining)] set { _minScore = value; } }
         [DataMember]
-        public bool SupportsMc { [MethodImpl(MethodImplOptions.NoInlining)] set { _supportsMc = value; } }
+        public bool SupportsMc { [MethodImpl(MethodImplOptions.NoInlining)] get { return _supportsMc; } [MethodImpl(MethodImplOptions.NoInlining)] set { _supportsMc = value; } }
         [DataMember]
-        public int RetryCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _retryCount = value; } }
+        public int RetryCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _retryCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _retryCount = value; } }
         [DataMember]
-        public DateTime DueDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _dueDate = value; } }
+        public DateTime DueDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _dueDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _dueDate = value; } }
         [DataMember]
-        public List<string> Questions { [MethodImpl(MethodImplOptions.NoInlining)] set { _questions = value; } }
+        public List<string> Questions { [MethodImpl(MethodImplOptions.NoInlining)] get { return _questions; } [MethodImpl(MethodImplOptions.NoInlining)] set { _questions = value; } }
         [DataMember]
-        public bool ShowFeedback { [MethodImpl(MethodImplOptions.NoInlining)] set { _showFeedback = value; } }
+        public bool ShowFeedback { [MethodImpl(MethodImplOptions.NoInlining)] get { return _showFeedback; } [MethodImpl(MethodImplOptions.NoInlining)] set { _showFeedback = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BlockTestConfig()

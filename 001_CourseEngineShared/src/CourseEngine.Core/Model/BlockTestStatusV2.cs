@@ -10,7 +10,7 @@ namespace CourseEngine.Core.Models
 
     [DataContract]
     [Table("BlockTestStatus")]
-    public class BlockTestStatusV2
+    public partial class BlockTestStatusV2
     {
         private string _id ;
         private string _parentId ;
@@ -39,55 +39,55 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
-        public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
+        public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] get { return _parentId; } [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
 
         [DataMember]
-        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
+        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] get { return _address; } [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
         
         [DataMember]
-        public int SequenceNumber { [MethodImpl(MethodImplOptions.NoInlining)] set { _sequenceNumber = value; } }
+        public int SequenceNumber { [MethodImpl(MethodImplOptions.NoInlining)] get { return _sequenceNumber; } [MethodImpl(MethodImplOptions.NoInlining)] set { _sequenceNumber = value; } }
                 
         [DataMember]
-        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
+        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] get { return _jsonData; } [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
 
         [DataMember]
-        public DateTime StudyDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyDate = value; } }
+        public DateTime StudyDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyDate = value; } }
         [DataMember]
-        public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
+        public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _audioStudyDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
 
         [DataMember]
-        public int LastTestScore { [MethodImpl(MethodImplOptions.NoInlining)] set { _lastTestScore = value; } }
+        public int LastTestScore { [MethodImpl(MethodImplOptions.NoInlining)] get { return _lastTestScore; } [MethodImpl(MethodImplOptions.NoInlining)] set { _lastTestScore = value; } }
         [DataMember]
-        public DateTime LastCompletedTestDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _lastTestDate = value; } }
+        public DateTime LastCompletedTestDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _lastTestDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _lastTestDate = value; } }
         [DataMember]
-        public DateTime LastPendingTestDate { [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestDate = value; } }
+        public DateTime LastPendingTestDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _pendingTestDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestDate = value; } }
                 
         [Ignore]
-        public int UnseenQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenQuestionCount = value; } }
+        public int UnseenQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenQuestionCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenQuestionCount = value; } }
         [Ignore]
-        public int UnseenFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenFlashcardCount = value; } }
+        public int UnseenFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenFlashcardCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenFlashcardCount = value; } }
         [Ignore]
-        public int UnseenAudioFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioFlashcardCount = value; } }
+        public int UnseenAudioFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenAudioFlashcardCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioFlashcardCount = value; } }
         [Ignore]
-        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
+        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyEffort; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
         [Ignore]
-        public int TotalCorrect { [MethodImpl(MethodImplOptions.NoInlining)] set { _totalCorrect = value; } }
+        public int TotalCorrect { [MethodImpl(MethodImplOptions.NoInlining)] get { return _totalCorrect; } [MethodImpl(MethodImplOptions.NoInlining)] set { _totalCorrect = value; } }
         [Ignore]
-        public int TotalWrong { [MethodImpl(MethodImplOptions.NoInlining)] set { _totalWrong = value; } }
-        public int IncorrectQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _incorrectQuestionCount = value; } }
+        public int TotalWrong { [MethodImpl(MethodImplOptions.NoInlining)] get { return _totalWrong; } [MethodImpl(MethodImplOptions.NoInlining)] set { _totalWrong = value; } }
+        public int IncorrectQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _incorrectQuestionCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _incorrectQuestionCount = value; } }
                
         [DataMember]
-        public string CurrentQuestionID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentQuestionID = value; } }
+        public string CurrentQuestionID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentQuestionID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentQuestionID = value; } }
         [DataMember]
-        public int CurrentQuestionIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentQuestionIndex = value; } }
+        public int CurrentQuestionIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentQuestionIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentQuestionIndex = value; } }
 
         [DataMember]
-        public bool PendingTest { [MethodImpl(MethodImplOptions.NoInlining)] set { _pending = value; } }
+        public bool PendingTest { [MethodImpl(MethodImplOptions.NoInlining)] get { return _pending; } [MethodImpl(MethodImplOptions.NoInlining)] set { _pending = value; } }
 
         [Ignore]
-        public List<QuestionStatusV2> PendingTestQuestions { [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestQuestions = value; } }
+        public List<QuestionStatusV2> PendingTestQuestions { [MethodImpl(MethodImplOptions.NoInlining)] get { return _pendingTestQuestions; } [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestQuestions = value; } }
         [DataMember]
-        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] get { return _timestamp; } [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
 
         [Ignore]
         public string BlockId { get => _id; set => _id = value; }

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public class NewsItem
+    public partial class NewsItem
     {
         [DataMember]
         public string Id { get; set; }

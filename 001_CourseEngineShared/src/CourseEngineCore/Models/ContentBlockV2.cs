@@ -9,7 +9,7 @@ using System.Runtime.Serialization;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public class ContentV2
+    public partial class ContentV2
     {
         [DataMember]
         [PrimaryKey]

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public class CustomTest
+    public partial class CustomTest
     {
         [DataMember]
         public string Id { get; set; }

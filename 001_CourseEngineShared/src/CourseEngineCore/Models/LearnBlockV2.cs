@@ -10,7 +10,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("LearnBlocks")]
-    public class LearnBlockV2
+    public partial class LearnBlockV2
     {
         [DataMember]
         [PrimaryKey]

@@ -3,7 +3,7 @@ using SQLite;
 namespace CourseEngine.Core.Models
 {
     [Table("Matrix")]
-    public class MatrixItem
+    public partial class MatrixItem
     {
         string _parent;
         public string Parent { get; set; }

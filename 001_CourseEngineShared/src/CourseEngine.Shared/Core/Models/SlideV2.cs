@@ -7,7 +7,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("Slides")]
-    public class SlideV2
+    public partial class SlideV2
     {
         private string _grandParentName;
         private int _grandParentIndex;

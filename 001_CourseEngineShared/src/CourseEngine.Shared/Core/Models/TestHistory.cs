@@ -7,7 +7,7 @@ namespace CourseEngine.Core.Models
     /// <summary>
     /// Class that describes a completed test
     /// </summary>
-    public class TestHistory
+    public partial class TestHistory
     {
         private string _id;
         private string _folderId;

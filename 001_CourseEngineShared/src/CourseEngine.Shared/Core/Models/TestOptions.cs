@@ -9,7 +9,7 @@ namespace CourseEngine.Core.Models
     /// <summary>
     /// Options for a selected test
     /// </summary>
-    public class TestOptions
+    public partial class TestOptions
     {
         private string _id;
         private int _questionCount;
@@ -23,6 +23,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public String Id
         {
+            get => _id;
             set => _id = value;
         }
 
@@ -31,6 +32,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public int QuestionCount
         {
+            get => _questionCount;
             set => _questionCount = value;
         }
 
@@ -39,6 +41,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public bool Shuffle
         {
+            get => _shuffle;
             set => _shuffle = value;
         }
 
@@ -47,6 +50,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public bool SmartPick
         {
+            get => _smartPick;
             set => _smartPick = value;
         }
 
@@ -55,7 +59,8 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public bool IsMissedQuestions
         {
-            set { _isMissedQuestions= value; }
+            get => _isMissedQuestions;
+            set { _isMissedQuestions = value; }
         }
 
         /// <summary>
@@ -63,6 +68,7 @@ namespace CourseEngine.Core.Models
         /// </summary>
         public List<LearnBlockV2> Folders
         {
+            get => _folders;
             set => _folders = value;
         }
     }

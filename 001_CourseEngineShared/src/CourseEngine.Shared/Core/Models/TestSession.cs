@@ -11,7 +11,7 @@ namespace CourseEngine.Core.Models
     /// appropriate questions
     /// </summary>
     [DataContract]
-    public class TestSession
+    public partial class TestSession
     {
         private List<QuestionV2> _all;
         private List<QuestionV2> _missed;

@@ -5,7 +5,7 @@ using SQLite;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public class TrueFalseAnswerChoice
+    public partial class TrueFalseAnswerChoice
     {
         private string _explanation;
         private bool _isTrue;

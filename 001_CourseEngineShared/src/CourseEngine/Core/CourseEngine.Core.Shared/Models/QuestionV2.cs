@@ -8,7 +8,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("Questions")]
-    public class QuestionV2
+    public partial class QuestionV2
     {
         [DataMember]
         [PrimaryKey]

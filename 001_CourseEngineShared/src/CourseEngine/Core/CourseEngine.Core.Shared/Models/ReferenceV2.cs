@@ -7,7 +7,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("References")]
-    public class ReferenceV2
+    public partial class ReferenceV2
     {
         #region Private properties
 
