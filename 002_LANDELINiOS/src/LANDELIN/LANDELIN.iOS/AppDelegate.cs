@@ -18,7 +18,7 @@ using UserNotifications;
 namespace LANDELIN.iOS
 {
     [Register ("AppDelegate")]
-    public class AppDelegate : UIApplicationDelegate
+    public partial class AppDelegate : UIApplicationDelegate
     {
         public UIWindow MainWindow;
         private RootVC vcHome;
