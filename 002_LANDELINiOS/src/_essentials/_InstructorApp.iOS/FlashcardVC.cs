@@ -4,11 +4,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using CoreGraphics;
-using CourseEngine.Core.ExtensionMethods;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;
-using Mono.Data.Sqlite;
 using LANDELIN.iOS.Providers;
 using UIKit;
 using WebKit;
@@ -433,7 +431,7 @@ namespace LANDELIN.iOS
                                                 'nonewtest';
                                             }";
 
-                    string testSlideForCorrect = (await webView.EvaluateJavaScriptAsync(commentCorrect)).ToString();
+                    string testSlideForCorrect = (await webView.EvaluateJavaScriptAsync(commentCorrect))?.ToString();
                     
                     if (_javascriptProvider.ShowingAnswer == false)
                     {

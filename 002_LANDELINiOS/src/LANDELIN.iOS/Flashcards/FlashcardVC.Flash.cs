@@ -1,0 +1,606 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using CoreGraphics;
+using CourseEngine.Core;
+using CourseEngine.Core.Interfaces;
+using CourseEngine.Core.Models;
+using Foundation;
+using UIKit;
+using WebKit;
+
+namespace LANDELIN.iOS
+{
+    /// <summary>
+    /// FlashcardVC's missing half: showing a card (question, then its answer), the labels and buttons, seen counts,
+    /// and the helpers the screen calls under the names it was written with, joined to LearnModel and the models.
+    /// </summary>
+    public partial class FlashcardVC
+    {
+        FlashcardHolderVC _endHolder;
+        QuestionV2 _shown;
+
+        public override void LoadView ()
+        {
+            base.LoadView ();
+
+            // the missed mode shows only the cards last marked missed; the search mode pages the search results
+            if (_missed)
+            {
+                _slides = _slides.Where (s => s.Missed).ToList ();
+            }
+            if (_search)
+            {
+                Globals.runningSearch = new SSearch (_slides);
+            }
+
+            btnAnswer.TouchUpInside += AnswerTouched;
+            btnPrior.TouchUpInside += PriorTouched;
+            btnNext.TouchUpInside += NextTouched;
+            btnGotoStart.TouchUpInside += (sender, e) => GoToSlide (0, true);
+            btnGotoEnd.TouchUpInside += (sender, e) => GoToSlide (_slides.Count - 1, true);
+            btnFavorite.TouchUpInside += FavoriteTouched;
+            btnRef.TouchUpInside += ReferenceTouched;
+            btnHints.TouchUpInside += HintsTouched;
+            btnNotes.TouchUpInside += NotesTouched;
+            btnHideNotes.TouchUpInside += HideNotesTouched;
+            btnSaveNotes.TouchUpInside += SaveNotesTouched;
+            btnDeleteNotes.TouchUpInside += DeleteNotesTouched;
+            btnGoTo.TouchUpInside += GoToTouched;
+            btnCloseDropdown.TouchUpInside += (sender, e) => HideDropdown ();
+            btnClose.TouchUpInside += CloseTouched;
+            layHints.AddGestureRecognizer (new UITapGestureRecognizer (() => NextHintTouched (layHints, EventArgs.Empty)));
+            imgHints.UserInteractionEnabled = true;
+            imgHints.AddGestureRecognizer (new UITapGestureRecognizer (() => HintsImageTouched (imgHints, EventArgs.Empty)));
+            laySlides.AddGestureRecognizer (new UISwipeGestureRecognizer (SwipeRight) { Direction = UISwipeGestureRecognizerDirection.Right });
+            laySlides.AddGestureRecognizer (new UISwipeGestureRecognizer (SwipeLeft) { Direction = UISwipeGestureRecognizerDirection.Left });
+            tvGoTo.Source = new GoToTableSource (this);
+        }
+
+        public Task<int> ReceivedScriptResult (bool success, string message) => Task.FromResult (0);
+
+        public int Index => _index;
+        public List<QuestionV2> Cards => _slides;
+
+        void ShowSlide (Boolean animated)
+        {
+            QuestionV2 slide = _slides[_index];
+            if (slide == _shown)
+            {
+                // the same card again: show it as it stands
+                _javascriptProvider.Show (slide);
+                if (slide.ai > -1)
+                {
+                    _javascriptProvider.ShowingAnswer = true;
+                }
+                return;
+            }
+            LeaveCard ();
+            _shown = slide;
+
+            _javascriptProvider.Show (slide);
+            btnAnswer.Selected = false;
+            btnFavorite.Selected = slide.Bookmarked;
+            btnHints.Enabled = true;
+            SetNotes (slide.Note);
+            lblNotesTitle.Text = "Notes";
+            ShowHintTiers (slide);
+
+            // each shown card counts as seen
+            LearnModel.Current.UpdateFlashcardSeenCount (slide, true);
+        }
+
+        /// <summary>
+        /// Leaving a card whose answer was revealed records its mark on the question's status: btnAnswer ("Got It")
+        /// is selected when the answer is revealed and toggled by the user to mark the card missed or correct.
+        /// </summary>
+        void LeaveCard ()
+        {
+            if (_shown != null && _shown.ai > -1)
+            {
+                LearnModel.Current.MarkFlashcard (_shown, btnAnswer.Selected);
+                _shown.ai = -1;
+            }
+            _shown = null;
+        }
+
+        public override void ViewDidDisappear (bool animated)
+        {
+            base.ViewDidDisappear (animated);
+            LeaveCard ();
+        }
+
+        void Refresh ()
+        {
+            QuestionV2 slide = _slides[_index];
+            if (_search)
+            {
+                SSearchResult search = Globals.runningSearch.results[_index];
+                lblSlide.Text = "Question " + new QuestionIdV2 (search.sa, search.da, search.qa) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
+            }
+            else if (_missed)
+            {
+                lblSlide.Text = "Missed " + slide.siid + " (" + (_index + 1) + " of " + _slides.Count + ")";
+            }
+            else
+            {
+                lblSlide.Text = "Question " + slide.siid + " (" + (_index + 1) + " of " + _slides.Count + ")";
+            }
+            lblUnit.Text = slide.ParentName;
+            lblSlide.TextColor = slide.Missed ? new UIColor (142f / 255f, 0, 0, 1) : UIColor.White;
+            btnFavorite.Selected = slide.Bookmarked;
+            btnPrior.Enabled = btnGotoStart.Enabled = _index > 0;
+            btnNext.Enabled = btnGotoEnd.Enabled = _index < _slides.Count - 1;
+            tvGoTo.ReloadData ();
+        }
+
+        void MarkViewed (int index)
+        {
+            QuestionV2 slide = _slides[index];
+            slide.ai = 0;
+            LearnModel.Current.UpdateFlashcardViewed (slide);
+        }
+
+        void ShowAlert (string message, Action retry = null)
+        {
+            UIAlertController alert = UIAlertController.Create ("Error", message, UIAlertControllerStyle.Alert);
+            if (retry != null)
+            {
+                alert.AddAction (UIAlertAction.Create ("Retry", UIAlertActionStyle.Default, action => retry ()));
+            }
+            alert.AddAction (UIAlertAction.Create ("OK", UIAlertActionStyle.Cancel, null));
+            PresentViewController (alert, true, null);
+        }
+
+        T GetViewController<T> () where T : UIViewController
+        {
+            if (this is T self)
+                return self;
+            for (UIViewController vc = ParentViewController; vc != null; vc = vc.ParentViewController)
+            {
+                if (vc is T parent)
+                    return parent;
+            }
+            T stacked = NavigationController?.ViewControllers.OfType<T> ().LastOrDefault ();
+            if (stacked == null && typeof (T) == typeof (FlashcardHolderVC))
+            {
+                _endHolder ??= new FlashcardHolderVC (_slides, null, _caller) { Flashcard = this };
+                return _endHolder as T;
+            }
+            return stacked;
+        }
+
+        void ShowHintTiers (QuestionV2 slide)
+        {
+            foreach (UIView u in layHints.Subviews.Where (u => u != lblHints).ToList ())
+            {
+                u.RemoveFromSuperview ();
+            }
+            string hints = slide.Flashcard?.Hints ?? slide.Hints ?? "";
+            List<string> tiers = Regex.Split (hints, "</p>", RegexOptions.IgnoreCase)
+                .Select (h => Regex.Replace (h, "<[^>]+>", "").Trim ())
+                .Where (h => h.Length > 0).ToList ();
+            lblHints.Tag = 1;
+            lblHints.Text = tiers.Count > 0 ? tiers[0] : "No hints for this question";
+            for (int i = 1; i < tiers.Count; i++)
+            {
+                layHints.AddSubview (new UILabel { Frame = lblHints.Frame, Tag = i + 1, Text = tiers[i], Hidden = true });
+            }
+        }
+
+        async void DeleteNotesTouched (object sender, EventArgs e)
+        {
+            await Task.Delay (100);
+            LearnModel.Current.SetQuestionNotes (_slides[_index], null);
+            txvNotes.Text = "";
+            lblNotesTitle.Text = "Notes - Deleted!";
+        }
+
+        void CloseTouched (object sender, EventArgs e)
+        {
+            if (NavigationController != null && NavigationController.ViewControllers.Length > 1)
+            {
+                NavigationController.PopViewController (true);
+            }
+            else
+            {
+                DismissViewController (true, null);
+            }
+            _caller?.Refresh ();
+        }
+
+        #region Helpers the screen calls
+
+        class SlideJavascriptProvider : Providers.SlideJavascriptProvider
+        {
+            static readonly string[] Messages = { "missedQuestion", "next", "exerciseover", "timerstart", "timerend", "redirect", "share" };
+            readonly WKWebView _web;
+            QuestionV2 _question;
+            bool _showingAnswer;
+
+            public SlideJavascriptProvider (WKWebView webView, IJavascriptListener listener, QuestionV2 question)
+            {
+                _web = webView;
+                WebObject = webView;
+                Listener = listener;
+                _question = question;
+                foreach (string name in Messages)
+                {
+                    webView.Configuration.UserContentController.AddScriptMessageHandler (this, name);
+                }
+            }
+
+            public bool ShowingAnswer
+            {
+                get => _showingAnswer;
+                set
+                {
+                    _showingAnswer = value;
+                    Load ();
+                }
+            }
+
+            public void Show (QuestionV2 question)
+            {
+                _question = question;
+                ShowingAnswer = false;
+            }
+
+            void Load ()
+            {
+                string html = "<h3>Question</h3>" + (_question.Flashcard?.HTML ?? _question.Html);
+                if (_showingAnswer)
+                {
+                    html += "<h3>Answer</h3>" + AnswerHtml (_question);
+                }
+                _web.LoadHtmlString (html, new NSUrl (NSBundle.MainBundle.BundlePath, true));
+            }
+
+            static string AnswerHtml (QuestionV2 q)
+            {
+                if (!string.IsNullOrEmpty (q.Flashcard?.Answer))
+                    return q.Flashcard.Answer;
+                return string.Concat ((q.AnswerChoices ?? new List<AnswerChoice> ()).Where (a => a.IsCorrect).Select (a => "<p>" + a.Choice + "</p>"));
+            }
+
+            // a card is one page: its script has no further step, so moving on ends the card
+            public string NextSlide () => "end";
+
+            public void PriorSlide () => Load ();
+
+            public void GoTo (string name)
+            {
+                ReferenceV2 reference = Globals.selectedCourse.references[name];
+                _web.LoadHtmlString ("<h3>" + reference.Name + "</h3>" + reference.Html, new NSUrl (NSBundle.MainBundle.BundlePath, true));
+            }
+
+            public bool CorrectButtonStateFromPartners (string address) => false;
+        }
+
+        class wkWebViewDelegate : WKNavigationDelegate
+        {
+        }
+
+        static class AppTheme
+        {
+            public static UIColor Background => UIColor.White;
+        }
+
+        enum NotePlacement
+        {
+            NONE,
+            QUESTION,
+            ANSWER
+        }
+
+        enum ResourceType
+        {
+            SLIDE__MENU,
+            END_OF_SECTION__SCORED
+        }
+
+        internal enum LinkType
+        {
+            DOCUMENT,
+            ONLINE,
+            VIDEO
+        }
+
+        class SSearchResult
+        {
+            public QuestionV2 question;
+            public int sa => question.GrandParentIndex;
+            public int da => question.ParentIndex;
+            public int qa => question.SequenceNumber;
+        }
+
+        class SSearch
+        {
+            public List<SSearchResult> results;
+            public SSearch (List<QuestionV2> found) => results = found.Select (q => new SSearchResult { question = q }).ToList ();
+        }
+
+        class QuestionIdV2
+        {
+            readonly int _s, _d, _q;
+            public QuestionIdV2 (int s, int d, int q) { _s = s; _d = d; _q = q; }
+            public override string ToString () => _s + "." + _d + "." + _q;
+        }
+
+        class CourseReferences
+        {
+            public Dictionary<string, ReferenceV2> references => LearnModel.Current.Lessons.SelectMany (b => b.Sblocks).GroupBy (r => r.SlideId).ToDictionary (g => g.Key, g => g.First ());
+        }
+
+        class CourseButtonBarItem
+        {
+            public string Identifier { get; set; }
+            public string Title { get; set; }
+        }
+
+        class ButtonBarItems
+        {
+            public UIImage Image { get; }
+            public string Identifier { get; }
+            public string Entries { get; }
+            public ButtonBarItems (UIImage image, string identifier, string entries) { Image = image; Identifier = identifier; Entries = entries; }
+        }
+
+        class ButtonBar
+        {
+            public List<ButtonBarItems> Items { get; set; } = new List<ButtonBarItems> ();
+        }
+
+        static class Globals
+        {
+            public static SSearch runningSearch;
+            public static bool PHONE => UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone;
+            public static NotePlacement NOTES => NotePlacement.ANSWER;
+            public static CourseReferences selectedCourse => new CourseReferences ();
+            public static readonly Dictionary<ResourceType, string> RESOURCE_REG = new Dictionary<ResourceType, string> {
+                { ResourceType.SLIDE__MENU, "course_menu" },
+                { ResourceType.END_OF_SECTION__SCORED, "end_of_section" }
+            };
+
+            static readonly Dictionary<string, List<CourseButtonBarItem>> ThemeItems = new Dictionary<string, List<CourseButtonBarItem>> {
+                { "RefNude", new List<CourseButtonBarItem> { new CourseButtonBarItem { Identifier = "r21", Title = "Start Over" } } }
+            };
+
+            public static List<CourseButtonBarItem> ThemeButtonBarItemsForStoryboardId (string id) => ThemeItems[id];
+            public static string ResourceToDestinationItemEntries (string resource) => resource;
+            public static string ResourceToDestinationItemEntries (ResourceType resource) => RESOURCE_REG[resource];
+
+            // no sound device and no activity overlay on this screen
+            public static void PlayBackupMusic () { }
+            public static void ShowActivityOverlay (bool show) { }
+        }
+
+        /// <summary>The question store the screen was written against: LearnModel and the question's status.</summary>
+        class QuestionStore
+        {
+            readonly Dictionary<string, int> _hintLevels = new Dictionary<string, int> ();
+
+            public void UpdateFavoriteQuestion (QuestionV2 question, bool favorite)
+            {
+                if (favorite)
+                    LearnModel.Current.BookmarkQuestion (question);
+                else
+                    LearnModel.Current.ClearQuestionBookmark (question);
+            }
+
+            public void SetNote (QuestionV2 question, string text) => LearnModel.Current.SetQuestionNotes (question, text);
+
+            public int GetCurrentHintLevel (string id) => _hintLevels.TryGetValue (id, out int level) ? level : 0;
+            public void SetCurrentHintLevel (string id, int level) => _hintLevels[id] = level;
+
+            // LearnModel saves each bookmark and note as it is set: nothing is left to write
+            public void NoteSlides () { }
+            public void WriteFavorites () { }
+            public void UnreadNotesBadge () { }
+        }
+
+        static class SGlobals
+        {
+            public static readonly QuestionStore db = new QuestionStore ();
+        }
+
+        static class TaskFacadeV2
+        {
+            // the card's mark is recorded on its status when the card is left (LeaveCard): btnAnswer shows it
+            public static void SetCorrect (QuestionV2 question) { }
+
+            // thumbnails are not downloaded: nothing is fetched over the network
+            public static Task DownloadImageAsync (string file, float x, float y, int width, nfloat height, int index) => Task.CompletedTask;
+        }
+
+        class Sound
+        {
+            // the stand-in has no sound device
+            public void Play () { }
+        }
+
+        static class SharedSoundProviders
+        {
+            public static readonly Sound Correct = new Sound ();
+        }
+
+        static class UserInteractionsHelper
+        {
+            public static void CompleteEndOfSectionModule (QuestionStore db) { }
+        }
+
+        static class OpenDocument
+        {
+            public static void Open (UIViewController vc, string document, string pageType) => UIApplication.SharedApplication.OpenUrl (new NSUrl (document));
+            public static void GoToInterfaceMatrix (string address) { }
+        }
+
+        class UICaptureImage
+        {
+            // no renderer: the captured view gives no pixels
+            public byte[] CaptureLic (UIView view) => Array.Empty<byte> ();
+        }
+
+        class ActivityItemSource : UIActivityItemSource
+        {
+            readonly string _text;
+            public ActivityItemSource (string text, byte[] image) { _text = text; }
+            public override NSObject GetItemForActivity (UIActivityViewController activityViewController, NSString activityType) => new NSString (_text);
+        }
+
+        class GoToTableSource : UITableViewSource
+        {
+            readonly FlashcardVC vc;
+            public GoToTableSource (FlashcardVC c) { vc = c; }
+            public override nint RowsInSection (UITableView tableview, nint section) => vc._slides.Count;
+            public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+            {
+                var cell = new UITableViewCell (UITableViewCellStyle.Default, "GoTo");
+                cell.TextLabel.Text = "Question " + vc._slides[indexPath.Row].siid;
+                return cell;
+            }
+            public override void RowSelected (UITableView tableView, NSIndexPath indexPath)
+            {
+                vc.HideDropdown ();
+                vc.GoToSlide (indexPath.Row, true);
+            }
+        }
+
+        /// <summary>The end of the deck: how many cards were gone through and missed; Start Over or Close.</summary>
+        class FlashcardHolderVC : UIViewController
+        {
+            readonly List<QuestionV2> _cards;
+            readonly CourseButtonBarItem _item;
+            readonly IRefresh _caller;
+            UILabel lblTitle;
+            UILabel lblSummary;
+            UIButton btnRestart;
+            UIButton btnClose;
+
+            public FlashcardHolderVC (List<QuestionV2> cards, CourseButtonBarItem item, IRefresh caller)
+            {
+                _cards = cards;
+                _item = item;
+                _caller = caller;
+                Title = "Flashcards";
+            }
+
+            public FlashcardVC Flashcard { get; set; }
+            public ButtonBar ButtonBar { get; } = new ButtonBar ();
+            public List<ButtonBarItems> DefaultButtonBarItems { get; } = new List<ButtonBarItems> ();
+
+            public void Add (ButtonBarItems item) => DefaultButtonBarItems.Add (item);
+            public void Update (FlashcardVC flashcard) => Flashcard = flashcard;
+            public void GoTo (string name) => Flashcard?.GoToLink (name);
+
+            public override void ViewDidLoad ()
+            {
+                base.ViewDidLoad ();
+                View.BackgroundColor = AppTheme.Background;
+                lblTitle = new UILabel { Frame = new CGRect (20, 80, 350, 30), Text = "Flashcards Completed!" };
+                lblSummary = new UILabel { Frame = new CGRect (20, 120, 350, 30), Text = _cards.Count + " cards, " + _cards.Count (c => c.Missed) + " marked missed" };
+                btnRestart = new UIButton (new CGRect (20, 170, 160, 44));
+                btnRestart.SetTitle (_item?.Title ?? "Start Over", UIControlState.Normal);
+                btnRestart.TouchUpInside += (sender, e) =>
+                {
+                    NavigationController.PopViewController (true);
+                    Flashcard?.GoToSlide (0, true);
+                };
+                btnClose = new UIButton (new CGRect (200, 170, 160, 44));
+                btnClose.SetTitle ("Close", UIControlState.Normal);
+                btnClose.TouchUpInside += (sender, e) =>
+                {
+                    if (NavigationController.ViewControllers.Length > 2)
+                    {
+                        NavigationController.PopToViewController (NavigationController.ViewControllers[NavigationController.ViewControllers.Length - 3], true);
+                    }
+                    else
+                    {
+                        DismissViewController (true, null);
+                    }
+                    _caller?.Refresh ();
+                };
+                View.AddSubview (lblTitle);
+                View.AddSubview (lblSummary);
+                View.AddSubview (btnRestart);
+                View.AddSubview (btnClose);
+            }
+        }
+
+        #endregion
+    }
+
+    /// <summary>A card's state while the flashcards are shown (answer revealed, got or not), kept beside the question.</summary>
+    static class FlashcardMarks
+    {
+        sealed class State
+        {
+            public bool Set;
+            public bool? Correct;
+            public int AnswerIndex = -1;
+        }
+
+        static readonly ConditionalWeakTable<QuestionV2, State> States = new ConditionalWeakTable<QuestionV2, State> ();
+
+        static State Of (QuestionV2 q) => States.GetValue (q, _ => new State ());
+
+        // until the screen changes it, a card last marked missed stands as not correct
+        public static bool? Get (QuestionV2 q) => Of (q).Set ? Of (q).Correct : (q.Missed ? false : (bool?)null);
+
+        public static void Set (QuestionV2 q, bool? value)
+        {
+            Of (q).Set = true;
+            Of (q).Correct = value;
+        }
+
+        public static int GetAnswerIndex (QuestionV2 q) => Of (q).AnswerIndex;
+        public static void SetAnswerIndex (QuestionV2 q, int value) => Of (q).AnswerIndex = value;
+    }
+
+    /// <summary>The question members FlashcardVC was written with, on QuestionV2 and its status.</summary>
+    static class FlashcardQuestionExtensions
+    {
+        extension (QuestionV2 q)
+        {
+            public string siid => q.GrandParentIndex + "." + q.ParentIndex + "." + q.SequenceNumber;
+            public QuestionV2 qi => q;
+            public string ri => q.ReferenceId;
+            public string af => q.Id;
+            public bool note => q.Status.HasNotes;
+            public bool locked => false;
+            public bool Unscored => q.AnswerChoices == null || q.AnswerChoices.Count == 0;
+            public bool Missed => q.Status.LastAttemptIncorrect > 0;
+
+            public int favorite
+            {
+                get => q.Bookmarked ? 1 : 0;
+                set => q.Bookmarked = value > 0;
+            }
+
+            public bool? correct
+            {
+                get => FlashcardMarks.Get (q);
+                set => FlashcardMarks.Set (q, value);
+            }
+
+            public int ai
+            {
+                get => FlashcardMarks.GetAnswerIndex (q);
+                set => FlashcardMarks.SetAnswerIndex (q, value);
+            }
+        }
+
+        extension (ReferenceV2 r)
+        {
+            public FlashcardVC.LinkType linkType => FlashcardVC.LinkType.DOCUMENT;
+            public string document => r.Html;
+            public string pageType => "html";
+        }
+
+        /// <summary>The caller told which card the screen closed on.</summary>
+        public static void Refresh (this IRefresh caller, string id) => caller?.Refresh ();
+    }
+}
