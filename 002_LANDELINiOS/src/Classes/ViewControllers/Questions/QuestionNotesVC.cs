@@ -2,19 +2,17 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using Foundation;
 using UIKit;
-using LANDELIN.PhoneAndroid;
 using CourseEngine.Core.Managers;
 using CourseEngine.Core.Models;
 using CourseEngine.Core;
 using CourseEngine.Core.Interfaces;
-using LANDELIN.iOS.Cells;
 using TinyMessenger;
 using CourseEngine.Core.Messages;
 
 namespace LANDELIN.iOS
 {
 	[Register ("QuestionNotesVC")]
-	public class QuestionNotesVC : UIViewController, IRefresh
+	public partial class QuestionNotesVC : UIViewController, IRefresh
 	{
 		List<QuestionV2> _questions;
 
@@ -45,6 +43,8 @@ namespace LANDELIN.iOS
 
 			// Perform initial setup
 			ViewMaster.StyleViewController (this);
+			btnBack.TouchUpInside += (sender, e) => NavigationController.PopViewController (true);
+			tv.Source = new SlideNotesTableSource (this);
 		}
 
 		public override void ViewWillAppear (bool animated)
@@ -78,12 +78,24 @@ namespace LANDELIN.iOS
 
 			public SlideNotesTableSource (QuestionNotesVC c) {  vc = c; }
 
+			public override nint RowsInSection (UITableView tableview, nint section)
+			{
+				return vc.Noted.Count;
+			}
+
+			public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+			{
+				QuestionV2 question = vc.Noted [indexPath.Row];
+				return QuestionCell.Create ("SlideNotesTableCell", question, question.Note);
+			}
+
 			public override void WillDisplay (UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)
 			{
 			}
 
 			public override void RowSelected (UITableView tableView, NSIndexPath indexPath)
 			{
+				vc.OpenFlashcards (indexPath.Row);
 			}
 		}
 

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CourseEngine.Core;
+using CourseEngine.Core.Models;
+using UIKit;
+
+namespace LANDELIN.iOS
+{
+    /// <summary>
+    /// What the question list screens (SearchQuestionsVC, FlaggedQuestionsVC, QuestionNotesVC) call under the names
+    /// they were written with (AppSettings.SelectedCourse, CourseV2, CourseManager, StringsHelper, ThemeHelper,
+    /// ViewMaster, Core.Navigation.Navigator), joined to LearnModel. Each screen names them through nested classes
+    /// deriving from these, so they stay its own.
+    /// </summary>
+    public class QuestionListCourse
+    {
+        public ContentV2 Content { get; set; }
+
+        /// <summary>The course's questions, lesson by lesson.</summary>
+        public List<QuestionV2> Questions => Content.Blocks.SelectMany (b => b.Meblocks).ToList ();
+
+        /// <summary>The questions whose text holds every word searched for.</summary>
+        public List<QuestionV2> Search (string term)
+        {
+            string[] words = term.Split ((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            return Questions.Where (q => words.All (w => (q.Text ?? "").IndexOf (w, StringComparison.OrdinalIgnoreCase) >= 0)).ToList ();
+        }
+
+        public List<QuestionV2> Flagged => Questions.Where (q => q.Bookmarked).ToList ();
+
+        public List<QuestionV2> Noted => Questions.Where (q => q.Status.HasNotes).ToList ();
+    }
+
+    public class QuestionListSettings<TCourse> where TCourse : QuestionListCourse, new()
+    {
+        public static TCourse SelectedCourse => LearnModel.Current?.ActiveResource == null ? null : new TCourse { Content = LearnModel.Current.ActiveResource };
+
+        public static QuestionListCore.Enums.Orientation CurrentOrientation { get; set; }
+    }
+
+    public class QuestionListCourseManager
+    {
+        public static QuestionListCourse Current => QuestionListSettings<QuestionListCourse>.SelectedCourse;
+    }
+
+    public class QuestionListStrings
+    {
+        static readonly Dictionary<string, string> Strings = new Dictionary<string, string> {
+            { "NAVBAR_TITLE_SR", "Search Questions" },
+            { "Slidemenu_cmd_Back", "Back" },
+            { "DIRECTORY_TAB_FLAGGED_ITEMS_CAP", "Flagged Questions" },
+            { "SLIDE_TITLE_NOF", "No Flagged Questions in this course" },
+            { "SLIDE_MENU_BTN_MF", "Test Flagged Questions" }
+        };
+
+        public static string Translate (string key, string fallback) => Strings.TryGetValue (key, out string text) ? text : fallback;
+    }
+
+    public class QuestionListTheme
+    {
+        public static void ApplyBackgroundColor (UIView view) => view.BackgroundColor = UIColor.White;
+
+        public static void StyleViewController (UIViewController vc) => vc.View.BackgroundColor = UIColor.White;
+    }
+
+    /// <summary>A screen listing questions that opens the flashcards on one of them.</summary>
+    public interface IQuestionListScreen
+    {
+        void OpenFlashcards (string questionId);
+    }
+
+    public class QuestionListCore
+    {
+        public class Enums
+        {
+            public enum Orientation
+            {
+                portrait,
+                all
+            }
+        }
+
+        public class Navigation
+        {
+            /// <summary>Follows the app's links: app://jump?question=ID opens the shown list's flashcards at that question.</summary>
+            public class Navigator
+            {
+                public static IQuestionListScreen Screen { get; set; }
+
+                public void HandleHyperlink (Uri uri)
+                {
+                    if (uri.Scheme != "app" || uri.Host != "jump" || Screen == null)
+                        return;
+                    string[] query = uri.Query.TrimStart ('?').Split ('=');
+                    if (query.Length == 2)
+                    {
+                        Screen.OpenFlashcards (Uri.UnescapeDataString (query[1]));
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>The list screens' partial halves: their handlers and table rows.</summary>
+    public partial class SearchQuestionsVC : IQuestionListScreen
+    {
+        class AppSettings : QuestionListSettings<CourseV2> { }
+        class CourseV2 : QuestionListCourse { }
+        class StringsHelper : QuestionListStrings { }
+        class ThemeHelper : QuestionListTheme { }
+        class Core : QuestionListCore { }
+
+        public override void ViewDidAppear (bool animated)
+        {
+            base.ViewDidAppear (animated);
+            Core.Navigation.Navigator.Screen = this;
+        }
+
+        void HandleBackTouched (object sender, EventArgs e) => NavigationController.PopViewController (true);
+
+        void HandleSearchTextChanged (object sender, UISearchBarTextChangedEventArgs e) => Refresh ();
+
+        public void OpenFlashcards (string questionId)
+        {
+            List<QuestionV2> results = Questions;
+            int index = results.FindIndex (q => q.Id == questionId);
+            if (index >= 0)
+            {
+                NavigationController.PushViewController (new FlashcardVC (results, this, index, false, false, true), true);
+            }
+        }
+
+        private partial class SlideSearchTableSource
+        {
+            public override nint RowsInSection (UITableView tableview, nint section) => vc.Questions?.Count ?? 0;
+
+            public override UITableViewCell GetCell (UITableView tableView, Foundation.NSIndexPath indexPath) => QuestionCell.Create (cellIdentifier, vc.Questions[indexPath.Row], null);
+        }
+    }
+
+    public partial class FlaggedQuestionsVC : IQuestionListScreen
+    {
+        class AppSettings : QuestionListSettings<CourseV2> { }
+        class CourseV2 : QuestionListCourse { }
+        class StringsHelper : QuestionListStrings { }
+        class Core : QuestionListCore { }
+
+        public override void ViewDidAppear (bool animated)
+        {
+            base.ViewDidAppear (animated);
+            Core.Navigation.Navigator.Screen = this;
+        }
+
+        void HandleBackTouched (object sender, EventArgs e) => NavigationController.PopViewController (true);
+
+        void HandleTestTouched (object sender, EventArgs e) => OpenTest (CreateTest ());
+
+        void HandleAudioTouched (object sender, EventArgs e) => OpenAudio (Questions);
+
+        /// <summary>A test session holding the flagged questions of the course.</summary>
+        public TestSession CreateTest ()
+        {
+            string courseId = LearnModel.Current.ActiveResource.CourseId;
+            return new TestSession {
+                Id = Guid.NewGuid ().ToString (),
+                Questions = Questions,
+                AssessmentUnitId = courseId,
+                CourseId = courseId
+            };
+        }
+
+        // TestQuestionsVC (tests) and AudioFlashcardVC (audio) join here: Joins/FlaggedQuestionsVC.Joins.cs
+        partial void OpenTest (TestSession session);
+
+        partial void OpenAudio (List<QuestionV2> questions);
+
+        public void OpenFlashcards (string questionId)
+        {
+            List<QuestionV2> flagged = Questions;
+            int index = flagged.FindIndex (q => q.Id == questionId);
+            if (index >= 0)
+            {
+                NavigationController.PushViewController (new FlashcardVC (flagged, this, index, true, false, false), true);
+            }
+        }
+
+        private partial class SlideBookmarksTableSource
+        {
+            public override nint RowsInSection (UITableView tableview, nint section) => vc.Questions?.Count ?? 0;
+
+            public override UITableViewCell GetCell (UITableView tableView, Foundation.NSIndexPath indexPath) => QuestionCell.Create (cellIdentifier, vc.Questions[indexPath.Row], null);
+        }
+    }
+
+    public partial class QuestionNotesVC
+    {
+        class CourseManager : QuestionListCourseManager { }
+        class ViewMaster : QuestionListTheme { }
+
+        /// <summary>The questions that have notes.</summary>
+        public List<QuestionV2> Noted => Questions.Where (q => q.Status.HasNotes).ToList ();
+
+        void OpenFlashcards (int index)
+        {
+            NavigationController.PushViewController (new FlashcardVC (Noted, this, index, false, true, false), true);
+        }
+    }
+
+    static class QuestionCell
+    {
+        /// <summary>A row: the question's text, and its note or its unit.</summary>
+        public static UITableViewCell Create (string identifier, QuestionV2 question, string detail)
+        {
+            var cell = new UITableViewCell (UITableViewCellStyle.Subtitle, identifier);
+            cell.TextLabel.Text = question.Text;
+            cell.DetailTextLabel.Text = detail ?? question.ParentName;
+            return cell;
+        }
+    }
+
+    static class QuestionListExtensions
+    {
+        /// <summary>Where app://jump takes a question: the question itself, by its id.</summary>
+        public class JumpTarget
+        {
+            public string NavigationOrder { get; set; }
+        }
+
+        extension (QuestionV2 q)
+        {
+            public JumpTarget Block => new JumpTarget { NavigationOrder = Uri.EscapeDataString (q.Id) };
+            public string UnitType => "question";
+        }
+    }
+}
