@@ -62,8 +62,6 @@ namespace LANDELIN.iOS
 
         public Task<int> ReceivedScriptResult (bool success, string message) => Task.FromResult (0);
 
-        public int Index => _index;
-        public List<QuestionV2> Cards => _slides;
 
         void ShowSlide (Boolean animated)
         {
