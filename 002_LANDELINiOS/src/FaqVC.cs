@@ -62,6 +62,18 @@ namespace LANDELIN.iOS
                 }
             }
 
+            public override nint RowsInSection(UITableView tableview, nint section)
+            {
+                return questions.Count;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+            {
+                var cell = (FaqCell)tableView.DequeueReusableCell(FaqCell.Key, indexPath);
+                cell.TitleLabel.Text = questions[indexPath.Row];
+                return cell;
+            }
+
             public override void WillDisplay(UITableView tableView, UITableViewCell cell, Foundation.NSIndexPath indexPath)
             {
                 cell.BackgroundColor = UIColor.FromWhiteAlpha((nfloat)0.8, (nfloat)(indexPath.Row % 2 == 0 ? 0.3 : 0.5));
@@ -134,6 +146,9 @@ namespace LANDELIN.iOS
                                                         StatusBarHeight - 1, View.Frame.Width, View.Frame.Height / 2.0 + 32.0);
             }
 
+            btnDismiss.TouchUpInside += btnDismiss_TouchUpInside;
+            btnPopup.TouchUpInside += btnPopup_TouchUpInside;
+            tv.RegisterNibForCellReuse(FaqCell.Nib, FaqCell.Key);
             var s = new FaqTableSource(this);
             tv.Source = s;
 
@@ -150,7 +165,7 @@ namespace LANDELIN.iOS
         }
         private static bool UserInterfaceIdiomIsPhone
         {
-            get { return Device.Idiom == UIUserInterfaceIdiom.Phone; }
+            get { return UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone; }
         }
 
         #endregion
@@ -217,7 +232,7 @@ namespace LANDELIN.iOS
             get
             {
                 var lstNewsItems = new List<NewsItem>();
-                var news = CourseManager.Current.NewsList;
+                var news = RootVC.Instance.News;
                 if (news != null)
                 {
                     int i = news.Count - 1;
@@ -238,7 +253,7 @@ namespace LANDELIN.iOS
 
         private static bool UserInterfaceIdiomIsPhone
         {
-            get { return Device.Idiom == UIUserInterfaceIdiom.Phone; }
+            get { return UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone; }
         }
 
         // Embedded Class
@@ -251,6 +266,18 @@ namespace LANDELIN.iOS
                 vc = c;
             }
 
+            public override nint RowsInSection(UITableView tableview, nint section)
+            {
+                return vc.News.Count;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+            {
+                var cell = (NewsCell)tableView.DequeueReusableCell(NewsCell.Key, indexPath);
+                cell.TitleLabel.Text = vc.News[indexPath.Row].Title;
+                return cell;
+            }
+
             public override void WillDisplay(UITableView tableView, UITableViewCell cell, Foundation.NSIndexPath indexPath)
             {
                 cell.BackgroundColor = UIColor.FromWhiteAlpha((nfloat)0.8, (nfloat)(indexPath.Row % 2 == 0 ? 0.3 : 0.5));
@@ -259,10 +286,21 @@ namespace LANDELIN.iOS
             public override void RowSelected(UITableView tableView, Foundation.NSIndexPath indexPath)
             {
                 tableView.DeselectRow(indexPath, false);
+                var item = vc.News[indexPath.Row];
+                if (!string.IsNullOrEmpty(item.Url))
+                    vc.PresentViewController(new WebViewVC(item.Url, item.Title), true, null);
             }
         }
 
         #region NewsVC
+
+        public override void ViewDidLoad()
+        {
+            base.ViewDidLoad();
+            btnPopup.TouchUpInside += btnPopup_TouchUpInside;
+            tv.RegisterNibForCellReuse(NewsCell.Nib, NewsCell.Key);
+            tv.Source = new NewsTableSource(this);
+        }
 
         #region Private Methods 
 

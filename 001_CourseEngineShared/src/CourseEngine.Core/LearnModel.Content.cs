@@ -57,6 +57,7 @@ namespace CourseEngine.Core
         {
             List<T> Read<T>(string name) => _fileHelper.GetObject<List<T>>(db, FolderType.Courses, name, folder) ?? new List<T>();
             var blocks = Read<LearnBlockV2>("blocks.json");
+            content.Faqs = Read<Faq>("faqs.json");
             foreach (var block in blocks)
             {
                 block.CourseId = content.CourseId;

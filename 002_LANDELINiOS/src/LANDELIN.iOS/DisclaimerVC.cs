@@ -4,7 +4,7 @@ using System.CodeDom.Compiler;
 using UIKit;
 using WebKit;
 using CourseEngine.Core;
-using CourseEngine.Core.Platforms;
+using CourseEngine.Core.Utilities;
 
 namespace LANDELIN.iOS
 {
@@ -36,6 +36,7 @@ namespace LANDELIN.iOS
             base.ViewDidLoad ();
 
             btnAccept.TouchUpInside += gc;
+            webView.LoadHtmlString (ResourceLoader.GetString ("disclaimer.html"), null);
             LayoutSafe();
         }
 

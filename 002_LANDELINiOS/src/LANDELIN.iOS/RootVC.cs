@@ -210,6 +210,8 @@ namespace LANDELIN.iOS
 
 			btnBgView.TouchDown += (sender, e) => CloseMenu(SafeBottom.ActualSafeAreaInsets.Bottom);
 			btnPopup.TouchUpInside += (sender, e) => OnTap();
+			btnFaq.TouchUpInside += (sender, e) => NavigationController.PushViewController(new FaqVC(), true);
+			btnNews.TouchUpInside += (sender, e) => NavigationController.PushViewController(new NewsVC(), true);
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Foundation;
 using UIKit;
 using CoreGraphics;
-using CourseEngine.Core.Util;
-using LANDELIN.Core.Manager;
 using CourseEngine.iOS.UI;
 
 namespace LANDELIN.iOS
@@ -81,6 +79,7 @@ namespace LANDELIN.iOS
 				lay4,
 				lay5
 			};
+			lblSlide.Text = $"{_index + 1} of {_views.Count}";
 		}
 
 		public override void ViewDidLayoutSubviews()
@@ -113,6 +112,7 @@ namespace LANDELIN.iOS
 				LayoutSafe();
 
 				_index++;
+				lblSlide.Text = $"{_index + 1} of {_views.Count}";
 				_offset -= (int)laySafe.Frame.Width;
 
 				foreach (var view in _views)

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+
+namespace LANDELIN.iOS
+{
+    /// <summary>
+    /// The app's English texts by their keys
+    /// </summary>
+    public static class Strings
+    {
+        static readonly Dictionary<string, string> Texts = new Dictionary<string, string>
+        {
+            { "LabelClose", "Close" },
+            { "CTSettings", "Settings" },
+            { "LabelResetRemovesStudyHistory", "Reset study progress" },
+            { "LabelResetRemovesExamResults", "Reset test results" },
+            { "LabelClearQuestionsNotesOnReset", "Clear notes on questions" },
+            { "LabelClearSlidesNotesOnReset", "Clear notes on slides" },
+            { "LabelClearRefsNotesOnReset", "Clear notes on references" },
+            { "LabelClearQuestionsFavOnReset", "Clear favorites on questions" },
+            { "LabelClearSlidesFavOnReset", "Clear favorites on slides" },
+            { "LabelClearRefsFavOnReset", "Clear favorites on references" },
+            { "BtnReset", "Reset" },
+            { "BtnPopupStyle", "Popup Style" },
+            { "AlertStudyModeOn", "Turn off the study timer before resetting." },
+            { "AlertResetConfirmTitle", "Reset" },
+            { "AlertResetConfirmMessage", "Clear the chosen progress, notes and favorites?" },
+            { "LabelYes", "Yes" },
+            { "LabelNo", "No" },
+            { "LabelCancel", "Cancel" }
+        };
+
+        /// <summary>
+        /// The text of a key (the key itself when it has none)
+        /// </summary>
+        public static string Localize(string key) => Texts.TryGetValue(key, out var text) ? text : key;
+    }
+
+    public partial class ReadMeVC
+    {
+        static string Localize(string key) => Strings.Localize(key);
+    }
+}
