@@ -212,6 +212,7 @@ namespace LANDELIN.iOS
 			btnPopup.TouchUpInside += (sender, e) => OnTap();
 			btnFaq.TouchUpInside += (sender, e) => NavigationController.PushViewController(new FaqVC(), true);
 			btnNews.TouchUpInside += (sender, e) => NavigationController.PushViewController(new NewsVC(), true);
+			btnSettings.TouchUpInside += (sender, e) => NavigationController.PushViewController(new SettingsVC(), true);
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

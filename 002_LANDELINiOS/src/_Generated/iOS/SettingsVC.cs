@@ -5,11 +5,8 @@ using Foundation;
 using UIKit;
 using CoreGraphics;
 using TinyMessenger;
-using CourseEngine.Core.Data;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Messages;
-using CourseEngine.Core.UI;
-using CourseEngine.Core.Util;
 using CourseEngine.iOS.UI;
 
 using LANDELIN.Core.Manager;
@@ -293,6 +290,7 @@ namespace LANDELIN.iOS
 			// Options
 			swAutoShowAnswers.On = UIBool.On == Settings.AutoShowAnswers;
 			swDarkTheme.On = UIBool.On == Settings.DarkTheme;
+			swLargeFonts.On = UIBool.On == Settings.SystemFont;
 
 			// Progress settings
 			swResetStudy.On = UIBool.On == Settings.ResetStudyProgress;
