@@ -213,6 +213,7 @@ namespace LANDELIN.iOS
 			btnFaq.TouchUpInside += (sender, e) => NavigationController.PushViewController(new FaqVC(), true);
 			btnNews.TouchUpInside += (sender, e) => NavigationController.PushViewController(new NewsVC(), true);
 			btnSettings.TouchUpInside += (sender, e) => NavigationController.PushViewController(new SettingsVC(), true);
+			AddApplets();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

@@ -27,11 +27,11 @@ namespace CourseEngine.Core.Models
         private int _mkts3 = 0;
 
         [DataMember]
-        public string ID { [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
+        public string ID { get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         [DataMember]
-        public string Name { [MethodImpl(MethodImplOptions.NoInlining)] set { _name = value; } }
+        public string Name { get { return _name; } [MethodImpl(MethodImplOptions.NoInlining)] set { _name = value; } }
         [DataMember]
-        public string ShortName { [MethodImpl(MethodImplOptions.NoInlining)] set { _shortName = value; } }
+        public string ShortName { get { return _shortName; } [MethodImpl(MethodImplOptions.NoInlining)] set { _shortName = value; } }
         [DataMember]
         public double Version { [MethodImpl(MethodImplOptions.NoInlining)] set { _version = value; } }
         [DataMember]

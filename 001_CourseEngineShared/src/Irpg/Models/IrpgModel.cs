@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
@@ -15,6 +16,7 @@ namespace CourseEngine.Core
         private Dictionary<string, List<Unit>> _units;
         private IVirtualFileSystem _fileHelper;
         private AppletItem _applet = null;
+        private List<Slide> _slides = new List<Slide>();
         private static object locker = new object();
         public static IrpgModel Current
         {
@@ -27,6 +29,7 @@ namespace CourseEngine.Core
         public Content ActiveResource { [MethodImpl(MethodImplOptions.NoInlining)] get => _activeContent; }
         public List<Lesson> Lessons { [MethodImpl(MethodImplOptions.NoInlining)] get => _lessons; }
         public Dictionary<string, List<Unit>> Units { [MethodImpl(MethodImplOptions.NoInlining)] get => _units; }
+        public List<Slide> Slides => _slides;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected IrpgModel()
@@ -38,6 +41,13 @@ namespace CourseEngine.Core
         public void StartModel(AppletItem applet)
         {
             _fileHelper = VirtualFileSystem.Current;
+            _applet = applet;
+            _lessons = new List<Lesson>();
+            _units = new Dictionary<string, List<Unit>>();
+
+            var resources = _fileHelper.GetObject<List<Content>>(_fileHelper.GetDatabaseConnection(), FolderType.Courses, "resources.json", applet.ContentFolder);
+            if (resources != null && resources.Count > 0)
+                LoadContent(resources[0]);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -53,25 +63,48 @@ namespace CourseEngine.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LoadContent(Content content)
         {
-
+            var db = _fileHelper.GetDatabaseConnection();
+            var folder = _applet.ContentFolder;
+            _activeContent = content;
+            _lessons = (_fileHelper.GetObject<List<Lesson>>(db, FolderType.Courses, "lessons.json", folder) ?? new List<Lesson>())
+                .Where(l => l.ContentID == content.ID).OrderBy(l => l.SequenceNumber).ToList();
+            var units = (_fileHelper.GetObject<List<Unit>>(db, FolderType.Courses, "units.json", folder) ?? new List<Unit>())
+                .Where(u => u.ContentID == content.ID).OrderBy(u => u.SequenceNumber).ToList();
+            _units = _lessons.ToDictionary(l => l.ID, l => units.Where(u => u.LessonID == l.ID).ToList());
+            var bookmarks = _fileHelper.GetObject<List<string>>(db, FolderType.Profiles, "bookmarks.json", folder) ?? new List<string>();
+            _slides = (_fileHelper.GetObject<List<Slide>>(db, FolderType.Courses, "slides.json", folder) ?? new List<Slide>())
+                .Where(s => s.ContentID == content.ID).OrderBy(s => s.SequenceNumber).ToList();
+            foreach (var slide in _slides)
+                slide.Bookmarked = bookmarks.Contains(slide.ID) ? "true" : null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BookmarkSlide(Slide slide)
         {
-
+            slide.Bookmarked = "true";
+            SaveBookmarks();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ClearSlideBookmark(Slide slide)
         {
-
+            slide.Bookmarked = null;
+            SaveBookmarks();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ClearAllBookmarks()
         {
+            foreach (var slide in _slides)
+                slide.Bookmarked = null;
+            SaveBookmarks();
+        }
 
+        // The bookmarked slides' IDs, kept in the applet's profile folder
+        private void SaveBookmarks()
+        {
+            var ids = _slides.Where(s => s.Bookmarked != null).Select(s => s.ID).ToList();
+            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, "bookmarks.json", _applet.ContentFolder, ids);
         }
 
     }

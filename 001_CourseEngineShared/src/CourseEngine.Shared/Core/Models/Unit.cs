@@ -23,30 +23,35 @@ namespace CourseEngine.Core.Models
 		[DataMember]
 		public string ContentID
 		{
+			get { return _contentID; }
 			set { if (_contentID != value) _contentID = value; }
 		}
 
 		[DataMember]
 		public string LessonID
 		{
+			get { return _lessonID; }
 			set { if (_lessonID != value) _lessonID = value; }
 		}
 
 		[DataMember]
 		public string ID
 		{
+			get { return _id; }
 			set { if (_id != value) _id = value; }
 		}
 
 		[DataMember]
 		public string Name
 		{
+			get { return _name; }
 			set { if (_name != value) _name = value; }
 		}
 
 		[DataMember]
 		public int SequenceNumber
 		{
+			get { return _sequenceNumber; }
 			set { if (_sequenceNumber != value) _sequenceNumber = value; }
 		}
 

@@ -71,6 +71,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string ContentID
         {
+            get { return _contentID; }
             set { _contentID = value; }
         }
 
@@ -84,6 +85,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string ID
         {
+            get { return _id; }
             set { _id = value; }
         }
 
@@ -103,24 +105,28 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public int SequenceNumber
         {
+            get { return _sequenceNumber; }
             set { _sequenceNumber = value; }
         }
 
         [DataMember]
         public string HTML
         {
+            get { return _html; }
             set { _html = value; }
         }
 
         [DataMember]
         public string Text
         {
+            get { return _text; }
             set { _text = value; }
         }
 
         [DataMember]
         public string UnitID
         {
+            get { return _unitID; }
             set { _unitID = value; }
         }
 
@@ -134,6 +140,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string LessonID
         {
+            get { return _lessonID; }
             set { _lessonID = value; }
         }
 
@@ -171,6 +178,7 @@ namespace CourseEngine.Core.Models
         [Column("RTMFlagged")]
         public string Bookmarked
         {
+            get { return _bookmarked; }
             set { _bookmarked = value; }
         }
 
