@@ -36,6 +36,7 @@ namespace LANDELIN.iOS
             set
             {
                 _unit = value;
+                AudioProgress.Show(_unit, lblTitle, lblPercent, lblAccessDate, lblSeen, lblMkts, prgProgress);
             }
         }
 
@@ -96,6 +97,7 @@ namespace LANDELIN.iOS
             set
             {
                 _unit = value;
+                AudioProgress.Show(_unit, lblTitle, lblPercent, lblAccessDate, lblSeen, lblMkts, prgProgress);
             }
         }
 

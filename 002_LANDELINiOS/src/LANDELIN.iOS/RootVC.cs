@@ -210,6 +210,7 @@ namespace LANDELIN.iOS
 
 			btnBgView.TouchDown += (sender, e) => CloseMenu(SafeBottom.ActualSafeAreaInsets.Bottom);
 			btnPopup.TouchUpInside += (sender, e) => OnTap();
+			btnAudio.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<AudioVC> ();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

@@ -11,7 +11,6 @@ using CourseEngine.Core.Enums;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;
-using LANDELIN.Core;
 using LANDELIN.iOS.Helpers;
 using LANDELIN.iOS.Providers;
 using UIKit;
@@ -236,6 +235,13 @@ namespace LANDELIN.iOS
             };
             btnClose.Hidden = false;
 
+            btnShuffle.SetTitle(shuffleTitle, UIControlState.Normal);
+            btnShuffle.SetTitleColor(shuffleColor, UIControlState.Normal);
+            btnShuffle.TouchUpInside += delegate
+            {
+                Shuffle();
+            };
+
             laySwipe.Hidden = !UserInterfaceIdiomIsPhone;
             laySwipe.Layer.CornerRadius = 16;
 
@@ -404,7 +410,7 @@ namespace LANDELIN.iOS
                     {
                         if (int.TryParse(args, out int result))
                         {
-                            var answer = _slides.Find(x => x.Id == result && x.Layout != SlideLayout.Back_to_top);
+                            var answer = _slides.Find(x => x.Id == result.ToString() && x.Layout != SlideLayout.Back_to_top);
                             if (answer != null) SpeakText(answer.Answer.Text, answer.Id);
                         }
                     }
@@ -418,7 +424,7 @@ namespace LANDELIN.iOS
                     {
                         if (int.TryParse(args, out int result))
                         {
-                            var question = _slides.Find(x => x.Id == result && x.Layout != SlideLayout.Back_to_top);
+                            var question = _slides.Find(x => x.Id == result.ToString() && x.Layout != SlideLayout.Back_to_top);
                             if (question != null) SpeakText(question.Question.Text, question.Id);
                         }
                     }
@@ -432,7 +438,7 @@ namespace LANDELIN.iOS
                     {
                         if (int.TryParse(args, out int result))
                         {
-                            var answer = _slides.Find(x => x.Id == result && x.Layout != SlideLayout.Back_to_top);
+                            var answer = _slides.Find(x => x.Id == result.ToString() && x.Layout != SlideLayout.Back_to_top);
                             if (answer != null) SpeakText(answer.Answer.Text, answer.Id);
                         }
                     }

@@ -125,6 +125,7 @@ namespace LANDELIN.iOS
             try
             {
                 SlideV2 slide;
+                WireAudio();
 
                 NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification,  HandleAppWillEnterForeground);
                 NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillResignActiveNotification, notification => CancelSpeech());
@@ -229,6 +230,7 @@ namespace LANDELIN.iOS
                     GoToSlide(_index, false);
                     inv.Dispose();
                 });
+                GoToSlide(_index, false);
             }
             catch (Exception exception)
             {
@@ -252,6 +254,7 @@ namespace LANDELIN.iOS
 
         public override void ViewWillDisappear(bool animated)
         {
+            CancelSpeech();
             foreach (var tok in _tokens)
             {
                 if (!tok.IsCancellationRequested)

@@ -9,7 +9,6 @@ using CourseEngine.Core.Managers;
 using CourseEngine.Core.Models;
 using CourseEngine.Core;
 using CourseEngine.Core.Interfaces;
-using LANDELIN.iOS.Cells;
 using TinyMessenger;
 using CourseEngine.Core.Messages;
 
@@ -50,12 +49,20 @@ namespace LANDELIN.iOS
 
 			// Perform initial setup
 			ViewMaster.StyleViewController (this);
+
+			// Title, back and the lesson's units
+			this.lblTitle.Text = _lesson.Name;
+			this.lblBack.Text = "Audio";
+			this.btnBack.TouchUpInside += (sender, e) => NavigationController.PopViewController (true);
+			this.tv.RegisterNibForCellReuse (AudioUnitCellView.Nib, AudioUnitCellView.Key);
+			this.tv.Source = new LessonUnitsTableSource (this);
 		}
 
 		public override void ViewWillAppear (bool animated)
 		{
 			base.ViewWillAppear (animated);
 
+			this.tv.ReloadData ();
 		}
 
 		public override void ViewDidLayoutSubviews()
@@ -93,6 +100,18 @@ namespace LANDELIN.iOS
 
 			public LessonUnitsTableSource (AudioLessonUnitsVC c) {  vc = c; }
 
+			public override nint RowsInSection (UITableView tableview, nint section)
+			{
+				return vc._units.Count;
+			}
+
+			public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+			{
+				var cell = (AudioUnitCellView)tableView.DequeueReusableCell (AudioUnitCellView.Key, indexPath);
+				cell.Unit = vc._units[indexPath.Row];
+				return cell;
+			}
+
 			public override void WillDisplay (UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)
 			{
 				cell.SelectionStyle = UITableViewCellSelectionStyle.Default;
@@ -114,7 +133,7 @@ namespace LANDELIN.iOS
 
 		public void Refresh()
 		{
-			_lesson = CourseManager.Current.Current.FilteredUnits.FirstOrDefault ();
+			_lesson = CourseManager.Current.Current.FilteredUnits.FirstOrDefault (l => l.GUID == _lesson.GUID);
 			_units = CourseManager.Current.Current.GroupedUnits.Where (u => u.Value.FirstOrDefault().Lesson.GUID == this._lesson.Lesson.GUID).FirstOrDefault().Value;
 
 			// Must occur on UI thread

@@ -12,7 +12,6 @@ using CourseEngine.Core.Managers;
 using CourseEngine.Core.Models;
 using CourseEngine.Core;
 using CourseEngine.Core.Interfaces;
-using LANDELIN.iOS.Cells;
 using TinyMessenger;
 using CourseEngine.Core.Messages;
 
@@ -48,6 +47,7 @@ namespace LANDELIN.iOS
 		public AudioVC () : base ("AudioVC", null)
 		{
 			instance = this;
+			AudioServices.Register ();
 		}
 
 		public override void DidReceiveMemoryWarning ()
@@ -131,6 +131,27 @@ namespace LANDELIN.iOS
 		
 			// Perform initial setup
 			ViewMaster.StyleViewController (this);
+
+			// The list's cells and rows; the segment chooses the mode, the tab bar the sort
+			this.tv.RegisterNibForCellReuse (AudioCell.Nib, AudioCell.Key);
+			this.tv.RegisterNibForCellReuse (AudioUnitCellView.Nib, AudioUnitCellView.Key);
+			this.tv.RegisterNibForCellReuse (AudioUnitMktsCellView.Nib, AudioUnitMktsCellView.Key);
+			this.tv.Source = new StudyTableSource (this);
+			this.segment.ValueChanged += (sender, e) => {
+				_viewMode = (StudyViewModeTypes)(int)this.segment.SelectedSegment;
+				AppSettings.Instance.StudyViewMode = _viewMode;
+				Refresh ();
+			};
+			this.tabMode.ItemSelected += (sender, e) => {
+				_sortMode = (StudySortModeTypes)(int)e.Item.Tag;
+				AppSettings.Instance.StudySortMode = _sortMode;
+				Refresh ();
+			};
+
+			// The list is ready: the voiceover coach popup may show
+			var voiceover = new RefreshContentMessage ();
+			voiceover.Content = "voiceover";
+			this.Publish (voiceover);
 		}
 
 		public override void ViewWillAppear (bool animated)
@@ -138,11 +159,12 @@ namespace LANDELIN.iOS
 			base.ViewWillAppear (animated);
 
 			// Setup view mode
-			this.segment.SelectedSegment = (_viewMode == StudyViewModeTypes.Lessons ? 0 : 1);
+			this.segment.SelectedSegment = (int)_viewMode;
 
 			// Setup tab mode 
 			var packagedCourse = (Course.Current.IsPackagedCourse && Course.Current.HasContentApp);
 			this.tabMode.SelectedItem = (packagedCourse ? tabMode.Items[0] : tabMode.Items[1]);
+			_sortMode = (StudySortModeTypes)(int)this.tabMode.SelectedItem.Tag;
 
 			// Refresh data
 			Refresh ();
@@ -182,6 +204,44 @@ namespace LANDELIN.iOS
 
 			public StudyTableSource (AudioVC c) {  vc = c; }
 
+			// Lessons mode sorted by lesson lists the lessons; else the units under their lessons
+			bool Grouped { get { return vc._viewMode != StudyViewModeTypes.Bullets || vc._sortMode == StudySortModeTypes.Units; } }
+
+			public override nint NumberOfSections (UITableView tableView)
+			{
+				return Grouped ? vc._units.Count : 1;
+			}
+
+			public override nint RowsInSection (UITableView tableview, nint section)
+			{
+				return Grouped ? vc._units[vc._units.Keys.ToArray()[section]].Count : vc._lessons.Count;
+			}
+
+			public override string TitleForHeader (UITableView tableView, nint section)
+			{
+				return Grouped ? vc._units.Keys.ToArray()[section] : null;
+			}
+
+			public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+			{
+				if (!Grouped)
+				{
+					var cell = (AudioCell)tableView.DequeueReusableCell (AudioCell.Key, indexPath);
+					cell.TitleLabel.Text = vc._lessons[indexPath.Row].Name;
+					return cell;
+				}
+				var unit = vc._units[vc._units.Keys.ToArray()[indexPath.Section]][indexPath.Row];
+				if (unit.Parent != null && unit.Parent.Parent == null && unit.Parent.Id.StartsWith ("mkts"))
+				{
+					var mkts = (AudioUnitMktsCellView)tableView.DequeueReusableCell (AudioUnitMktsCellView.Key, indexPath);
+					mkts.Unit = unit;
+					return mkts;
+				}
+				var unitCell = (AudioUnitCellView)tableView.DequeueReusableCell (AudioUnitCellView.Key, indexPath);
+				unitCell.Unit = unit;
+				return unitCell;
+			}
+
 			public override void WillDisplay (UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)
 			{
 				cell.SelectionStyle = UITableViewCellSelectionStyle.Default;
@@ -196,7 +256,7 @@ namespace LANDELIN.iOS
 				tableView.DeselectRow(indexPath, false);
 
 				// Lesson or flashcard view mode
-				if (vc._viewMode == StudyViewModeTypes.Lessons)
+				if (vc._viewMode == StudyViewModeTypes.Bullets)
 				{
 					// Lesson mode
 

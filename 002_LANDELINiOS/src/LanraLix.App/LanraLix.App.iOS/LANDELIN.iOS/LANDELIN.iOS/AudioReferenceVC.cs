@@ -13,7 +13,6 @@ using WebKit;
 using CourseEngine;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
-using CourseEngine.Core.Utils;
 using LANDELIN.iOS.Providers;
 using LANDELIN.iOS.Utils;
 using Xamarin.Essentials;
@@ -77,6 +76,7 @@ namespace LANDELIN.iOS
             _tokens = new List<CancellationTokenSource>();
 
             InitPadUI();
+            WireAudio();
         }
 
         public override void ViewWillAppear(bool animated)
@@ -206,7 +206,7 @@ namespace LANDELIN.iOS
             var y = 0;
             layScroll.SetContentOffset(new CGPoint(x + position - center, y), animated);
 
-            var innerTask = Task.Factory.StartNew(async () =>
+            InvokeOnMainThread(async () =>
             {
                 var delay = animated ? 400 : 0;
                 await Task.Delay(delay);
