@@ -13,14 +13,20 @@ using Xamarin.Essentials;
 namespace LANDELIN.PhoneAndroid
 {
     /// <summary>
-    /// The audio lists' settings, kept by AppGlobal (auto-advance) and for this run (view and sort mode).
+    /// The audio lists' settings: auto-advance kept by AppGlobal, the list's mode and sort in the app's preferences.
     /// </summary>
     public class AppSettings
     {
         public static AppSettings Instance { get; } = new AppSettings ();
 
-        public StudyViewModeTypes StudyViewMode { get; set; } = StudyViewModeTypes.Bullets;
-        public StudySortModeTypes StudySortMode { get; set; } = StudySortModeTypes.Lessons;
+        public StudyViewModeTypes StudyViewMode {
+            get => (StudyViewModeTypes)Preferences.Get ("AudioViewMode", (int)StudyViewModeTypes.Bullets);
+            set => Preferences.Set ("AudioViewMode", (int)value);
+        }
+        public StudySortModeTypes StudySortMode {
+            get => (StudySortModeTypes)Preferences.Get ("AudioSortMode", (int)StudySortModeTypes.Lessons);
+            set => Preferences.Set ("AudioSortMode", (int)value);
+        }
         public bool AutoAdvance { get => AppGlobal.AutoAdvance; set => AppGlobal.AutoAdvance = value; }
         /// <summary>"Off": a row opens the lesson at once; else the row's unit through the preview popup</summary>
         public string FlashcardSelectionMode { get; set; } = "Off";

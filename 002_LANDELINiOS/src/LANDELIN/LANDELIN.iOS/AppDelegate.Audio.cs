@@ -1,28 +1,32 @@
 using System.Linq;
+using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
+using UIKit;
 
 namespace LANDELIN.iOS
 {
     public partial class AppDelegate
     {
         /// <summary>
-        /// Plays a block of the audio list: a lesson opens its units (AudioLessonUnitsVC), a unit opens the narrated
-        /// slides (AudioSlideVC) over its slides; pushed on the tab bar's navigation controller, or shown in place
-        /// of the top screen when auto-advance is on (push false).
+        /// Plays a block of the audio lists: a lesson opens its units (AudioLessonUnitsVC), a unit its narrated slides
+        /// (AudioSlideVC). Pushed on the home screen's navigation controller, or, when auto-advance is on (push
+        /// false), presented over the screen on top.
         /// </summary>
         public void PlayAudio (LearnBlockV2 block, bool push)
         {
             var nav = vcHome.NavigationController;
-            var caller = nav.TopViewController as CourseEngine.Core.Interfaces.IRefresh ?? AudioVC.Instance;
-            UIKit.UIViewController vc;
+            var top = nav.TopViewController;
+            while (top.PresentedViewController != null)
+                top = top.PresentedViewController;
+            UIViewController vc;
             if (block.Children.Count > 0)
                 vc = new AudioLessonUnitsVC (block, block.Children.ToList ());
             else
-                vc = new AudioSlideVC (block.Blocks.ToList (), caller);
+                vc = new AudioSlideVC (block.Blocks.ToList (), top as IRefresh ?? AudioVC.Instance);
             if (push)
                 nav.PushViewController (vc, true);
             else
-                nav.ViewControllers = nav.ViewControllers.Take (nav.ViewControllers.Length - 1).Append (vc).ToArray ();
+                top.PresentViewController (vc, true, null);
         }
     }
 }

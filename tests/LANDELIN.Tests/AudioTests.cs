@@ -1,0 +1,135 @@
+using System.Linq;
+using CourseEngine.Core;
+using LANDELIN.iOS;
+using UIKit;
+using Xunit;
+
+namespace LANDELIN.Tests
+{
+    public class AudioTests
+    {
+        [Fact]
+        public void PlayingAUnitsFirstSlideSpeaksItAndCountsItHeard()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("row 0");
+            Assert.Contains("lblSlide: 1 of 3", StandIn.Run("row 0"));
+
+            var screen = StandIn.Run("tap btnPlay");
+
+            Assert.Contains("SPEAK: Why wash hands Hands carry germs", screen);
+            var unit = LearnModel.Current.Units.First(u => u.Id == "L1U1");
+            Assert.DoesNotContain("L1U1S1", unit.StudyStatus.UnseenAudioSlideIds);
+            Assert.Contains("lblSlide: 2 of 3", StandIn.Run("tap btnNext"));
+            Assert.Contains("[0.0] 33% | 1. Handwashing", StandIn.Run("tap btnClose"));
+        }
+
+        [Fact]
+        public void TheAudioListsLessonRowOpensThatLessonsUnits()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+
+            var screen = StandIn.Run("row 1");
+
+            Assert.Contains("lblTitle: Kitchen Hygiene", screen);
+            Assert.Contains("1. Cleaning and Sanitizing", screen);
+            Assert.Contains("2. Pest Control", screen);
+        }
+
+        [Fact]
+        public void WithAutoAdvanceOnAUnitsSlidesArePresentedNotPushed()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            AppGlobal.AutoAdvance = true;
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("row 0");
+
+            StandIn.Run("row 1");
+
+            Assert.IsType<AudioSlideVC>(StandIn.Visible);
+            Assert.NotNull(StandIn.Visible.PresentingViewController);
+        }
+
+        [Fact]
+        public void TheFlashcardModeReadsTheQuestionThenTheAnswerAndCountsTheCard()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 1");
+            StandIn.Run("row 0");
+
+            var screen = StandIn.Run("tap btnPlay");
+
+            Assert.Contains("SPEAK: How long should you scrub your hands with soap?\nSPEAK: Twenty seconds removes most germs.", screen.Replace("\r", ""));
+            Assert.DoesNotContain("L1U1Q1", LearnModel.Current.Units.First(u => u.Id == "L1U1").StudyStatus.UnseenAudioFlashcardIds);
+        }
+
+        [Fact]
+        public void TheFlashcardDecksEndAsksToTryAgainAndYesStartsItOver()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 1");
+            StandIn.Run("row 0");
+            StandIn.Run("tap btnGotoEnd");
+
+            Assert.Contains("ALERT: Flashcard Completed!", StandIn.Run("tap btnNext"));
+            var screen = StandIn.Run("alert Yes");
+
+            Assert.Contains("lblChapter: 1 of 4", screen);
+            Assert.Contains("How long should you scrub your hands", screen);
+        }
+
+        [Fact]
+        public void NoAtTheFlashcardDecksEndClosesIt()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 1");
+            StandIn.Run("row 0");
+            StandIn.Run("tap btnGotoEnd");
+            StandIn.Run("tap btnNext");
+
+            StandIn.Run("alert No");
+
+            Assert.IsType<AudioVC>(StandIn.Visible);
+        }
+
+        [Fact]
+        public void TheReferenceModeReadsAReferenceAndCountsItHeard()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 2");
+            StandIn.Run("row 0");
+
+            var screen = StandIn.Run("tap btnPlay");
+
+            Assert.Contains("SPEAK: Handwashing Reference for handwashing", screen);
+            Assert.DoesNotContain("L1U1R1", LearnModel.Current.Units.First(u => u.Id == "L1U1").ReferenceStatus.UnseenAudioSlideIds);
+            Assert.Contains("lblSection: 2", StandIn.Run("tap btnNext"));
+        }
+
+        [Fact]
+        public void TheGotItCoachPopupShowsOnceAndIsRemembered()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            Assert.Contains("btnGotIt: Got it", StandIn.Run("tap btnAudio"));
+
+            Assert.DoesNotContain("btnGotIt", StandIn.Run("tap btnGotIt"));
+
+            home.Launch();
+            Assert.DoesNotContain("btnGotIt", StandIn.Run("tap btnAudio"));
+        }
+    }
+}
