@@ -12,13 +12,18 @@ namespace LANDELIN.iOS
     {
         static Action _finished;
 
+        static AVSpeechSynthesizer _heard;
+
         static AVSpeechSynthesizer Synthesizer
         {
             get
             {
                 var speech = CourseEngine.Implementations.Sound.Impl?.Speech;
-                if (speech != null && speech.Delegate == null)
-                    speech.Delegate = new SpeechDelegate ();
+                if (speech != null && speech != _heard)
+                {
+                    speech.DidFinishSpeechUtterance += (sender, e) => Finished ();
+                    _heard = speech;
+                }
                 return speech;
             }
         }
@@ -47,14 +52,11 @@ namespace LANDELIN.iOS
 
         public static void SetScrolling (bool leftToRight) => Scrolling = leftToRight;
 
-        class SpeechDelegate : AVSpeechSynthesizerDelegate
+        static void Finished ()
         {
-            public override void DidFinishSpeechUtterance (AVSpeechSynthesizer synthesizer, AVSpeechUtterance utterance)
-            {
-                var finished = _finished;
-                _finished = null;
-                finished?.Invoke ();
-            }
+            var finished = _finished;
+            _finished = null;
+            finished?.Invoke ();
         }
     }
 }
