@@ -214,6 +214,7 @@ namespace LANDELIN.iOS
 			btnNews.TouchUpInside += (sender, e) => NavigationController.PushViewController(new NewsVC(), true);
 			btnSettings.TouchUpInside += (sender, e) => NavigationController.PushViewController(new SettingsVC(), true);
 			AddApplets();
+			btnAudio.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<AudioVC> ();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;
