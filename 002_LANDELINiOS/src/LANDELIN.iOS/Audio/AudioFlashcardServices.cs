@@ -115,13 +115,6 @@ namespace LANDELIN.iOS.Helpers
 
     // The lead joins these two to WebViewVC (shows an image) after merging; until then they are plain screens
     // with the members AudioFlashcardVC sets.
-    public class ZoomInputModal : UIViewController
-    {
-        public string ImagePath { get; set; }
-        public string ImageId { get; set; }
-        public UIViewController Page { get; set; }
-    }
-
     public class TextInputModal : UIViewController
     {
         public UIKeyboardType KeyboardType { get; set; }

@@ -349,10 +349,7 @@ namespace LANDELIN.iOS
                             argsDict.Add(anop.Split(' ')[2], anop.Split(' ')[3]);
                         };
 
-                        ZoomInputModal zim = this.Storyboard.InstantiateViewController("zoomInputModal") as ZoomInputModal;
-                        zim.ImagePath = argsDict["image"];
-                        zim.ImageId = argsDict["data"];
-                        zim.Page = this;
+                        WebViewVC zim = new WebViewVC(UIImage.FromFile(argsDict["image"]), argsDict["data"]);
                         zim.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
                         PresentViewController(zim, true, null);
                     }
