@@ -5,10 +5,8 @@ using CoreGraphics;
 using UIKit;
 using CourseEngine.Core.Models;
 using Xamarin.Essentials;
-using CourseEngine.Core.DAO;
 using CourseEngine.Core.Utilities;
 using CourseEngine.Core;
-using CourseEngine.Core.Platforms;
 
 namespace LANDELIN.iOS {
     [Register ("LessonCellView")]
@@ -41,6 +39,7 @@ namespace LANDELIN.iOS {
                 int? seenPct = _lesson.PercentSeen;
                 if (seenPct != null) {
                     lblPercent.Text = $"{seenPct.ToString ()}%";
+                    prgProgress.SetProgress (seenPct.Value / 100.0f, false);
                     lblSeen.TextColor = UIColor.Blue;
                 }
                 else {
@@ -50,6 +49,11 @@ namespace LANDELIN.iOS {
                 }
                 lblAccessDate.Text = _lesson.DateAccessed.ToString ();
             }
+        }
+
+        static LessonCellView () {
+            Nib = UINib.FromName ("LessonCellView", NSBundle.MainBundle);
+            Key = new NSString ("LessonCellView");
         }
 
         public LessonCellView (IntPtr handle) : base (handle) {

@@ -210,6 +210,7 @@ namespace LANDELIN.iOS
 
 			btnBgView.TouchDown += (sender, e) => CloseMenu(SafeBottom.ActualSafeAreaInsets.Bottom);
 			btnPopup.TouchUpInside += (sender, e) => OnTap();
+			btnStudy.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<StudyVC> ();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

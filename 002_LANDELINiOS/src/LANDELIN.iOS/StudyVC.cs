@@ -1,21 +1,19 @@
 using CourseEngine.Core;
-using CourseEngine.Core.DAO;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Messages;
 using CourseEngine.Core.Models;
-using CourseEngine.Core.Platforms;
 using CourseEngine.Core.Utilities;
-using CourseEngine.Core.ViewModels;
 using Foundation;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TinyIoC;
 using TinyMessenger;
 using UIKit;
 
 namespace LANDELIN.iOS {
     [Register ("StudyVC")]
-    public class StudyVC : UIViewController, IRefresh {
+    public partial class StudyVC : UIViewController, IRefresh {
         static StudyVC instance = null;
         List<LearnBlockV2> _lessons;
         Dictionary<string, List<LearnBlockV2>> _units;
@@ -281,12 +279,12 @@ namespace LANDELIN.iOS {
 
         void gt (object sender, EventArgs e) {
 
-            var vc = new SearchVC ();
+            var vc = new SearchSlidesVC ();
             NavigationController.PushViewController (vc, true);
         }
 
         void gu (object sender, EventArgs e) {
-            var vc = new NotesVC ();
+            var vc = new SlideNotesVC ();
             NavigationController.PushViewController (vc, true);
         }
 
@@ -301,10 +299,12 @@ namespace LANDELIN.iOS {
 
             if (mode != _sortMode)
                 ShowItems ();
+            _sortMode = mode;
+            ViewModel.ViewDataReset ();
         }
 
         void gw (object sender, EventArgs e) {
-            var vc = new FavoritesVC ();
+            var vc = new FlaggedSlidesVC ();
             NavigationController.PushViewController (vc, true);
         }
 
@@ -326,12 +326,31 @@ namespace LANDELIN.iOS {
                 vc = c;
             }
 
+            public override nint RowsInSection (UITableView tableview, nint section) {
+                return vc.Lessons?.Count ?? 0;
+            }
+
+            public override UITableViewCell GetCell (UITableView tableView, Foundation.NSIndexPath indexPath) {
+                return tableView.DequeueReusableCell (cellIdentifier, indexPath);
+            }
+
             public override void WillDisplay (UITableView tableView, UITableViewCell cell, Foundation.NSIndexPath indexPath) {
+                ((LessonCellView)cell).Lesson = vc.Lessons[indexPath.Row];
             }
 
             #region ISelectable Implementation
 
             public override void RowSelected (UITableView tableView, Foundation.NSIndexPath indexPath) {
+                var lesson = vc.Lessons[indexPath.Row];
+                switch (vc.ViewMode) {
+                    case StudyViewModeTypes.Bullets:
+                        vc.NavigationController.PushViewController (new LessonUnitsVC (lesson, vc.Units[lesson.Id]), true);
+                        break;
+                    case StudyViewModeTypes.Reference:
+                        var references = lesson.Sblocks.Concat (lesson.Loblocks).ToList ();
+                        vc.NavigationController.PushViewController (new ReferenceSlideVC (references, vc, 0), true);
+                        break;
+                }
             }
 
             #endregion iSelectable Implementation

@@ -53,6 +53,7 @@ namespace LANDELIN.iOS {
 			InitPadUI();
 
 			this.btnBack.TouchUpInside += BackButtonTouchUpInside;
+			this.tv.RegisterNibForCellReuse(UnitCellView.Nib, UnitCellView.Key);
 
 			this.lblBack.Text = Resources.ShowLANDELINResources.GetValue("Label_Back");
 
@@ -104,7 +105,6 @@ namespace LANDELIN.iOS {
 		#region Methods
 		public void Refresh() {
 			lock (this) {
-				LANDELIN.Common.CoreGlobals.AppManager.BLL.LearnBlocks.GetLearnBlocks();
 
 				foreach (LearnBlockV2 learnBlock in Lesson.LearnBlocks) {
 					learnBlock.RefreshSeenPercentage();
@@ -162,7 +162,7 @@ namespace LANDELIN.iOS {
 		}
 
 		void BackButtonTouchUpInside (object sender, EventArgs e) {
-			this.DismissViewController(true, null);
+			this.NavigationController.PopViewController(true);
 		}
 
 		#region Table Sources
@@ -174,6 +174,14 @@ namespace LANDELIN.iOS {
 				this.cellIdentifier = UnitCellView.Key;
 
 				this.vc = c;
+			}
+
+			public override nint RowsInSection(UITableView tableview, nint section) {
+				return vc.Units.Count;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath) {
+				return tableView.DequeueReusableCell(cellIdentifier, indexPath);
 			}
 
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath) {
@@ -192,11 +200,7 @@ namespace LANDELIN.iOS {
 
 			public override void RowSelected(UITableView tableView, NSIndexPath indexPath) {
 				if (indexPath.Row < vc.Units.Count) {
-					var storyboard = UIStoryboard.FromName("ISAMR", NSBundle.MainBundle);
-
-					var viewController = (UnitSlidesVC) storyboard.InstantiateViewController("UnitSlidesVC");
-					viewController.Unit = vc.Units[indexPath.Row];
-					viewController.Lesson = vc.Lesson;
+					var viewController = new StudySlideVC(vc.Units[indexPath.Row].AllSlides, vc);
 
 					vc.NavigationController.PushViewController(viewController, true);
 				}

@@ -5,6 +5,7 @@ namespace LANDELIN.iOS
         Lessons,
         Units,
         Adtc,
-        Readiness
+        Readiness,
+        StudySortModeEBooks
     }
 }

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using CourseEngine.Core;
+using Foundation;
+using UIKit;
+
+namespace LANDELIN.iOS {
+    /// <summary>
+    /// Debug log of the Study screens
+    /// </summary>
+    public static class TLog {
+        public static void Debug (string message) {
+            System.Diagnostics.Debug.WriteLine (message);
+        }
+    }
+
+    /// <summary>
+    /// The platform's version checks
+    /// </summary>
+    public interface IUI_IosUtils {
+        bool iOSVersionIsAtLeast (int major);
+    }
+
+    public class UI_IosUtils : IUI_IosUtils {
+        public bool iOSVersionIsAtLeast (int major) {
+            return UIDevice.CurrentDevice.CheckSystemVersion (major, 0);
+        }
+    }
+
+    /// <summary>
+    /// The app's bundle and display
+    /// </summary>
+    public static partial class ResourceLoader {
+        /// <summary>
+        /// This build has no promotional catalog: the course is the full one
+        /// </summary>
+        public static bool CatalogIsPromo () {
+            return false;
+        }
+
+        public static string getApplicationDirectory () {
+            return NSBundle.MainBundle.BundlePath;
+        }
+
+        /// <summary>
+        /// Records the screen's bounds as the display size
+        /// </summary>
+        public static void SetBounds () {
+            var bounds = UIScreen.MainScreen.Bounds;
+            Controller.DisplayWidth = (int)bounds.Width;
+            Controller.DisplayHeight = (int)bounds.Height;
+        }
+    }
+
+    /// <summary>
+    /// The course's study settings
+    /// </summary>
+    public class Course {
+        public static Course CURRENT { get; } = new Course ();
+
+        public bool DisableCourseSwipe { get; set; }
+    }
+
+    /// <summary>
+    /// The app's strings
+    /// </summary>
+    public static class Resources {
+        public static StringTable ShowLANDELINResources { get; } = new StringTable (new Dictionary<string, string> {
+            { "Label_Back", "Back" },
+            { "Label_FlaggedSlides", "Flagged Slides" },
+            { "CourseViewerPrevi.Button.Title", "Back" },
+        });
+    }
+
+    public class StringTable {
+        readonly Dictionary<string, string> _values;
+
+        public StringTable (Dictionary<string, string> values) {
+            _values = values;
+        }
+
+        public string GetValue (string key) {
+            return _values.TryGetValue (key, out var value) ? value : key;
+        }
+    }
+}

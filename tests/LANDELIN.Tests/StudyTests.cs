@@ -1,0 +1,67 @@
+using System.Linq;
+using CourseEngine.Core;
+using UIKit;
+using Xunit;
+
+namespace LANDELIN.Tests
+{
+    public class StudyTests
+    {
+        [Fact]
+        public void TheStudyButtonListsTheLessonsWithTheirProgress()
+        {
+            using var home = new TestHome();
+            home.Launch();
+
+            var screen = StandIn.Run("tap btnStudy");
+
+            Assert.Contains("== StudyVC", screen);
+            Assert.Contains("[0.0] 0% | Safe Food Handling", screen);
+            Assert.Contains("[0.1] 0% | Kitchen Hygiene", screen);
+        }
+
+        [Fact]
+        public void ALessonRowListsItsUnitsAndBackReturns()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+
+            var screen = StandIn.Run("row 1");
+
+            Assert.Contains("== LessonUnitsVC", screen);
+            Assert.Contains("1. Cleaning and Sanitizing", screen);
+            Assert.Contains("2. Pest Control", screen);
+            Assert.Contains("== StudyVC", StandIn.Run("tap btnBack"));
+        }
+
+        [Fact]
+        public void AUnitWhoseSlidesWereSeenShowsItsHigherPercentage()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var unit = LearnModel.Current.Units.First(u => u.Id == "L1U1");
+            unit.Blocks.ForEach(s => LearnModel.Current.UpdateSlideSeenCount(s, true));
+
+            StandIn.Run("tap btnStudy");
+            var screen = StandIn.Run("row 0");
+
+            Assert.Contains($"100% | 1. Handwashing | {unit.Blocks.Count}", screen);
+            Assert.Contains("0% | 2. Temperature Control | 0", screen);
+        }
+
+        [Fact]
+        public void TheReadinessTabPutsTheLeastStudiedLessonFirst()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            LearnModel.Current.Units.First(u => u.Id == "L1U1").Blocks.ForEach(s => LearnModel.Current.UpdateSlideSeenCount(s, true));
+            StandIn.Run("tap btnStudy");
+
+            var screen = StandIn.Run("tab tabMode 1");
+
+            Assert.Contains("[0.0] 0% | Kitchen Hygiene", screen);
+            Assert.Contains("| Safe Food Handling", screen.Substring(screen.IndexOf("[0.1]")));
+        }
+    }
+}
