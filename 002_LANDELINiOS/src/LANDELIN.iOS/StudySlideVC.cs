@@ -6,10 +6,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using CoreGraphics;
 using CourseEngine.Core;
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
-using CourseEngine.Core.Models.Enums;
 using Foundation;
 using LANDELIN.Core;
 using LANDELIN.iOS.Providers;
@@ -176,11 +174,13 @@ namespace LANDELIN.iOS
             Debug.WriteLine("StudySlideVC.ViewDidLoad");
 
             // this let's us listen to javascript executed in the js provider window
+            _javascriptProvider = new SlideJavascriptProvider(webView, this);
             _javascriptProvider.Localhost.AddEventListener(this, "fromScript");
 
             // setup views
             InitPadUI();
             HideAll();
+            WireButtons();
 
             // highlight large slide area
             btnNext.TouchDown += (object sender, EventArgs e) => { laySlides.BackgroundColor = CEColor.EdSlideBkgHighlight.ToUIColor(); };
@@ -348,22 +348,20 @@ namespace LANDELIN.iOS
             // start the url load
             _links = SlideV2Helper.GetLinks(_slides[_index]);
             _updateSlide = _slides[_index];
-            var url = Constants.HomeUrl + "/slides/" + _slides[_index].UnitId.ToString() + "/" + _slides[_index].FileName + _slides[_index].QueryString;
-            var request = new NSUrlRequest(new NSUrl(url));
-
-            webView.LoadRequest(request);
+            UpdateSlide();
+            webView.LoadHtmlString(_slides[_index].Html, new NSUrl(NSBundle.MainBundle.BundlePath, true));
 
             RefreshLinks();
 
             // Update the rest of the header fields
-            foreach (Unit _unit in App.Selected.Units)
+            foreach (var _unit in App.Selected.Units)
             {
                 if (_unit.Id == _slides[_index].UnitId)
                 {
                     lblUnit.Text = _unit.Name;
                 }
             }
-            lblSlide.Text = _slides[_index].SlideName;
+            lblSlide.Text = $"{_index + 1} of {_slides.Count}";
 
             // load favorite image
             btnFavorite.SetImage(UIImage.FromFile(_slides[_index].IsFavorite == true ? "Images/Study/Favorite-Red18.png" : "Images/Study/Favorite-White18.png"), UIControlState.Normal);
@@ -378,10 +376,10 @@ namespace LANDELIN.iOS
             if (idx > 0)
             {
                 RectangleF frame = new RectangleF(
-                    indLoading.Frame.X,
-                    indLoading.Frame.Y,
-                    indLoading.Frame.Size.Width,
-                    indLoading.Frame.Size.Height);
+                    (float)indLoading.Frame.X,
+                    (float)indLoading.Frame.Y,
+                    (float)indLoading.Frame.Size.Width,
+                    (float)indLoading.Frame.Size.Height);
 
                 UIView tb = (UIView)this.View.ViewWithTag(idx);
                 if (tb != null)
@@ -498,7 +496,7 @@ namespace LANDELIN.iOS
                 lineView.BackgroundColor = UIColor.White;
                 this.layNotes.AddSubview(lineView);
 
-                txvNotes.Text = _slides[_index].Notes;
+                txvNotes.Text = _slides[_index].Note;
 
                 // bring up keyboard
                 txvNotes.BecomeFirstResponder();
@@ -995,6 +993,18 @@ namespace LANDELIN.iOS
             public LinksTableSource(StudySlideVC c)
             {
                 vc = c;
+            }
+
+            public override nint RowsInSection(UITableView tableview, nint section)
+            {
+                return vc.Links?.Count ?? 0;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, Foundation.NSIndexPath indexPath)
+            {
+                var cell = new UITableViewCell(UITableViewCellStyle.Default, cellIdentifier);
+                cell.TextLabel.Text = vc.Links[indexPath.Row];
+                return cell;
             }
 
             public override void WillDisplay(UITableView tableView, UITableViewCell cell, Foundation.NSIndexPath indexPath)

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CourseEngine.Core;
+using CourseEngine.Core.Models;
+using UIKit;
 
 namespace LANDELIN.iOS {
     /// <summary>
@@ -8,6 +11,75 @@ namespace LANDELIN.iOS {
     /// </summary>
     public static class App {
         public static StudyBll BLL { get; } = new StudyBll ();
+
+        /// <summary>
+        /// The slides being studied
+        /// </summary>
+        public static SelectedSlides Selected { get; } = new SelectedSlides ();
+
+        public static StudySettings Settings { get; } = new StudySettings ();
+
+        /// <summary>
+        /// Whether a user signed in to an account: this build has no sign-in, so never
+        /// </summary>
+        public static bool Authenticated => false;
+
+        public static int MAJOR_VERSION => int.Parse (UIDevice.CurrentDevice.SystemVersion.Split ('.')[0]);
+    }
+
+    /// <summary>
+    /// The slides being studied, in their order, and the records of their study through LearnModel
+    /// </summary>
+    public class SelectedSlides {
+        public List<string> SlideOrder { get; set; } = new List<string> ();
+
+        /// <summary>
+        /// The course's units
+        /// </summary>
+        public List<LearnBlockV2> Units => LearnModel.Current.Units;
+
+        /// <summary>
+        /// Records the slide as the current one of its unit and the unit's study date
+        /// </summary>
+        public void SetLastSlideViewed (string studentId, string slideId) {
+            var slide = LearnModel.Current.Units.SelectMany (u => u.Blocks).FirstOrDefault (s => s.Id == slideId);
+            var status = slide?.Entry?.StudyStatus;
+            if (status == null)
+                return;
+            status.CurrentSlideID = slide.Id;
+            status.CurrentSlideIndex = slide.SlideSort;
+            status.StudyDate = DateTime.Now;
+            LearnModel.Current.SaveStudyStatusToDisk (status);
+        }
+
+        /// <summary>
+        /// Marks the slides seen
+        /// </summary>
+        public void SetSlideViewed (List<SlideV2> slides, bool viewed, int index) {
+            foreach (var slide in slides)
+                LearnModel.Current.UpdateSlideSeenCount (slide, viewed);
+        }
+    }
+
+    public class StudySettings {
+        public Student LoggedInStudent { get; } = new Student ();
+
+        /// <summary>
+        /// Whether a swipe may only go forwards
+        /// </summary>
+        public bool SwipeOnlyForwards { get; set; }
+
+        /// <summary>
+        /// Lesson, unit and slide index of the last slide shown
+        /// </summary>
+        public int[] LastSlidePosition { get; set; }
+    }
+
+    /// <summary>
+    /// The user: the course's active profile
+    /// </summary>
+    public class Student {
+        public string Id => LearnModel.Current.ActiveProfile ?? "";
     }
 
     public class StudyBll {

@@ -60,16 +60,32 @@ namespace LANDELIN.iOS {
         public static Course CURRENT { get; } = new Course ();
 
         public bool DisableCourseSwipe { get; set; }
+
+        /// <summary>
+        /// The course's dialog text for a key
+        /// </summary>
+        public static string D (string key) {
+            return Resources.ShowLANDELINResources.GetValue (key);
+        }
     }
 
     /// <summary>
     /// The app's strings
     /// </summary>
     public static class Resources {
+        public static string Reference => ShowLANDELINResources.GetValue ("Reference");
+        public static string SaveFavorite => ShowLANDELINResources.GetValue ("SaveFavorite");
+        public static string RemoveFavorite => ShowLANDELINResources.GetValue ("RemoveFavorite");
+
         public static StringTable ShowLANDELINResources { get; } = new StringTable (new Dictionary<string, string> {
             { "Label_Back", "Back" },
             { "Label_FlaggedSlides", "Flagged Slides" },
             { "CourseViewerPrevi.Button.Title", "Back" },
+            { "Reference", "Reference" },
+            { "SaveFavorite", "Save Favorite" },
+            { "RemoveFavorite", "Remove Favorite" },
+            { "XDLG_UNAB", "Unable to load the page." },
+            { "XDLG_TRYL", "Please try again later." },
         });
     }
 

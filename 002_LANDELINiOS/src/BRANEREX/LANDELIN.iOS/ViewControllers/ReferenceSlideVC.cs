@@ -1,6 +1,5 @@
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
-using CourseEngine.Core.Services;
 using CourseEngine.Core.Utilities;
 using Foundation;
 using LANDELIN.iOS.Providers;
@@ -12,7 +11,6 @@ using LANDELIN.iOS.Controls;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using GeneralUtils;
 using CoreGraphics;
 
 namespace LANDELIN.iOS
@@ -100,6 +98,7 @@ namespace LANDELIN.iOS
                 {
                     NavigationController.PopViewController(true);
                 };
+                WireButtons();
 
                 if (_favorites || _notes || _search || _missed)
                 {
@@ -364,6 +363,7 @@ namespace LANDELIN.iOS
 
         void ShowSlide()
         {
+            MarkShown();
             if (CompleteValidator.IsComplete() && _slides[_index].CompleteIndex == 0)
             {
                 var json = $"{{\"args\": \"landelin://load/{_slides[_index].Link}\", \"cmd\": \"load\"}}";

@@ -12,7 +12,7 @@ using UIKit;
 
 namespace LANDELIN.iOS.Providers
 {
-    public class SlideJavascriptProvider : WKScriptMessageHandler, IWKNavigationDelegate, IJavascriptProvider
+    public partial class SlideJavascriptProvider : WKScriptMessageHandler, IWKNavigationDelegate, IJavascriptProvider
     {
         IJavascriptListener _listener;
         WKWebView _webObject;
@@ -77,6 +77,7 @@ namespace LANDELIN.iOS.Providers
         [Export("webView:didFinishNavigation:")]
         public void DidFinishNavigation(WebKit.WKWebView webView, WKNavigation navigation)
         {
+            Loaded = true;
         }
 
         [Export("webView:didFailNavigation:withError:")]

@@ -1,0 +1,15 @@
+namespace LANDELIN.Core.Helpers {
+    /// <summary>
+    /// The study screens' activity log (debug output)
+    /// </summary>
+    public class Log {
+        public static Log Instance { get; } = new Log ();
+
+        public void Write (string message) {
+            System.Diagnostics.Debug.WriteLine (message);
+        }
+    }
+}
+
+namespace LANDELIN.iOS.Controls {
+}

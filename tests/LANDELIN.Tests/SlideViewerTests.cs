@@ -1,0 +1,138 @@
+using System.Linq;
+using CourseEngine.Core;
+using UIKit;
+using Xunit;
+
+namespace LANDELIN.Tests
+{
+    public class SlideViewerTests
+    {
+        static string OpenFirstUnit(TestHome home)
+        {
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("row 0");
+            return StandIn.Run("row 0");
+        }
+
+        [Fact]
+        public void PagingThroughAUnitsSlidesMarksThemSeenAndRaisesItsProgress()
+        {
+            using var home = new TestHome();
+            var first = OpenFirstUnit(home);
+            Assert.Contains("lblSlide: 1 of 3", first);
+            Assert.Contains("Why wash hands", first);
+
+            StandIn.Run("tap btnNext");
+            Assert.Contains("lblSlide: 3 of 3", StandIn.Run("tap btnNext"));
+            var units = StandIn.Run("tap btnClose");
+
+            Assert.Contains("== LessonUnitsVC", units);
+            Assert.Contains("100% | 1. Handwashing", units);
+            Assert.Contains("60% | Safe Food Handling", StandIn.Run("back"));
+        }
+
+        [Fact]
+        public void AFavouriteAndANoteSetInTheViewerSurviveARestart()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+            StandIn.Run("tap btnNext");
+            StandIn.Run("tap btnFavorite");
+            StandIn.Run("tap btnNotes");
+            StandIn.Run("text txvNotes Scrub for twenty seconds");
+            StandIn.Run("tap btnSaveNotes");
+
+            var slide = home.Restart().Units.First(u => u.Id == "L1U1").Blocks.First(s => s.Id == "L1U1S2");
+
+            Assert.True(slide.Bookmarked);
+            Assert.Equal("Scrub for twenty seconds", slide.Note);
+        }
+
+        [Fact]
+        public void TheFavouriteButtonClearsTheBookmarkAgainAndDeleteClearsTheNote()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+            StandIn.Run("tap btnFavorite");
+            StandIn.Run("tap btnNotes");
+            StandIn.Run("text txvNotes temporary");
+            StandIn.Run("tap btnSaveNotes");
+
+            Assert.DoesNotContain("(selected)", StandIn.Run("tap btnFavorite"));
+            Assert.Contains("txvNotes: \"\"", StandIn.Run("tap btnDeleteNotes"));
+            var slide = LearnModel.Current.Units.First(u => u.Id == "L1U1").Blocks[0];
+            Assert.False(slide.Bookmarked);
+            Assert.True(string.IsNullOrEmpty(slide.Note));
+        }
+
+        [Fact]
+        public void TheLinksListOpensTheLinkedSlide()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+            StandIn.Run("tap btnNext");
+
+            Assert.Contains("[0.0] L1U1S1", StandIn.Run("tap btnGoTo"));
+            Assert.Contains("lblSlide: 1 of 3", StandIn.Run("row 0"));
+        }
+
+        [Fact]
+        public void TheReferenceButtonShowsTheSlidesReference()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+
+            var screen = StandIn.Run("tap btnRef");
+
+            Assert.Contains("== ReferenceVC", screen);
+            Assert.Contains("Reference for handwashing", screen);
+            Assert.Contains("== StudySlideVC", StandIn.Run("tap btnClose"));
+        }
+
+        [Fact]
+        public void AReferencesNoteAndFavouriteAreKeptOnItsStatus()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+            StandIn.Run("tap btnRef");
+            StandIn.Run("tap btnFavorite");
+            StandIn.Run("tap btnNotes");
+            StandIn.Run("text txvNotes see chapter two");
+            StandIn.Run("tap btnSaveNotes");
+
+            var reference = home.Restart().ActiveResource.Blocks[0].Loblocks.First(r => r.Id == "L1U1R1");
+
+            Assert.True(reference.Bookmarked);
+            Assert.Equal("see chapter two", reference.Note);
+        }
+
+        [Fact]
+        public void TheReferenceModePagesThroughTheLessonsReferencesAndMarksThemSeen()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("segment segment 2");
+
+            Assert.Contains("lblSlide: 1 of 2", StandIn.Run("row 0"));
+            Assert.Contains("Reference for temperature control", StandIn.Run("tap btnNext"));
+            Assert.Contains("== StudyVC", StandIn.Run("tap btnClose"));
+            Assert.Equal(100, LearnModel.Current.ActiveResource.Blocks.First(l => l.Id == "L1").ReferenceSlidesPct);
+        }
+
+        [Fact]
+        public void TheNewsButtonShowsTheAnnouncementsPage()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+
+            var screen = StandIn.Run("tap btnNews");
+
+            Assert.Contains("== GenAnnouncementVC", screen);
+            Assert.Contains("webView: Announcements", screen);
+            Assert.Contains("== StudyVC", StandIn.Run("tap btnClose"));
+        }
+    }
+}
