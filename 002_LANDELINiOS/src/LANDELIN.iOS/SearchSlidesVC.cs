@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;
@@ -60,6 +59,7 @@ namespace LANDELIN.iOS
             NSNotificationCenter.DefaultCenter.AddObserver((NSString)"HandleAppWillEnterForeground", HandleAppWillEnterForeground);
 
             tv.Source = new SlideSearchTableSource(this);
+            tv.RegisterNibForCellReuse(SlideSearchCell.SearchNib, "cell_id1");
             btnBack.TouchUpInside += btnBack_TouchUpInside;
             barSearch.CancelButtonClicked += barSearch_CancelButtonClicked;
             barSearch.TextChanged += barSearch_TextChanged;
@@ -195,6 +195,18 @@ namespace LANDELIN.iOS
 			{
 				vc = c;
 				cellIdentifier = "cell_id1";
+			}
+
+			public override nint RowsInSection(UITableView tableview, nint section)
+			{
+				return vc.Results.Count;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+			{
+				var cell = (SlideSearchCell)tableView.DequeueReusableCell(cellIdentifier, indexPath);
+				cell.Show(vc.Results, indexPath.Row, vc.NavigationController, StudyVC.Instance);
+				return cell;
 			}
 
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)

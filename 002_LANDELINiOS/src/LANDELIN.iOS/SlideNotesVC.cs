@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;
@@ -60,6 +59,7 @@ namespace LANDELIN.iOS
             NSNotificationCenter.DefaultCenter.AddObserver((NSString)"HandleAppWillEnterForeground", HandleAppWillEnterForeground);
 
             tv.Source = new SlideNotesTableSource(this);
+            tv.RegisterNibForCellReuse(NoteCell.Nib, "cell_id1");
             btnBack.TouchUpInside += btnBack_TouchUpInside;
 
             InitPadUI();
@@ -161,6 +161,18 @@ namespace LANDELIN.iOS
 			{
 				vc = c;
 				cellIdentifier = "cell_id1";
+			}
+
+			public override nint RowsInSection(UITableView tableview, nint section)
+			{
+				return vc.NoteSlides.Count;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+			{
+				var cell = (NoteCell)tableView.DequeueReusableCell(cellIdentifier, indexPath);
+				cell.Show(vc.NoteSlides[indexPath.Row]);
+				return cell;
 			}
 
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)

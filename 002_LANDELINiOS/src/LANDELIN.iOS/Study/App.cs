@@ -84,6 +84,40 @@ namespace LANDELIN.iOS {
 
     public class StudyBll {
         public SlidesBll Slides { get; } = new SlidesBll ();
+
+        public FlaggedSlidesBll FlaggedSlides { get; } = new FlaggedSlidesBll ();
+
+        public LearnBlocksBll LearnBlocks { get; } = new LearnBlocksBll ();
+    }
+
+    public class LearnBlocksBll {
+        /// <summary>
+        /// All the course model's blocks
+        /// </summary>
+        public List<LearnBlockV2> GetLearnBlocks () {
+            return LearnModel.Current.Lessons;
+        }
+    }
+
+    /// <summary>
+    /// The favourite (bookmarked) slides
+    /// </summary>
+    public class FlaggedSlidesBll {
+        public bool Exists (string user, string slideId) {
+            return Repo.Current.Main.Course.Slides.Any (s => s.Id == slideId && s.Bookmarked);
+        }
+
+        /// <summary>
+        /// The flagged folders (a folder with its bookmarks); the model bookmarks slides only, so there are none
+        /// </summary>
+        public List<FlaggedFolder> GetAllForUserTreeview () {
+            return new List<FlaggedFolder> ();
+        }
+    }
+
+    public class FlaggedFolder {
+        public string name { get; set; }
+        public List<SlideV2> bookmarks { get; set; } = new List<SlideV2> ();
     }
 
     public class SlidesBll {
@@ -92,6 +126,13 @@ namespace LANDELIN.iOS {
         /// </summary>
         public string GetUserForHighlightedSlides () {
             return LearnModel.Current.ActiveProfile;
+        }
+
+        /// <summary>
+        /// The course's slides, in the course's order
+        /// </summary>
+        public List<SlideV2> GetSlideReferencesWithFolders () {
+            return Repo.Current.Main.Course.Slides;
         }
 
         public AccessDates CacheImplementation () {
@@ -109,6 +150,10 @@ namespace LANDELIN.iOS {
         public static readonly DateTime Never = new DateTime (2017, 9, 1, 0, 0, 1, DateTimeKind.Utc);
 
         public DateTime GetLastAccessDate (string user, string type, string id) {
+            if (type == "Slide") {
+                var status = Repo.Current.Main.Course.Slides.FirstOrDefault (s => s.Id == id)?.Entry?.StudyStatus;
+                return status != null && status.CurrentSlideID == id && status.StudyDate != DateTime.MinValue ? status.StudyDate : Never;
+            }
             var block = LearnModel.Current.Lessons.FirstOrDefault (b => b.Id == id);
             return block?.DateAccessed ?? Never;
         }
@@ -116,5 +161,18 @@ namespace LANDELIN.iOS {
         public DateTime GetFirstAccessDate (string user, string type, string id) {
             return GetLastAccessDate (user, type, id);
         }
+    }
+}
+
+namespace LANDELIN.Common {
+    /// <summary>
+    /// The app's services as the shared screens reach them
+    /// </summary>
+    public static class CoreGlobals {
+        public static AppManagerServices AppManager { get; } = new AppManagerServices ();
+    }
+
+    public class AppManagerServices {
+        public LANDELIN.iOS.StudyBll BLL => LANDELIN.iOS.App.BLL;
     }
 }

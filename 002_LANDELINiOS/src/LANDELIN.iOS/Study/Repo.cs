@@ -95,6 +95,14 @@ namespace LANDELIN.iOS {
             return string.IsNullOrEmpty (note) ? null : new UserNote { SlideId = id, Note = note };
         }
 
+        /// <summary>
+        /// The note of the index-th slide that has one (course order)
+        /// </summary>
+        public UserNote GetItemAt (int index) {
+            var slide = Repo.Current.Main.Course.Slides.Where (s => !string.IsNullOrEmpty (s.Note)).ElementAt (index);
+            return new UserNote { SlideId = slide.Id, Note = slide.Note };
+        }
+
         public UserNote CreateNote (string id, string text) {
             return new UserNote { SlideId = id, Note = text };
         }

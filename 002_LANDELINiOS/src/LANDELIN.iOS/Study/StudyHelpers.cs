@@ -29,31 +29,6 @@ namespace LANDELIN.iOS {
     }
 
     /// <summary>
-    /// The app's bundle and display
-    /// </summary>
-    public static partial class ResourceLoader {
-        /// <summary>
-        /// This build has no promotional catalog: the course is the full one
-        /// </summary>
-        public static bool CatalogIsPromo () {
-            return false;
-        }
-
-        public static string getApplicationDirectory () {
-            return NSBundle.MainBundle.BundlePath;
-        }
-
-        /// <summary>
-        /// Records the screen's bounds as the display size
-        /// </summary>
-        public static void SetBounds () {
-            var bounds = UIScreen.MainScreen.Bounds;
-            Controller.DisplayWidth = (int)bounds.Width;
-            Controller.DisplayHeight = (int)bounds.Height;
-        }
-    }
-
-    /// <summary>
     /// The course's study settings
     /// </summary>
     public class Course {
@@ -98,6 +73,33 @@ namespace LANDELIN.iOS {
 
         public string GetValue (string key) {
             return _values.TryGetValue (key, out var value) ? value : key;
+        }
+    }
+}
+
+namespace CourseEngine.Core.Utilities {
+    /// <summary>
+    /// The app's bundle and display
+    /// </summary>
+    public static partial class ResourceLoader {
+        /// <summary>
+        /// This build has no promotional catalog: the course is the full one
+        /// </summary>
+        public static bool CatalogIsPromo () {
+            return false;
+        }
+
+        public static string getApplicationDirectory () {
+            return NSBundle.MainBundle.BundlePath;
+        }
+
+        /// <summary>
+        /// Records the screen's bounds as the display size
+        /// </summary>
+        public static void SetBounds () {
+            var bounds = UIScreen.MainScreen.Bounds;
+            Controller.DisplayWidth = (int)bounds.Width;
+            Controller.DisplayHeight = (int)bounds.Height;
         }
     }
 }

@@ -58,6 +58,7 @@ namespace LANDELIN.iOS {
 			InitPadUI();
 
 			this.btnBack.TouchUpInside += BackButtonTouchUpInside;
+			this.tv.RegisterNibForCellReuse(SlideCellView.Nib, SlideCellView.Key);
 
 			this.lblBack.Text = Resources.ShowLANDELINResources.GetValue("Label_Back");
 			this.lblTitle.Text = Resources.ShowLANDELINResources.GetValue("Label_FlaggedSlides");
@@ -167,7 +168,7 @@ namespace LANDELIN.iOS {
 		}
 
 		void BackButtonTouchUpInside (object sender, EventArgs e) {
-			this.DismissViewController(true, null);
+			this.NavigationController.PopViewController(true);
 		}
 
 		#region Table Sources
@@ -179,6 +180,14 @@ namespace LANDELIN.iOS {
 				this.cellIdentifier = SlideCellView.Key;
 
 				this.vc = c;
+			}
+
+			public override nint RowsInSection(UITableView tableview, nint section) {
+				return vc.Slides.Count;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath) {
+				return tableView.DequeueReusableCell(cellIdentifier, indexPath);
 			}
 
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath) {
@@ -200,17 +209,7 @@ namespace LANDELIN.iOS {
 					case 0:
 						var search = vc.Slides[indexPath.Row];
 
-						var storyboard = UIStoryboard.FromName("ISAMR", NSBundle.MainBundle);
-
-						SlideByIDVC viewController = (SlideByIDVC) storyboard.InstantiateViewController("SlideByIDVC");
-						viewController.AddToBackPath = false;
-						viewController.ShowClose = false;
-						viewController.RootView = false;
-
-						if (search != null) {
-							viewController.SlideFileName = search.ReferenceID;
-							viewController.BackMessage = Resources.ShowLANDELINResources.GetValue("CourseViewerPrevi.Button.Title");
-						}
+						var viewController = new StudySlideVC(vc.Slides, vc, indexPath.Row, true, false, false);
 
 						vc.NavigationController.PushViewController(viewController, true);
 						break;

@@ -105,6 +105,7 @@ namespace LANDELIN.iOS {
 		#region Methods
 		public void Refresh() {
 			lock (this) {
+				LANDELIN.Common.CoreGlobals.AppManager.BLL.LearnBlocks.GetLearnBlocks();
 
 				foreach (LearnBlockV2 learnBlock in Lesson.LearnBlocks) {
 					learnBlock.RefreshSeenPercentage();

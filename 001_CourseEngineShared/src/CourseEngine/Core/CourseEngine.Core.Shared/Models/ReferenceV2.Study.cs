@@ -56,5 +56,26 @@ namespace CourseEngine.Core.Models
         /// </summary>
         [Ignore, JsonIgnore]
         public decimal NotesCourseID => string.IsNullOrEmpty(Note) ? 0m : 1m;
+    
+        /// <summary>
+        /// The name of the reference's lesson
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string localisedLessonNameV2 => Entry?.Parent?.Name;
+
+        [Ignore, JsonIgnore]
+        public string title => Name ?? "";
+
+        /// <summary>
+        /// The name of the reference's unit
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string localisedLearnBlockV2 => Entry?.Name;
+
+        [Ignore, JsonIgnore]
+        public string localisedCourseV2 => Entry?.Parent?.Parent?.Name ?? "";
+
+        [Ignore, JsonIgnore]
+        public string highlightedTitle => ((Number ?? "") + " " + (Name ?? "")).Trim();
     }
 }
