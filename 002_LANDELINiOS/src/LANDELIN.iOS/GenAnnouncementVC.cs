@@ -4,6 +4,7 @@ using Foundation;
 using System;
 using UIKit;
 using WebKit;
+using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
     [Register ("GenAnnouncementVC")]

@@ -13,6 +13,7 @@ using LANDELIN.Core;
 using LANDELIN.iOS.Providers;
 using UIKit;
 using WebKit;
+using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS
 {

@@ -10,6 +10,7 @@ using System.Linq;
 using TinyIoC;
 using TinyMessenger;
 using UIKit;
+using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
     [Register ("StudyVC")]

@@ -5,7 +5,7 @@ using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using UIKit;
 
-namespace LANDELIN.iOS {
+namespace LANDELIN.iOS.Study {
     /// <summary>
     /// The screens' access to the course's study records, handed on to LearnModel
     /// </summary>
@@ -81,7 +81,9 @@ namespace LANDELIN.iOS {
     public class Student {
         public string Id => LearnModel.Current.ActiveProfile ?? "";
     }
+}
 
+namespace LANDELIN.iOS {
     public class StudyBll {
         public SlidesBll Slides { get; } = new SlidesBll ();
 
@@ -173,6 +175,6 @@ namespace LANDELIN.Common {
     }
 
     public class AppManagerServices {
-        public LANDELIN.iOS.StudyBll BLL => LANDELIN.iOS.App.BLL;
+        public LANDELIN.iOS.StudyBll BLL => LANDELIN.iOS.Study.App.BLL;
     }
 }

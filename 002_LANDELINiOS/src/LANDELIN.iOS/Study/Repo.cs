@@ -76,7 +76,7 @@ namespace LANDELIN.iOS {
     /// <summary>
     /// A user's note on a slide or reference
     /// </summary>
-    public class UserNote {
+    public partial class UserNote {
         public string SlideId { get; set; }
         public string Note { get; set; }
     }

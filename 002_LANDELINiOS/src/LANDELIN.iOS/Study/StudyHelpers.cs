@@ -29,22 +29,6 @@ namespace LANDELIN.iOS {
     }
 
     /// <summary>
-    /// The course's study settings
-    /// </summary>
-    public class Course {
-        public static Course CURRENT { get; } = new Course ();
-
-        public bool DisableCourseSwipe { get; set; }
-
-        /// <summary>
-        /// The course's dialog text for a key
-        /// </summary>
-        public static string D (string key) {
-            return Resources.ShowLANDELINResources.GetValue (key);
-        }
-    }
-
-    /// <summary>
     /// The app's strings
     /// </summary>
     public static class Resources {
@@ -100,6 +84,24 @@ namespace CourseEngine.Core.Utilities {
             var bounds = UIScreen.MainScreen.Bounds;
             Controller.DisplayWidth = (int)bounds.Width;
             Controller.DisplayHeight = (int)bounds.Height;
+        }
+    }
+}
+
+namespace LANDELIN.iOS.Study {
+    /// <summary>
+    /// The course's study settings
+    /// </summary>
+    public class Course {
+        public static Course CURRENT { get; } = new Course ();
+
+        public bool DisableCourseSwipe { get; set; }
+
+        /// <summary>
+        /// The course's dialog text for a key
+        /// </summary>
+        public static string D (string key) {
+            return Resources.ShowLANDELINResources.GetValue (key);
         }
     }
 }

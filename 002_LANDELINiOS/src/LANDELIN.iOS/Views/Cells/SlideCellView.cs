@@ -5,6 +5,7 @@ using CoreGraphics;
 using UIKit;
 
 using CourseEngine.Core.Models;
+using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
 	[Register("SlideCellView")]

@@ -4,6 +4,7 @@ using Foundation;
 using UIKit;
 
 using CourseEngine.Core.Models;
+using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
 	[Register("UnitCellView")]
