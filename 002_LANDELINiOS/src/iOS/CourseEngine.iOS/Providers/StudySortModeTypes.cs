@@ -2,10 +2,10 @@ namespace LANDELIN.iOS
 {
     public enum StudySortModeTypes
     {
+        StudySortModeEBooks = -1,
         Lessons,
         Units,
         Adtc,
-        Readiness,
-        StudySortModeEBooks
+        Readiness
     }
 }
