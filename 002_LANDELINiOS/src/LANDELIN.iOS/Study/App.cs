@@ -34,6 +34,11 @@ namespace LANDELIN.iOS.Study {
         public List<string> SlideOrder { get; set; } = new List<string> ();
 
         /// <summary>
+        /// The slides being studied
+        /// </summary>
+        public List<SlideV2> Slides { get; set; } = new List<SlideV2> ();
+
+        /// <summary>
         /// The course's units
         /// </summary>
         public List<LearnBlockV2> Units => LearnModel.Current.Units;
@@ -42,10 +47,10 @@ namespace LANDELIN.iOS.Study {
         /// Records the slide as the current one of its unit and the unit's study date
         /// </summary>
         public void SetLastSlideViewed (string studentId, string slideId) {
-            var slide = LearnModel.Current.Units.SelectMany (u => u.Blocks).FirstOrDefault (s => s.Id == slideId);
-            var status = slide?.Entry?.StudyStatus;
-            if (status == null)
+            var slide = Slides.FirstOrDefault (s => s.Id == slideId);
+            if (!InModel (slide))
                 return;
+            var status = slide.Entry.StudyStatus;
             status.CurrentSlideID = slide.Id;
             status.CurrentSlideIndex = slide.SlideSort;
             status.StudyDate = DateTime.Now;
@@ -56,8 +61,15 @@ namespace LANDELIN.iOS.Study {
         /// Marks the slides seen
         /// </summary>
         public void SetSlideViewed (List<SlideV2> slides, bool viewed, int index) {
-            foreach (var slide in slides)
+            foreach (var slide in slides.Where (InModel))
                 LearnModel.Current.UpdateSlideSeenCount (slide, viewed);
+        }
+
+        /// <summary>
+        /// Whether the slide is one of the running course model's (not of a model stopped since the viewer opened)
+        /// </summary>
+        static bool InModel (SlideV2 slide) {
+            return slide?.Entry?.StudyStatus != null && LearnModel.Current.Units.Contains (slide.Entry);
         }
     }
 

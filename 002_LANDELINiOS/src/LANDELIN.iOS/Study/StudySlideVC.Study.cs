@@ -13,6 +13,7 @@ namespace LANDELIN.iOS {
         /// Joins the buttons to what their names and the Show*/Hide* methods mean
         /// </summary>
         void WireButtons () {
+            App.Selected.Slides = _slides;
             App.Selected.SlideOrder = _slides.Select (s => s.Id).ToList ();
             btnNext.TouchUpInside += (sender, e) => NextSlide ();
             btnPrior.TouchUpInside += (sender, e) => PriorSlide ();
