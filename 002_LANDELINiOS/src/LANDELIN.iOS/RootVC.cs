@@ -215,6 +215,7 @@ namespace LANDELIN.iOS
 			btnSettings.TouchUpInside += (sender, e) => NavigationController.PushViewController(new SettingsVC(), true);
 			AddApplets();
 			btnAudio.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<AudioVC> ();
+			btnStudy.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<StudyVC> ();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

@@ -2,6 +2,7 @@ namespace LANDELIN.iOS
 {
     public enum StudySortModeTypes
     {
+        StudySortModeEBooks = -1,
         Lessons,
         Units,
         Adtc,
