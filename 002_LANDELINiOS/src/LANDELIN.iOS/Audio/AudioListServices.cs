@@ -216,16 +216,5 @@ namespace LANDELIN.PhoneAndroid
         {
             public static void Track (string name, IDictionary<string, string> properties) => Analytics.TrackEvent (name, properties);
         }
-
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<RefreshContentMessage, object> Contents = new ();
-
-        extension (RefreshContentMessage message)
-        {
-            /// <summary>What is to be refreshed ("voiceover": the audio list's coach popup)</summary>
-            public object Content {
-                get => Contents.TryGetValue (message, out var content) ? content : null;
-                set => Contents.AddOrUpdate (message, value);
-            }
-        }
     }
 }

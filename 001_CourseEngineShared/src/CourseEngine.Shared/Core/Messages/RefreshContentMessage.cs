@@ -11,5 +11,10 @@ namespace CourseEngine.Core.Messages
             get => _sender;
             set => _sender = value;
         }
+
+        /// <summary>
+        /// What is to be refreshed (a content profile, or "voiceover" for the audio list's coach popup)
+        /// </summary>
+        public string Content { get; set; }
     }
 }
