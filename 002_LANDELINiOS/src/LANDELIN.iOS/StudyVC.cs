@@ -347,6 +347,9 @@ namespace LANDELIN.iOS {
                     case StudyViewModeTypes.Bullets:
                         vc.NavigationController.PushViewController (new LessonUnitsVC (lesson, vc.Units[lesson.Id]), true);
                         break;
+                    case StudyViewModeTypes.Flashcards:
+                        vc.NavigationController.PushViewController (new FlashcardVC (lesson.Meblocks, vc, 0), true);
+                        break;
                     case StudyViewModeTypes.Reference:
                         var references = lesson.Sblocks.Concat (lesson.Loblocks).ToList ();
                         vc.NavigationController.PushViewController (new ReferenceSlideVC (references, vc, 0), true);
