@@ -210,6 +210,7 @@ namespace LANDELIN.iOS
 
 			btnBgView.TouchDown += (sender, e) => CloseMenu(SafeBottom.ActualSafeAreaInsets.Bottom);
 			btnPopup.TouchUpInside += (sender, e) => OnTap();
+			btnTest.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<TestVC>();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

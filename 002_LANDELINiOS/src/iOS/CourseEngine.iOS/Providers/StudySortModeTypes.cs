@@ -5,6 +5,9 @@ namespace LANDELIN.iOS
         Lessons,
         Units,
         Adtc,
-        Readiness
+        Readiness,
+        MKTS1,
+        MKTS2,
+        MKTS3
     }
 }

@@ -9,22 +9,29 @@ using Microsoft.AppCenter.Analytics;
 
 
 
-using CourseEngine.Client;
 using CourseEngine.Core.Models;
 using CourseEngine.Core.Enums;
-using CourseEngine.Utils;
 using TinyIoC;
 
-using LANDELIN.Services;
-using LANDELIN.Utils;
 
 namespace LANDELIN.iOS
 {
     [Register("TestOptionsVC")]
-    public class TestOptionsVC : UIViewController
+    public class TestOptionsVC : UIViewController, CourseEngine.Core.Interfaces.IRefresh
     {
         ContentV2 _content;
         LearnBlockV2 _folder;
+
+        static TestOptionsVC()
+        {
+            if (!TinyIoCContainer.Current.CanResolve<IPlatformService>())
+                TinyIoCContainer.Current.Register<IPlatformService>(new PlatformService());
+        }
+
+        /// <summary>
+        /// The session the last test button built
+        /// </summary>
+        public TestSession Session { get; private set; }
 
         public TestOptionsVC(LearnBlockV2 folder) : base("TestOptionsVC", null)
         {
@@ -231,7 +238,7 @@ namespace LANDELIN.iOS
         {
             EdgesForExtendedLayout = UIRectEdge.None;
             NavigationController.InteractivePopGestureRecognizer.Enabled = false;
-            if (!(this is FlashcardVC))
+            if (GetType().Name != "FlashcardVC")
             {
                 UIDevice.CurrentDevice.SetValueForKey(NSNumber.FromInt32((int)UIInterfaceOrientation.Portrait), new NSString("orientation"));
             }
@@ -309,24 +316,44 @@ namespace LANDELIN.iOS
 
         async Task<int> initFlashcardList()
         {
-            var FC = new FlashcardVC(_folder, false);
-            var vC = new UINavigationController(FC);
-            PresentViewController(vC, false, null);
+            // var FC = new FlashcardVC(_folder, false);
+            // var vC = new UINavigationController(FC);
+            // PresentViewController(vC, false, null);
             return 0;
         }
 
         async Task<int> initQuestions(bool missed)
         {
-            var vC = new TestQuestionsVC(missed, _folder, null);
-            NavigationController.PushViewController(vC, false);
+            Session = TestSessions.Create(_folder, ReadOptions(missed), swFeedback.On, swShowAll.On);
+            if (Session == null) return 0;
+            // var vC = new TestQuestionsVC(Session, this);
+            // NavigationController.PushViewController(vC, false);
             return 0;
         }
 
         async Task<int> initOptionQuestions()
         {
-            var vC = new TestQuestionsVC(false, _folder, null);
-            NavigationController.PushViewController(vC, false);
+            Session = TestSessions.Create(_folder, ReadOptions(false), swFeedback.On, swShowAll.On);
+            if (Session == null) return 0;
+            // var vC = new TestQuestionsVC(Session, this);
+            // NavigationController.PushViewController(vC, false);
             return 0;
+        }
+
+        /// <summary>
+        /// The options as set on the screen; a count that isn't a number, or is 0, means all the folder's questions
+        /// </summary>
+        TestOptions ReadOptions(bool missed)
+        {
+            int count;
+            if (!int.TryParse(txtCount.Text, out count) || count <= 0)
+                count = _folder.Meblocks.Count;
+            return new TestOptions { Id = _folder.Id, QuestionCount = count, Shuffle = swShuffle.On, IsMissedQuestions = missed, Folders = new System.Collections.Generic.List<LearnBlockV2> { _folder } };
+        }
+
+        public void Refresh()
+        {
+            ShowProgress(_folder);
         }
 
         void ReleaseDesignerOutlets()

@@ -11,12 +11,9 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UIKit;
 using Microsoft.AppCenter.Analytics;
-using CourseEngine.Core.Data;
-using CourseEngine.Core.Exceptions;
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
-using CourseEngine.Core.Services;
+using CourseEngine.Core;
 
 namespace LANDELIN.iOS
 {
@@ -35,6 +32,25 @@ namespace LANDELIN.iOS
 				vc = c;
 			}
 
+			public override nint RowsInSection(UITableView tableview, nint section)
+			{
+				return vc.Lessons == null ? 0 : vc.Lessons.Count + 1;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+			{
+				var index = indexPath.Row;
+				if (index < vc.Lessons.Count)
+				{
+					var cell = (TestCellView)tableView.DequeueReusableCell(cellIdentifier, indexPath);
+					cell.Lesson = vc.Lessons[index];
+					return cell;
+				}
+				var create = new UITableViewCell(UITableViewCellStyle.Default, "CreateCustom");
+				create.TextLabel.Text = "Create a Custom Quiz";
+				return create;
+			}
+
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)
 			{
 				cell.BackgroundView = null;
@@ -49,9 +65,9 @@ namespace LANDELIN.iOS
 			public async void RowSelectedInternal(UITableView tableView, NSIndexPath indexPath)
 			{
 				// get the item related to the selected row
-				var index = indexPath.Row - 1;
+				var index = indexPath.Row;
 
-				if (index > vc.Lessons.Count)
+				if (index == vc.Lessons.Count)
 				{
 					// Custom Test
 
@@ -70,16 +86,11 @@ namespace LANDELIN.iOS
 
 					// Just doing startup stuff for the study engine once on init.
 					// Want to do lazy loading for tablet after then.
-					var settings = new Settings();
-					settings.Init();
-					DataSource.Instance.Open(null);
 
 					// do the work to determine what the package rules will be
-					settings.CurrentPackage = content.Package;
 
 					// Just doing startup stuff for the study engine once on init.
 					// Want to do lazy loading for tablet after then.
-					StudyGuide.Init(true);
 
 					var test = StudyGuide.CreateCustomTest(content, "MARKET1");
 					test.Expired = DateTime.Now.AddDays(Int32.Parse(result));
@@ -137,24 +148,14 @@ namespace LANDELIN.iOS
 					return;
 				}
 
-				if (cont.Streams.Count < 1)
-				{
-					await new AlertService().PresentAlertAsync(vc, null, "This course has no streams");
-					return;
-				}
-				if (cont.Streams[0].Blocks.Count < 1)
-				{
-					await new AlertService().PresentAlertAsync(vc, null, "This course has no root blocks");
-					return;
-				}
-				if (cont.Streams[0].Blocks[0].Blocks.Count < 1)
+				if (cont.Blocks.Count < 1)
 				{
 					await new AlertService().PresentAlertAsync(vc, null, "This course has no lesson blocks");
 					return;
 				}
 
-				lesson = cont.Streams[0].Blocks[0].Blocks[0];
-				unit = lesson.Blocks.FirstOrDefault(u => (u.BlockType == BlockType.Quiz1 && vc.SortMode == StudySortModeTypes.MKTS1) || (u.BlockType == BlockType.Quiz2 && vc.SortMode == StudySortModeTypes.MKTS2) || (u.BlockType == BlockType.Quiz3 && vc.SortMode == StudySortModeTypes.MKTS3));
+				lesson = vc.Lessons[index];
+				unit = lesson;
 				
 				if (unit != null)
 					vc.NavigationController.PushViewController(LessonVC2.Instance(unit, cont, vc.Lessons, vc.Units, vc.Mkts1Units, vc.Mkts2Units, vc.Mkts3Units, vc.SortMode), true);
@@ -321,7 +322,7 @@ namespace LANDELIN.iOS
 			{
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 
-				NavigationController.PushViewController (new DictionaryVC (), true);
+				// NavigationController.PushViewController (new DictionaryVC (), true);
 			};
 
 			btnNotes.SetImage (UIImage.FromBundle ("Images/Header/NotesButton"), UIControlState.Normal);
@@ -330,7 +331,7 @@ namespace LANDELIN.iOS
 			{
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 
-				NavigationController.PushViewController (new NotesVC (), true);
+				// NavigationController.PushViewController (new NotesVC (), true);
 			};
 
 			btnFavorites.SetImage (UIImage.FromBundle ("Images/Header/FavoritesButton"), UIControlState.Normal);
@@ -339,7 +340,7 @@ namespace LANDELIN.iOS
 			{
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 
-				NavigationController.PushViewController (new FavoritesVC (), true);
+				// NavigationController.PushViewController (new FavoritesVC (), true);
 			};
 
 			btnPopup.TouchUpInside += delegate 
@@ -378,7 +379,7 @@ namespace LANDELIN.iOS
 				}
 			};
 
-			_refreshToken = Messenger.Default.Subscribe<CourseEngine.Core.Messages.RefreshContentMessage>((evt) =>
+			_refreshToken = TinyIoC.TinyIoCContainer.Current.Resolve<TinyMessenger.ITinyMessengerHub>().Subscribe<CourseEngine.Core.Messages.RefreshContentMessage>((evt) =>
 			{
 				BenchmarkHelpers.Start("RefreshMessage");
 
@@ -450,6 +451,7 @@ namespace LANDELIN.iOS
 
 			// Perform any additional setup after loading the view, typically from a nib.
 			tv.Source = new TestTableSource (this);
+			tv.RegisterNibForCellReuse (TestCellView.Nib, TestCellView.Key);
 			tv.ScrollIndicatorInsets = new UIEdgeInsets (0, 0, 0, 3);
 			tv.ContentInset = new UIEdgeInsets (0, 0, 0, 0);
 			tv.Bounces = true;
@@ -485,6 +487,8 @@ namespace LANDELIN.iOS
 			Analytics.TrackEvent("Test Viewed");
 
 			#endregion
+
+			ShowItems();
 		}
 
 		[MethodImpl (MethodImplOptions.NoInlining)]
@@ -739,22 +743,24 @@ namespace LANDELIN.iOS
 			try
 			{
 				BenchmarkHelpers.LogTrace("ShowItems 9");
-				_units = StudyGuide.GetUnitsByPackageManifest(StudyGuide.CurrentPackageID, false);
+				_units = LearnModel.Current.ActiveResource.Blocks.ToDictionary(l => l.Id, l => l.Children);
 
 				BenchmarkHelpers.LogTrace("ShowItems 10");
-				_mkts1Units = StudyGuide.GetUnitsByPackageManifest("MKTS1TEST", false);
+				_mkts1Units = LearnModel.Current.Mkts1Units;
 
 				BenchmarkHelpers.LogTrace("ShowItems 11");
-				_mkts2Units = StudyGuide.GetUnitsByPackageManifest("MKTS2TEST", false);
+				_mkts2Units = LearnModel.Current.Mkts2Units;
 
 				BenchmarkHelpers.LogTrace("ShowItems 12");
-				_mkts3Units = StudyGuide.GetUnitsByPackageManifest("MKTS3TEST", false);
+				_mkts3Units = LearnModel.Current.Mkts3Units;
 			}
 			catch (Exception ex)
 			{
 				BenchmarkHelpers.LogError("Error", ex);
 			}
 			BenchmarkHelpers.LogTrace("ShowItems 13");
+
+			_lessons = new List<LearnBlockV2>(LearnModel.Current.ActiveResource.Blocks);
 
 			// See if there is any custom content and add it to the studyguide
 			var customContent = Kryptonite.Instance.CustomContents;

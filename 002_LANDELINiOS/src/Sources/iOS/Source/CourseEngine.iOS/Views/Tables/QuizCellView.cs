@@ -6,10 +6,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using UIKit;
-using CourseEngine.Core.Data;
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Models;
-using CourseEngine.Core.Services;
 
 namespace LANDELIN.iOS
 {

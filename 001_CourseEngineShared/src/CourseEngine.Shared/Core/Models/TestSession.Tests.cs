@@ -1,0 +1,19 @@
+using System.Runtime.Serialization;
+
+namespace CourseEngine.Core.Models
+{
+    public partial class TestSession
+    {
+        /// <summary>
+        /// Show whether each answer was right as it is given
+        /// </summary>
+        [DataMember]
+        public bool ShowFeedback { get; set; }
+
+        /// <summary>
+        /// Show all the answer explanations with the feedback
+        /// </summary>
+        [DataMember]
+        public bool ShowAll { get; set; }
+    }
+}

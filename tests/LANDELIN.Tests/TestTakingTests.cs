@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using CourseEngine.Core;
+using CourseEngine.Core.Models;
+using LANDELIN.iOS;
+using UIKit;
+using Xunit;
+
+namespace LANDELIN.Tests
+{
+    public class TestTakingTests
+    {
+        static TestSession Options(string commands)
+        {
+            StandIn.Run("tap btnTest");
+            StandIn.Run("row 0");
+            foreach (var command in commands.Split('\n', StringSplitOptions.RemoveEmptyEntries))
+                StandIn.Run(command);
+            return ((TestOptionsVC)StandIn.Visible).Session;
+        }
+
+        [Fact]
+        public void TheTestListShowsTheLessonsWithTheirLastScores()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var lesson = LearnModel.Current.ActiveResource.Blocks[1];
+            LearnModel.Current.UpdateTestSession(new TestSession { AssessmentUnitId = lesson.Id, CourseId = lesson.Parent.Id, ExamScore = 75, State = TestSessionStates.Graded },
+                new TestHistory { Id = "h1", FolderId = lesson.Id, QuestionCount = 4, NumberCorrect = 3, Date = DateTime.Now });
+
+            var screen = StandIn.Run("tap btnTest");
+
+            Assert.Contains("[0.0] 0% | Safe Food Handling", screen);
+            Assert.Contains("[0.1] 75% | Kitchen Hygiene", screen);
+            Assert.Contains("1 Attempt(s)", screen);
+        }
+
+        [Fact]
+        public void OptionsWithCountThreeAndShuffleBuildASessionOfThreeQuestionsOfTheLesson()
+        {
+            using var home = new TestHome();
+            home.Launch();
+
+            var session = Options("text txtCount 3\nswitch swShuffle on\ntap btnMc");
+
+            Assert.Equal(3, session.Questions.Count);
+            Assert.All(session.Questions, q => Assert.StartsWith("L1U", q.Id));
+            Assert.Equal("L1", session.AssessmentUnitId);
+        }
+
+        [Fact]
+        public void ACountThatIsNotANumberTakesAllTheLessonsQuestions()
+        {
+            using var home = new TestHome();
+            home.Launch();
+
+            Assert.Equal(4, Options("text txtCount many\ntap btnMc").Questions.Count);
+        }
+
+        [Fact]
+        public void TheMissedQuestionsTestHoldsOnlyTheQuestionsLastAnsweredWrong()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            LearnModel.Current.ActiveResource.Blocks[0].Meblocks[2].Status.LastAttemptIncorrect = 1;
+
+            var session = Options("tap btnMissedTest");
+
+            Assert.Equal(new[] { "L1U2Q1" }, session.Questions.Select(q => q.Id));
+        }
+
+        [Fact]
+        public void TheCustomRowCreatesACustomQuizThatIsSavedAndListed()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnTest");
+
+            StandIn.Run("row 2");
+            var screen = StandIn.Run("alert Start Test");
+
+            Assert.Contains("Custom Quiz Created / Test 'Safe Food Handling' created and will expire in 12 days.", screen);
+            StandIn.Run("alert OK");
+            home.Restart();
+            var test = LearnModel.Current.SavedCustomTest;
+            Assert.Equal(new[] { "L1U1", "L1U2" }, test.FolderIdentifiers);
+            Assert.Equal(DateTime.Now.AddDays(12).Date, test.Expired.Date);
+        }
+    }
+}
