@@ -14,9 +14,10 @@ namespace LANDELIN.Tests
         {
             StandIn.Run("tap btnTest");
             StandIn.Run("row 0");
+            var options = (TestOptionsVC)StandIn.Visible;
             foreach (var command in commands.Split('\n', StringSplitOptions.RemoveEmptyEntries))
                 StandIn.Run(command);
-            return ((TestOptionsVC)StandIn.Visible).Session;
+            return options.Session;
         }
 
         [Fact]
@@ -85,6 +86,64 @@ namespace LANDELIN.Tests
             var test = LearnModel.Current.SavedCustomTest;
             Assert.Equal(new[] { "L1U1", "L1U2" }, test.FolderIdentifiers);
             Assert.Equal(DateTime.Now.AddDays(12).Date, test.Expired.Date);
+        }
+
+        static TestQuestionsVC StartTest(int count)
+        {
+            Options($"text txtCount {count}\ntap btnMc");
+            return (TestQuestionsVC)StandIn.Visible;
+        }
+
+        [Fact]
+        public void ThreeAnswersTwoRightGradeToSixtySevenPercentWithAHistoryShownOnTheList()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = StartTest(3);
+
+            StandIn.Run("tap btnB");
+            StandIn.Run("swipe left");
+            StandIn.Run("tap btnB");
+            StandIn.Run("swipe left");
+            StandIn.Run("tap btnA");
+            StandIn.Run("swipe left");
+            var screen = StandIn.Run("alert Score Test");
+
+            Assert.Contains("ALERT: Test Score / You scored 67% (2 of 3 correct).", screen);
+            var lesson = LearnModel.Current.ActiveResource.Blocks[0];
+            Assert.Equal((3, 2), (lesson.TestHistory[0].QuestionCount, lesson.TestHistory[0].NumberCorrect));
+            Assert.Equal(TestSessionStates.Graded, vc.Session.State);
+            StandIn.Run("alert OK");
+            StandIn.Run("back");
+            Assert.Contains("[0.0] 67% | Safe Food Handling", StandIn.Run("back"));
+        }
+
+        [Fact]
+        public void AnUnansweredQuestionCountsAsWrong()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = StartTest(2);
+
+            StandIn.Run("tap btnB");
+            StandIn.Run("tap btnGrade");
+            var screen = StandIn.Run("alert Score Test");
+
+            Assert.Contains("You scored 50% (1 of 2 correct).", screen);
+            Assert.Equal(1, vc.Session.Questions[1].Status.LastAttemptIncorrect);
+        }
+
+        [Fact]
+        public void TheFavouriteButtonBookmarksTheQuestionOnItsStatus()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = StartTest(2);
+
+            StandIn.Run("tap btnFavorite");
+            home.Restart();
+
+            Assert.True(LearnModel.Current.ActiveResource.Blocks[0].Meblocks.First(q => q.Id == vc.Session.Questions[0].Id).Status.Bookmarked);
         }
     }
 }

@@ -1,15 +1,62 @@
+using System;
+using System.Linq;
 using CourseEngine.Core.Models;
 
 namespace CourseEngine.Core
 {
     /// <summary>
-    /// The custom test the test screens make (saved by SaveCustomTest, read back at start)
+    /// The custom test the test screens make (saved by SaveCustomTest, read back at start), and grading a
+    /// test session: each question's pending choice is scored against its AnswerChoices (or its true/false
+    /// answer: choice 1 is True, 2 is False); an unanswered question counts as wrong
     /// </summary>
     public partial class LearnModel
     {
         public void SetCustomTest(CustomTest test)
         {
             _customTest = test;
+        }
+
+        public static bool IsCorrectChoice(QuestionV2 question, int choice)
+        {
+            if (choice == 0)
+                return false;
+            if (question.AnswerChoices != null && question.AnswerChoices.Count > 0)
+                return question.AnswerChoices.Any(a => a.Id == choice && a.IsCorrect);
+            if (question.TrueFalseAnswer != null)
+                return (choice == 1) == question.TrueFalseAnswer.IsTrue;
+            return false;
+        }
+
+        public TestHistory GradeTestSession(TestSession session)
+        {
+            int right = 0;
+            foreach (var question in session.Questions)
+            {
+                var status = question.Status;
+                bool correct = IsCorrectChoice(question, status.PendingUserChoice);
+                if (correct)
+                {
+                    right++;
+                    status.CorrectCount++;
+                    status.ConsecutiveCorrect++;
+                }
+                else
+                {
+                    status.IncorrectCount++;
+                    status.ConsecutiveCorrect = 0;
+                }
+                status.LastAttemptIncorrect = correct ? 0 : 1;
+                status.LastUserChoice = status.PendingUserChoice;
+                status.Timestamp = DateTime.Now;
+                SaveQuestionStatusToDisk(question);
+            }
+            int count = session.Questions.Count;
+            session.ExamScore = count == 0 ? 0 : (int)Math.Round(100.0 * right / count);
+            session.State = TestSessionStates.Graded;
+            SaveTestSessionToDisk(session);
+            var history = new TestHistory { Id = session.Id, FolderId = session.AssessmentUnitId, QuestionCount = count, NumberCorrect = right, Date = DateTime.Now };
+            UpdateTestSession(session, history);
+            return history;
         }
     }
 }

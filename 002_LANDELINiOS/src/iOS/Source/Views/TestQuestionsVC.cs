@@ -2,15 +2,12 @@ using System;
 using Foundation;
 using UIKit;
 using CoreGraphics;
-using LANDELIN.Core;
 using System.Threading.Tasks;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using WebKit;
 using LANDELIN.iOS.Providers;
 using System.Collections.Generic;
-using CourseEngine.Core.Services;
-using Estimation;
 
 namespace LANDELIN.iOS {
     [Register("TestQuestionsVC")]
@@ -63,6 +60,7 @@ namespace LANDELIN.iOS {
 
             laySwipe.AddGestureRecognizer(swipeLeft);
             laySwipe.AddGestureRecognizer(swipeRight);
+            WireButtons();
 
             if (srvc.ShowAds && !srvc.IsSubscribed) {
                 CourseEngineApp.AdFreeUpdated += (sender, e) => {
@@ -125,6 +123,10 @@ namespace LANDELIN.iOS {
         public override void ViewWillAppear(bool animated) {
             base.ViewWillAppear(animated);
             this.NavigationController.NavigationBarHidden = true;
+            if (!_scrollerReady) {
+                _scrollerReady = true;
+                ShowSlide();
+            }
         }
 
         public override void ViewDidLayoutSubviews() {
@@ -149,6 +151,7 @@ namespace LANDELIN.iOS {
         public override void ViewWillDisappear(bool animated) {
             base.ViewWillDisappear(animated);
             UIApplication.SharedApplication.EndReceivingRemoteControlEvents();
+            _caller?.Refresh();
         }
 
         /// <summary>
@@ -246,6 +249,7 @@ namespace LANDELIN.iOS {
         }
 
         private void ShowSlide() {
+            ClearChoiceButtons();
             lblSlide.Text = srvc.GetStatus();
             lblUnit.Text = String.Format("{0} - {1}", srvc.Course.CourseShortName, srvc.Course.CourseTitle);
 
@@ -293,6 +297,7 @@ namespace LANDELIN.iOS {
                 }
             }
             ResetButtonStates();
+            ShowChoiceButtons();
             _javascriptProvider.Slide = srvc.CurrentQuestion;
             webView.LoadHtmlString(srvc.Htmlize(srvc.CurrentQuestion, false), srvc.HttpRoot);
         }
@@ -302,7 +307,7 @@ namespace LANDELIN.iOS {
 
             btnRef.Hidden = btnHints.Hidden = btnNotes.Hidden = btnFavorite.Hidden = false;
             btnRef.Enabled = srvc.CurrentQuestion.References.Count > 0;
-            btnHints.Enabled = srvc.CurrentQuestion.Hints.Count > 0;
+            btnHints.Enabled = !string.IsNullOrEmpty(srvc.CurrentQuestion.Hints);
 
             btnNotes.SetImage(UIImage.FromBundle("note"), UIControlState.Normal);
             if (srvc.CurrentQuestion.UserNote != null) {
@@ -593,6 +598,7 @@ namespace LANDELIN.iOS {
                         button.TouchUpInside += (sender, e) => {
                             var btn = sender as UIButton;
                             SetAnswerChoice((int)btn.Tag);
+                            ShowSlide();
                                 foreach (var view in laySlideFadeInUI.Subviews) {
                                     if (view.GetType() == typeof(UIButton)) {
                                         var viewButton = view as UIButton;
@@ -736,7 +742,7 @@ namespace LANDELIN.iOS {
                         btnFalse.SetImage(UIImage.FromBundle(response.ResponseCorrect.Value ? "icocheck" : "icoX"), UIControlState.Normal);
                     }
                 } else {
-                    if (question.ResponseCorrect.Value == false && response.ResponseCorrectness.Value == false) {
+                    if (response.UserSelected && question.ResponseCorrect.Value == false && response.ResponseCorrectness.Value == false) {
                         lblIncorrectExplanation.Hidden = false;
                         lblCorrectExplanation.Hidden = true;
                         btnCorrect.SetImage(UIImage.FromBundle("icocheck"), UIControlState.Normal);
@@ -747,7 +753,7 @@ namespace LANDELIN.iOS {
                         lblCorrectExplanation.Hidden = false;
                         lblCorrectExplanation.Text = question.ResponseOptions[(int)question.ResponseOptions.FindIndex(r => r.ResponseCorrectness == true)].ResponseExplanation;
                         lblCorrectExplanation.TextColor = UIColor.Black;
-                    } else {
+                    } else if (response.UserSelected) {
                         lblCorrectExplanation.Text = response.ResponseExplanation;
                         lblCorrectExplanation.TextColor = response.ResponseCorrectness.Value == true ? UIColor.Black : UIColor.Red;
                         lblCorrectExplanation.Hidden = false;
@@ -800,7 +806,7 @@ namespace LANDELIN.iOS {
                             "id",srvc.CurrentSession.SessionID.ToString()
                         }
                     });
-            alertsrvc.Alert("Test Score").OK();
+            alertsrvc.Alert("Test Score", srvc.CurrentSession.ScoreText).OK();
             GoToSlide(-1, false);
         }
 
@@ -1006,7 +1012,7 @@ namespace LANDELIN.iOS {
             switch (cmd) {
                 case "ReweightAnswer":
                     InvokeOnMainThread(() => {
-                        var q = srvc.CurrentQuestion as Question;
+                        var q = srvc.CurrentQuestion;
                         if (q == null) {
                             return;
                         }

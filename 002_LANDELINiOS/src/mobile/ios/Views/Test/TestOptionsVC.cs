@@ -326,8 +326,8 @@ namespace LANDELIN.iOS
         {
             Session = TestSessions.Create(_folder, ReadOptions(missed), swFeedback.On, swShowAll.On);
             if (Session == null) return 0;
-            // var vC = new TestQuestionsVC(Session, this);
-            // NavigationController.PushViewController(vC, false);
+            var vC = new TestQuestionsVC(Session, this);
+            NavigationController.PushViewController(vC, false);
             return 0;
         }
 
@@ -335,8 +335,8 @@ namespace LANDELIN.iOS
         {
             Session = TestSessions.Create(_folder, ReadOptions(false), swFeedback.On, swShowAll.On);
             if (Session == null) return 0;
-            // var vC = new TestQuestionsVC(Session, this);
-            // NavigationController.PushViewController(vC, false);
+            var vC = new TestQuestionsVC(Session, this);
+            NavigationController.PushViewController(vC, false);
             return 0;
         }
 
