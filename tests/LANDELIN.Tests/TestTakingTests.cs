@@ -145,5 +145,92 @@ namespace LANDELIN.Tests
 
             Assert.True(LearnModel.Current.ActiveResource.Blocks[0].Meblocks.First(q => q.Id == vc.Session.Questions[0].Id).Status.Bookmarked);
         }
+
+        static CustomTestVC NewCustomQuiz(params int[] units)
+        {
+            StandIn.Run("tap btnTest");
+            StandIn.Run("row 2");
+            StandIn.Run("alert Start Test");
+            StandIn.Run("alert OK");
+            var vc = (CustomTestVC)StandIn.Visible;
+            StandIn.Run("tap btnSelectSubjects");
+            StandIn.Run("tap btnClear");
+            foreach (var unit in units)
+                StandIn.Run($"row {unit}");
+            StandIn.Run("tap btnBack");
+            return vc;
+        }
+
+        [Fact]
+        public void TwoUnitsAndACountOfFourBuildASessionOfFourQuestionsFromThoseUnitsOnly()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = NewCustomQuiz(0, 3);
+            Assert.Contains("lblSubjects: 2 Units Selected", StandIn.Screen());
+
+            StandIn.Run("text txtCount 4");
+            StandIn.Run("tap btnMc");
+
+            Assert.Equal(4, vc.Session.Questions.Count);
+            Assert.All(vc.Session.Questions, q => Assert.Contains(q.ParentId, new[] { "L1U1", "L2U2" }));
+        }
+
+        [Fact]
+        public void TheCustomTestsChoicesSurviveARestart()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            NewCustomQuiz(1, 2);
+            StandIn.Run("text txtCount 3");
+            StandIn.Run("switch swShuffle on");
+            StandIn.Run("tap btnMc");
+
+            var test = home.Restart().SavedCustomTest;
+
+            Assert.Equal(new[] { "L1U2", "L2U1" }, test.FolderIdentifiers);
+            Assert.Equal((3, true), (test.Count, test.Shuffle));
+        }
+
+        [Fact]
+        public void ClearingTheChoiceLeavesNoneSelected()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            NewCustomQuiz(0);
+            StandIn.Run("tap btnSelectSubjects");
+
+            Assert.Contains("lblSubjects: 0 Selected", StandIn.Run("tap btnClear"));
+        }
+
+        [Fact]
+        public void StartingWithNoUnitChosenAsksForUnits()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = NewCustomQuiz();
+
+            Assert.Contains("ALERT: No Units Selected", StandIn.Run("tap btnMc"));
+            Assert.Null(vc.Session);
+        }
+
+        [Fact]
+        public void AGradedCustomTestShowsItsScoreOnItsRow()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            NewCustomQuiz(0, 3);
+            StandIn.Run("text txtCount 4");
+            StandIn.Run("tap btnMc");
+
+            StandIn.Run("tap btnB");
+            StandIn.Run("tap btnGrade");
+            StandIn.Run("alert Score Test");
+            StandIn.Run("alert OK");
+            StandIn.Run("back");
+
+            Assert.Contains("[0.2] 25% | Safe Food Handling", StandIn.Run("back"));
+            Assert.Equal(25, home.Restart().SavedCustomTest.TestStatus.LastTestScore);
+        }
     }
 }

@@ -55,7 +55,18 @@ namespace CourseEngine.Core
             session.State = TestSessionStates.Graded;
             SaveTestSessionToDisk(session);
             var history = new TestHistory { Id = session.Id, FolderId = session.AssessmentUnitId, QuestionCount = count, NumberCorrect = right, Date = DateTime.Now };
-            UpdateTestSession(session, history);
+            if (session.Level == TestLevelTypes.Custom && _customTest != null && _customTest.Id == session.AssessmentUnitId)
+            {
+                //  A custom test keeps its result on its own status
+                var status = _customTest.TestStatus ??= new BlockTestStatusV2 { Id = _customTest.Id };
+                status.LastTestScore = session.ExamScore;
+                status.LastCompletedTestDate = history.Date;
+                status.TotalCorrect += right;
+                status.TotalWrong += count - right;
+                SaveCustomTest();
+            }
+            else
+                UpdateTestSession(session, history);
             return history;
         }
     }

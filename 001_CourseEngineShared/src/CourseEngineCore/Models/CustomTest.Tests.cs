@@ -10,5 +10,34 @@ namespace CourseEngine.Core.Models
         /// </summary>
         [DataMember]
         public DateTime Expired { get; set; }
+
+        /// <summary>
+        /// Number of questions to ask (0: all the units' questions), kept in the test's config
+        /// </summary>
+        public int Count
+        {
+            get => TestConfig?.QuestionCount ?? 0;
+            set => (TestConfig ??= new BlockTestConfig()).QuestionCount = value;
+        }
+
+        /// <summary>
+        /// Shuffle the questions
+        /// </summary>
+        [DataMember]
+        public bool Shuffle { get; set; }
+
+        /// <summary>
+        /// Show whether each answer was right as it is given, kept in the test's config
+        /// </summary>
+        public bool Feedback
+        {
+            get => TestConfig?.ShowFeedback ?? false;
+            set => (TestConfig ??= new BlockTestConfig()).ShowFeedback = value;
+        }
+
+        /// <summary>
+        /// Number of units chosen
+        /// </summary>
+        public int UnitCount => FolderIdentifiers?.Count ?? 0;
     }
 }

@@ -337,7 +337,33 @@ namespace LANDELIN.iOS
     /// </summary>
     public static class LessonVC2
     {
-        public static UIViewController Instance(LearnBlockV2 unit, ContentV2 content, List<LearnBlockV2> lessons, Dictionary<string, List<LearnBlockV2>> units, List<LearnBlockV2> mkts1, List<LearnBlockV2> mkts2, List<LearnBlockV2> mkts3, StudySortModeTypes sortMode) => new TestOptionsVC(unit);
+        public static UIViewController Instance(LearnBlockV2 unit, ContentV2 content, List<LearnBlockV2> lessons, Dictionary<string, List<LearnBlockV2>> units, List<LearnBlockV2> mkts1, List<LearnBlockV2> mkts2, List<LearnBlockV2> mkts3, StudySortModeTypes sortMode) =>
+            unit.IsCustom ? new CustomTestVC(Kryptonite.Instance.CustomTests[0]) : new TestOptionsVC(unit);
+    }
+
+    /// <summary>
+    /// A custom test as its row and screen show it
+    /// </summary>
+    public static class CustomTestExtensions
+    {
+        extension(CustomTest test)
+        {
+            public ContentHeader Header => new ContentHeader(new ContentV2 { Name = test.Name });
+            public double Percent => (test.TestStatus?.LastTestScore ?? 0) / 100.0;
+            public CustomTestResult VTest => new CustomTestResult { AccessDate = test.TestStatus?.LastCompletedTestDate ?? default };
+            public ContentStatus Status => ContentStatus.Processed;
+        }
+
+        extension(LearnBlockV2 block)
+        {
+            /// <summary>The row of a custom test in the test list</summary>
+            public bool IsCustom => block.BlockType == "custom";
+        }
+    }
+
+    public class CustomTestResult
+    {
+        public DateTime AccessDate { get; set; }
     }
 }
 

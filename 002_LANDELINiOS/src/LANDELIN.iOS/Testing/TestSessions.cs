@@ -16,6 +16,25 @@ namespace LANDELIN.iOS
 
         public static TestSession Create(LearnBlockV2 folder, TestOptions options, bool feedback, bool showAll)
         {
+            var course = folder;
+            while (course.Parent != null)
+                course = course.Parent;
+            var level = options.IsMissedQuestions ? TestLevelTypes.Missed : folder.Parent == null || folder.Parent.Parent == null ? TestLevelTypes.Lesson : TestLevelTypes.Unit;
+            return Create(folder.Id, course.Id, level, options, feedback, showAll);
+        }
+
+        /// <summary>A custom test's session, over its chosen units</summary>
+        public static TestSession Create(CustomTest test)
+        {
+            var course = test.Units.FirstOrDefault();
+            while (course?.Parent != null)
+                course = course.Parent;
+            var options = new TestOptions { Id = test.Id, QuestionCount = test.Count > 0 ? test.Count : int.MaxValue, Shuffle = test.Shuffle, Folders = test.Units };
+            return Create(test.Id, course?.Id, TestLevelTypes.Custom, options, test.Feedback, false);
+        }
+
+        static TestSession Create(string assessmentId, string courseId, TestLevelTypes level, TestOptions options, bool feedback, bool showAll)
+        {
             var questions = options.Folders.SelectMany(f => f.Meblocks).ToList();
             if (options.IsMissedQuestions)
                 questions = questions.Where(q => q.Status.LastAttemptIncorrect > 0).ToList();
@@ -24,18 +43,15 @@ namespace LANDELIN.iOS
             if (options.Shuffle)
                 questions = questions.OrderBy(q => random.Next()).ToList();
             questions = questions.Take(Math.Min(options.QuestionCount, questions.Count)).ToList();
-            var course = folder;
-            while (course.Parent != null)
-                course = course.Parent;
             return new TestSession
             {
                 Id = Guid.NewGuid().ToString("N"),
-                Level = options.IsMissedQuestions ? TestLevelTypes.Missed : folder.Parent == null || folder.Parent.Parent == null ? TestLevelTypes.Lesson : TestLevelTypes.Unit,
+                Level = level,
                 State = TestSessionStates.Initial,
                 Folders = options.Folders,
                 Questions = questions,
-                AssessmentUnitId = folder.Id,
-                CourseId = course.Id,
+                AssessmentUnitId = assessmentId,
+                CourseId = courseId,
                 ShowFeedback = feedback,
                 ShowAll = showAll
             };

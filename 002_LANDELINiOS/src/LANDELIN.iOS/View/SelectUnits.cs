@@ -116,6 +116,7 @@ namespace LANDELIN.iOS
 
             public override void RowSelected(UITableView tableView, Foundation.NSIndexPath indexPath)
             {
+                vc.Toggle(vc.Lessons[indexPath.Row]);
             }
         }
 

@@ -1,4 +1,3 @@
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Models;
 using CoreGraphics;
 using Foundation;

@@ -42,6 +42,12 @@ namespace LANDELIN.iOS
 				var index = indexPath.Row;
 				if (index < vc.Lessons.Count)
 				{
+					if (vc.Lessons[index].IsCustom)
+					{
+						var custom = (CustomTestCellView)tableView.DequeueReusableCell(CustomTestCellView.Key, indexPath);
+						custom.Test = Kryptonite.Instance.CustomTests[0];
+						return custom;
+					}
 					var cell = (TestCellView)tableView.DequeueReusableCell(cellIdentifier, indexPath);
 					cell.Lesson = vc.Lessons[index];
 					return cell;
@@ -121,9 +127,12 @@ namespace LANDELIN.iOS
 					Kryptonite.Instance.CustomTests = ktests;
 					Kryptonite.Instance.Save();
 
+					vc.ShowItems();
 					tableView.ReloadData();
 
 					await new AlertService().PresentAlertAsync(this.vc, "Custom Quiz Created", "Test '" + content.Header.Title + "' created and will expire in " + result + " days.");
+
+					vc.NavigationController.PushViewController(new CustomTestVC(test), true);
 
 					return;
 				}
@@ -452,6 +461,7 @@ namespace LANDELIN.iOS
 			// Perform any additional setup after loading the view, typically from a nib.
 			tv.Source = new TestTableSource (this);
 			tv.RegisterNibForCellReuse (TestCellView.Nib, TestCellView.Key);
+			tv.RegisterNibForCellReuse (CustomTestCellView.Nib, CustomTestCellView.Key);
 			tv.ScrollIndicatorInsets = new UIEdgeInsets (0, 0, 0, 3);
 			tv.ContentInset = new UIEdgeInsets (0, 0, 0, 0);
 			tv.Bounces = true;

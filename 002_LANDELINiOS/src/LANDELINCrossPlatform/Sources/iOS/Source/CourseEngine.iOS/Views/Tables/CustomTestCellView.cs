@@ -4,15 +4,12 @@ using System;
 
 using Foundation;
 using UIKit;
-using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Models;
 using CourseEngine.Core.Interfaces;
 using TinyMessenger;
-using CourseEngine.Core.Data;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using CourseEngine.Core.Utilities;
-using CourseEngine.Core.Data.Models;
 
 namespace LANDELIN.iOS
 {
