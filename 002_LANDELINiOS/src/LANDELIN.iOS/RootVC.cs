@@ -216,6 +216,7 @@ namespace LANDELIN.iOS
 			AddApplets();
 			btnAudio.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<AudioVC> ();
 			btnStudy.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<StudyVC> ();
+			btnTest.TouchUpInside += (sender, e) => AppDelegate.Instance.ShowTab<TestVC>();
 
 			layPopup.Hidden = false;
 			layPopup.Frame = BtnPopupFrame;

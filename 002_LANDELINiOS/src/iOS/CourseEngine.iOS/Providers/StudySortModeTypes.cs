@@ -6,6 +6,9 @@ namespace LANDELIN.iOS
         Lessons,
         Units,
         Adtc,
-        Readiness
+        Readiness,
+        MKTS1,
+        MKTS2,
+        MKTS3
     }
 }
