@@ -154,9 +154,9 @@ namespace LANDELIN.iOS
 
         void HandleBackTouched (object sender, EventArgs e) => NavigationController.PopViewController (true);
 
-        void HandleTestTouched (object sender, EventArgs e) => OpenTest (CreateTest ());
+        void HandleTestTouched (object sender, EventArgs e) => NavigationController.PushViewController (new TestQuestionsVC (CreateTest (), this), true);
 
-        void HandleAudioTouched (object sender, EventArgs e) => OpenAudio (Questions);
+        void HandleAudioTouched (object sender, EventArgs e) => NavigationController.PushViewController (new AudioFlashcardVC (Questions, this), true);
 
         /// <summary>A test session holding the flagged questions of the course.</summary>
         public TestSession CreateTest ()
@@ -169,11 +169,6 @@ namespace LANDELIN.iOS
                 CourseId = courseId
             };
         }
-
-        // TestQuestionsVC (tests) and AudioFlashcardVC (audio) join here: Joins/FlaggedQuestionsVC.Joins.cs
-        partial void OpenTest (TestSession session);
-
-        partial void OpenAudio (List<QuestionV2> questions);
 
         public void OpenFlashcards (string questionId)
         {

@@ -48,7 +48,8 @@ namespace LANDELIN.iOS
 
             public bool HasProgress() => block.Meblocks.Any(q => !q.Status.Unseen);
             public TestProgress GetProgress() => new TestProgress(block.Meblocks);
-            public CourseType GetCourseType() => CourseType.MultipleChoice;
+            /// <summary>A lesson of flashcards (block type "flashcard") or of multiple-choice questions</summary>
+            public CourseType GetCourseType() => block.BlockType == "flashcard" ? CourseType.FlashCard : CourseType.MultipleChoice;
             public DateTime GetDateTime() => block.AccessDate;
         }
     }

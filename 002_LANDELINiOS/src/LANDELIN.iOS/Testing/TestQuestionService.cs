@@ -221,7 +221,7 @@ namespace LANDELIN.iOS
         public double UserWeight { get; set; }
     }
 
-    public class UserNote
+    public partial class UserNote
     {
         public string NotePlayPoint { get; set; }
         public string NoteText { get; set; }

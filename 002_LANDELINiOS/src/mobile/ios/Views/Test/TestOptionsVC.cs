@@ -238,7 +238,7 @@ namespace LANDELIN.iOS
         {
             EdgesForExtendedLayout = UIRectEdge.None;
             NavigationController.InteractivePopGestureRecognizer.Enabled = false;
-            if (GetType().Name != "FlashcardVC")
+            if (!(this is FlashcardVC))
             {
                 UIDevice.CurrentDevice.SetValueForKey(NSNumber.FromInt32((int)UIInterfaceOrientation.Portrait), new NSString("orientation"));
             }
@@ -316,9 +316,9 @@ namespace LANDELIN.iOS
 
         async Task<int> initFlashcardList()
         {
-            // var FC = new FlashcardVC(_folder, false);
-            // var vC = new UINavigationController(FC);
-            // PresentViewController(vC, false, null);
+            var FC = new FlashcardVC(_folder.Meblocks, this, false);
+            var vC = new UINavigationController(FC);
+            PresentViewController(vC, false, null);
             return 0;
         }
 

@@ -331,7 +331,7 @@ namespace LANDELIN.iOS
 			{
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 
-				// NavigationController.PushViewController (new DictionaryVC (), true);
+				NavigationController.PushViewController (new SearchQuestionsVC (), true);
 			};
 
 			btnNotes.SetImage (UIImage.FromBundle ("Images/Header/NotesButton"), UIControlState.Normal);
@@ -340,7 +340,7 @@ namespace LANDELIN.iOS
 			{
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 
-				// NavigationController.PushViewController (new NotesVC (), true);
+				NavigationController.PushViewController (new QuestionNotesVC (), true);
 			};
 
 			btnFavorites.SetImage (UIImage.FromBundle ("Images/Header/FavoritesButton"), UIControlState.Normal);
@@ -349,7 +349,7 @@ namespace LANDELIN.iOS
 			{
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 
-				// NavigationController.PushViewController (new FavoritesVC (), true);
+				NavigationController.PushViewController (new FlaggedQuestionsVC (), true);
 			};
 
 			btnPopup.TouchUpInside += delegate 
