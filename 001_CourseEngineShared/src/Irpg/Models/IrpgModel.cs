@@ -45,8 +45,8 @@ namespace CourseEngine.Core
             _lessons = new List<Lesson>();
             _units = new Dictionary<string, List<Unit>>();
 
-            var resources = _fileHelper.GetObject<List<Content>>(_fileHelper.GetDatabaseConnection(), FolderType.Courses, "resources.json", applet.ContentFolder);
-            if (resources != null && resources.Count > 0)
+            var resources = V1Content.LoadResources(_fileHelper, applet);
+            if (resources.Count > 0)
                 LoadContent(resources[0]);
         }
 
@@ -63,19 +63,8 @@ namespace CourseEngine.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LoadContent(Content content)
         {
-            var db = _fileHelper.GetDatabaseConnection();
-            var folder = _applet.ContentFolder;
             _activeContent = content;
-            _lessons = (_fileHelper.GetObject<List<Lesson>>(db, FolderType.Courses, "lessons.json", folder) ?? new List<Lesson>())
-                .Where(l => l.ContentID == content.ID).OrderBy(l => l.SequenceNumber).ToList();
-            var units = (_fileHelper.GetObject<List<Unit>>(db, FolderType.Courses, "units.json", folder) ?? new List<Unit>())
-                .Where(u => u.ContentID == content.ID).OrderBy(u => u.SequenceNumber).ToList();
-            _units = _lessons.ToDictionary(l => l.ID, l => units.Where(u => u.LessonID == l.ID).ToList());
-            var bookmarks = _fileHelper.GetObject<List<string>>(db, FolderType.Profiles, "bookmarks.json", folder) ?? new List<string>();
-            _slides = (_fileHelper.GetObject<List<Slide>>(db, FolderType.Courses, "slides.json", folder) ?? new List<Slide>())
-                .Where(s => s.ContentID == content.ID).OrderBy(s => s.SequenceNumber).ToList();
-            foreach (var slide in _slides)
-                slide.Bookmarked = bookmarks.Contains(slide.ID) ? "true" : null;
+            (_lessons, _units, _slides) = V1Content.Load(_fileHelper, _applet, content);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -103,8 +92,7 @@ namespace CourseEngine.Core
         // The bookmarked slides' IDs, kept in the applet's profile folder
         private void SaveBookmarks()
         {
-            var ids = _slides.Where(s => s.Bookmarked != null).Select(s => s.ID).ToList();
-            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, "bookmarks.json", _applet.ContentFolder, ids);
+            V1Content.SaveBookmarks(_fileHelper, _applet, _slides);
         }
 
     }
