@@ -29,7 +29,11 @@ namespace LANDELIN.iOS {
             };
             btnGoTo.TouchUpInside += (sender, e) => ShowDropdown ();
             btnCloseDropdown.TouchUpInside += (sender, e) => HideDropdown ();
-            btnRef.TouchUpInside += (sender, e) => NavigationController.PushViewController (new ReferenceVC (_slides[_index].ReferenceID), true);
+            btnRef.TouchUpInside += (sender, e) => {
+                // a slide without a reference has nothing to open
+                if (!string.IsNullOrEmpty (_slides[_index].ReferenceID))
+                    NavigationController.PushViewController (new ReferenceVC (_slides[_index].ReferenceID), true);
+            };
             btnClose.TouchUpInside += (sender, e) => {
                 NavigationController.PopViewController (true);
                 _caller?.Refresh ();
