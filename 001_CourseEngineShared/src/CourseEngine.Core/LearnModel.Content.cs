@@ -115,6 +115,12 @@ namespace CourseEngine.Core
                 block.TestStatus = _fileHelper.GetObject<BlockTestStatusV2>(db, FolderType.Profiles, block.BlockId + ".sts", ProfileFolder) ?? new BlockTestStatusV2 { Id = block.BlockId };
                 _testStatuses.Add(block.TestStatus);
             }
+            foreach (var block in blocks)
+            {
+                block.SlideCount = block.StudySlides;
+                block.ReferenceSlideCount = block.ReferenceSlides;
+                block.QuestionCount = block.Meblocks.Count;
+            }
             var course = blocks.FirstOrDefault(b => b.Id == content.CourseId);
             content.Blocks = course?.Children ?? new List<LearnBlockV2>();
             Units.AddRange(content.Blocks.SelectMany(l => l.Children));
