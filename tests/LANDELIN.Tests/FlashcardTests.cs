@@ -105,6 +105,42 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void AMarkIsRecordedAsItChangesAndAMissedCardIsCountedOnceInTheOptionsAndTheMissedTest()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnTest");
+            StandIn.Run("row 1");
+            StandIn.Run("tap btnFlash");
+            var card = LearnModel.Current.ActiveResource.Blocks[1].Meblocks[0];
+
+            StandIn.Run("swipe right");
+            StandIn.Run("tap btnAnswer");
+
+            Assert.Equal((0, 1, 1), (card.Status.CorrectCount, card.Status.IncorrectCount, card.Status.LastAttemptIncorrect));
+            var screen = StandIn.Run("tap btnClose");
+            Assert.Contains("lblSeen: 1 of 4 Questions", screen);
+            Assert.Contains("lblScore: 0% Accuracy", screen);
+            Assert.Contains("lblIncorrect: 1 Incorrect Answers", screen);
+            Assert.Contains("lblSlide: 1 of 1", StandIn.Run("tap btnMissedTest"));
+        }
+
+        [Fact]
+        public void TheDecksEndOffersStartOverAndCloseAndLeavesTheLastCardsMarkAsSet()
+        {
+            using var home = new TestHome();
+            var cards = OpenFlashcards(home);
+            StandIn.Run("tap btnGotoEnd");
+            StandIn.Run("swipe right");
+            StandIn.Run("tap btnAnswer");
+
+            var screen = StandIn.Run("swipe left");
+
+            Assert.Equal("== FlashcardHolderVC\nbtnRestart: Start Over\nbtnClose: Close", screen.Replace("\r", "").Trim());
+            Assert.Equal(1, cards[3].Status.LastAttemptIncorrect);
+        }
+
+        [Fact]
         public void CloseReturnsAndRefreshesTheCaller()
         {
             using var home = new TestHome();

@@ -76,7 +76,7 @@ namespace LANDELIN.iOS
                 }
                 return;
             }
-            LeaveCard ();
+            HideAnswer ();
             _shown = slide;
 
             _javascriptProvider.Show (slide);
@@ -91,15 +91,11 @@ namespace LANDELIN.iOS
             LearnModel.Current.UpdateFlashcardSeenCount (slide, true);
         }
 
-        /// <summary>
-        /// Leaving a card whose answer was revealed records its mark on the question's status: btnAnswer ("Got It")
-        /// is selected when the answer is revealed and toggled by the user to mark the card missed or correct.
-        /// </summary>
-        void LeaveCard ()
+        /// <summary>The card left shows its question again when it comes back: only a card showing its answer is marked</summary>
+        void HideAnswer ()
         {
-            if (_shown != null && _shown.ai > -1)
+            if (_shown != null)
             {
-                LearnModel.Current.MarkFlashcard (_shown, btnAnswer.Selected);
                 _shown.ai = -1;
             }
             _shown = null;
@@ -108,7 +104,7 @@ namespace LANDELIN.iOS
         public override void ViewDidDisappear (bool animated)
         {
             base.ViewDidDisappear (animated);
-            LeaveCard ();
+            HideAnswer ();
         }
 
         void Refresh ()
@@ -138,6 +134,8 @@ namespace LANDELIN.iOS
         void MarkViewed (int index)
         {
             QuestionV2 slide = _slides[index];
+            // the answer shown, the card stands missed (as ViewDidLoad sets the first) until ShowAnswer marks it got
+            slide.correct = false;
             slide.ai = 0;
             LearnModel.Current.UpdateFlashcardViewed (slide);
         }
@@ -407,8 +405,23 @@ namespace LANDELIN.iOS
 
         static class TaskFacadeV2
         {
-            // the card's mark is recorded on its status when the card is left (LeaveCard): btnAnswer shows it
-            public static void SetCorrect (QuestionV2 question) { }
+            // a card showing its answer changes its mark: one standing missed (correct == false) is marked got, else missed;
+            // marked again while its answer is shown (ai 1), the mark replaces the one before
+            public static void SetCorrect (QuestionV2 question)
+            {
+                if (question.ai < 0)
+                    return;
+                bool correct = question.correct == false;
+                if (question.ai > 0)
+                {
+                    if (correct)
+                        question.Status.IncorrectCount--;
+                    else
+                        question.Status.CorrectCount--;
+                }
+                LearnModel.Current.MarkFlashcard (question, correct);
+                question.ai = 1;
+            }
 
             // thumbnails are not downloaded: nothing is fetched over the network
             public static Task DownloadImageAsync (string file, float x, float y, int width, nfloat height, int index) => Task.CompletedTask;
@@ -467,20 +480,16 @@ namespace LANDELIN.iOS
             }
         }
 
-        /// <summary>The end of the deck: how many cards were gone through and missed; Start Over or Close.</summary>
+        /// <summary>The end of the deck: Start Over or Close.</summary>
         class FlashcardHolderVC : UIViewController
         {
-            readonly List<QuestionV2> _cards;
             readonly CourseButtonBarItem _item;
             readonly IRefresh _caller;
-            UILabel lblTitle;
-            UILabel lblSummary;
             UIButton btnRestart;
             UIButton btnClose;
 
             public FlashcardHolderVC (List<QuestionV2> cards, CourseButtonBarItem item, IRefresh caller)
             {
-                _cards = cards;
                 _item = item;
                 _caller = caller;
                 Title = "Flashcards";
@@ -498,8 +507,6 @@ namespace LANDELIN.iOS
             {
                 base.ViewDidLoad ();
                 View.BackgroundColor = AppTheme.Background;
-                lblTitle = new UILabel { Frame = new CGRect (20, 80, 350, 30), Text = "Flashcards Completed!" };
-                lblSummary = new UILabel { Frame = new CGRect (20, 120, 350, 30), Text = _cards.Count + " cards, " + _cards.Count (c => c.Missed) + " marked missed" };
                 btnRestart = new UIButton (new CGRect (20, 170, 160, 44));
                 btnRestart.SetTitle (_item?.Title ?? "Start Over", UIControlState.Normal);
                 btnRestart.TouchUpInside += (sender, e) =>
@@ -521,8 +528,6 @@ namespace LANDELIN.iOS
                     }
                     _caller?.Refresh ();
                 };
-                View.AddSubview (lblTitle);
-                View.AddSubview (lblSummary);
                 View.AddSubview (btnRestart);
                 View.AddSubview (btnClose);
             }

@@ -60,7 +60,8 @@ namespace LANDELIN.iOS
         {
             TotalQuestions = questions.Count;
             SeenQuestions = questions.Count(q => !q.Status.Unseen);
-            TotalSeen = questions.Count(q => q.Status.FlashSeen);
+            // the cards a flashcard lesson's seen ones are counted against: all of its questions
+            TotalSeen = questions.Count;
             TotalCorrect = questions.Sum(q => q.Status.CorrectCount);
             TotalResponses = questions.Sum(q => q.Status.CorrectCount + q.Status.IncorrectCount);
             IncorrectQuestions = questions.Count(q => q.Status.LastAttemptIncorrect > 0);

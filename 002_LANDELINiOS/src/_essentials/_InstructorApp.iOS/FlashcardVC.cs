@@ -781,6 +781,7 @@ namespace LANDELIN.iOS
                 }
                 else if (_slides[_index].correct == null)
                 {
+                    TaskFacadeV2.SetCorrect(_slides[_index].qi);
                     _slides[_index].correct = false;
                 }
                 btnAnswer.Selected = !btnAnswer.Selected;
