@@ -52,13 +52,32 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
-        public void WithNoneFlaggedTheTestButtonSaysSoAndIsDisabled()
+        public void ATestOnTheFlaggedIsScoredAndKeptInItsLessonsHistory()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var lesson = LearnModel.Current.ActiveResource.Blocks[1];
+            LearnModel.Current.BookmarkQuestion(lesson.Meblocks[0]);
+            Open(new FlaggedQuestionsVC());
+            StandIn.Run("tap btnTest");
+            StandIn.Run("tap btnB");
+            StandIn.Run("swipe left");
+
+            Assert.Contains("ALERT: Test Score / You scored 100% (1 of 1 correct).", StandIn.Run("alert Score Test"));
+            Assert.Equal((1, 1), (lesson.TestHistory[0].QuestionCount, lesson.TestHistory[0].NumberCorrect));
+        }
+
+        [Fact]
+        public void WithNoneFlaggedTheTestAndAudioButtonsAreDisabled()
         {
             using var home = new TestHome();
             home.Launch();
             Open(new FlaggedQuestionsVC());
 
-            Assert.Contains("btnTest: No Flagged Questions in this course (disabled)", StandIn.Screen());
+            var screen = StandIn.Run("tap btnAudio");
+            Assert.Contains("btnTest: No Flagged Questions in this course (disabled)", screen);
+            Assert.Contains("btnAudio: Audio Flashcards (disabled)", screen);
+            Assert.IsType<FlaggedQuestionsVC>(StandIn.Visible);
         }
 
         [Fact]

@@ -158,16 +158,15 @@ namespace LANDELIN.iOS
 
         void HandleAudioTouched (object sender, EventArgs e) => NavigationController.PushViewController (new AudioFlashcardVC (Questions, this), true);
 
-        /// <summary>A test session holding the flagged questions of the course.</summary>
+        /// <summary>A test session holding the flagged questions of the course, made as a lesson's test is (TestSessions),
+        /// so its score and history are kept with the lesson of the first flagged question.</summary>
         public TestSession CreateTest ()
         {
-            string courseId = LearnModel.Current.ActiveResource.CourseId;
-            return new TestSession {
-                Id = Guid.NewGuid ().ToString (),
-                Questions = Questions,
-                AssessmentUnitId = courseId,
-                CourseId = courseId
-            };
+            List<QuestionV2> flagged = Questions;
+            LearnBlockV2 lesson = LearnModel.Current.ActiveResource.Blocks.First (l => l.Meblocks.Contains (flagged[0]));
+            TestSession session = TestSessions.Create (lesson, new TestOptions { Id = lesson.Id, QuestionCount = flagged.Count, Folders = new List<LearnBlockV2> { lesson } }, false, false);
+            session.Questions = flagged;
+            return session;
         }
 
         public void OpenFlashcards (string questionId)

@@ -100,6 +100,7 @@ namespace LANDELIN.iOS
                 btnTest.SetTitle(StringsHelper.Translate("SLIDE_MENU_BTN_MF", "SLIDE_MENU_BTN_MF"), UIControlState.Normal);
             }
             btnTest.Enabled = (Questions != null && Questions.Count > 0);
+            btnAudio.Enabled = btnTest.Enabled;
         }
 
         private partial class SlideBookmarksTableSource : UITableViewSource
