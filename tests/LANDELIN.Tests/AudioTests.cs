@@ -88,6 +88,21 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void AFlashcardsImageZoomsInWebViewVCAndBackReturnsToTheCard()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 1");
+            StandIn.Run("row 0");
+
+            var screen = StandIn.Run("js zoomImage - - image pic.png:- - data Zoomed");
+
+            Assert.Contains("== WebViewVC\nlblTitle: Zoomed", screen.Replace("\r", ""));
+            Assert.Contains("lblChapter: 1 of 4", StandIn.Run("back"));
+        }
+
+        [Fact]
         public void NoAtTheFlashcardDecksEndClosesIt()
         {
             using var home = new TestHome();

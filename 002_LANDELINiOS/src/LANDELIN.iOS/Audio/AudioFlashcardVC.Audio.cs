@@ -112,7 +112,8 @@ namespace LANDELIN.iOS
         void ClosePage (string args = null)
         {
             StopPlaying ();
-            if (_closed)
+            // covered by what it presents (an image zoomed in WebViewVC), the screen stays
+            if (_closed || PresentedViewController != null)
                 return;
             _closed = true;
             if (NavigationController != null && NavigationController.TopViewController == this)

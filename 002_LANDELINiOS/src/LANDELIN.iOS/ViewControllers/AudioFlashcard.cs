@@ -74,6 +74,8 @@ namespace LANDELIN.iOS
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();
+            _javascriptProvider = new SlideJavascriptProvider(webView, this);
+            _javascriptProvider.Localhost.AddEventListener(this, "zoomImage");
             NSNotificationCenter.DefaultCenter.AddObserver(new NSString("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
         }
         public override void ViewWillAppear(bool animated)
