@@ -287,7 +287,9 @@ namespace LANDELIN.iOS
             {
                 tableView.DeselectRow(indexPath, false);
                 var item = vc.News[indexPath.Row];
-                if (!string.IsNullOrEmpty(item.Url))
+                if (item.Url?.StartsWith("http") == true)
+                    UIApplication.SharedApplication.OpenUrl(new NSUrl(item.Url));
+                else if (!string.IsNullOrEmpty(item.Url))
                     vc.PresentViewController(new WebViewVC(item.Url, item.Title), true, null);
             }
         }

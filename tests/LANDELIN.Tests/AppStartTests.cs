@@ -1,6 +1,5 @@
 using System.IO;
 using CourseEngine.Core;
-using Foundation;
 using LANDELIN.iOS;
 using UIKit;
 using Xunit;
@@ -45,10 +44,7 @@ namespace LANDELIN.Tests
             Assert.DoesNotContain("lblBadge", StandIn.Screen());
             File.WriteAllText(Path.Combine(Controller.SettingsPath, "notifications.json"), News);
 
-            var aps = new NSDictionary(new NSString("category"), new NSString("bell-4"));
-            AppDelegate.Instance.ReceivedRemoteNotification(UIApplication.SharedApplication, new NSDictionary(new NSString("aps"), aps));
-
-            Assert.Contains("lblBadge: 2", StandIn.Screen());
+            Assert.Contains("lblBadge: 2", StandIn.Run("push bell-4"));
         }
 
         [Fact]

@@ -7,7 +7,7 @@ namespace LANDELIN.Tests
 {
     public class InfoScreenTests
     {
-        const string News = "[{\"Id\":\"1\",\"Title\":\"Welcome\",\"Url\":\"disclaimer.html\",\"CreateDate\":\"2026-01-02\"},{\"Id\":\"2\",\"Title\":\"New lesson\",\"CreateDate\":\"2026-02-03\"}]";
+        const string News = "[{\"Id\":\"1\",\"Title\":\"Welcome\",\"Url\":\"disclaimer.html\",\"CreateDate\":\"2026-01-02\"},{\"Id\":\"2\",\"Title\":\"New lesson\",\"CreateDate\":\"2026-02-03\"},{\"Id\":\"3\",\"Title\":\"Exams\",\"Url\":\"https://example.org/exams\",\"CreateDate\":\"2026-03-04\"}]";
 
         [Fact]
         public void TheFaqListShowsTheCourseFaqsAndARowShowsItsAnswer()
@@ -27,7 +27,7 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
-        public void TheNewsListShowsTheItemsOfNotificationsJsonOldestFirstAndOpensAPage()
+        public void TheNewsListShowsTheItemsOfNotificationsJsonOldestFirstAndOpensAPageOrAWebAddress()
         {
             using var home = new TestHome();
             Directory.CreateDirectory(Path.Combine(home.Path, "Documents", "Settings"));
@@ -43,33 +43,26 @@ namespace LANDELIN.Tests
             Assert.Contains("webView: Disclaimer", page);
             StandIn.Run("tap btnBack");
             Assert.IsType<NewsVC>(StandIn.Visible);
+            Assert.Contains("OPEN: https://example.org/exams", StandIn.Run("row 2"));
+            Assert.IsType<NewsVC>(StandIn.Visible);
         }
 
         [Fact]
-        public void TheReadMesFifthNextClosesIt()
+        public void TheFirstStartShowsTheDisclaimerThenTheReadMeAndALaterStartNeither()
         {
             using var home = new TestHome();
-            home.Launch();
-            RootVC.Instance.PresentViewController(new ReadMeVC(), false, null);
+            StandIn.Reset();
 
-            Assert.Contains("lblSlide: 1 of 5", StandIn.Screen());
+            Assert.Contains("Tap Accept to continue.", StandIn.Launch(typeof(AppDelegate)));
+            Assert.Contains("lblSlide: 1 of 5", StandIn.Run("tap btnAccept"));
             for (int i = 2; i <= 5; i++)
                 Assert.Contains($"lblSlide: {i} of 5", StandIn.Run("tap btnNext"));
             Assert.Contains("btnNext: Close", StandIn.Screen());
-
             StandIn.Run("tap btnNext");
             Assert.IsType<RootVC>(StandIn.Visible);
-        }
 
-        [Fact]
-        public void TheDisclaimerShowsItsPageAndAcceptClosesIt()
-        {
-            using var home = new TestHome();
-            home.Launch();
-            RootVC.Instance.PresentViewController(new DisclaimerVC(), false, null);
-
-            Assert.Contains("Tap Accept to continue.", StandIn.Screen());
-            StandIn.Run("tap btnAccept");
+            StandIn.Reset();
+            StandIn.Launch(typeof(AppDelegate));
             Assert.IsType<RootVC>(StandIn.Visible);
         }
     }

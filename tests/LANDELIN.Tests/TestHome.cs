@@ -44,12 +44,17 @@ namespace LANDELIN.Tests
         }
 
         /// <summary>
-        /// Starts the app as iOS does (UIApplication.Main without its input loop) and returns the first screen.
+        /// Starts the app as iOS does (UIApplication.Main without its input loop) and returns the first screen,
+        /// stepping past the first start's disclaimer (Accept) and read-me (Next to page 5, Close).
         /// </summary>
         public string Launch()
         {
             UIKit.StandIn.Reset();
-            return UIKit.StandIn.Launch(typeof(LANDELIN.iOS.AppDelegate));
+            var screen = UIKit.StandIn.Launch(typeof(LANDELIN.iOS.AppDelegate));
+            if (UIKit.StandIn.Visible is LANDELIN.iOS.DisclaimerVC)
+                foreach (var command in new[] { "tap btnAccept", "tap btnNext", "tap btnNext", "tap btnNext", "tap btnNext", "tap btnNext" })
+                    screen = UIKit.StandIn.Run(command);
+            return screen;
         }
 
         public void Dispose()

@@ -64,6 +64,7 @@ namespace LANDELIN.iOS
 		}
 
 		bool configured = false;
+		bool _firstStart;
 
 		public CGRect BtnPopupFrame
 		{
@@ -123,6 +124,7 @@ namespace LANDELIN.iOS
 			// Initialize models
 			var t1 = Task.Run(async () => await IOUtility.RunCommand(() => FileUtility.CopyDirectory(NSBundle.MainBundle.BundlePath + $"/{CourseEngine.Core.Enums.DirectoryType.Content}", Controller.ContentPath, overwrite: false)));
 
+			_firstStart = !File.Exists(Controller.SettingsPath + "/settings.json");
 			var t2 = Task.Run(async () => await new SettingsData().InitDataAsync(snippetDate: runDate));
 			var initSettings = t2.Result;
 
@@ -223,6 +225,13 @@ namespace LANDELIN.iOS
 			layPopup.Layer.CornerRadius = 23;
 
 			CheckNotifications();
+
+			// First start: the disclaimer, over the read-me that shows once it is accepted
+			if (_firstStart)
+			{
+				var readMe = new ReadMeVC();
+				PresentViewController(readMe, false, () => readMe.PresentViewController(new DisclaimerVC(), true, null));
+			}
 		}
 
 		public override void ViewDidLayoutSubviews()

@@ -15,7 +15,7 @@ namespace UIKit
 {
     /// <summary>
     /// Drives the app as a user on the device would. UIApplication.Main uses it: Launch, print the screen, then one
-    /// command a line from standard input (tap, row, text, switch, segment, tab, swipe, alert, js, back, screen, quit).
+    /// command a line from standard input (tap, row, text, switch, segment, tab, swipe, alert, js, back, push, screen, quit).
     /// Tests call Launch, Run and Screen directly.
     /// </summary>
     public static class StandIn
@@ -537,8 +537,12 @@ namespace UIKit
                     case "back":
                         Back(vc);
                         break;
+                    case "push":
+                        var aps = new NSDictionary(new NSString("category"), new NSString(rest));
+                        UIApplication.SharedApplication.Delegate.ReceivedRemoteNotification(UIApplication.SharedApplication, new NSDictionary(new NSString("aps"), aps));
+                        break;
                     default:
-                        throw new CommandException($"unknown command '{command}' (tap, row, text, switch, segment, tab, swipe, alert, js, back, screen, quit)");
+                        throw new CommandException($"unknown command '{command}' (tap, row, text, switch, segment, tab, swipe, alert, js, back, push, screen, quit)");
                 }
             }
             catch (CommandException e)
