@@ -93,6 +93,7 @@ namespace LANDELIN.Tests
             model.UpdateSlideSeenCount(unit.Blocks[0], true);
             unit.ExamScore = 80;
             unit.TestHistory[0] = new CourseEngine.Core.Models.TestHistory { BlockId = unit.Id, QuestionCount = 5, NumberCorrect = 4 };
+            model.ActiveResource.Blocks[0].Meblocks[0].Status.LastAttemptIncorrect = 1;
             Assert.True(unit.StudySlidesPct > 0);
 
             StandIn.Run("tap btnSettings");
@@ -104,6 +105,8 @@ namespace LANDELIN.Tests
             Assert.Equal(0, unit.StudySlidesPct);
             Assert.Equal(0, unit.ExamScore);
             Assert.Equal(0, unit.TestHistory[0].NumberCorrect);
+            StandIn.Run("back");
+            Assert.Matches(@"Safe Food Handling .* 0 Incorrect", StandIn.Run("tap btnTest"));
             Assert.Equal(0, home.Restart().Units[0].StudySlidesPct);
         }
     }

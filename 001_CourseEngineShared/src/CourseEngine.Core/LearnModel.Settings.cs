@@ -51,6 +51,7 @@ namespace CourseEngine.Core
                 foreach (var question in block.Questions)
                 {
                     question.Status.Clear();
+                    question.Status.LastAttemptIncorrect = question.Status.ConsecutiveCorrect = question.Status.LastUserChoice = 0;
                     SaveQuestionStatusToDisk(question);
                 }
             }
