@@ -63,5 +63,18 @@ namespace LANDELIN.Tests
             Assert.Contains("[0.0] 0% | Kitchen Hygiene", screen);
             Assert.Contains("| Safe Food Handling", screen.Substring(screen.IndexOf("[0.1]")));
         }
+
+        [Fact]
+        public void AfterTheSortTabChangesTheReferenceSegmentStillOpensTheReferences()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("tab tabMode 1");
+            StandIn.Run("tab tabMode 0");
+
+            Assert.Contains("segment: [0] Reference", StandIn.Run("segment segment 0"));
+            Assert.Contains("== ReferenceSlideVC", StandIn.Run("row 0"));
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace LANDELIN.iOS {
             public static void Init (StudyVC vc) {
                 if (!TinyIoCContainer.Current.CanResolve<IUI_IosUtils> ())
                     TinyIoCContainer.Current.Register<IUI_IosUtils, UI_IosUtils> ();
-                vc.segment.ValueChanged += (sender, e) => vc._viewMode = (StudyViewModeTypes)(int)vc.segment.SelectedSegment;
+                vc.segment.ValueChanged += (sender, e) => vc._viewMode = Enum.Parse<StudyViewModeTypes> (vc.segment.TitleAt (vc.segment.SelectedSegment));
                 vc.tv.RegisterNibForCellReuse (LessonCellView.Nib, "LessonCellView");
             }
 
