@@ -107,19 +107,19 @@ namespace LANDELIN.Tests
             StandIn.Run("swipe left");
             StandIn.Run("tap btnA");
             StandIn.Run("swipe left");
-            var screen = StandIn.Run("alert Score Test");
+            StandIn.Run("alert Score Test");
 
-            Assert.Contains("ALERT: Test Score / You scored 67% (2 of 3 correct).", screen);
+            Assert.Contains("lblScore: Score: 67%", StandIn.Run("alert OK"));
             var lesson = LearnModel.Current.ActiveResource.Blocks[0];
             Assert.Equal((3, 2), (lesson.TestHistory[0].QuestionCount, lesson.TestHistory[0].NumberCorrect));
             Assert.Equal(TestSessionStates.Graded, vc.Session.State);
-            StandIn.Run("alert OK");
+            StandIn.Run("tap btnClose");
             StandIn.Run("back");
             Assert.Contains("[0.0] 67% | Safe Food Handling", StandIn.Run("back"));
         }
 
         [Fact]
-        public void AnUnansweredQuestionCountsAsWrong()
+        public void ScoringShowsTheScoreAlertThenTheReviewWhereAnUnansweredQuestionCountsAsWrong()
         {
             using var home = new TestHome();
             home.Launch();
@@ -127,9 +127,12 @@ namespace LANDELIN.Tests
 
             StandIn.Run("tap btnB");
             StandIn.Run("tap btnGrade");
-            var screen = StandIn.Run("alert Score Test");
+            Assert.Contains("ALERT: Test Score", StandIn.Run("alert Score Test"));
+            var review = StandIn.Run("alert OK");
 
-            Assert.Contains("You scored 50% (1 of 2 correct).", screen);
+            Assert.Contains("== TestReviewQnaVC", review);
+            Assert.Contains("lblScore: Score: 50%", review);
+            Assert.DoesNotContain("ALERT", review);
             Assert.Equal(1, vc.Session.Questions[1].Status.LastAttemptIncorrect);
         }
 
@@ -227,6 +230,7 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnGrade");
             StandIn.Run("alert Score Test");
             StandIn.Run("alert OK");
+            StandIn.Run("tap btnClose");
             StandIn.Run("back");
 
             Assert.Contains("[0.2] 25% | Safe Food Handling", StandIn.Run("back"));

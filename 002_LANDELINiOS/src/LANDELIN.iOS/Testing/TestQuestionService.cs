@@ -122,7 +122,6 @@ namespace LANDELIN.iOS
         public string UserID { get; set; }
         public DateTimeOffset SessionDatetimeStart { get; set; }
         public int? CourseVersionID => (int?)LearnModel.Current.ActiveResource?.Version;
-        public string ScoreText => $"You scored {_session.ExamScore}% ({_session.Questions.Count(q => q.Status.LastAttemptIncorrect == 0)} of {_session.Questions.Count} correct).";
     }
 
     public static class CourseEngineApp
@@ -166,22 +165,18 @@ namespace LANDELIN.iOS
 
     public class TestAlertService
     {
-        readonly UIViewController _vc;
-        public TestAlertService(UIViewController vc) { _vc = vc; }
-        public TestAlert Alert(string title, string message = null) => new TestAlert(_vc, title, message);
+        public TestAlert Alert(string title, string message = null) => new TestAlert(title, message);
     }
 
+    /// <summary>
+    /// An alert in its own window (UIAlertView), above the screen: what the controller presents next (the
+    /// graded test's review) comes up beneath it and shows once OK dismisses it
+    /// </summary>
     public class TestAlert
     {
-        readonly UIViewController _vc;
         readonly string _title, _message;
-        public TestAlert(UIViewController vc, string title, string message) { _vc = vc; _title = title; _message = message; }
-        public void OK()
-        {
-            var alert = UIAlertController.Create(_title, _message, UIAlertControllerStyle.Alert);
-            alert.AddAction(UIAlertAction.Create("OK", UIAlertActionStyle.Default, null));
-            _vc.PresentViewController(alert, true, null);
-        }
+        public TestAlert(string title, string message) { _title = title; _message = message; }
+        public void OK() => new UIAlertView(_title, _message, null, "OK").Show();
     }
 
     public class UserResponse

@@ -16,8 +16,7 @@ namespace LANDELIN.iOS
         TestQuestionService _srvc;
         TestQuestionService srvc => _srvc ??= new TestQuestionService(_session);
         readonly TestApiService apisrvc = new TestApiService();
-        TestAlertService _alertsrvc;
-        TestAlertService alertsrvc => _alertsrvc ??= new TestAlertService(this);
+        readonly TestAlertService alertsrvc = new TestAlertService();
         UINavigationController _navController => NavigationController;
 
         [Outlet]

@@ -806,7 +806,7 @@ namespace LANDELIN.iOS {
                             "id",srvc.CurrentSession.SessionID.ToString()
                         }
                     });
-            alertsrvc.Alert("Test Score", srvc.CurrentSession.ScoreText).OK();
+            alertsrvc.Alert("Test Score").OK();
             GoToSlide(-1, false);
         }
 
