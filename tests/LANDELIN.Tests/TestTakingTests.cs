@@ -137,6 +137,23 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void GradingTheSameSessionAgainDoesNotCountItAgain()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = StartTest(2);
+            StandIn.Run("tap btnB");
+            for (int i = 0; i < 2; i++)
+                foreach (var command in new[] { "tap btnGrade", "alert Score Test", "alert OK", "tap btnClose" })
+                    StandIn.Run(command);
+
+            StandIn.Run("back");
+
+            Assert.Contains("| 1 Attempt(s) | 1 Incorrect", StandIn.Run("back"));
+            Assert.Equal(1, vc.Session.Questions[1].Status.IncorrectCount);
+        }
+
+        [Fact]
         public void TheFavouriteButtonBookmarksTheQuestionOnItsStatus()
         {
             using var home = new TestHome();

@@ -7,7 +7,8 @@ namespace CourseEngine.Core
     /// <summary>
     /// The custom test the test screens make (saved by SaveCustomTest, read back at start), and grading a
     /// test session: each question's pending choice is scored against its AnswerChoices (or its true/false
-    /// answer: choice 1 is True, 2 is False); an unanswered question counts as wrong
+    /// answer: choice 1 is True, 2 is False); an unanswered question counts as wrong. A graded session is scored
+    /// and kept once: grading it again changes nothing (null)
     /// </summary>
     public partial class LearnModel
     {
@@ -29,6 +30,8 @@ namespace CourseEngine.Core
 
         public TestHistory GradeTestSession(TestSession session)
         {
+            if (session.State == TestSessionStates.Graded)
+                return null;
             int right = 0;
             foreach (var question in session.Questions)
             {
