@@ -253,5 +253,26 @@ namespace LANDELIN.Tests
             Assert.Contains("[0.2] 25% | Safe Food Handling", StandIn.Run("back"));
             Assert.Equal(25, home.Restart().SavedCustomTest.TestStatus.LastTestScore);
         }
+
+        [Fact]
+        public void TwoCustomQuizzesShowTheirOwnScoresAndReopenWithTheirOwnUnits()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            NewCustomQuiz(0, 3);
+            foreach (var command in new[] { "tap btnMc", "tap btnB", "tap btnGrade", "alert Score Test", "alert OK", "tap btnClose", "back", "back",
+                "row 3", "alert Start Test", "alert OK", "tap btnSelectSubjects", "tap btnClear", "row 1", "tap btnBack" })
+                StandIn.Run(command);
+
+            var list = StandIn.Run("back");
+            Assert.Contains("[0.2] 25% | Safe Food Handling", list);
+            Assert.Contains("[0.3] 0% | Safe Food Handling", list);
+            Assert.Contains("lblSubjects: 1 Units Selected", StandIn.Run("row 3"));
+            StandIn.Run("back");
+            Assert.Contains("lblSubjects: 2 Units Selected", StandIn.Run("row 2"));
+            var vc = (CustomTestVC)StandIn.Visible;
+            StandIn.Run("tap btnMc");
+            Assert.All(vc.Session.Questions, q => Assert.Contains(q.ParentId, new[] { "L1U1", "L2U2" }));
+        }
     }
 }

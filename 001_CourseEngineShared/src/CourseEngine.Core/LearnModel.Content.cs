@@ -50,7 +50,8 @@ namespace CourseEngine.Core
                 block.CheckBoxes = saved.CheckBoxes;
             }
             _activeContent = _resources.FirstOrDefault();
-            _customTest = _fileHelper.GetObjects<CustomTest>(db, FolderType.Profiles, ".ctest", ProfileFolder).FirstOrDefault();
+            _customTests = _fileHelper.GetObjects<CustomTest>(db, FolderType.Profiles, ".ctest", ProfileFolder);
+            _customTest = _customTests.FirstOrDefault();
         }
 
         private void LoadCourse(SQLite.SQLiteConnection db, ContentV2 content, string folder)

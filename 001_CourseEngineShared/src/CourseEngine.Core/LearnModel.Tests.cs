@@ -1,20 +1,28 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CourseEngine.Core.Models;
 
 namespace CourseEngine.Core
 {
     /// <summary>
-    /// The custom test the test screens make (saved by SaveCustomTest, read back at start), and grading a
+    /// The custom tests the test screens make (each saved by SaveCustomTest, read back at start), and grading a
     /// test session: each question's pending choice is scored against its AnswerChoices (or its true/false
     /// answer: choice 1 is True, 2 is False); an unanswered question counts as wrong. A graded session is scored
     /// and kept once: grading it again changes nothing (null)
     /// </summary>
     public partial class LearnModel
     {
+        List<CustomTest> _customTests = new List<CustomTest>();
+
+        /// <summary>Every saved custom test; SavedCustomTest is the one being made or taken</summary>
+        public List<CustomTest> SavedCustomTests => _customTests;
+
         public void SetCustomTest(CustomTest test)
         {
             _customTest = test;
+            if (test != null && !_customTests.Contains(test))
+                _customTests.Add(test);
         }
 
         public static bool IsCorrectChoice(QuestionV2 question, int choice)

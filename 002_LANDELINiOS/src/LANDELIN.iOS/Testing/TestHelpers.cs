@@ -118,7 +118,8 @@ namespace LANDELIN.iOS
     {
         public static void AddUnitToContent(ContentV2 content, LearnBlockV2 block, int index) => content.Blocks.Insert(Math.Min(index, content.Blocks.Count), block);
 
-        public static CustomTest CreateCustomTest(ContentV2 content, string id) => new CustomTest { Id = id, Name = content.Name, TestConfig = new BlockTestConfig { SupportsMc = true }, Units = new List<LearnBlockV2>(content.Blocks), FolderIdentifiers = new List<string>() };
+        /// <summary>A custom test under its content's own new id (the market name is not kept)</summary>
+        public static CustomTest CreateCustomTest(ContentV2 content, string market) => new CustomTest { Id = content.Id, Name = content.Name, TestConfig = new BlockTestConfig { SupportsMc = true }, Units = new List<LearnBlockV2>(content.Blocks), FolderIdentifiers = new List<string>() };
 
         /// <summary>The units of the test's lessons go in the test</summary>
         public static void SelectTestLearningItems(CustomTest test, TestSettings settings)
@@ -139,7 +140,8 @@ namespace LANDELIN.iOS
 
         public static IEnumerable<ContentV2> GetContentByPackageManifest(string package, bool refresh) => LearnModel.Current.Resources ?? new List<ContentV2>();
 
-        public static ContentV2 GetContent(string id, string contentId) => LearnModel.Current.Resources.First(c => c.CourseId == contentId);
+        /// <summary>The course, or the saved custom test's content, of that id</summary>
+        public static ContentV2 GetContent(string id, string contentId) => LearnModel.Current.Resources.Concat(Kryptonite.Instance.CustomContents).First(c => c.CourseId == contentId);
     }
 
     public static class TestMessageExtensions
@@ -179,14 +181,14 @@ namespace LANDELIN.iOS
             /// <summary>A custom test's content as a row of the test list</summary>
             public LearnBlockV2 ToLearnBlock()
             {
-                var test = LearnModel.Current.SavedCustomTest;
+                var test = LearnModel.Current.SavedCustomTests.FirstOrDefault(t => t.Id == content.Id);
                 return new LearnBlockV2 { Id = content.Id, CourseId = content.CourseId, Name = content.Name, Children = content.Blocks, ExamScore = test?.TestStatus?.LastTestScore ?? 0, TestCompletionDate = test?.TestStatus?.LastCompletedTestDate ?? default, BlockType = "custom" };
             }
         }
     }
 
     /// <summary>
-    /// The saved custom tests: LearnModel keeps one (SavedCustomTest, SaveCustomTest)
+    /// The saved custom tests (LearnModel's SavedCustomTests); the last one set is the one being made (SaveCustomTest)
     /// </summary>
     public class Kryptonite
     {
@@ -196,11 +198,9 @@ namespace LANDELIN.iOS
         {
             get
             {
-                var test = LearnModel.Current.SavedCustomTest;
-                if (test == null)
-                    return null;
-                test.Units ??= (test.FolderIdentifiers ?? new List<string>()).Select(id => LearnModel.Current.Lessons.FirstOrDefault(l => l.Id == id)).Where(u => u != null).ToList();
-                return new List<CustomTest> { test };
+                foreach (var test in LearnModel.Current.SavedCustomTests)
+                    test.Units ??= (test.FolderIdentifiers ?? new List<string>()).Select(id => LearnModel.Current.Lessons.FirstOrDefault(l => l.Id == id)).Where(u => u != null).ToList();
+                return new List<CustomTest>(LearnModel.Current.SavedCustomTests);
             }
             set => LearnModel.Current.SetCustomTest(value?.LastOrDefault());
         }
@@ -339,7 +339,7 @@ namespace LANDELIN.iOS
     public static class LessonVC2
     {
         public static UIViewController Instance(LearnBlockV2 unit, ContentV2 content, List<LearnBlockV2> lessons, Dictionary<string, List<LearnBlockV2>> units, List<LearnBlockV2> mkts1, List<LearnBlockV2> mkts2, List<LearnBlockV2> mkts3, StudySortModeTypes sortMode) =>
-            unit.IsCustom ? new CustomTestVC(Kryptonite.Instance.CustomTests[0]) : new TestOptionsVC(unit);
+            unit.IsCustom ? new CustomTestVC(Kryptonite.Instance.CustomTests.First(t => t.Id == content.Id)) : new TestOptionsVC(unit);
     }
 
     /// <summary>

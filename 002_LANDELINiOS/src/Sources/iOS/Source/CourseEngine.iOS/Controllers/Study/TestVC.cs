@@ -45,7 +45,7 @@ namespace LANDELIN.iOS
 					if (vc.Lessons[index].IsCustom)
 					{
 						var custom = (CustomTestCellView)tableView.DequeueReusableCell(CustomTestCellView.Key, indexPath);
-						custom.Test = Kryptonite.Instance.CustomTests[0];
+						custom.Test = Kryptonite.Instance.CustomTests.First(t => t.Id == vc.Lessons[index].ID);
 						return custom;
 					}
 					var cell = (TestCellView)tableView.DequeueReusableCell(cellIdentifier, indexPath);
