@@ -107,19 +107,19 @@ namespace LANDELIN.Tests
             StandIn.Run("swipe left");
             StandIn.Run("tap btnA");
             StandIn.Run("swipe left");
-            var screen = StandIn.Run("alert Score Test");
+            StandIn.Run("alert Score Test");
 
-            Assert.Contains("ALERT: Test Score / You scored 67% (2 of 3 correct).", screen);
+            Assert.Contains("lblScore: Score: 67%", StandIn.Run("alert OK"));
             var lesson = LearnModel.Current.ActiveResource.Blocks[0];
             Assert.Equal((3, 2), (lesson.TestHistory[0].QuestionCount, lesson.TestHistory[0].NumberCorrect));
             Assert.Equal(TestSessionStates.Graded, vc.Session.State);
-            StandIn.Run("alert OK");
+            StandIn.Run("tap btnClose");
             StandIn.Run("back");
             Assert.Contains("[0.0] 67% | Safe Food Handling", StandIn.Run("back"));
         }
 
         [Fact]
-        public void AnUnansweredQuestionCountsAsWrong()
+        public void ScoringShowsTheScoreAlertThenTheReviewWhereAnUnansweredQuestionCountsAsWrong()
         {
             using var home = new TestHome();
             home.Launch();
@@ -127,10 +127,30 @@ namespace LANDELIN.Tests
 
             StandIn.Run("tap btnB");
             StandIn.Run("tap btnGrade");
-            var screen = StandIn.Run("alert Score Test");
+            Assert.Contains("ALERT: Test Score", StandIn.Run("alert Score Test"));
+            var review = StandIn.Run("alert OK");
 
-            Assert.Contains("You scored 50% (1 of 2 correct).", screen);
+            Assert.Contains("== TestReviewQnaVC", review);
+            Assert.Contains("lblScore: Score: 50%", review);
+            Assert.DoesNotContain("ALERT", review);
             Assert.Equal(1, vc.Session.Questions[1].Status.LastAttemptIncorrect);
+        }
+
+        [Fact]
+        public void GradingTheSameSessionAgainDoesNotCountItAgain()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var vc = StartTest(2);
+            StandIn.Run("tap btnB");
+            for (int i = 0; i < 2; i++)
+                foreach (var command in new[] { "tap btnGrade", "alert Score Test", "alert OK", "tap btnClose" })
+                    StandIn.Run(command);
+
+            StandIn.Run("back");
+
+            Assert.Contains("| 1 Attempt(s) | 1 Incorrect", StandIn.Run("back"));
+            Assert.Equal(1, vc.Session.Questions[1].Status.IncorrectCount);
         }
 
         [Fact]
@@ -227,10 +247,32 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnGrade");
             StandIn.Run("alert Score Test");
             StandIn.Run("alert OK");
+            StandIn.Run("tap btnClose");
             StandIn.Run("back");
 
             Assert.Contains("[0.2] 25% | Safe Food Handling", StandIn.Run("back"));
             Assert.Equal(25, home.Restart().SavedCustomTest.TestStatus.LastTestScore);
+        }
+
+        [Fact]
+        public void TwoCustomQuizzesShowTheirOwnScoresAndReopenWithTheirOwnUnits()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            NewCustomQuiz(0, 3);
+            foreach (var command in new[] { "tap btnMc", "tap btnB", "tap btnGrade", "alert Score Test", "alert OK", "tap btnClose", "back", "back",
+                "row 3", "alert Start Test", "alert OK", "tap btnSelectSubjects", "tap btnClear", "row 1", "tap btnBack" })
+                StandIn.Run(command);
+
+            var list = StandIn.Run("back");
+            Assert.Contains("[0.2] 25% | Safe Food Handling", list);
+            Assert.Contains("[0.3] 0% | Safe Food Handling", list);
+            Assert.Contains("lblSubjects: 1 Units Selected", StandIn.Run("row 3"));
+            StandIn.Run("back");
+            Assert.Contains("lblSubjects: 2 Units Selected", StandIn.Run("row 2"));
+            var vc = (CustomTestVC)StandIn.Visible;
+            StandIn.Run("tap btnMc");
+            Assert.All(vc.Session.Questions, q => Assert.Contains(q.ParentId, new[] { "L1U1", "L2U2" }));
         }
     }
 }
