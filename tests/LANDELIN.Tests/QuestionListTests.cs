@@ -63,7 +63,7 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnB");
             StandIn.Run("swipe left");
 
-            Assert.Contains("ALERT: Test Score / You scored 100% (1 of 1 correct).", StandIn.Run("alert Score Test"));
+            Assert.Contains("lblScore: Score: 100%", StandIn.Run("alert Score Test"));
             Assert.Equal((1, 1), (lesson.TestHistory[0].QuestionCount, lesson.TestHistory[0].NumberCorrect));
         }
 
