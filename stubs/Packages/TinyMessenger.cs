@@ -15,13 +15,10 @@ namespace TinyMessenger
     {
         readonly ITinyMessengerHub _hub;
 
-        internal TinyMessageSubscriptionToken(ITinyMessengerHub hub, Type messageType)
+        internal TinyMessageSubscriptionToken(ITinyMessengerHub hub)
         {
             _hub = hub;
-            MessageType = messageType;
         }
-
-        public Type MessageType { get; }
 
         public void Dispose()
         {
@@ -32,7 +29,6 @@ namespace TinyMessenger
     public interface ITinyMessengerHub
     {
         TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage;
-        TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage;
         void Unsubscribe<TMessage>(TinyMessageSubscriptionToken subscriptionToken) where TMessage : class, ITinyMessage;
         void Unsubscribe(TinyMessageSubscriptionToken subscriptionToken);
         void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage;
@@ -50,7 +46,7 @@ namespace TinyMessenger
 
         public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage
         {
-            var token = new TinyMessageSubscriptionToken(this, typeof(TMessage));
+            var token = new TinyMessageSubscriptionToken(this);
             lock (_lock)
                 _subscriptions.Add((token, m => m is TMessage t && messageFilter(t), m => deliveryAction((TMessage)m)));
             return token;

@@ -43,13 +43,10 @@ namespace Xamarin.Essentials
         public static void Set(string key, string value) => Write(key, value);
         public static void Set(string key, bool value) => Write(key, value.ToString());
         public static void Set(string key, int value) => Write(key, value.ToString());
-        public static bool ContainsKey(string key) => Read(key, false, v => true);
     }
 
     public static class MainThread
     {
-        public static bool IsMainThread => true;
-
         public static void BeginInvokeOnMainThread(Action action) => action();
     }
 

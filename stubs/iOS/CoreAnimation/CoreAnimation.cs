@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using CoreGraphics;
 using Foundation;
-using ObjCRuntime;
 
 namespace CoreAnimation
 {
@@ -14,17 +13,13 @@ namespace CoreAnimation
         public nfloat CornerRadius { get; set; }
         public nfloat BorderWidth { get; set; }
         public CGColor BorderColor { get; set; }
-        public CGColor BackgroundColor { get; set; }
         public bool MasksToBounds { get; set; }
         public CGColor ShadowColor { get; set; }
         public CGSize ShadowOffset { get; set; } = new CGSize(0, -3);
         public float ShadowOpacity { get; set; }
         public nfloat ShadowRadius { get; set; } = 3;
         public CGPath ShadowPath { get; set; }
-        public float Opacity { get; set; } = 1;
-        public CGRect Frame { get; set; }
         public CALayer SuperLayer { get; private set; }
-        public CALayer[] Sublayers => sublayers.ToArray();
 
         public void AddSublayer(CALayer layer)
         {
@@ -47,16 +42,5 @@ namespace CoreAnimation
     /// <summary>A display-synchronised timer; the stand-in never fires it.</summary>
     public class CADisplayLink : NSObject
     {
-        public CADisplayLink(NSObject target, Selector selector)
-        {
-            Target = target;
-            Selector = selector;
-        }
-
-        public NSObject Target { get; }
-        public Selector Selector { get; }
-        public bool Paused { get; set; }
-
-        public void Invalidate() => Paused = true;
     }
 }

@@ -40,10 +40,6 @@ namespace CoreGraphics
             Height = height;
         }
 
-        public CGSize(double width, double height) : this((nfloat)width, (nfloat)height)
-        {
-        }
-
         public nfloat Width { get; set; }
         public nfloat Height { get; set; }
 
@@ -69,10 +65,6 @@ namespace CoreGraphics
         }
 
         public CGRect(double x, double y, double width, double height) : this((nfloat)x, (nfloat)y, (nfloat)width, (nfloat)height)
-        {
-        }
-
-        public CGRect(CGPoint location, CGSize size) : this(location.X, location.Y, size.Width, size.Height)
         {
         }
 
@@ -112,27 +104,17 @@ namespace CoreGraphics
     {
         public CGColor(nfloat red, nfloat green, nfloat blue, nfloat alpha)
         {
-            Components = new[] { red, green, blue, alpha };
         }
-
-        public nfloat[] Components { get; }
-        public nfloat Alpha => Components[3];
     }
 
     /// <summary>A path; the stand-in keeps only its bounding box.</summary>
     public class CGPath
     {
-        public CGPath()
-        {
-        }
-
         public CGPath(CGRect rect)
         {
             BoundingBox = rect;
         }
 
         public CGRect BoundingBox { get; private set; }
-
-        public static CGPath FromRect(CGRect rect) => new CGPath(rect);
     }
 }

@@ -12,16 +12,14 @@ namespace Foundation
 {
     public partial class NSNotification : NSObject
     {
-        public NSNotification(string name, NSObject obj = null, NSDictionary userInfo = null)
+        public NSNotification(string name, NSObject obj = null)
         {
             Name = name;
             Object = obj;
-            UserInfo = userInfo;
         }
 
         public string Name { get; }
         public NSObject Object { get; }
-        public NSDictionary UserInfo { get; }
     }
 
     /// <summary>Delivers posted notifications to the observers registered for their name, at once and in order.</summary>
@@ -55,8 +53,6 @@ namespace Foundation
         }
 
         public void PostNotificationName(string aName, NSObject anObject) => PostNotification(new NSNotification(aName, anObject));
-
-        public void PostNotificationName(string aName, NSObject anObject, NSDictionary aUserInfo) => PostNotification(new NSNotification(aName, anObject, aUserInfo));
 
         public void PostNotification(NSNotification notification)
         {
@@ -99,77 +95,10 @@ namespace Foundation
         }
     }
 
-    /// <summary>A timer. The stand-in keeps scheduled timers but never fires them by itself; Fire() runs one tick.</summary>
+    /// <summary>A timer. The stand-in never fires it.</summary>
     public partial class NSTimer : NSObject
     {
-        static readonly List<NSTimer> scheduled = new List<NSTimer>();
-        readonly Action<NSTimer> action;
-
-        NSTimer(double seconds, bool repeats, Action<NSTimer> action)
-        {
-            TimeInterval = seconds;
-            Repeats = repeats;
-            this.action = action;
-            IsValid = true;
-        }
-
-        public static NSTimer CreateScheduledTimer(double seconds, Action<NSTimer> block) => Schedule(new NSTimer(seconds, false, block));
-        public static NSTimer CreateRepeatingScheduledTimer(double seconds, Action<NSTimer> block) => Schedule(new NSTimer(seconds, true, block));
-
-        /// <summary>The timers scheduled and still valid.</summary>
-        public static NSTimer[] Scheduled
-        {
-            get
-            {
-                lock (scheduled)
-                {
-                    return scheduled.ToArray();
-                }
-            }
-        }
-
-        internal static void ResetAll()
-        {
-            lock (scheduled)
-            {
-                scheduled.Clear();
-            }
-        }
-
-        static NSTimer Schedule(NSTimer t)
-        {
-            lock (scheduled)
-            {
-                scheduled.Add(t);
-            }
-            return t;
-        }
-
-        public double TimeInterval { get; }
-        public bool Repeats { get; }
-        public bool IsValid { get; private set; }
-
-        public void Fire()
-        {
-            if (!IsValid)
-            {
-                return;
-            }
-            if (!Repeats)
-            {
-                Invalidate();
-            }
-            action?.Invoke(this);
-        }
-
-        public void Invalidate()
-        {
-            IsValid = false;
-            lock (scheduled)
-            {
-                scheduled.Remove(this);
-            }
-        }
+        public static NSTimer CreateScheduledTimer(double seconds, Action<NSTimer> block) => new NSTimer();
     }
 
     public enum NSSearchPathDirectory : ulong
@@ -236,8 +165,6 @@ namespace Foundation
 
         public static NSFileManager DefaultManager => defaultManager;
 
-        public bool FileExists(string path) => File.Exists(path) || Directory.Exists(path);
-
         /// <summary>The names of the entries of a folder, or null (with an error) if it can't be read.</summary>
         public string[] DirectoryContent(string path, out NSError error)
         {
@@ -292,10 +219,7 @@ namespace Foundation
         public static NSBundle MainBundle => mainBundle ??= new NSBundle(AppContext.BaseDirectory.TrimEnd('/', '\\'));
 
         public string BundlePath { get; }
-        public string ResourcePath => BundlePath;
         public NSUrl BundleUrl => new NSUrl(BundlePath, true);
-
-        public string PathForResource(string name, string ofType) => PathForResource(name, ofType, null);
 
         /// <summary>The full path of "name.type" in the bundle (or its subfolder), or null if there is no such file.</summary>
         public string PathForResource(string name, string ofType, string subpath)
@@ -436,14 +360,6 @@ namespace Foundation
             }
         }
 
-        static double Number(object v) => v switch
-        {
-            bool b => b ? 1 : 0,
-            string s => double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0,
-            null => 0,
-            _ => Convert.ToDouble(v, CultureInfo.InvariantCulture),
-        };
-
         public string StringForKey(string defaultName) => Get(defaultName) switch
         {
             null => null,
@@ -452,21 +368,7 @@ namespace Foundation
             object o => Convert.ToString(o, CultureInfo.InvariantCulture),
         };
 
-        public bool BoolForKey(string defaultName) => Get(defaultName) switch
-        {
-            bool b => b,
-            string s => s.Equals("YES", StringComparison.OrdinalIgnoreCase) || s.Equals("true", StringComparison.OrdinalIgnoreCase) || Number(s) != 0,
-            object o => Number(o) != 0,
-            null => false,
-        };
-
-        public nint IntForKey(string defaultName) => (nint)(long)Number(Get(defaultName));
-        public double DoubleForKey(string defaultName) => Number(Get(defaultName));
-
         public void SetString(string value, string defaultName) => Set(defaultName, value);
-        public void SetBool(bool value, string defaultName) => Set(defaultName, value);
-        public void SetInt(nint value, string defaultName) => Set(defaultName, (long)value);
-        public void SetDouble(double value, string defaultName) => Set(defaultName, value);
         public void RemoveObject(string defaultName) => Set(defaultName, null);
 
         /// <summary>Values are written as they are set; this only reports success.</summary>

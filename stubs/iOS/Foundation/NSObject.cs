@@ -15,10 +15,6 @@ namespace Foundation
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
     public sealed class RegisterAttribute : Attribute
     {
-        public RegisterAttribute()
-        {
-        }
-
         public RegisterAttribute(string name)
         {
             Name = name;
@@ -50,29 +46,11 @@ namespace Foundation
         public OutletAttribute()
         {
         }
-
-        public OutletAttribute(string name) : base(name)
-        {
-        }
-    }
-
-    /// <summary>Marks a method that a nib's control sends its action to.</summary>
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ActionAttribute : ExportAttribute
-    {
-        public ActionAttribute()
-        {
-        }
-
-        public ActionAttribute(string selector) : base(selector)
-        {
-        }
     }
 
     public partial class NSObject : IDisposable
     {
         static long lastHandle = 0x1000;
-        Dictionary<string, NSObject> keyValues;
 
         public NSObject()
         {
@@ -103,10 +81,10 @@ namespace Foundation
 
         public virtual bool RespondsToSelector(Selector sel) => sel != null && FindExport(GetType(), sel.Name) != null;
 
-        /// <summary>Key-value coding: the stand-in keeps the values set by key.</summary>
-        public virtual void SetValueForKey(NSObject value, NSString key) => (keyValues ??= new Dictionary<string, NSObject>())[key] = value;
-
-        public virtual NSObject ValueForKey(NSString key) => keyValues != null && keyValues.TryGetValue(key, out var v) ? v : null;
+        /// <summary>Key-value coding: nothing reads the values back here.</summary>
+        public virtual void SetValueForKey(NSObject value, NSString key)
+        {
+        }
 
         public void Dispose()
         {
@@ -170,8 +148,6 @@ namespace Foundation
             value = str ?? throw new ArgumentNullException(nameof(str));
         }
 
-        public nint Length => value.Length;
-
         public override string Description => value;
 
         public override string ToString() => value;
@@ -195,14 +171,8 @@ namespace Foundation
         }
 
         public static NSNumber FromInt32(int value) => new NSNumber(value);
-        public static NSNumber FromInt64(long value) => new NSNumber(value);
-        public static NSNumber FromDouble(double value) => new NSNumber(value);
-        public static NSNumber FromBoolean(bool value) => new NSNumber(value);
 
-        public int Int32Value => Convert.ToInt32(value, CultureInfo.InvariantCulture);
-        public long Int64Value => Convert.ToInt64(value, CultureInfo.InvariantCulture);
         public double DoubleValue => Convert.ToDouble(value, CultureInfo.InvariantCulture);
-        public bool BoolValue => Convert.ToBoolean(value, CultureInfo.InvariantCulture);
 
         public override string Description => value is bool b ? (b ? "1" : "0") : Convert.ToString(value, CultureInfo.InvariantCulture);
 
@@ -222,11 +192,6 @@ namespace Foundation
         }
 
         public static NSData FromArray(byte[] buffer) => new NSData((byte[])buffer.Clone());
-        public static NSData FromString(string s) => new NSData(System.Text.Encoding.UTF8.GetBytes(s ?? string.Empty));
-
-        public nuint Length => (nuint)bytes.Length;
-
-        public byte[] ToArray() => (byte[])bytes.Clone();
 
         /// <summary>The bytes in hex, four to a group, in angle brackets: "&lt;0a1b2c3d 4e5f&gt;".</summary>
         public override string Description
@@ -249,13 +214,6 @@ namespace Foundation
 
     public partial class NSError : NSObject
     {
-        public NSError(NSString domain, nint code, NSDictionary userInfo = null)
-        {
-            Domain = domain?.ToString();
-            Code = code;
-            UserInfo = userInfo;
-        }
-
         internal NSError(string domain, nint code, string description)
         {
             Domain = domain;
@@ -267,7 +225,6 @@ namespace Foundation
 
         public string Domain { get; }
         public nint Code { get; }
-        public NSDictionary UserInfo { get; }
         public string LocalizedDescription => localizedDescription ?? $"The operation couldn't be completed. ({Domain} error {Code}.)";
 
         public override string Description => $"Error Domain={Domain} Code={Code} \"{LocalizedDescription}\"";
@@ -285,10 +242,6 @@ namespace Foundation
         {
             entries[key] = value;
         }
-
-        public nuint Count => (nuint)entries.Count;
-        public NSObject[] Keys => entries.Keys.ToArray();
-        public NSObject[] Values => entries.Values.ToArray();
 
         public virtual NSObject this[NSObject key]
         {
@@ -317,8 +270,6 @@ namespace Foundation
         }
 
         public void Add(NSObject key, NSObject value) => entries[key] = value;
-
-        public void Remove(NSObject key) => entries.Remove(key);
     }
 
     /// <summary>A row in a section of a table.</summary>
@@ -367,8 +318,6 @@ namespace Foundation
         public string AbsoluteString => absolute;
 
         public bool IsFileUrl => absolute.StartsWith("file:", StringComparison.OrdinalIgnoreCase);
-
-        public string Scheme => Uri.TryCreate(absolute, UriKind.Absolute, out var u) ? u.Scheme : null;
 
         public string Path
         {

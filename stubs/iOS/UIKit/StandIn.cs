@@ -44,13 +44,12 @@ namespace UIKit
             }
         }
 
-        /// <summary>Forgets the running app (application, windows, defaults in memory, observers, timers), as after quitting it.</summary>
+        /// <summary>Forgets the running app (application, windows, defaults in memory, observers), as after quitting it.</summary>
         public static void Reset()
         {
             UIApplication.ResetShared();
             NSUserDefaults.ResetAll();
             NSNotificationCenter.ResetDefault();
-            NSTimer.ResetAll();
             UNUserNotificationCenter.ResetCurrent();
             UIAlertView.Showing.Clear();
             UIResponder.FirstResponder = null;
@@ -621,25 +620,19 @@ namespace UIKit
             switch (input)
             {
                 case UITextField f:
-                    f.RaiseStarted();
                     f.SendActionForControlEvents(UIControlEvent.EditingDidBegin);
                     f.Text = value;
                     f.SendActionForControlEvents(UIControlEvent.EditingChanged | UIControlEvent.ValueChanged);
                     f.ResignFirstResponder();
                     f.SendActionForControlEvents(UIControlEvent.EditingDidEnd);
-                    f.RaiseEnded();
                     break;
                 case UITextView tv:
-                    tv.RaiseStarted();
                     tv.Text = value;
-                    tv.RaiseChanged();
                     tv.ResignFirstResponder();
-                    tv.RaiseEnded();
                     break;
                 case UISearchBar bar:
                     bar.Text = value;
                     bar.RaiseTextChanged();
-                    bar.RaiseSearchButtonClicked();
                     break;
                 default:
                     input.ResignFirstResponder();

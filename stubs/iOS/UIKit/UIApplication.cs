@@ -18,8 +18,6 @@ namespace UIKit
     public partial class UIApplication : UIResponder
     {
         static UIApplication shared;
-        readonly List<UIWindow> windows = new List<UIWindow>();
-        readonly List<string> openedUrls = new List<string>();
         nint lastTask;
 
         public static readonly NSString DidBecomeActiveNotification = new NSString("UIApplicationDidBecomeActiveNotification");
@@ -37,15 +35,8 @@ namespace UIKit
         /// <summary>Runs the app as iOS would: see UIKit.StandIn (launch, then one driver command a line from standard input).</summary>
         public static void Main(string[] args) => StandIn.RunMain(null);
 
-        public static void Main(string[] args, string principalClassName, string delegateClassName) =>
-            StandIn.RunMain(delegateClassName == null ? null : NibLoader.FindClass(delegateClassName)
-                ?? throw new InvalidOperationException($"No class named '{delegateClassName}' to be the application delegate."));
-
-        public static void Main(string[] args, Type principalClass, Type delegateClass) => StandIn.RunMain(delegateClass);
-
         public UIApplicationDelegate Delegate { get; set; }
         public UIWindow KeyWindow { get; internal set; }
-        public UIWindow[] Windows => windows.ToArray();
         public bool NetworkActivityIndicatorVisible { get; set; }
         public bool IdleTimerDisabled { get; set; }
         public bool StatusBarHidden { get; set; }
@@ -53,30 +44,16 @@ namespace UIKit
 
         public CGRect StatusBarFrame => StatusBarHidden ? CGRect.Empty : new CGRect(0, 0, UIScreen.MainScreen.Bounds.Width, 47);
 
-        /// <summary>The URLs the app asked the system to open, in order.</summary>
-        public IReadOnlyList<string> OpenedUrls => openedUrls;
-
-        internal void AddWindow(UIWindow window)
-        {
-            if (!windows.Contains(window))
-            {
-                windows.Add(window);
-            }
-        }
-
-        /// <summary>Records the URL and reports it ("OPEN: url"); no other app runs here.</summary>
+        /// <summary>Reports the URL ("OPEN: url"); no other app runs here.</summary>
         public bool OpenUrl(NSUrl url)
         {
             if (url == null)
             {
                 return false;
             }
-            openedUrls.Add(url.AbsoluteString);
             StandIn.Say("OPEN: " + url.AbsoluteString);
             return true;
         }
-
-        public bool CanOpenUrl(NSUrl url) => url?.Scheme is "http" or "https" or "mailto" or "tel" or "sms" or "file";
 
         public void RegisterForRemoteNotifications() => IsRegisteredForRemoteNotifications = true;
 
@@ -108,19 +85,11 @@ namespace UIKit
         {
         }
 
-        public UIApplicationDelegate(IntPtr handle) : base(handle)
-        {
-        }
-
         public virtual UIWindow Window { get; set; }
 
         public virtual bool FinishedLaunching(UIApplication application, NSDictionary launchOptions) => true;
 
         public virtual void OnActivated(UIApplication application)
-        {
-        }
-
-        public virtual void OnResignActivation(UIApplication application)
         {
         }
 
@@ -160,8 +129,6 @@ namespace UIKit
         {
         }
 
-        public virtual bool OpenUrl(UIApplication app, NSUrl url, NSDictionary options) => false;
-
     }
 
     public partial class UIWindowScene : UIResponder
@@ -173,21 +140,12 @@ namespace UIKit
         static readonly UIWindowScene scene = new UIWindowScene();
         UIViewController root;
 
-        public UIWindow() : this(UIScreen.MainScreen.Bounds)
-        {
-        }
-
         public UIWindow(CGRect frame) : base(frame)
-        {
-        }
-
-        public UIWindow(IntPtr handle) : base(handle)
         {
         }
 
         internal bool Shown { get; private set; }
 
-        public bool IsKeyWindow => UIApplication.SharedApplication.KeyWindow == this;
         public UIWindowScene WindowScene => scene;
 
         /// <summary>The notch and home-indicator margins of the iPhone.</summary>
@@ -223,7 +181,6 @@ namespace UIKit
 
         public void MakeKeyWindow()
         {
-            UIApplication.SharedApplication.AddWindow(this);
             UIApplication.SharedApplication.KeyWindow = this;
         }
 
@@ -264,7 +221,7 @@ namespace UIKit
         public nfloat Scale => 3;
 
         [Export("displayLinkWithTarget:selector:")]
-        public CADisplayLink CreateDisplayLink(NSObject target, Selector sel) => new CADisplayLink(target, sel);
+        public CADisplayLink CreateDisplayLink(NSObject target, Selector sel) => new CADisplayLink();
     }
 
     public partial class UIDevice : NSObject
@@ -275,8 +232,6 @@ namespace UIKit
 
         public UIUserInterfaceIdiom UserInterfaceIdiom => UIUserInterfaceIdiom.Phone;
         public string SystemVersion => "17.0";
-        public string Model => "iPhone";
-        public string Name => "iPhone";
 
         /// <summary>True when the device's iOS (17.0) is at least major.minor.</summary>
         public bool CheckSystemVersion(int major, int minor)
@@ -297,27 +252,10 @@ namespace UIKit
 
     public partial class UIUserNotificationSettings : NSObject
     {
-        UIUserNotificationSettings(UIUserNotificationType types)
-        {
-            Types = types;
-        }
-
-        public static UIUserNotificationSettings GetSettingsForTypes(UIUserNotificationType types, NSObject categories) => new UIUserNotificationSettings(types);
-
         public UIUserNotificationType Types { get; }
     }
 
     public partial class UIApplicationShortcutItem : NSObject
     {
-        public UIApplicationShortcutItem(string type, string localizedTitle)
-        {
-            Type = type;
-            LocalizedTitle = localizedTitle;
-        }
-
-        public string Type { get; }
-        public string LocalizedTitle { get; }
-        public string LocalizedSubtitle { get; set; }
-        public NSDictionary UserInfo { get; set; }
     }
 }

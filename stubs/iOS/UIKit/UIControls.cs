@@ -13,7 +13,6 @@ namespace UIKit
         readonly Dictionary<UIControlEvent, EventHandler> handlers = new Dictionary<UIControlEvent, EventHandler>();
         bool enabled = true;
         bool selected;
-        bool highlighted;
 
         public UIControl()
         {
@@ -35,14 +34,8 @@ namespace UIKit
             set { selected = value; StateChanged(); }
         }
 
-        public virtual bool Highlighted
-        {
-            get => highlighted;
-            set { highlighted = value; StateChanged(); }
-        }
-
         public UIControlState State =>
-            (enabled ? 0 : UIControlState.Disabled) | (selected ? UIControlState.Selected : 0) | (highlighted ? UIControlState.Highlighted : 0);
+            (enabled ? 0 : UIControlState.Disabled) | (selected ? UIControlState.Selected : 0);
 
         internal virtual void StateChanged()
         {
@@ -100,9 +93,6 @@ namespace UIKit
         public event EventHandler TouchUpOutside { add => AddTarget(value, UIControlEvent.TouchUpOutside); remove => RemoveTarget(value, UIControlEvent.TouchUpOutside); }
         public event EventHandler TouchCancel { add => AddTarget(value, UIControlEvent.TouchCancel); remove => RemoveTarget(value, UIControlEvent.TouchCancel); }
         public event EventHandler ValueChanged { add => AddTarget(value, UIControlEvent.ValueChanged); remove => RemoveTarget(value, UIControlEvent.ValueChanged); }
-        public event EventHandler EditingDidBegin { add => AddTarget(value, UIControlEvent.EditingDidBegin); remove => RemoveTarget(value, UIControlEvent.EditingDidBegin); }
-        public event EventHandler EditingChanged { add => AddTarget(value, UIControlEvent.EditingChanged); remove => RemoveTarget(value, UIControlEvent.EditingChanged); }
-        public event EventHandler EditingDidEnd { add => AddTarget(value, UIControlEvent.EditingDidEnd); remove => RemoveTarget(value, UIControlEvent.EditingDidEnd); }
     }
 
     public partial class UILabel : UIView
@@ -136,14 +126,12 @@ namespace UIKit
 
         public UIButton(UIButtonType type)
         {
-            ButtonType = type;
         }
 
         public UIButton(CGRect frame) : base(frame)
         {
         }
 
-        public UIButtonType ButtonType { get; }
         public UILabel TitleLabel => titleLabel ??= Add(new UILabel { Text = CurrentTitle });
         public UIImageView ImageView => imageView ??= Add(new UIImageView { Image = CurrentImage });
         public UIEdgeInsets ImageEdgeInsets { get; set; }
@@ -183,7 +171,6 @@ namespace UIKit
             StateChanged();
         }
 
-        public string Title(UIControlState state) => ForState(titles, state);
         public string CurrentTitle => ForState(titles, State);
 
         public void SetTitleColor(UIColor color, UIControlState forState)
@@ -221,8 +208,6 @@ namespace UIKit
     public partial class UISwitch : UIControl
     {
         public bool On { get; set; }
-
-        public void SetState(bool newState, bool animated) => On = newState;
     }
 
     public partial class UISegmentedControl : UIControl
@@ -264,25 +249,11 @@ namespace UIKit
         public UIKeyboardType KeyboardType { get; set; }
         public UIView InputAccessoryView { get; set; }
         public UITextFieldCondition ShouldReturn { get; set; }
-
-        public event EventHandler Started;
-        public event EventHandler Ended;
-
-        internal void RaiseStarted() => Started?.Invoke(this, EventArgs.Empty);
-        internal void RaiseEnded() => Ended?.Invoke(this, EventArgs.Empty);
     }
 
     public partial class UIScrollView : UIView
     {
         CGPoint contentOffset;
-
-        public UIScrollView()
-        {
-        }
-
-        public UIScrollView(CGRect frame) : base(frame)
-        {
-        }
 
         public CGSize ContentSize { get; set; }
         public UIEdgeInsets ContentInset { get; set; }
@@ -339,14 +310,6 @@ namespace UIKit
         public UIKeyboardType KeyboardType { get; set; }
         public UIEdgeInsets TextContainerInset { get; set; } = new UIEdgeInsets(8, 0, 8, 0);
         public UIView InputAccessoryView { get; set; }
-
-        public event EventHandler Started;
-        public event EventHandler Changed;
-        public event EventHandler Ended;
-
-        internal void RaiseStarted() => Started?.Invoke(this, EventArgs.Empty);
-        internal void RaiseChanged() => Changed?.Invoke(this, EventArgs.Empty);
-        internal void RaiseEnded() => Ended?.Invoke(this, EventArgs.Empty);
     }
 
     public class UISearchBarTextChangedEventArgs : EventArgs
@@ -365,11 +328,9 @@ namespace UIKit
         public string Placeholder { get; set; }
 
         public event EventHandler<UISearchBarTextChangedEventArgs> TextChanged;
-        public event EventHandler SearchButtonClicked;
         public event EventHandler CancelButtonClicked;
 
         internal void RaiseTextChanged() => TextChanged?.Invoke(this, new UISearchBarTextChangedEventArgs(Text));
-        internal void RaiseSearchButtonClicked() => SearchButtonClicked?.Invoke(this, EventArgs.Empty);
         internal void RaiseCancelButtonClicked() => CancelButtonClicked?.Invoke(this, EventArgs.Empty);
     }
 
@@ -379,15 +340,7 @@ namespace UIKit
         {
         }
 
-        public UITabBarItem(string title, UIImage image, nint tag)
-        {
-            Title = title;
-            Image = image;
-            Tag = tag;
-        }
-
         public string Title { get; set; }
-        public UIImage Image { get; set; }
         public nint Tag { get; set; }
     }
 
@@ -451,12 +404,6 @@ namespace UIKit
             IsAnimating = true;
             Hidden = Hidden && !HidesWhenStopped;
         }
-
-        public void StopAnimating()
-        {
-            IsAnimating = false;
-            Hidden = Hidden || HidesWhenStopped;
-        }
     }
 
     /// <summary>A bar item; made with a handler, its Target and Action send to that handler (UIApplication.SendAction).</summary>
@@ -475,7 +422,6 @@ namespace UIKit
 
         public UIBarButtonItem(UIBarButtonSystemItem systemItem, EventHandler handler)
         {
-            SystemItem = systemItem;
             Listen(handler);
         }
 
@@ -491,8 +437,6 @@ namespace UIKit
 
         public string Title { get; set; }
         public UIBarButtonItemStyle Style { get; set; }
-        public UIBarButtonSystemItem? SystemItem { get; }
-        public bool Enabled { get; set; } = true;
         public NSObject Target { get; set; }
         public Selector Action { get; set; }
 
@@ -519,8 +463,6 @@ namespace UIKit
     {
         public string Title { get; set; }
         public bool HidesBackButton { get; set; }
-        public UIBarButtonItem LeftBarButtonItem { get; set; }
-        public UIBarButtonItem RightBarButtonItem { get; set; }
     }
 
     public partial class UINavigationBar : UIView
@@ -599,11 +541,6 @@ namespace UIKit
 
         public UISwipeGestureRecognizer(Action action) : base(action)
         {
-        }
-
-        public UISwipeGestureRecognizer(Action<UISwipeGestureRecognizer> action)
-        {
-            AddTarget(() => action?.Invoke(this));
         }
 
         public UISwipeGestureRecognizerDirection Direction { get; set; } = UISwipeGestureRecognizerDirection.Right;

@@ -22,7 +22,6 @@ namespace UIKit
         public nfloat B { get; }
         public nfloat A { get; }
 
-        public static UIColor FromRGB(nfloat red, nfloat green, nfloat blue) => new UIColor(red, green, blue, 1);
         public static UIColor FromRGB(int red, int green, int blue) => FromRGBA(red, green, blue, 255);
         public static UIColor FromRGBA(nfloat red, nfloat green, nfloat blue, nfloat alpha) => new UIColor(red, green, blue, alpha);
         public static UIColor FromRGBA(int red, int green, int blue, int alpha) => new UIColor(red / 255f, green / 255f, blue / 255f, alpha / 255f);
@@ -61,7 +60,6 @@ namespace UIKit
 
         public static UIFont SystemFontOfSize(nfloat size) => new UIFont(".SFUI-Regular", size);
         public static UIFont BoldSystemFontOfSize(nfloat size) => new UIFont(".SFUI-Semibold", size);
-        public static UIFont FromName(string name, nfloat size) => new UIFont(name, size);
         public static UIFont PreferredSubheadline => SystemFontOfSize(15);
 
         public UIFont WithSize(nfloat size) => new UIFont(Name, size);
@@ -101,16 +99,12 @@ namespace UIKit
     public partial class UIStringAttributes
     {
         public UIColor ForegroundColor { get; set; }
-        public UIFont Font { get; set; }
     }
 
     public static class UIInterfaceOrientationExtensions
     {
         public static bool IsPortrait(this UIInterfaceOrientation orientation) =>
             orientation == UIInterfaceOrientation.Portrait || orientation == UIInterfaceOrientation.PortraitUpsideDown;
-
-        public static bool IsLandscape(this UIInterfaceOrientation orientation) =>
-            orientation == UIInterfaceOrientation.LandscapeLeft || orientation == UIInterfaceOrientation.LandscapeRight;
     }
 
     [Flags]
@@ -258,13 +252,6 @@ namespace UIKit
         All = AllButUpsideDown | PortraitUpsideDown,
     }
 
-    public enum UIStatusBarStyle : long
-    {
-        Default,
-        LightContent,
-        DarkContent = 3,
-    }
-
     public enum UIModalPresentationStyle : long
     {
         Automatic = -2,
@@ -314,13 +301,6 @@ namespace UIKit
         Blue,
         Gray,
         Default,
-    }
-
-    public enum UITableViewCellEditingStyle : long
-    {
-        None,
-        Delete,
-        Insert,
     }
 
     public enum UITableViewScrollPosition : long

@@ -19,9 +19,6 @@ namespace UIKit
             throw new InvalidOperationException($"{GetType().Name} has rows but does not override GetCell.");
 
         public virtual string TitleForHeader(UITableView tableView, nint section) => null;
-        public virtual UIView GetViewForHeader(UITableView tableView, nint section) => null;
-        public virtual nfloat GetHeightForHeader(UITableView tableView, nint section) => UITableView.AutomaticDimension;
-        public virtual nfloat GetHeightForRow(UITableView tableView, NSIndexPath indexPath) => tableView.RowHeight;
 
         public virtual void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath)
         {
@@ -30,12 +27,6 @@ namespace UIKit
         public virtual NSIndexPath WillSelectRow(UITableView tableView, NSIndexPath indexPath) => indexPath;
 
         public virtual void RowSelected(UITableView tableView, NSIndexPath indexPath)
-        {
-        }
-
-        public virtual bool CanEditRow(UITableView tableView, NSIndexPath indexPath) => false;
-
-        public virtual void CommitEditingStyle(UITableView tableView, UITableViewCellEditingStyle editingStyle, NSIndexPath indexPath)
         {
         }
     }
@@ -51,14 +42,9 @@ namespace UIKit
         {
         }
 
-        public UITableView(CGRect frame) : base(frame)
-        {
-        }
-
         public UITableViewSource Source { get; set; }
         public nfloat RowHeight { get; set; } = 44;
         public nfloat EstimatedRowHeight { get; set; } = AutomaticDimension;
-        public UIView TableHeaderView { get; set; }
         public UIView TableFooterView { get; set; }
         public UIView BackgroundView { get; set; }
         public NSIndexPath IndexPathForSelectedRow { get; private set; }
@@ -82,13 +68,6 @@ namespace UIKit
 
         public void RegisterNibForCellReuse(UINib nib, NSString reuseIdentifier) => RegisterNibForCellReuse(nib, reuseIdentifier?.ToString());
 
-        public void RegisterClassForCellReuse(Type cellType, string reuseIdentifier) =>
-            cellMakers[reuseIdentifier] = () => cellType.GetConstructor(new[] { typeof(UITableViewCellStyle), typeof(string) }) is var byStyle && byStyle != null
-                ? (UITableViewCell)byStyle.Invoke(new object[] { UITableViewCellStyle.Default, reuseIdentifier })
-                : (UITableViewCell)NibLoader.CreateInstance(cellType);
-
-        public void RegisterClassForCellReuse(Type cellType, NSString reuseIdentifier) => RegisterClassForCellReuse(cellType, reuseIdentifier?.ToString());
-
         internal void RegisterCellMaker(string reuseIdentifier, Func<UITableViewCell> maker) => cellMakers[reuseIdentifier] = maker;
 
         /// <summary>A new cell from the nib or class registered under the identifier, or null if none is.</summary>
@@ -102,8 +81,6 @@ namespace UIKit
             cell.ReuseIdentifier = identifier;
             return cell;
         }
-
-        public UITableViewCell DequeueReusableCell(NSString identifier) => DequeueReusableCell(identifier?.ToString());
 
         public UITableViewCell DequeueReusableCell(string identifier, NSIndexPath indexPath) =>
             DequeueReusableCell(identifier) ?? throw new InvalidOperationException(
@@ -140,8 +117,6 @@ namespace UIKit
             return cell;
         }
 
-        public UITableViewCell[] VisibleCells => shown.Values.ToArray();
-
         public void SelectRow(NSIndexPath indexPath, bool animated, UITableViewScrollPosition scrollPosition)
         {
             if (IndexPathForSelectedRow != null && shown.TryGetValue(IndexPathForSelectedRow, out var old))
@@ -166,10 +141,6 @@ namespace UIKit
                 IndexPathForSelectedRow = null;
             }
         }
-
-        public void ScrollToRow(NSIndexPath indexPath, UITableViewScrollPosition atScrollPosition, bool animated)
-        {
-        }
     }
 
     public partial class UITableViewCell : UIView
@@ -188,10 +159,6 @@ namespace UIKit
             Style = style;
             ReuseIdentifier = reuseIdentifier;
             AddSubview(ContentView);
-        }
-
-        public UITableViewCell(UITableViewCellStyle style, NSString reuseIdentifier) : this(style, reuseIdentifier?.ToString())
-        {
         }
 
         public UITableViewCell(IntPtr handle) : base(handle)

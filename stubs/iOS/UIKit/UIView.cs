@@ -66,12 +66,6 @@ namespace UIKit
             set => Frame = new CGRect(Frame.X, Frame.Y, value.Width, value.Height);
         }
 
-        public CGPoint Center
-        {
-            get => new CGPoint(Frame.X + Frame.Width / 2, Frame.Y + Frame.Height / 2);
-            set => Frame = new CGRect(value.X - Frame.Width / 2, value.Y - Frame.Height / 2, Frame.Width, Frame.Height);
-        }
-
         public bool Hidden { get; set; }
         public nfloat Alpha { get; set; } = 1;
         public UIColor BackgroundColor { get; set; }
@@ -91,7 +85,6 @@ namespace UIKit
         public UIView Superview { get; private set; }
         public UIView[] Subviews => subviews.ToArray();
         public UIGestureRecognizer[] GestureRecognizers => recognizers.ToArray();
-        public NSLayoutConstraint[] Constraints => constraints.ToArray();
 
         /// <summary>The window the view is in, found through its superviews.</summary>
         public UIWindow Window
@@ -200,8 +193,6 @@ namespace UIKit
         /// <summary>Makes the first responder inside this view resign.</summary>
         public bool EndEditing(bool force) => !(FirstResponder is UIView v && v.IsDescendantOfView(this)) || v.ResignFirstResponder();
 
-        public void AddConstraint(NSLayoutConstraint constraint) => AddConstraints(new[] { constraint });
-
         public void AddConstraints(NSLayoutConstraint[] constraints)
         {
             foreach (var c in constraints ?? Array.Empty<NSLayoutConstraint>())
@@ -217,10 +208,6 @@ namespace UIKit
         // Animations: the stand-in has no clock, so the changes are made at once and the completion follows.
 
         public static bool AnimationsEnabled { get; private set; } = true;
-
-        public static void Animate(double duration, Action animation) => Animate(duration, 0, 0, animation, null);
-
-        public static void Animate(double duration, Action animation, Action completion) => Animate(duration, 0, 0, animation, completion);
 
         public static void Animate(double duration, double delay, UIViewAnimationOptions options, Action animation, Action completion)
         {
@@ -336,7 +323,6 @@ namespace UIKit
         NSLayoutConstraint Make(NSLayoutRelation relation, NSLayoutAnchor anchor, nfloat constant) =>
             NSLayoutConstraint.Create(item, attribute, relation, anchor?.item, anchor?.attribute ?? NSLayoutAttribute.NoAttribute, 1, constant);
 
-        public NSLayoutConstraint ConstraintEqualTo(NSLayoutAnchor anchor) => Make(NSLayoutRelation.Equal, anchor, 0);
         public NSLayoutConstraint ConstraintEqualTo(NSLayoutAnchor anchor, nfloat constant) => Make(NSLayoutRelation.Equal, anchor, constant);
         public NSLayoutConstraint ConstraintGreaterThanOrEqualTo(NSLayoutAnchor anchor) => Make(NSLayoutRelation.GreaterThanOrEqual, anchor, 0);
         public NSLayoutConstraint ConstraintLessThanOrEqualTo(NSLayoutAnchor anchor) => Make(NSLayoutRelation.LessThanOrEqual, anchor, 0);

@@ -17,7 +17,6 @@ namespace UIKit
     public partial class UIPopoverPresentationController : NSObject
     {
         public UIView SourceView { get; set; }
-        public CGRect SourceRect { get; set; }
     }
 
     public partial class UIViewController : UIResponder
@@ -405,7 +404,6 @@ namespace UIKit
             }
         }
 
-        public void SetNavigationBarHidden(bool hidden, bool animated) => NavigationBarHidden = hidden;
 
         public UIViewController TopViewController => children.LastOrDefault();
         public UIViewController VisibleViewController => PresentedViewController ?? TopViewController;
@@ -641,14 +639,12 @@ namespace UIKit
         UIAlertAction(string title, UIAlertActionStyle style, Action<UIAlertAction> handler)
         {
             Title = title;
-            Style = style;
             Handler = handler;
         }
 
         public static UIAlertAction Create(string title, UIAlertActionStyle style, Action<UIAlertAction> handler) => new UIAlertAction(title, style, handler);
 
         public string Title { get; }
-        public UIAlertActionStyle Style { get; }
         public bool Enabled { get; set; } = true;
         internal Action<UIAlertAction> Handler { get; }
     }
@@ -733,7 +729,6 @@ namespace UIKit
 
         public string ButtonTitle(nint index) => index >= 0 && index < buttons.Count ? buttons[(int)index] : null;
 
-        public event EventHandler<UIButtonEventArgs> Clicked;
         public event EventHandler<UIButtonEventArgs> Dismissed;
 
         public void Show()
@@ -747,7 +742,6 @@ namespace UIKit
         public void DismissWithClickedButtonIndex(nint index, bool animated)
         {
             Showing.Remove(this);
-            Clicked?.Invoke(this, new UIButtonEventArgs(index));
             Dismissed?.Invoke(this, new UIButtonEventArgs(index));
         }
     }
@@ -771,13 +765,11 @@ namespace UIKit
         public UIActivityViewController(NSObject[] activityItems, UIActivity[] applicationActivities)
         {
             ActivityItems = activityItems ?? Array.Empty<NSObject>();
-            ApplicationActivities = applicationActivities ?? Array.Empty<UIActivity>();
         }
 
         public override void LoadView() => View = new UIView(UIScreen.MainScreen.Bounds);
 
         public NSObject[] ActivityItems { get; }
-        public UIActivity[] ApplicationActivities { get; }
         public UIActivityViewControllerCompletion CompletionHandler { get; set; }
 
         internal override void Dismissed() => CompletionHandler?.Invoke(null, false);

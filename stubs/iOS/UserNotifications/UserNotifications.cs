@@ -15,15 +15,6 @@ namespace UserNotifications
     }
 
     [Flags]
-    public enum UNNotificationActionOptions : ulong
-    {
-        None = 0,
-        AuthenticationRequired = 1 << 0,
-        Destructive = 1 << 1,
-        Foreground = 1 << 2,
-    }
-
-    [Flags]
     public enum UNNotificationCategoryOptions : ulong
     {
         None = 0,
@@ -32,19 +23,6 @@ namespace UserNotifications
 
     public partial class UNNotificationAction : NSObject
     {
-        UNNotificationAction(string identifier, string title, UNNotificationActionOptions options)
-        {
-            Identifier = identifier;
-            Title = title;
-            Options = options;
-        }
-
-        public static UNNotificationAction FromIdentifier(string identifier, string title, UNNotificationActionOptions options) =>
-            new UNNotificationAction(identifier, title, options);
-
-        public string Identifier { get; }
-        public string Title { get; }
-        public UNNotificationActionOptions Options { get; }
     }
 
     public partial class UNNotificationCategory : NSObject
@@ -78,12 +56,8 @@ namespace UserNotifications
         /// <summary>The categories the app set last.</summary>
         public UNNotificationCategory[] NotificationCategories { get; private set; } = Array.Empty<UNNotificationCategory>();
 
-        /// <summary>How many times the app asked for authorisation.</summary>
-        public int AuthorizationRequests { get; private set; }
-
         public void RequestAuthorization(UNAuthorizationOptions options, Action<bool, NSError> completionHandler)
         {
-            AuthorizationRequests++;
             completionHandler?.Invoke(false, null);
         }
 

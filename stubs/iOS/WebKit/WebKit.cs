@@ -28,32 +28,25 @@ namespace WebKit
         {
         }
 
-        protected WKScriptMessageHandler(IntPtr handle) : base(handle)
-        {
-        }
-
         public abstract void DidReceiveScriptMessage(WKUserContentController userContentController, WKScriptMessage message);
     }
 
     /// <summary>A message a page's script posts (window.webkit.messageHandlers.NAME.postMessage(body)).</summary>
     public partial class WKScriptMessage : NSObject
     {
-        public WKScriptMessage(NSObject body, string name, WKWebView webView = null)
+        public WKScriptMessage(NSObject body, string name)
         {
             Body = body;
             Name = name;
-            WebView = webView;
         }
 
         public NSObject Body { get; }
         public string Name { get; }
-        public WKWebView WebView { get; }
     }
 
     public partial class WKUserContentController : NSObject
     {
         readonly Dictionary<string, IWKScriptMessageHandler> handlers = new Dictionary<string, IWKScriptMessageHandler>();
-        public string[] HandlerNames => handlers.Keys.ToArray();
 
         public void AddScriptMessageHandler(IWKScriptMessageHandler scriptMessageHandler, string name)
         {
@@ -63,8 +56,6 @@ namespace WebKit
             }
             handlers[name] = scriptMessageHandler ?? throw new ArgumentNullException(nameof(scriptMessageHandler));
         }
-
-        public void RemoveScriptMessageHandler(string name) => handlers.Remove(name);
 
         internal IWKScriptMessageHandler HandlerFor(string name) => handlers.TryGetValue(name, out var h) ? h : null;
     }
@@ -94,41 +85,15 @@ namespace WebKit
     {
     }
 
-    /// <summary>Navigation callbacks; the web view calls the methods exported under these selectors on its delegate.</summary>
+    /// <summary>Navigation callbacks; the web view calls the methods its delegate exports under their selectors.</summary>
     public partial class WKNavigationDelegate : NSObject, IWKNavigationDelegate
     {
-        [Export("webView:didStartProvisionalNavigation:")]
-        public virtual void DidStartProvisionalNavigation(WKWebView webView, WKNavigation navigation)
-        {
-        }
-
-        [Export("webView:didFinishNavigation:")]
-        public virtual void DidFinishNavigation(WKWebView webView, WKNavigation navigation)
-        {
-        }
-
-        [Export("webView:didFailNavigation:withError:")]
-        public virtual void DidFailNavigation(WKWebView webView, WKNavigation navigation, NSError error)
-        {
-        }
-
-        [Export("webView:didFailProvisionalNavigation:withError:")]
-        public virtual void DidFailProvisionalNavigation(WKWebView webView, WKNavigation navigation, NSError error)
-        {
-        }
     }
 
     public partial class WKWebView : UIView
     {
-        readonly List<string> evaluated = new List<string>();
         Action lastLoad;
         bool notifying;
-
-        public WKWebView(CGRect frame, WKWebViewConfiguration configuration) : base(frame)
-        {
-            Configuration = configuration ?? new WKWebViewConfiguration();
-            AddSubview(ScrollView);
-        }
 
         public WKWebView(IntPtr handle) : base(handle)
         {
@@ -143,9 +108,6 @@ namespace WebKit
 
         /// <summary>The HTML the view shows: given to LoadHtmlString, or read from the file URL it loaded.</summary>
         public string Html { get; private set; }
-
-        /// <summary>The scripts evaluated in the page, in order (they complete with no result).</summary>
-        public IReadOnlyList<string> EvaluatedScripts => evaluated;
 
         public WKNavigation LoadHtmlString(string htmlString, NSUrl baseUrl)
         {
@@ -176,15 +138,10 @@ namespace WebKit
 
         public void EvaluateJavaScript(string javascript, WKJavascriptEvaluationResult completionHandler)
         {
-            evaluated.Add(javascript);
             completionHandler?.Invoke(null, null);
         }
 
-        public Task<NSObject> EvaluateJavaScriptAsync(string javascript)
-        {
-            evaluated.Add(javascript);
-            return Task.FromResult<NSObject>(null);
-        }
+        public Task<NSObject> EvaluateJavaScriptAsync(string javascript) => Task.FromResult<NSObject>(null);
 
         void Open(NSUrl url)
         {
@@ -246,7 +203,7 @@ namespace WebKit
         {
             var ucc = Configuration.UserContentController;
             var handler = ucc.HandlerFor(name);
-            handler?.DidReceiveScriptMessage(ucc, new WKScriptMessage(body, name, this));
+            handler?.DidReceiveScriptMessage(ucc, new WKScriptMessage(body, name));
             return handler != null;
         }
 
