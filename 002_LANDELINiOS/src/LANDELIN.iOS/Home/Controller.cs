@@ -93,21 +93,14 @@ namespace CourseEngine.Core
     }
 
     /// <summary>
-    /// The study sessions recorded in the settings folder's session_tracking.json
+    /// Session tracking: nothing here reads the sessions of the settings folder's session_tracking.json
     /// </summary>
     public class TrackingData
     {
-        public Settings Context { get; private set; }
-        public List<string> Sessions { get; private set; } = new List<string>();
-
-        public void SetContext(Settings settings) => Context = settings;
-
-        public Task<bool> InitDataAsync()
+        public void SetContext(Settings settings)
         {
-            var path = $"{Controller.SettingsPath}/_v2/session_tracking.json";
-            if (File.Exists(path))
-                Sessions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(File.ReadAllText(path)) ?? new List<string>();
-            return Task.FromResult(true);
         }
+
+        public Task<bool> InitDataAsync() => Task.FromResult(true);
     }
 }

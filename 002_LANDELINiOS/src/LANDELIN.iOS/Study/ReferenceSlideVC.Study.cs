@@ -111,20 +111,13 @@ namespace LANDELIN.iOS {
     }
 
     /// <summary>
-    /// Where the reference viewer was last opened
+    /// The reference viewer reports where it was opened; nothing here keeps it
     /// </summary>
     public static class STDService {
-        public static int LastSlideIndex { get; private set; }
-        public static int LastSlideCount { get; private set; }
-        public static DateTime LastViewAccess { get; private set; }
-
         public static void MarkSlideAccessed (int index, int count) {
-            LastSlideIndex = index;
-            LastSlideCount = count;
         }
 
         public static void MarkViewAccessed () {
-            LastViewAccess = DateTime.Now;
         }
     }
 

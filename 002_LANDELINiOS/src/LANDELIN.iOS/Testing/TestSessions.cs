@@ -14,13 +14,13 @@ namespace LANDELIN.iOS
     {
         static readonly Random random = new Random();
 
-        public static TestSession Create(LearnBlockV2 folder, TestOptions options, bool feedback, bool showAll)
+        public static TestSession Create(LearnBlockV2 folder, TestOptions options, bool feedback)
         {
             var course = folder;
             while (course.Parent != null)
                 course = course.Parent;
             var level = options.IsMissedQuestions ? TestLevelTypes.Missed : folder.Parent == null || folder.Parent.Parent == null ? TestLevelTypes.Lesson : TestLevelTypes.Unit;
-            return Create(folder.Id, course.Id, level, options, feedback, showAll);
+            return Create(folder.Id, course.Id, level, options, feedback);
         }
 
         /// <summary>A custom test's session, over its chosen units</summary>
@@ -30,10 +30,10 @@ namespace LANDELIN.iOS
             while (course?.Parent != null)
                 course = course.Parent;
             var options = new TestOptions { Id = test.Id, QuestionCount = test.Count > 0 ? test.Count : int.MaxValue, Shuffle = test.Shuffle, Folders = test.Units };
-            return Create(test.Id, course?.Id, TestLevelTypes.Custom, options, test.Feedback, false);
+            return Create(test.Id, course?.Id, TestLevelTypes.Custom, options, test.Feedback);
         }
 
-        static TestSession Create(string assessmentId, string courseId, TestLevelTypes level, TestOptions options, bool feedback, bool showAll)
+        static TestSession Create(string assessmentId, string courseId, TestLevelTypes level, TestOptions options, bool feedback)
         {
             var questions = options.Folders.SelectMany(f => f.Meblocks).ToList();
             if (options.IsMissedQuestions)
@@ -52,8 +52,7 @@ namespace LANDELIN.iOS
                 Questions = questions,
                 AssessmentUnitId = assessmentId,
                 CourseId = courseId,
-                ShowFeedback = feedback,
-                ShowAll = showAll
+                ShowFeedback = feedback
             };
         }
     }

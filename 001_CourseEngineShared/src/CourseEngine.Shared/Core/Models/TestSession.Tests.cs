@@ -9,11 +9,5 @@ namespace CourseEngine.Core.Models
         /// </summary>
         [DataMember]
         public bool ShowFeedback { get; set; }
-
-        /// <summary>
-        /// Show all the answer explanations with the feedback
-        /// </summary>
-        [DataMember]
-        public bool ShowAll { get; set; }
     }
 }

@@ -324,7 +324,7 @@ namespace LANDELIN.iOS
 
         async Task<int> initQuestions(bool missed)
         {
-            Session = TestSessions.Create(_folder, ReadOptions(missed), swFeedback.On, swShowAll.On);
+            Session = TestSessions.Create(_folder, ReadOptions(missed), swFeedback.On);
             if (Session == null) return 0;
             var vC = new TestQuestionsVC(Session, this);
             NavigationController.PushViewController(vC, false);
@@ -333,7 +333,7 @@ namespace LANDELIN.iOS
 
         async Task<int> initOptionQuestions()
         {
-            Session = TestSessions.Create(_folder, ReadOptions(false), swFeedback.On, swShowAll.On);
+            Session = TestSessions.Create(_folder, ReadOptions(false), swFeedback.On);
             if (Session == null) return 0;
             var vC = new TestQuestionsVC(Session, this);
             NavigationController.PushViewController(vC, false);
