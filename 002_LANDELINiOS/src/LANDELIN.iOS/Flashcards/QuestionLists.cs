@@ -164,7 +164,7 @@ namespace LANDELIN.iOS
         {
             List<QuestionV2> flagged = Questions;
             LearnBlockV2 lesson = LearnModel.Current.ActiveResource.Blocks.First (l => l.Meblocks.Contains (flagged[0]));
-            TestSession session = TestSessions.Create (lesson, new TestOptions { Id = lesson.Id, QuestionCount = flagged.Count, Folders = new List<LearnBlockV2> { lesson } }, false, false);
+            TestSession session = TestSessions.Create (lesson, new TestOptions { Id = lesson.Id, QuestionCount = flagged.Count, Folders = new List<LearnBlockV2> { lesson } }, false);
             session.Questions = flagged;
             return session;
         }
