@@ -4,7 +4,6 @@ using Foundation;
 using System;
 using UIKit;
 using WebKit;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
     [Register ("GenAnnouncementVC")]

@@ -13,7 +13,6 @@ using LANDELIN.Core;
 using LANDELIN.iOS.Providers;
 using UIKit;
 using WebKit;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS
 {

@@ -10,7 +10,6 @@ using System.Linq;
 using TinyIoC;
 using TinyMessenger;
 using UIKit;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
     [Register ("StudyVC")]

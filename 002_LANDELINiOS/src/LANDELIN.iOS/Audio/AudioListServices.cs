@@ -144,19 +144,6 @@ namespace LANDELIN.PhoneAndroid
         }
     }
 
-    /// <summary>
-    /// The course as the audio list knows it: LearnModel's active course.
-    /// </summary>
-    public class Course
-    {
-        public static Course Current { get; } = new Course ();
-
-        /// <summary>The course ships in the app's bundle</summary>
-        public bool IsPackagedCourse => true;
-        /// <summary>No content app is installed beside the course</summary>
-        public bool HasContentApp => false;
-    }
-
     public static class CourseManager
     {
         public static CourseSelection Current { get; } = new CourseSelection ();

@@ -5,9 +5,10 @@ using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using UIKit;
 
-namespace LANDELIN.iOS.Study {
+namespace LANDELIN.iOS {
     /// <summary>
-    /// The screens' access to the course's study records, handed on to LearnModel
+    /// The screens' access to the course's study records, handed on to LearnModel; the narrated screens'
+    /// look (colours, fonts by name) and words, and the opening of a narrated slide by id
     /// </summary>
     public static class App {
         public static StudyBll BLL { get; } = new StudyBll ();
@@ -18,6 +19,39 @@ namespace LANDELIN.iOS.Study {
         public static SelectedSlides Selected { get; } = new SelectedSlides ();
 
         public static StudySettings Settings { get; } = new StudySettings ();
+
+        static readonly Dictionary<string, UIColor> Colors = new Dictionary<string, UIColor> {
+            { "AccentColor", UIColor.FromRGB (0, 122, 255) },
+            { "lbl.text.header.accent", UIColor.FromRGB (0, 122, 255) },
+            { "btn.text.control.action", UIColor.White },
+            { "btn.text.control.action.pressed", UIColor.FromRGB (200, 200, 200) },
+            { "btn.text.control.action.selected", UIColor.White },
+            { "btn.text.control.action.disabled", UIColor.Gray },
+            { "lay.previews", UIColor.FromRGB (60, 60, 60) },
+            { "lay.slides", UIColor.FromRGB (60, 60, 60) },
+        };
+
+        public static UIColor GetColor (string name) => Colors.TryGetValue (name, out var color) ? color : UIColor.Black;
+
+        public static UIFont GetFont (string name) {
+            var size = AppGlobal.UseLargeFonts ? 4 : 0;
+            if (name.StartsWith ("lbl."))
+                return UIFont.BoldSystemFontOfSize ((name.Contains (".pad.") ? 20 : 15) + size);
+            return UIFont.SystemFontOfSize ((name.Contains (".pad.") ? 18 : 14) + size);
+        }
+
+        public static string Localize (string text) => text;
+
+        /// <summary>
+        /// Opens the narrated slide with that id over its unit's slides
+        /// </summary>
+        public static void SetSlide (UIViewController caller, string slideId, bool animated) {
+            var slide = LearnModel.Current.ActiveResource?.Blocks.SelectMany (b => b.Blocks.Concat (b.Oblocks)).FirstOrDefault (s => s.SlideId == slideId);
+            var nav = AppDelegate.Instance.MainWindow.RootViewController as UINavigationController;
+            if (slide?.Entry == null || nav == null)
+                return;
+            nav.PushViewController (new AudioSlideVC (slide.Entry.Blocks, caller as CourseEngine.Core.Interfaces.IRefresh, slide.Entry.Blocks.IndexOf (slide)), animated);
+        }
 
         /// <summary>
         /// Whether a user signed in to an account: this build has no sign-in, so never
@@ -93,9 +127,7 @@ namespace LANDELIN.iOS.Study {
     public class Student {
         public string Id => LearnModel.Current.ActiveProfile ?? "";
     }
-}
 
-namespace LANDELIN.iOS {
     public class StudyBll {
         public SlidesBll Slides { get; } = new SlidesBll ();
 
@@ -187,6 +219,6 @@ namespace LANDELIN.Common {
     }
 
     public class AppManagerServices {
-        public LANDELIN.iOS.StudyBll BLL => LANDELIN.iOS.Study.App.BLL;
+        public LANDELIN.iOS.StudyBll BLL => LANDELIN.iOS.App.BLL;
     }
 }

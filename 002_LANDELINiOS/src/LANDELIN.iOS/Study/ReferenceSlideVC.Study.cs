@@ -7,7 +7,6 @@ using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using Foundation;
 using UIKit;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
     public partial class ReferenceSlideVC {

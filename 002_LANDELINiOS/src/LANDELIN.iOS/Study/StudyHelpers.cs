@@ -88,14 +88,26 @@ namespace CourseEngine.Core.Utilities {
     }
 }
 
-namespace LANDELIN.iOS.Study {
+namespace LANDELIN.iOS {
     /// <summary>
-    /// The course's study settings
+    /// The course's study settings and packaging
     /// </summary>
     public class Course {
         public static Course CURRENT { get; } = new Course ();
 
+        public static Course Current => CURRENT;
+
         public bool DisableCourseSwipe { get; set; }
+
+        /// <summary>
+        /// The course ships in the app's bundle
+        /// </summary>
+        public bool IsPackagedCourse => true;
+
+        /// <summary>
+        /// No content app is installed beside the course
+        /// </summary>
+        public bool HasContentApp => false;
 
         /// <summary>
         /// The course's dialog text for a key

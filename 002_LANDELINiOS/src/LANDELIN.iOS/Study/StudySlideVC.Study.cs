@@ -5,7 +5,6 @@ using CoreGraphics;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using UIKit;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
     public partial class StudySlideVC {

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using CoreGraphics;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS
 {

@@ -5,7 +5,6 @@ using CoreGraphics;
 using UIKit;
 
 using CourseEngine.Core.Models;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
 	[Register("SlideCellView")]

@@ -4,7 +4,6 @@ using Foundation;
 using UIKit;
 
 using CourseEngine.Core.Models;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
 	[Register("UnitCellView")]

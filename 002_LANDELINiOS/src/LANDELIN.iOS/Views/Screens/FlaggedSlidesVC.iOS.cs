@@ -5,7 +5,6 @@ using Foundation;
 using CourseEngine.Core.Models;
 using CourseEngine.Core.Interfaces;
 using Xamarin.Essentials;
-using LANDELIN.iOS.Study;
 
 namespace LANDELIN.iOS {
 	[Register("FlaggedSlidesVC")]
