@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using CourseEngine.Core;
 using LANDELIN.iOS;
 using UIKit;
@@ -38,6 +40,20 @@ namespace LANDELIN.Tests
             Assert.Contains("lblTitle: Kitchen Hygiene", screen);
             Assert.Contains("1. Cleaning and Sanitizing", screen);
             Assert.Contains("2. Pest Control", screen);
+        }
+
+        [Fact]
+        public void ASlidesScriptRevealStepsTheNarratedSlidesThroughToItsEnd()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("row 0");
+            StandIn.Run("row 0");
+
+            ((AudioSlideVC)StandIn.Visible).CalledFromScript(new Dictionary<string, string> { { "comprehension", "reveal" }, { "value1", "0" }, { "value2", "2" } });
+
+            Assert.True(SpinWait.SpinUntil(() => StandIn.Screen().Contains("lblSlide: 3 of 3"), 5000));
         }
 
         [Fact]

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
@@ -89,68 +87,6 @@ namespace LANDELIN.iOS
         {
             if (!string.IsNullOrEmpty (args))
                 TextToSpeechProvider.Speak (args);
-        }
-
-        /// <summary>
-        /// The slide's script animations (reveal, hide, rotate, zoom) step the shown slide through showSlide.
-        /// </summary>
-        class SlideJavascriptProvider
-        {
-            readonly List<string> _items;
-            readonly CancellationToken _token;
-
-            public Action<double> showSlide;
-
-            public SlideJavascriptProvider (List<string> items, CancellationToken token)
-            {
-                _items = items;
-                _token = token;
-            }
-
-            public class SlideAction
-            {
-                public SlideAction (Dictionary<string, string> args)
-                {
-                    origin = new SlideOrigin {
-                        Comprehension = args.TryGetValue ("comprehension", out var c) ? c : null,
-                        Spatial = args.TryGetValue ("spatial", out var s) ? s : null,
-                        Procedural = args.TryGetValue ("procedural", out var p) ? p : null
-                    };
-                    value1 = args.TryGetValue ("value1", out var v1) && double.TryParse (v1, out var d1) ? d1 : 0;
-                    value2 = args.TryGetValue ("value2", out var v2) && double.TryParse (v2, out var d2) ? d2 : 0;
-                }
-
-                public SlideOrigin origin;
-                public double value1;
-                public double value2;
-            }
-
-            public class SlideOrigin
-            {
-                public string Comprehension;
-                public string Spatial;
-                public string Procedural;
-            }
-
-            public Task Revealing (SlideAction action) => Step (action.value1, action.value2);
-
-            public Task Hiding (SlideAction action) => Step (action.value1, action.value2);
-
-            public Task Rotating (SlideAction action) => Step (action.value2, action.value2);
-
-            public Task Zooming (SlideAction action) => Step (action.value2, action.value2);
-
-            async Task Step (double from, double to)
-            {
-                var step = from <= to ? 1 : -1;
-                for (var n = from; step > 0 ? n <= to : n >= to; n += step)
-                {
-                    if (_token.IsCancellationRequested)
-                        return;
-                    showSlide?.Invoke (n);
-                    await Task.Yield ();
-                }
-            }
         }
     }
 }

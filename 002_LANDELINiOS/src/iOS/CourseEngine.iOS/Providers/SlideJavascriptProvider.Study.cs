@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using CourseEngine.Core.Interfaces;
 using Foundation;
 using Newtonsoft.Json;
@@ -28,6 +31,18 @@ namespace LANDELIN.iOS.Providers
             _listener = jsListener;
             Localhost = new ScriptHost(this);
         }
+
+        /// <summary>
+        /// The narrated slide's script animations (reveal, hide, rotate, zoom) step the shown slide through showSlide
+        /// </summary>
+        public SlideJavascriptProvider(List<string> items, CancellationToken token)
+        {
+            _token = token;
+        }
+
+        readonly CancellationToken _token;
+
+        public Action<double> showSlide;
 
         public Repo Repo { get; }
 
@@ -80,6 +95,51 @@ namespace LANDELIN.iOS.Providers
                 _webObject.LoadFileUrl(NSUrl.FromFilename(args), NSUrl.FromFilename(Path.GetDirectoryName(args)));
             else
                 _webObject.LoadRequest(new NSUrlRequest(new NSUrl(args)));
+        }
+
+        public Task Revealing(SlideAction action) => Step(action.value1, action.value2);
+
+        public Task Hiding(SlideAction action) => Step(action.value1, action.value2);
+
+        public Task Rotating(SlideAction action) => Step(action.value2, action.value2);
+
+        public Task Zooming(SlideAction action) => Step(action.value2, action.value2);
+
+        async Task Step(double from, double to)
+        {
+            var step = from <= to ? 1 : -1;
+            for (var n = from; step > 0 ? n <= to : n >= to; n += step)
+            {
+                if (_token.IsCancellationRequested)
+                    return;
+                showSlide?.Invoke(n);
+                await Task.Yield();
+            }
+        }
+
+        public class SlideAction
+        {
+            public SlideAction(Dictionary<string, string> args)
+            {
+                origin = new SlideOrigin {
+                    Comprehension = args.TryGetValue("comprehension", out var c) ? c : null,
+                    Spatial = args.TryGetValue("spatial", out var s) ? s : null,
+                    Procedural = args.TryGetValue("procedural", out var p) ? p : null
+                };
+                value1 = args.TryGetValue("value1", out var v1) && double.TryParse(v1, out var d1) ? d1 : 0;
+                value2 = args.TryGetValue("value2", out var v2) && double.TryParse(v2, out var d2) ? d2 : 0;
+            }
+
+            public SlideOrigin origin;
+            public double value1;
+            public double value2;
+        }
+
+        public class SlideOrigin
+        {
+            public string Comprehension;
+            public string Spatial;
+            public string Procedural;
         }
 
         public class ScriptHost
