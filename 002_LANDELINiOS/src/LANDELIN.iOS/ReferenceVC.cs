@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CourseEngine.Core.Enums;
+using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;

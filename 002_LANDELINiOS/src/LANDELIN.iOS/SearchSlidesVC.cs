@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CoreGraphics;
 using CourseEngine.Core;
+using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;

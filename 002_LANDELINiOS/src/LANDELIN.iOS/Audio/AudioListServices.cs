@@ -10,14 +10,19 @@ using TinyIoC;
 using UIKit;
 using Xamarin.Essentials;
 
-namespace LANDELIN.PhoneAndroid
+namespace LANDELIN.iOS
 {
     /// <summary>
-    /// The audio lists' settings: auto-advance kept by AppGlobal, the list's mode and sort in the app's preferences.
+    /// The audio lists' settings: auto-advance kept by AppGlobal, the list's mode and sort in the app's preferences;
+    /// the question lists' course (LearnModel's active one) and the orientation a screen allows.
     /// </summary>
     public class AppSettings
     {
         public static AppSettings Instance { get; } = new AppSettings ();
+
+        public static CourseV2 SelectedCourse => LearnModel.Current?.ActiveResource == null ? null : new CourseV2 { Content = LearnModel.Current.ActiveResource };
+
+        public static Core.Enums.Orientation CurrentOrientation { get; set; }
 
         public StudyViewModeTypes StudyViewMode {
             get => (StudyViewModeTypes)Preferences.Get ("AudioViewMode", (int)StudyViewModeTypes.Bullets);
@@ -32,7 +37,10 @@ namespace LANDELIN.PhoneAndroid
         public string FlashcardSelectionMode { get; set; } = "Off";
         public bool FlashcardAutoOff { get; set; } = true;
     }
+}
 
+namespace LANDELIN.PhoneAndroid
+{
     public static class AnalyticTypes
     {
         public static class Content
@@ -152,6 +160,8 @@ namespace LANDELIN.PhoneAndroid
     public class CourseSelection
     {
         public CourseUnits Current { get; } = new CourseUnits ();
+
+        public List<QuestionV2> Questions => AppSettings.SelectedCourse.Questions;
     }
 
     /// <summary>

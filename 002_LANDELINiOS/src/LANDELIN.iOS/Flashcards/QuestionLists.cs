@@ -8,12 +8,10 @@ using UIKit;
 namespace LANDELIN.iOS
 {
     /// <summary>
-    /// What the question list screens (SearchQuestionsVC, FlaggedQuestionsVC, QuestionNotesVC) call under the names
-    /// they were written with (AppSettings.SelectedCourse, CourseV2, CourseManager, StringsHelper, ThemeHelper,
-    /// ViewMaster, Core.Navigation.Navigator), joined to LearnModel. Each screen names them through nested classes
-    /// deriving from these, so they stay its own.
+    /// The course as the question list and custom test screens call it (AppSettings.SelectedCourse): LearnModel's
+    /// active course, its questions and its units by lesson.
     /// </summary>
-    public class QuestionListCourse
+    public class CourseV2
     {
         public ContentV2 Content { get; set; }
 
@@ -29,39 +27,20 @@ namespace LANDELIN.iOS
 
         public List<QuestionV2> Flagged => Questions.Where (q => q.Bookmarked).ToList ();
 
-        public List<QuestionV2> Noted => Questions.Where (q => q.Status.HasNotes).ToList ();
+        public List<LearnBlockV2> GetAllUnassessedBlocks () => LearnModel.Current.Units.ToList ();
+
+        public List<CourseLesson> Units => Content.Blocks.Select (l => new CourseLesson { Name = l.Name, Lessons = l.Children }).ToList ();
     }
 
-    public class QuestionListSettings<TCourse> where TCourse : QuestionListCourse, new()
+    public class CourseLesson
     {
-        public static TCourse SelectedCourse => LearnModel.Current?.ActiveResource == null ? null : new TCourse { Content = LearnModel.Current.ActiveResource };
-
-        public static QuestionListCore.Enums.Orientation CurrentOrientation { get; set; }
+        public string Name { get; set; }
+        public List<LearnBlockV2> Lessons { get; set; }
     }
 
-    public class QuestionListCourseManager
-    {
-        public static QuestionListCourse Current => QuestionListSettings<QuestionListCourse>.SelectedCourse;
-    }
-
-    public class QuestionListStrings
-    {
-        static readonly Dictionary<string, string> Strings = new Dictionary<string, string> {
-            { "NAVBAR_TITLE_SR", "Search Questions" },
-            { "Slidemenu_cmd_Back", "Back" },
-            { "DIRECTORY_TAB_FLAGGED_ITEMS_CAP", "Flagged Questions" },
-            { "SLIDE_TITLE_NOF", "No Flagged Questions in this course" },
-            { "SLIDE_MENU_BTN_MF", "Test Flagged Questions" }
-        };
-
-        public static string Translate (string key, string fallback) => Strings.TryGetValue (key, out string text) ? text : fallback;
-    }
-
-    public class QuestionListTheme
+    public class ThemeHelper
     {
         public static void ApplyBackgroundColor (UIView view) => view.BackgroundColor = UIColor.White;
-
-        public static void StyleViewController (UIViewController vc) => vc.View.BackgroundColor = UIColor.White;
     }
 
     /// <summary>A screen listing questions that opens the flashcards on one of them.</summary>
@@ -70,47 +49,9 @@ namespace LANDELIN.iOS
         void OpenFlashcards (string questionId);
     }
 
-    public class QuestionListCore
-    {
-        public class Enums
-        {
-            public enum Orientation
-            {
-                portrait,
-                all
-            }
-        }
-
-        public class Navigation
-        {
-            /// <summary>Follows the app's links: app://jump?question=ID opens the shown list's flashcards at that question.</summary>
-            public class Navigator
-            {
-                public static IQuestionListScreen Screen { get; set; }
-
-                public void HandleHyperlink (Uri uri)
-                {
-                    if (uri.Scheme != "app" || uri.Host != "jump" || Screen == null)
-                        return;
-                    string[] query = uri.Query.TrimStart ('?').Split ('=');
-                    if (query.Length == 2)
-                    {
-                        Screen.OpenFlashcards (Uri.UnescapeDataString (query[1]));
-                    }
-                }
-            }
-        }
-    }
-
     /// <summary>The list screens' partial halves: their handlers and table rows.</summary>
     public partial class SearchQuestionsVC : IQuestionListScreen
     {
-        class AppSettings : QuestionListSettings<CourseV2> { }
-        class CourseV2 : QuestionListCourse { }
-        class StringsHelper : QuestionListStrings { }
-        class ThemeHelper : QuestionListTheme { }
-        class Core : QuestionListCore { }
-
         public override void ViewDidAppear (bool animated)
         {
             base.ViewDidAppear (animated);
@@ -141,11 +82,6 @@ namespace LANDELIN.iOS
 
     public partial class FlaggedQuestionsVC : IQuestionListScreen
     {
-        class AppSettings : QuestionListSettings<CourseV2> { }
-        class CourseV2 : QuestionListCourse { }
-        class StringsHelper : QuestionListStrings { }
-        class Core : QuestionListCore { }
-
         public override void ViewDidAppear (bool animated)
         {
             base.ViewDidAppear (animated);
@@ -189,9 +125,6 @@ namespace LANDELIN.iOS
 
     public partial class QuestionNotesVC
     {
-        class CourseManager : QuestionListCourseManager { }
-        class ViewMaster : QuestionListTheme { }
-
         /// <summary>The questions that have notes.</summary>
         public List<QuestionV2> Noted => Questions.Where (q => q.Status.HasNotes).ToList ();
 
@@ -225,6 +158,32 @@ namespace LANDELIN.iOS
         {
             public JumpTarget Block => new JumpTarget { NavigationOrder = Uri.EscapeDataString (q.Id) };
             public string UnitType => "question";
+        }
+    }
+}
+
+namespace LANDELIN.Core.Enums
+{
+    /// <summary>The orientations a screen allows</summary>
+    public enum Orientation { portrait, landscape, all }
+}
+
+namespace LANDELIN.Core.Navigation
+{
+    /// <summary>Follows the app's links: app://jump?question=ID opens the shown list's flashcards at that question.</summary>
+    public class Navigator
+    {
+        public static LANDELIN.iOS.IQuestionListScreen Screen { get; set; }
+
+        public void HandleHyperlink (Uri uri)
+        {
+            if (uri.Scheme != "app" || uri.Host != "jump" || Screen == null)
+                return;
+            string[] query = uri.Query.TrimStart ('?').Split ('=');
+            if (query.Length == 2)
+            {
+                Screen.OpenFlashcards (Uri.UnescapeDataString (query[1]));
+            }
         }
     }
 }

@@ -40,3 +40,23 @@ namespace LANDELIN.iOS
         static string Localize(string key) => Strings.Localize(key);
     }
 }
+
+namespace CourseEngine.Core.Helpers
+{
+    /// <summary>
+    /// The question list and custom test screens' texts by their keys
+    /// </summary>
+    public static class StringsHelper
+    {
+        static readonly Dictionary<string, string> Strings = new Dictionary<string, string>
+        {
+            { "NAVBAR_TITLE_SR", "Search Questions" },
+            { "Slidemenu_cmd_Back", "Back" },
+            { "DIRECTORY_TAB_FLAGGED_ITEMS_CAP", "Flagged Questions" },
+            { "SLIDE_TITLE_NOF", "No Flagged Questions in this course" },
+            { "SLIDE_MENU_BTN_MF", "Test Flagged Questions" }
+        };
+
+        public static string Translate(string key, string fallback) => Strings.TryGetValue(key, out string text) ? text : fallback;
+    }
+}

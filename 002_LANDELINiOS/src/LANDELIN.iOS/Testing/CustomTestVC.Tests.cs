@@ -67,25 +67,6 @@ namespace LANDELIN.iOS
         void HandleSelectSubjectsAreaTouched(object sender, EventArgs e) => HandleSelectSubjectsTouched(sender, e);
 
         void HandleSubjectsLabelTouched(object sender, EventArgs e) => HandleSelectSubjectsTouched(sender, e);
-
-        static class StringsHelper
-        {
-            public static string Translate(string key, string text) => text;
-        }
-
-        static class AppSettings
-        {
-            public static Core.Enums.Orientation CurrentOrientation { get; set; }
-        }
-
-        /// <summary>The orientations a screen allows</summary>
-        static class Core
-        {
-            public static class Enums
-            {
-                public enum Orientation { portrait, landscape, all }
-            }
-        }
     }
 
     /// <summary>
@@ -132,34 +113,6 @@ namespace LANDELIN.iOS
                 cell.Accessory = vc._selectedUnits.Any(u => u.Id == unit.Id) ? UITableViewCellAccessory.Checkmark : UITableViewCellAccessory.None;
                 return cell;
             }
-        }
-
-        /// <summary>The selected course: the course model's units, by lesson</summary>
-        static class AppSettings
-        {
-            public static object SelectedCourse => new CourseV2();
-            public static Core.Enums.Orientation CurrentOrientation { get; set; }
-        }
-
-        /// <summary>The orientations a screen allows</summary>
-        static class Core
-        {
-            public static class Enums
-            {
-                public enum Orientation { portrait, landscape, all }
-            }
-        }
-
-        class CourseV2
-        {
-            public List<LearnBlockV2> GetAllUnassessedBlocks() => LearnModel.Current.Units.ToList();
-            public List<CourseLesson> Units => LearnModel.Current.ActiveResource.Blocks.Select(l => new CourseLesson { Name = l.Name, Lessons = l.Children }).ToList();
-        }
-
-        class CourseLesson
-        {
-            public string Name { get; set; }
-            public List<LearnBlockV2> Lessons { get; set; }
         }
     }
 }

@@ -2,6 +2,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using Foundation;
 using UIKit;
+using LANDELIN.PhoneAndroid;
 using CourseEngine.Core.Managers;
 using CourseEngine.Core.Models;
 using CourseEngine.Core;

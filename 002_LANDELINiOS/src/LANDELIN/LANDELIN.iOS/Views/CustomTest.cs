@@ -1,3 +1,4 @@
+using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Models;
 using CoreGraphics;
 using Foundation;

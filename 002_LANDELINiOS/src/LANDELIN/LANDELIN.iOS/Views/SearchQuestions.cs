@@ -6,6 +6,7 @@ using CourseEngine.Core.Models;
 using System.Collections.Generic;
 using System.Linq;
 using CourseEngine.Core.Enums;
+using CourseEngine.Core.Helpers;
 using Xamarin.Essentials;
 
 namespace LANDELIN.iOS

@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using UIKit;
+using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Models;
 
 namespace LANDELIN.iOS

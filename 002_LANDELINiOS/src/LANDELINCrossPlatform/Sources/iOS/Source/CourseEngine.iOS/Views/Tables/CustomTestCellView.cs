@@ -4,6 +4,7 @@ using System;
 
 using Foundation;
 using UIKit;
+using CourseEngine.Core.Helpers;
 using CourseEngine.Core.Models;
 using CourseEngine.Core.Interfaces;
 using TinyMessenger;
