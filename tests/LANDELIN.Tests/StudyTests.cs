@@ -36,6 +36,19 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void TheFlaggedSlidesAndReferenceScreensShowTheirWordsNotTheirKeys()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+
+            Assert.Contains("lblTitle: Flagged Slides", StandIn.Run("tap btnFavorites"));
+            StandIn.Run("back");
+            StandIn.Run("segment segment 2");
+            Assert.Contains("btnFavorite: Save Favorite", StandIn.Run("row 0"));
+        }
+
+        [Fact]
         public void AUnitWhoseSlidesWereSeenShowsItsHigherPercentage()
         {
             using var home = new TestHome();

@@ -69,16 +69,11 @@ namespace LANDELIN.PhoneAndroid
     }
 
     /// <summary>
-    /// The screens' words by key.
+    /// The screens' words by key, from the app's one table (Strings).
     /// </summary>
     public class LocalizationManager
     {
-        static readonly Dictionary<string, string> Strings = new Dictionary<string, string> {
-            { "InstructionalPopupFullscreen Player", "The full screen player plays the unit's narration without the slides." },
-            { "InstructionalPopupTablet Preview Only", "This preview is only available on a tablet." },
-        };
-
-        public string GetString (string key) => Strings.TryGetValue (key, out var text) ? text : key;
+        public string GetString (string key) => Strings.Localize (key);
     }
 
     /// <summary>

@@ -9,20 +9,11 @@ using UIKit;
 namespace LANDELIN.iOS.Views
 {
     /// <summary>
-    /// The narrated slides' words by key.
+    /// The narrated slides' words by key, from the app's one table (Strings).
     /// </summary>
     public static class S
     {
-        static readonly Dictionary<string, string> Strings = new Dictionary<string, string> {
-            { "empty.chapter", "" },
-            { "empty.section", "" },
-            { "empty.slide", "<p>There is no slide to narrate here.</p>" },
-            { "empty.slide.note0", "There is no slide to narrate here." },
-            { "empty.slide.note1", "" },
-            { "empty.slide.note2", "" },
-        };
-
-        public static string GetValue (string key) => Strings.TryGetValue (key, out var text) ? text : key;
+        public static string GetValue (string key) => Strings.Localize (key);
     }
 
     /// <summary>

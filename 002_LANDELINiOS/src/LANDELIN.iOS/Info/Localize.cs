@@ -26,13 +26,32 @@ namespace LANDELIN.iOS
             { "AlertResetConfirmMessage", "Clear the chosen progress, notes and favorites?" },
             { "LabelYes", "Yes" },
             { "LabelNo", "No" },
-            { "LabelCancel", "Cancel" }
+            { "LabelCancel", "Cancel" },
+            { "Label_Back", "Back" },
+            { "Label_FlaggedSlides", "Flagged Slides" },
+            { "SaveFavorite", "Save Favorite" },
+            { "RemoveFavorite", "Remove Favorite" },
+            { "XDLG_UNAB", "Unable to load the page." },
+            { "XDLG_TRYL", "Please try again later." },
+            { "NAVBAR_TITLE_SR", "Search Questions" },
+            { "Slidemenu_cmd_Back", "Back" },
+            { "DIRECTORY_TAB_FLAGGED_ITEMS_CAP", "Flagged Questions" },
+            { "SLIDE_TITLE_NOF", "No Flagged Questions in this course" },
+            { "SLIDE_MENU_BTN_MF", "Test Flagged Questions" },
+            { "InstructionalPopupFullscreen Player", "The full screen player plays the unit's narration without the slides." },
+            { "InstructionalPopupTablet Preview Only", "This preview is only available on a tablet." },
+            { "empty.chapter", "" },
+            { "empty.section", "" },
+            { "empty.slide", "<p>There is no slide to narrate here.</p>" },
+            { "empty.slide.note0", "There is no slide to narrate here." },
+            { "empty.slide.note1", "" },
+            { "empty.slide.note2", "" }
         };
 
         /// <summary>
-        /// The text of a key (the key itself when it has none)
+        /// The text of a key (the fallback, or the key itself, when it has none)
         /// </summary>
-        public static string Localize(string key) => Texts.TryGetValue(key, out var text) ? text : key;
+        public static string Localize(string key, string fallback = null) => Texts.TryGetValue(key, out var text) ? text : fallback ?? key;
     }
 
     public partial class ReadMeVC
@@ -43,20 +62,8 @@ namespace LANDELIN.iOS
 
 namespace CourseEngine.Core.Helpers
 {
-    /// <summary>
-    /// The question list and custom test screens' texts by their keys
-    /// </summary>
     public static class StringsHelper
     {
-        static readonly Dictionary<string, string> Strings = new Dictionary<string, string>
-        {
-            { "NAVBAR_TITLE_SR", "Search Questions" },
-            { "Slidemenu_cmd_Back", "Back" },
-            { "DIRECTORY_TAB_FLAGGED_ITEMS_CAP", "Flagged Questions" },
-            { "SLIDE_TITLE_NOF", "No Flagged Questions in this course" },
-            { "SLIDE_MENU_BTN_MF", "Test Flagged Questions" }
-        };
-
-        public static string Translate(string key, string fallback) => Strings.TryGetValue(key, out string text) ? text : fallback;
+        public static string Translate(string key, string fallback) => LANDELIN.iOS.Strings.Localize(key, fallback);
     }
 }

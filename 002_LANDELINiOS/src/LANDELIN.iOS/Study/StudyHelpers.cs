@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using CourseEngine.Core;
 using Foundation;
@@ -29,35 +28,18 @@ namespace LANDELIN.iOS {
     }
 
     /// <summary>
-    /// The app's strings
+    /// The app's strings, from its one table (Strings)
     /// </summary>
     public static class Resources {
         public static string Reference => ShowLANDELINResources.GetValue ("Reference");
         public static string SaveFavorite => ShowLANDELINResources.GetValue ("SaveFavorite");
         public static string RemoveFavorite => ShowLANDELINResources.GetValue ("RemoveFavorite");
 
-        public static StringTable ShowLANDELINResources { get; } = new StringTable (new Dictionary<string, string> {
-            { "Label_Back", "Back" },
-            { "Label_FlaggedSlides", "Flagged Slides" },
-            { "CourseViewerPrevi.Button.Title", "Back" },
-            { "Reference", "Reference" },
-            { "SaveFavorite", "Save Favorite" },
-            { "RemoveFavorite", "Remove Favorite" },
-            { "XDLG_UNAB", "Unable to load the page." },
-            { "XDLG_TRYL", "Please try again later." },
-        });
+        public static StringTable ShowLANDELINResources { get; } = new StringTable ();
     }
 
     public class StringTable {
-        readonly Dictionary<string, string> _values;
-
-        public StringTable (Dictionary<string, string> values) {
-            _values = values;
-        }
-
-        public string GetValue (string key) {
-            return _values.TryGetValue (key, out var value) ? value : key;
-        }
+        public string GetValue (string key) => Strings.Localize (key);
     }
 }
 
@@ -113,7 +95,7 @@ namespace LANDELIN.iOS {
         /// The course's dialog text for a key
         /// </summary>
         public static string D (string key) {
-            return Resources.ShowLANDELINResources.GetValue (key);
+            return Strings.Localize (key);
         }
     }
 }
