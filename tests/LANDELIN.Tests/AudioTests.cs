@@ -103,6 +103,19 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void AZoomWithoutAnImageSaysSorryAndOKDismissesIt()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 1");
+            StandIn.Run("row 0");
+
+            Assert.Contains("ALERT: Sorry / Image zoom not available", StandIn.Run("js zoomImage broken"));
+            Assert.DoesNotContain("ALERT", StandIn.Run("alert OK"));
+        }
+
+        [Fact]
         public void NoAtTheFlashcardDecksEndClosesIt()
         {
             using var home = new TestHome();

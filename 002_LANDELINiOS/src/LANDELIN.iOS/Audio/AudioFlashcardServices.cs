@@ -46,7 +46,7 @@ namespace LANDELIN.iOS.Helpers
     /// </summary>
     public static class Messenger
     {
-        static UIViewController Top
+        public static UIViewController Top
         {
             get
             {
@@ -65,12 +65,7 @@ namespace LANDELIN.iOS.Helpers
             }
         }
 
-        public static void ShowSimpleAlert (string title, string message)
-        {
-            var alert = UIAlertController.Create (title, message, UIAlertControllerStyle.Alert);
-            alert.AddAction (UIAlertAction.Create ("OK", UIAlertActionStyle.Default, null));
-            Top.PresentViewController (alert, true, null);
-        }
+        public static void ShowSimpleAlert (string title, string message) => new AlertService ().PresentAlertAsync (Top, title, message);
 
         /// <summary>Asks the question; callback gets true for Yes, false for No</summary>
         public static Task GetUserPermission (string title, string message, Action<bool> callback)

@@ -72,12 +72,7 @@ namespace LANDELIN.iOS.Views
 
     public static class ErrorProvider
     {
-        public static void DisplayErrorAlert (UIViewController vc, string message, Exception exception)
-        {
-            var alert = UIAlertController.Create ("Error", message, UIAlertControllerStyle.Alert);
-            alert.AddAction (UIAlertAction.Create ("OK", UIAlertActionStyle.Default, null));
-            vc.PresentViewController (alert, true, null);
-        }
+        public static void DisplayErrorAlert (UIViewController vc, string message, Exception exception) => new AlertService ().PresentAlertAsync (vc, "Error", message);
     }
 }
 
