@@ -78,6 +78,15 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void ASayLinkSpeaksItsText()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+
+            Assert.Contains("SPEAK: hello there", StandIn.Run("js fromScript say:hello there"));
+        }
+
+        [Fact]
         public void TheReferenceButtonShowsTheSlidesReference()
         {
             using var home = new TestHome();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using AVFoundation;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using Foundation;
@@ -55,11 +54,7 @@ namespace LANDELIN.iOS {
     }
 
     public static class TextToSpeechHelper {
-        static readonly AVSpeechSynthesizer _speech = new AVSpeechSynthesizer ();
-
-        public static void SpeakNow (string text) {
-            _speech.SpeakUtterance (new AVSpeechUtterance (text));
-        }
+        public static void SpeakNow (string text) => TextToSpeechProvider.Speak (text);
     }
 
     /// <summary>
