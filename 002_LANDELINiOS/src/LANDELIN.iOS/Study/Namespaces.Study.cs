@@ -5,9 +5,7 @@ namespace LANDELIN.Core.Helpers {
     public class Log {
         public static Log Instance { get; } = new Log ();
 
-        public void Write (string message) {
-            System.Diagnostics.Debug.WriteLine (message);
-        }
+        public void Write (string message) => CourseEngine.Core.Managers.Logging.Log.Debug (message);
     }
 }
 

@@ -10,9 +10,7 @@ namespace LANDELIN.iOS {
     /// Debug log of the Study screens
     /// </summary>
     public static class TLog {
-        public static void Debug (string message) {
-            System.Diagnostics.Debug.WriteLine (message);
-        }
+        public static void Debug (string message) => CourseEngine.Core.Managers.Logging.Log.Debug (message);
     }
 
     /// <summary>
