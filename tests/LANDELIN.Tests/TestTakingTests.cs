@@ -166,6 +166,17 @@ namespace LANDELIN.Tests
             Assert.True(LearnModel.Current.ActiveResource.Blocks[0].Meblocks.First(q => q.Id == vc.Session.Questions[0].Id).Status.Bookmarked);
         }
 
+        [Fact]
+        public void AQuestionsNoteShowsInTheNotesPanel()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            LearnModel.Current.SetQuestionNotes(LearnModel.Current.ActiveResource.Blocks[0].Meblocks[0], "rinse first");
+            StartTest(2);
+
+            Assert.Contains("txvNotes: \"rinse first\"", StandIn.Run("tap btnNotes"));
+        }
+
         static CustomTestVC NewCustomQuiz(params int[] units)
         {
             StandIn.Run("tap btnTest");

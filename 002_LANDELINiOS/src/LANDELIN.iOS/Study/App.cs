@@ -24,7 +24,7 @@ namespace LANDELIN.iOS.Study {
         /// </summary>
         public static bool Authenticated => false;
 
-        public static int MAJOR_VERSION => int.Parse (UIDevice.CurrentDevice.SystemVersion.Split ('.')[0]);
+        public static int MAJOR_VERSION => UidHelpers.MajorVersion;
     }
 
     /// <summary>

@@ -219,7 +219,7 @@ namespace LANDELIN.iOS
     public partial class UserNote
     {
         public string NotePlayPoint { get; set; }
-        public string NoteText { get; set; }
+        public string NoteText => Note;
     }
 
     public enum EstimationContentType { String, Decimal, Integer }
@@ -255,7 +255,7 @@ namespace LANDELIN.iOS
             public bool? DecorateElementsOnInput => false;
             public string NotePlayPoint => null;
             public int UserFavoriteLANDELINQuestionID => q.Status.Bookmarked ? 1 : 0;
-            public UserNote UserNote => q.Status.HasNotes ? new UserNote { NoteText = q.Status.UserNotes } : null;
+            public UserNote UserNote => q.Status.HasNotes ? new UserNote { Note = q.Status.UserNotes } : null;
             public List<string> References => string.IsNullOrEmpty(q.ReferenceId) ? new List<string>() : new List<string> { q.ReferenceId };
 
             public List<ResponseOption> ResponseOptions
