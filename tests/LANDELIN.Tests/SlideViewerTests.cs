@@ -131,6 +131,19 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void TheReferenceModesFavouriteBookmarksTheReference()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("segment segment 2");
+            StandIn.Run("row 0");
+
+            Assert.Contains("btnFavorite: Remove Favorite", StandIn.Run("tap btnFavorite"));
+            Assert.True(home.Restart().ActiveResource.Blocks[0].Loblocks.First().Bookmarked);
+        }
+
+        [Fact]
         public void TheNewsButtonShowsTheAnnouncementsPage()
         {
             using var home = new TestHome();

@@ -21,10 +21,7 @@ namespace LANDELIN.iOS {
             btnGotoEnd.TouchUpInside += (sender, e) => { _index = _slides.Count - 1; ShowSlide (); GoToSlide (_index); };
             btnFavorite.TouchUpInside += (sender, e) => {
                 var reference = _slides[_index];
-                if (reference.Bookmarked)
-                    LearnModel.Current.ClearReferenceBookmark (reference);
-                else
-                    LearnModel.Current.BookmarkReference (reference);
+                Repo.Current.Favorites.Toggle (reference.Id);
                 btnFavorite.SetTitle (reference.FavoriteCourseID > 0m ? Resources.RemoveFavorite : Resources.SaveFavorite, UIControlState.Normal);
             };
             btnNotes.TouchUpInside += (sender, e) => ShowNotes ();

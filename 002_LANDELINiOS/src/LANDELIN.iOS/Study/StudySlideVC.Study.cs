@@ -42,10 +42,7 @@ namespace LANDELIN.iOS {
 
         void ToggleFavorite () {
             var slide = _slides[_index];
-            if (slide.Bookmarked)
-                LearnModel.Current.ClearSlideBookmark (slide);
-            else
-                LearnModel.Current.BookmarkSlide (slide);
+            Repo.Current.Favorites.Toggle (slide.Id);
             btnFavorite.SetImage (UIImage.FromFile (slide.IsFavorite ? "Images/Study/Favorite-Red18.png" : "Images/Study/Favorite-White18.png"), UIControlState.Normal);
             btnFavorite.Selected = slide.IsFavorite;
         }
