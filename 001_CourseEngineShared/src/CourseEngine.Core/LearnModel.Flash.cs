@@ -10,21 +10,25 @@ namespace CourseEngine.Core
     {
         public void MarkFlashcard(QuestionV2 question, bool correct)
         {
-            if (!IsFlashcardSlide(question))
-                return;
+            if (IsFlashcardSlide(question))
+                RecordAnswer(question, correct);
+        }
+
+        /// <summary>Counts an answer (a card's mark or a graded test's answer) on the question's status and saves it</summary>
+        void RecordAnswer(QuestionV2 question, bool correct)
+        {
             var status = question.Status;
             if (correct)
             {
                 status.CorrectCount++;
                 status.ConsecutiveCorrect++;
-                status.LastAttemptIncorrect = 0;
             }
             else
             {
                 status.IncorrectCount++;
                 status.ConsecutiveCorrect = 0;
-                status.LastAttemptIncorrect = 1;
             }
+            status.LastAttemptIncorrect = correct ? 0 : 1;
             status.Timestamp = DateTime.Now;
             SaveQuestionStatusToDisk(question);
         }

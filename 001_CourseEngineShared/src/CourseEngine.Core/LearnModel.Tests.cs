@@ -46,20 +46,9 @@ namespace CourseEngine.Core
                 var status = question.Status;
                 bool correct = IsCorrectChoice(question, status.PendingUserChoice);
                 if (correct)
-                {
                     right++;
-                    status.CorrectCount++;
-                    status.ConsecutiveCorrect++;
-                }
-                else
-                {
-                    status.IncorrectCount++;
-                    status.ConsecutiveCorrect = 0;
-                }
-                status.LastAttemptIncorrect = correct ? 0 : 1;
                 status.LastUserChoice = status.PendingUserChoice;
-                status.Timestamp = DateTime.Now;
-                SaveQuestionStatusToDisk(question);
+                RecordAnswer(question, correct);
             }
             int count = session.Questions.Count;
             session.ExamScore = count == 0 ? 0 : (int)Math.Round(100.0 * right / count);
