@@ -28,7 +28,6 @@ namespace LANDELIN.iOS
     {
         extension(LearnBlockV2 block)
         {
-            public string Title => block.Name;
             public string ID => block.Id;
             public string ContentID => block.CourseId;
             public string PackageID => block.CourseId;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using CoreGraphics;
@@ -136,18 +135,6 @@ namespace LANDELIN.iOS
 
         /// <summary>A plain image of the colour (images are placeholders here)</summary>
         public static UIImage ToImage(this CGColor color) => new UIImage();
-
-        static readonly ConditionalWeakTable<Providers.SlideJavascriptProvider, object> slides = new ConditionalWeakTable<Providers.SlideJavascriptProvider, object>();
-
-        extension(Providers.SlideJavascriptProvider provider)
-        {
-            /// <summary>The item the script bridge is showing</summary>
-            public object Slide
-            {
-                get => slides.TryGetValue(provider, out var slide) ? slide : null;
-                set => slides.AddOrUpdate(provider, value);
-            }
-        }
     }
 }
 
