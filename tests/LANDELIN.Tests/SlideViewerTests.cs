@@ -78,6 +78,15 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void ASayLinkSpeaksItsText()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+
+            Assert.Contains("SPEAK: hello there", StandIn.Run("js fromScript say:hello there"));
+        }
+
+        [Fact]
         public void TheReferenceButtonShowsTheSlidesReference()
         {
             using var home = new TestHome();
@@ -119,6 +128,19 @@ namespace LANDELIN.Tests
             Assert.Contains("Reference for temperature control", StandIn.Run("tap btnNext"));
             Assert.Contains("== StudyVC", StandIn.Run("tap btnClose"));
             Assert.Equal(100, LearnModel.Current.ActiveResource.Blocks.First(l => l.Id == "L1").ReferenceSlidesPct);
+        }
+
+        [Fact]
+        public void TheReferenceModesFavouriteBookmarksTheReference()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("segment segment 2");
+            StandIn.Run("row 0");
+
+            Assert.Contains("btnFavorite: Remove Favorite", StandIn.Run("tap btnFavorite"));
+            Assert.True(home.Restart().ActiveResource.Blocks[0].Loblocks.First().Bookmarked);
         }
 
         [Fact]

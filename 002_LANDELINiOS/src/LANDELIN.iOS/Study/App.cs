@@ -58,7 +58,7 @@ namespace LANDELIN.iOS {
         /// </summary>
         public static bool Authenticated => false;
 
-        public static int MAJOR_VERSION => int.Parse (UIDevice.CurrentDevice.SystemVersion.Split ('.')[0]);
+        public static int MAJOR_VERSION => UidHelpers.MajorVersion;
     }
 
     /// <summary>
