@@ -170,6 +170,11 @@ namespace CourseEngine.Core.VFS
         [MethodImpl(MethodImplOptions.NoInlining)]
         string GetDataDirectory(string applet=null);
 
+        /// <summary>
+        /// Gets the data folder (GetDataDirectory)
+        /// </summary>
+        string Path { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+
        /// <summary>
        /// Gets the StaticPath
        /// </summary>

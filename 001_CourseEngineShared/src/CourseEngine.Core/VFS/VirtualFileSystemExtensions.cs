@@ -64,14 +64,6 @@ namespace CourseEngine.Core.VFS
         static readonly Dictionary<string, SQLiteConnection> _connections = new Dictionary<string, SQLiteConnection>();
         static readonly JsonSerializerSettings _settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
 
-        extension(IVirtualFileSystem vfs)
-        {
-            /// <summary>
-            /// The data folder of the file system
-            /// </summary>
-            public string Path => vfs.GetDataDirectory();
-        }
-
         public static SQLiteConnection GetDatabaseConnection(this IVirtualFileSystem vfs)
         {
             var path = System.IO.Path.Combine(vfs.GetDataDirectory(), DatabaseName);

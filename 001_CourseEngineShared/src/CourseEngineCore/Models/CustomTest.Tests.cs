@@ -39,5 +39,21 @@ namespace CourseEngine.Core.Models
         /// Number of units chosen
         /// </summary>
         public int UnitCount => FolderIdentifiers?.Count ?? 0;
+
+        /// <summary>
+        /// The test's row in the test list: its title, last score, when it was last taken
+        /// </summary>
+        public ContentHeader Header => new ContentHeader(new ContentV2 { Name = Name });
+
+        public double Percent => (TestStatus?.LastTestScore ?? 0) / 100.0;
+
+        public CustomTestResult VTest => new CustomTestResult { AccessDate = TestStatus?.LastCompletedTestDate ?? default };
+
+        public ContentStatus Status => ContentStatus.Processed;
+    }
+
+    public class CustomTestResult
+    {
+        public DateTime AccessDate { get; set; }
     }
 }

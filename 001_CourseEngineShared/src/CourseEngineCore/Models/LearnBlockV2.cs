@@ -201,14 +201,14 @@ namespace CourseEngine.Core.Models
         public int StudySlides => Blocks.Count + Oblocks.Count();
 
         [Ignore, JsonIgnore]
-        public int StudySlidesPct => Percent(Blocks.Concat(Oblocks).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
+        public int StudySlidesPct => PercentOf(Blocks.Concat(Oblocks).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
 
         [Ignore, JsonIgnore]
         public int ReferenceSlides => Sblocks.Count + Loblocks.Count();
 
         [Ignore, JsonIgnore]
-        public int ReferenceSlidesPct => Percent(Sblocks.Concat(Loblocks).Count(r => r.Entry?.ReferenceStatus != null && !r.Entry.ReferenceStatus.UnseenSlideIds.Contains(r.SlideId)), ReferenceSlides);
+        public int ReferenceSlidesPct => PercentOf(Sblocks.Concat(Loblocks).Count(r => r.Entry?.ReferenceStatus != null && !r.Entry.ReferenceStatus.UnseenSlideIds.Contains(r.SlideId)), ReferenceSlides);
 
-        static int Percent(int part, int total) => total == 0 ? 0 : 100 * part / total;
+        static int PercentOf(int part, int total) => total == 0 ? 0 : 100 * part / total;
     }
 }

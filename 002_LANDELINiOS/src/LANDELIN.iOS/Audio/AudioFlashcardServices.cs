@@ -113,8 +113,8 @@ namespace LANDELIN.iOS.Helpers
         }
     }
 
-    // The lead joins these two to WebViewVC (shows an image) after merging; until then they are plain screens
-    // with the members AudioFlashcardVC sets.
+    // The text entry screen a card's text box opens (focusTextbox): a plain screen with the members
+    // AudioFlashcardVC sets.
     public class TextInputModal : UIViewController
     {
         public UIKeyboardType KeyboardType { get; set; }

@@ -37,16 +37,6 @@ namespace LANDELIN.iOS.Views
         public bool IsGuestUser { get; set; } = true;
     }
 
-    public static class AccountSettings
-    {
-        static readonly AccountState Account = new AccountState ();
-
-        extension (Settings)
-        {
-            public static AccountState Shared => Account;
-        }
-    }
-
     /// <summary>
     /// Saves a slide the user has completed: its narration counts as heard.
     /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using CoreGraphics;
@@ -15,8 +14,8 @@ using WebKit;
 namespace LANDELIN.iOS
 {
     /// <summary>
-    /// FlashcardVC's missing half: showing a card (question, then its answer), the labels and buttons, seen counts,
-    /// and the helpers the screen calls under the names it was written with, joined to LearnModel and the models.
+    /// FlashcardVC's cards: showing a card (question, then its answer), the labels and buttons, seen counts, and the
+    /// helpers the screen calls, handing on to LearnModel and the models.
     /// </summary>
     public partial class FlashcardVC
     {
@@ -298,13 +297,6 @@ namespace LANDELIN.iOS
             END_OF_SECTION__SCORED
         }
 
-        internal enum LinkType
-        {
-            DOCUMENT,
-            ONLINE,
-            VIDEO
-        }
-
         class SSearchResult
         {
             public QuestionV2 question;
@@ -374,7 +366,7 @@ namespace LANDELIN.iOS
             public static void ShowActivityOverlay (bool show) { }
         }
 
-        /// <summary>The question store the screen was written against: LearnModel and the question's status.</summary>
+        /// <summary>The question store: favourites and notes through LearnModel and the question's status, hint levels.</summary>
         class QuestionStore
         {
             readonly Dictionary<string, int> _hintLevels = new Dictionary<string, int> ();
@@ -536,73 +528,8 @@ namespace LANDELIN.iOS
         #endregion
     }
 
-    /// <summary>A card's state while the flashcards are shown (answer revealed, got or not), kept beside the question.</summary>
-    static class FlashcardMarks
-    {
-        sealed class State
-        {
-            public bool Set;
-            public bool? Correct;
-            public int AnswerIndex = -1;
-        }
-
-        static readonly ConditionalWeakTable<QuestionV2, State> States = new ConditionalWeakTable<QuestionV2, State> ();
-
-        static State Of (QuestionV2 q) => States.GetValue (q, _ => new State ());
-
-        // until the screen changes it, a card last marked missed stands as not correct
-        public static bool? Get (QuestionV2 q) => Of (q).Set ? Of (q).Correct : (q.Missed ? false : (bool?)null);
-
-        public static void Set (QuestionV2 q, bool? value)
-        {
-            Of (q).Set = true;
-            Of (q).Correct = value;
-        }
-
-        public static int GetAnswerIndex (QuestionV2 q) => Of (q).AnswerIndex;
-        public static void SetAnswerIndex (QuestionV2 q, int value) => Of (q).AnswerIndex = value;
-    }
-
-    /// <summary>The question members FlashcardVC was written with, on QuestionV2 and its status.</summary>
     static class FlashcardQuestionExtensions
     {
-        extension (QuestionV2 q)
-        {
-            public string siid => q.GrandParentIndex + "." + q.ParentIndex + "." + q.SequenceNumber;
-            public QuestionV2 qi => q;
-            public string ri => q.ReferenceId;
-            public string af => q.Id;
-            public bool note => q.Status.HasNotes;
-            public bool locked => false;
-            public bool Unscored => q.AnswerChoices == null || q.AnswerChoices.Count == 0;
-            public bool Missed => q.Status.LastAttemptIncorrect > 0;
-
-            public int favorite
-            {
-                get => q.Bookmarked ? 1 : 0;
-                set => q.Bookmarked = value > 0;
-            }
-
-            public bool? correct
-            {
-                get => FlashcardMarks.Get (q);
-                set => FlashcardMarks.Set (q, value);
-            }
-
-            public int ai
-            {
-                get => FlashcardMarks.GetAnswerIndex (q);
-                set => FlashcardMarks.SetAnswerIndex (q, value);
-            }
-        }
-
-        extension (ReferenceV2 r)
-        {
-            public FlashcardVC.LinkType linkType => FlashcardVC.LinkType.DOCUMENT;
-            public string document => r.Html;
-            public string pageType => "html";
-        }
-
         /// <summary>The caller told which card the screen closed on.</summary>
         public static void Refresh (this IRefresh caller, string id) => caller?.Refresh ();
     }

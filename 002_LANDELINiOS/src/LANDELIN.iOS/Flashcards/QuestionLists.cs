@@ -212,19 +212,4 @@ namespace LANDELIN.iOS
             return cell;
         }
     }
-
-    static class QuestionListExtensions
-    {
-        /// <summary>Where app://jump takes a question: the question itself, by its id.</summary>
-        public class JumpTarget
-        {
-            public string NavigationOrder { get; set; }
-        }
-
-        extension (QuestionV2 q)
-        {
-            public JumpTarget Block => new JumpTarget { NavigationOrder = Uri.EscapeDataString (q.Id) };
-            public string UnitType => "question";
-        }
-    }
 }

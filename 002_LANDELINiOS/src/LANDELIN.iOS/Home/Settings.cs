@@ -14,6 +14,9 @@ namespace CourseEngine.Core
 
         public static Settings Default => _default ??= Load();
 
+        /// <summary>The user's account as the narrated slides ask for it</summary>
+        public static LANDELIN.iOS.Views.AccountState Shared { get; } = new LANDELIN.iOS.Views.AccountState();
+
         public string LastRun { get; set; }
         public bool ShowSGT { get; set; }
         public string Filter { get; set; } = "";

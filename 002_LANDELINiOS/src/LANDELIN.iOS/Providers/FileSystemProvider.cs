@@ -19,6 +19,8 @@ namespace LANDELIN.iOS.Providers
 
         public string CurrentDirectory => DataDirectory;
 
+        string IVirtualFileSystem.Path => DataDirectory;
+
         public char DirectorySeparatorChar => Path.DirectorySeparatorChar;
 
         public string GetFullPath(string path) => Path.GetFullPath(Path.Combine(DataDirectory, path));

@@ -9,11 +9,6 @@ using UIKit;
 
 namespace LANDELIN.iOS
 {
-    /// <summary>
-    /// Where a lesson's content stands; the course is loaded whole at start, so every lesson is processed
-    /// </summary>
-    public enum ContentStatus { Queued, Processed }
-
     public enum UnitType { Market1, Market2, Market3 }
 
     public class TestingException : Exception
@@ -29,29 +24,13 @@ namespace LANDELIN.iOS
         extension(LearnBlockV2 block)
         {
             public string Title => block.Name;
-            public string ID => block.Id;
-            public string ContentID => block.CourseId;
-            public string PackageID => block.CourseId;
-            public int ParentIndex => block.SequenceNumber;
-            public ContentStatus Status => ContentStatus.Processed;
-            /// <summary>The last test's score, as a share</summary>
-            public double Percent
-            {
-                get => block.ExamScore / 100.0;
-                set => block.ExamScore = (int)Math.Round(value * 100);
-            }
-            public DateTime AccessDate => block.TestHistory.Where(h => h.Id != null).Select(h => h.Date).DefaultIfEmpty(block.TestCompletionDate).Max();
-            /// <summary>Tests taken (of the last five kept)</summary>
-            public int Seen => block.TestHistory.Count(h => h.Id != null);
-            /// <summary>Questions last answered wrong</summary>
-            public int Incorrect => block.Meblocks.Count(q => q.Status.LastAttemptIncorrect > 0);
-
-            public bool HasProgress() => block.Meblocks.Any(q => !q.Status.Unseen);
-            public TestProgress GetProgress() => new TestProgress(block.Meblocks);
-            /// <summary>A lesson of flashcards (block type "flashcard") or of multiple-choice questions</summary>
-            public CourseType GetCourseType() => block.BlockType == "flashcard" ? CourseType.FlashCard : CourseType.MultipleChoice;
-            public DateTime GetDateTime() => block.AccessDate;
         }
+
+        public static bool HasProgress(this LearnBlockV2 block) => block.Meblocks.Any(q => !q.Status.Unseen);
+        public static TestProgress GetProgress(this LearnBlockV2 block) => new TestProgress(block.Meblocks);
+        /// <summary>A lesson of flashcards (block type "flashcard") or of multiple-choice questions</summary>
+        public static CourseType GetCourseType(this LearnBlockV2 block) => block.BlockType == "flashcard" ? CourseType.FlashCard : CourseType.MultipleChoice;
+        public static DateTime GetDateTime(this LearnBlockV2 block) => block.AccessDate;
     }
 
     public class TestProgress
@@ -145,46 +124,19 @@ namespace LANDELIN.iOS
         public static ContentV2 GetContent(string id, string contentId) => LearnModel.Current.Resources.Concat(Kryptonite.Instance.CustomContents).First(c => c.CourseId == contentId);
     }
 
-    public static class TestMessageExtensions
-    {
-        extension(CourseEngine.Core.Messages.RefreshContentMessage message)
-        {
-            /// <summary>The package whose download completed: content comes whole in the bundle here, so none</summary>
-            public string CompletedPackageId => null;
-        }
-    }
-
-    public class ContentHeader
-    {
-        readonly ContentV2 _content;
-        public ContentHeader(ContentV2 content) { _content = content; }
-        public string Title { get => _content.Name; set => _content.Name = value; }
-    }
-
     public static class TestContentExtensions
     {
-        extension(ContentV2 content)
+        public static void Init(this ContentV2 content)
         {
-            public ContentHeader Header => new ContentHeader(content);
-            public string Package => content.CourseId;
-            public ContentStatus Status => ContentStatus.Processed;
-            public double Percent => content.Blocks.Select(b => b.Percent).DefaultIfEmpty(0).Average();
-            public DateTime AccessDate => content.Blocks.Select(b => b.AccessDate).DefaultIfEmpty().Max();
-            public int Seen => content.Blocks.Sum(b => b.Seen);
-            public int Incorrect => content.Blocks.Sum(b => b.Incorrect);
+            content.Id = content.CourseId = Guid.NewGuid().ToString("N");
+            content.Blocks = new List<LearnBlockV2>();
+        }
 
-            public void Init()
-            {
-                content.Id = content.CourseId = Guid.NewGuid().ToString("N");
-                content.Blocks = new List<LearnBlockV2>();
-            }
-
-            /// <summary>A custom test's content as a row of the test list</summary>
-            public LearnBlockV2 ToLearnBlock()
-            {
-                var test = LearnModel.Current.SavedCustomTests.FirstOrDefault(t => t.Id == content.Id);
-                return new LearnBlockV2 { Id = content.Id, CourseId = content.CourseId, Name = content.Name, Children = content.Blocks, ExamScore = test?.TestStatus?.LastTestScore ?? 0, TestCompletionDate = test?.TestStatus?.LastCompletedTestDate ?? default, BlockType = "custom" };
-            }
+        /// <summary>A custom test's content as a row of the test list</summary>
+        public static LearnBlockV2 ToLearnBlock(this ContentV2 content)
+        {
+            var test = LearnModel.Current.SavedCustomTests.FirstOrDefault(t => t.Id == content.Id);
+            return new LearnBlockV2 { Id = content.Id, CourseId = content.CourseId, Name = content.Name, Children = content.Blocks, ExamScore = test?.TestStatus?.LastTestScore ?? 0, TestCompletionDate = test?.TestStatus?.LastCompletedTestDate ?? default, BlockType = "custom" };
         }
     }
 
@@ -341,31 +293,6 @@ namespace LANDELIN.iOS
     {
         public static UIViewController Instance(LearnBlockV2 unit, ContentV2 content, List<LearnBlockV2> lessons, Dictionary<string, List<LearnBlockV2>> units, List<LearnBlockV2> mkts1, List<LearnBlockV2> mkts2, List<LearnBlockV2> mkts3, StudySortModeTypes sortMode) =>
             unit.IsCustom ? new CustomTestVC(Kryptonite.Instance.CustomTests.First(t => t.Id == content.Id)) : new TestOptionsVC(unit);
-    }
-
-    /// <summary>
-    /// A custom test as its row and screen show it
-    /// </summary>
-    public static class CustomTestExtensions
-    {
-        extension(CustomTest test)
-        {
-            public ContentHeader Header => new ContentHeader(new ContentV2 { Name = test.Name });
-            public double Percent => (test.TestStatus?.LastTestScore ?? 0) / 100.0;
-            public CustomTestResult VTest => new CustomTestResult { AccessDate = test.TestStatus?.LastCompletedTestDate ?? default };
-            public ContentStatus Status => ContentStatus.Processed;
-        }
-
-        extension(LearnBlockV2 block)
-        {
-            /// <summary>The row of a custom test in the test list</summary>
-            public bool IsCustom => block.BlockType == "custom";
-        }
-    }
-
-    public class CustomTestResult
-    {
-        public DateTime AccessDate { get; set; }
     }
 }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
@@ -22,10 +21,10 @@ namespace LANDELIN.iOS
         {
             _session = session;
             CurrentSession = new StudySession(session);
-            foreach (var q in session.Questions)
+            for (var i = 0; i < session.Questions.Count; i++)
             {
-                q.Status.PendingUserChoice = 0;
-                TestQuestionExtensions.Forget(q);
+                session.Questions[i].Status.PendingUserChoice = 0;
+                session.Questions[i].StartTest(i + 1);
             }
             Current = this;
         }
@@ -179,134 +178,20 @@ namespace LANDELIN.iOS
         public void OK() => new UIAlertView(_title, _message, null, "OK").Show();
     }
 
-    public class UserResponse
-    {
-        internal QuestionStatusV2 Status;
-        string _responseId;
-        public bool? BooleanResponse { get; set; }
-        public DateTime? DateResponse { get; set; }
-        public decimal? NumericResponse { get; set; }
-        public string TextResponse { get; set; }
-        public string EstimationResponse { get; set; }
-        public string UserCheckMark { get; set; }
-        /// <summary>The chosen answer, kept on the question's status (PendingUserChoice)</summary>
-        public string ResponseID
-        {
-            get => _responseId;
-            set
-            {
-                _responseId = value;
-                if (Status != null)
-                    Status.PendingUserChoice = int.TryParse(value, out var id) ? id : 0;
-            }
-        }
-    }
-
-    /// <summary>
-    /// An answer option of a question: its AnswerChoice, or True/False
-    /// </summary>
-    public class ResponseOption
-    {
-        public string ResponseID { get; set; }
-        public string ResponseText { get; set; }
-        public string ResponseExplanation { get; set; }
-        public bool? ResponseCorrectness { get; set; }
-        public bool? ResponseCorrect => ResponseCorrectness;
-        public bool UserSelected { get; set; }
-        public double UserWeight { get; set; }
-    }
-
     public partial class UserNote
     {
         public string NotePlayPoint { get; set; }
         public string NoteText { get; set; }
     }
 
-    public enum EstimationContentType { String, Decimal, Integer }
-
     /// <summary>
-    /// The test screen's view of a question
+    /// The test screen's view of a question's note
     /// </summary>
     public static class TestQuestionExtensions
     {
-        class State
-        {
-            public List<ResponseOption> Options;
-            public UserResponse Response;
-            public List<UserResponse> Responses;
-            public bool MultipleSelect;
-        }
-
-        static readonly ConditionalWeakTable<QuestionV2, State> states = new ConditionalWeakTable<QuestionV2, State>();
-
-        internal static void Forget(QuestionV2 q) => states.Remove(q);
-
-        static State StateOf(QuestionV2 q) => states.GetValue(q, k => new State());
-
         extension(QuestionV2 q)
         {
-            public int Number => TestQuestionService.Current == null ? 1 : TestQuestionService.Current.CurrentSession.Questions.IndexOf(q) + 1;
-            public string QuestionType => q.AnswerChoices != null && q.AnswerChoices.Count > 0 ? "Multiple Choice" : q.TrueFalseAnswer != null ? "True/False" : "Flash Card";
-            /// <summary>Feedback (the answer and its explanations) shows once the question is answered</summary>
-            public string SelfGradeModeType => q.Status.PendingUserChoice != 0 ? "NO_ANSWER" : "ANSWER_FIRST";
-            public string AnswerChoiceModeType => q.QuestionType;
-            public string EstimationInputMask => null;
-            public EstimationContentType EstimationContentType => EstimationContentType.String;
-            public bool? DecorateElementsOnInput => false;
-            public string NotePlayPoint => null;
-            public int UserFavoriteLANDELINQuestionID => q.Status.Bookmarked ? 1 : 0;
             public UserNote UserNote => q.Status.HasNotes ? new UserNote { NoteText = q.Status.UserNotes } : null;
-            public List<string> References => string.IsNullOrEmpty(q.ReferenceId) ? new List<string>() : new List<string> { q.ReferenceId };
-
-            public List<ResponseOption> ResponseOptions
-            {
-                get
-                {
-                    var state = StateOf(q);
-                    if (state.Options == null)
-                    {
-                        if (q.AnswerChoices != null && q.AnswerChoices.Count > 0)
-                            state.Options = q.AnswerChoices.Select(a => new ResponseOption { ResponseID = a.Id.ToString(), ResponseText = a.Choice, ResponseExplanation = a.Explanation, ResponseCorrectness = a.IsCorrect }).ToList();
-                        else if (q.TrueFalseAnswer != null)
-                            state.Options = new List<ResponseOption>
-                            {
-                                new ResponseOption { ResponseID = "1", ResponseText = "True", ResponseExplanation = q.TrueFalseAnswer.Explanation, ResponseCorrectness = q.TrueFalseAnswer.IsTrue },
-                                new ResponseOption { ResponseID = "2", ResponseText = "False", ResponseExplanation = q.TrueFalseAnswer.Explanation, ResponseCorrectness = !q.TrueFalseAnswer.IsTrue }
-                            };
-                        else
-                            state.Options = new List<ResponseOption>();
-                        foreach (var o in state.Options)
-                            o.UserSelected = o.ResponseID == q.Status.PendingUserChoice.ToString();
-                    }
-                    return state.Options;
-                }
-            }
-
-            public UserResponse UserResponse
-            {
-                get => StateOf(q).Response;
-                set
-                {
-                    if (value != null)
-                        value.Status = q.Status;
-                    StateOf(q).Response = value;
-                }
-            }
-
-            public List<UserResponse> UserResponses
-            {
-                get => StateOf(q).Responses;
-                set => StateOf(q).Responses = value;
-            }
-
-            public bool IsMultipleSelectQuestion
-            {
-                get => StateOf(q).MultipleSelect;
-                set => StateOf(q).MultipleSelect = value;
-            }
-
-            /// <summary>Whether the chosen answer is right (false when none is chosen)</summary>
-            public bool? ResponseCorrect => q.ResponseOptions.Any(o => o.UserSelected && o.ResponseCorrectness == true);
         }
     }
 }

@@ -1,0 +1,81 @@
+using System;
+using Newtonsoft.Json;
+using SQLite;
+
+namespace CourseEngine.Core.Models
+{
+    /// <summary>
+    /// The flashcard screen's view of a question: its card number, reference, note and favourite, and the card's
+    /// state while the flashcards are shown (answer revealed, got or not); where the question lists jump to it.
+    /// </summary>
+    public partial class QuestionV2
+    {
+        bool _marked;
+        bool? _correct;
+
+        [Ignore, JsonIgnore]
+        public string siid => GrandParentIndex + "." + ParentIndex + "." + SequenceNumber;
+
+        [Ignore, JsonIgnore]
+        public QuestionV2 qi => this;
+
+        [Ignore, JsonIgnore]
+        public string ri => ReferenceId;
+
+        [Ignore, JsonIgnore]
+        public string af => Id;
+
+        [Ignore, JsonIgnore]
+        public bool note => Status.HasNotes;
+
+        [Ignore, JsonIgnore]
+        public bool locked => false;
+
+        [Ignore, JsonIgnore]
+        public bool Unscored => AnswerChoices == null || AnswerChoices.Count == 0;
+
+        [Ignore, JsonIgnore]
+        public bool Missed => Status.LastAttemptIncorrect > 0;
+
+        [Ignore, JsonIgnore]
+        public int favorite
+        {
+            get => Bookmarked ? 1 : 0;
+            set => Bookmarked = value > 0;
+        }
+
+        /// <summary>
+        /// Whether the card was got; until the screen marks it, a card last marked missed stands as not correct
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool? correct
+        {
+            get => _marked ? _correct : (Missed ? false : (bool?)null);
+            set
+            {
+                _marked = true;
+                _correct = value;
+            }
+        }
+
+        /// <summary>
+        /// The answer chosen on the card (-1: none)
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public int ai { get; set; } = -1;
+
+        /// <summary>
+        /// Where app://jump takes a question: the question itself, by its id
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public JumpTarget Block => new JumpTarget { NavigationOrder = Uri.EscapeDataString(Id) };
+
+        [Ignore, JsonIgnore]
+        public string UnitType => "question";
+    }
+
+    public class JumpTarget
+    {
+        public string NavigationOrder { get; set; }
+    }
+}
