@@ -29,7 +29,7 @@ namespace LANDELIN.Tests
             Assert.Contains("[0.0] Safe Food Handling | 1. Why wash hands | Handwashing", screen);
             Assert.DoesNotContain("When to wash", screen);
             var viewer = StandIn.Run("row 1");
-            Assert.Contains("lblSlide: 2 of 2", viewer);
+            Assert.Contains("lblSlide: L1U1S2", viewer);
             Assert.Contains("How to wash", viewer);
         }
 
@@ -46,7 +46,7 @@ namespace LANDELIN.Tests
             StandIn.Run("back");
 
             Assert.Contains("[0.0] Safe Food Handling | 2. How to wash", StandIn.Run("tap btnFavorites"));
-            Assert.Contains("lblSlide: 1 of 1", StandIn.Run("row 0"));
+            Assert.Contains("lblSlide: L1U1S2", StandIn.Run("row 0"));
             StandIn.Run("tap btnFavorite");
             Assert.DoesNotContain("[0.0]", StandIn.Run("tap btnClose"));
         }

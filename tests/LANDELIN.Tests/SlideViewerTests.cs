@@ -20,11 +20,11 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             var first = OpenFirstUnit(home);
-            Assert.Contains("lblSlide: 1 of 3", first);
+            Assert.Contains("lblSlide: L1U1S1", first);
             Assert.Contains("Why wash hands", first);
 
             StandIn.Run("tap btnNext");
-            Assert.Contains("lblSlide: 3 of 3", StandIn.Run("tap btnNext"));
+            Assert.Contains("lblSlide: L1U1S3", StandIn.Run("tap btnNext"));
             var units = StandIn.Run("tap btnClose");
 
             Assert.Contains("== LessonUnitsVC", units);
@@ -74,7 +74,7 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnNext");
 
             Assert.Contains("[0.0] L1U1S1", StandIn.Run("tap btnGoTo"));
-            Assert.Contains("lblSlide: 1 of 3", StandIn.Run("row 0"));
+            Assert.Contains("lblSlide: L1U1S1", StandIn.Run("row 0"));
         }
 
         [Fact]

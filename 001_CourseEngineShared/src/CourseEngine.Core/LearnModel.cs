@@ -544,19 +544,19 @@ namespace CourseEngine.Core
                     _mkts1Lesson.ExamScore = session.ExamScore;
                     _mkts1TestScore = session.ExamScore;
                     _mkts1Lesson.Completed = category.TestCompleted;
-                    SaveLearnBlockToDisk1(_mkts1Lesson);   // save the lesson
+                    SaveLearnBlockToDisk(_mkts1Lesson);   // save the lesson
                 } else if (category.Id == Constants.Capabilities.MKTS2_ID)
                 {
                     _mkts2Lesson.ExamScore = session.ExamScore;
                     _mkts2TestScore = session.ExamScore;
                     _mkts2Lesson.Completed = category.TestCompleted;
-                    SaveLearnBlockToDisk1(_mkts2Lesson);   // save the lesson
+                    SaveLearnBlockToDisk(_mkts2Lesson);   // save the lesson
                 } else if (category.Id == Constants.Capabilities.MKTS3_ID)
                 {
                     _mkts3Lesson.ExamScore = session.ExamScore;
                     _mkts3TestScore = session.ExamScore;
                     _mkts3Lesson.Completed = category.TestCompleted;
-                    SaveLearnBlockToDisk1(_mkts3Lesson);   // save the lesson
+                    SaveLearnBlockToDisk(_mkts3Lesson);   // save the lesson
                 }
                 else if (category.IsOldHire)
                 {
@@ -684,6 +684,7 @@ namespace CourseEngine.Core
                 block.TestCompletionDate = now;
             _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".json", "_learn", block);
         }
+        void SaveLearnBlockToDisk(LearnBlockV2 block) => SaveLearnBlockToDisk1(block);
 
         public void SaveTestSessionToDisk(TestSession session)
         {

@@ -362,7 +362,7 @@ namespace LANDELIN.iOS
                     lblUnit.Text = _unit.Name;
                 }
             }
-            lblSlide.Text = $"{_index + 1} of {_slides.Count}";
+            lblSlide.Text = _slides[_index].SlideName;
 
             // load favorite image
             btnFavorite.SetImage(UIImage.FromFile(_slides[_index].IsFavorite == true ? "Images/Study/Favorite-Red18.png" : "Images/Study/Favorite-White18.png"), UIControlState.Normal);

@@ -21,17 +21,17 @@ namespace CourseEngine.Core.Models
         private int _resourceVersion = 0;
         private AppletStateType _state = 0;
 
-        public Dictionary<string, object> OpenOptions { [MethodImpl(MethodImplOptions.NoInlining)] get { return _openOptions; } [MethodImpl(MethodImplOptions.NoInlining)] set { _openOptions = value; } }
+        public Dictionary<string, object> OpenOptions { [MethodImpl(MethodImplOptions.NoInlining)] set { _openOptions = value; } }
         public string ID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         public string Title { [MethodImpl(MethodImplOptions.NoInlining)] get { return _title; } [MethodImpl(MethodImplOptions.NoInlining)] set { _title = value; } }
-        public string Icon { [MethodImpl(MethodImplOptions.NoInlining)] get { return _icon; } [MethodImpl(MethodImplOptions.NoInlining)] set { _icon = value; } }
-        public bool Internal { [MethodImpl(MethodImplOptions.NoInlining)] get { return _internal; } [MethodImpl(MethodImplOptions.NoInlining)] set { _internal = value; } }
+        public string Icon { [MethodImpl(MethodImplOptions.NoInlining)] set { _icon = value; } }
+        public bool Internal { [MethodImpl(MethodImplOptions.NoInlining)] set { _internal = value; } }
         public int Version { [MethodImpl(MethodImplOptions.NoInlining)] get { return _version; } [MethodImpl(MethodImplOptions.NoInlining)] set { _version = value; } }
-        public bool HasPreview { [MethodImpl(MethodImplOptions.NoInlining)] get { return _hasPreview; } [MethodImpl(MethodImplOptions.NoInlining)] set { _hasPreview = value; } }
-        public int ResourceVersion { [MethodImpl(MethodImplOptions.NoInlining)] get { return _resourceVersion; } [MethodImpl(MethodImplOptions.NoInlining)] set { _resourceVersion = value; } }
-        public bool HasResources { [MethodImpl(MethodImplOptions.NoInlining)] get { return _hasResources; } [MethodImpl(MethodImplOptions.NoInlining)] set { _hasResources = value; } }
-        public bool UsesCompass { [MethodImpl(MethodImplOptions.NoInlining)] get { return _usesCompass; } [MethodImpl(MethodImplOptions.NoInlining)] set { _usesCompass = value; } }
-        public bool UsesLocation { [MethodImpl(MethodImplOptions.NoInlining)] get { return _usesLocation; } [MethodImpl(MethodImplOptions.NoInlining)] set { _usesLocation = value; } }
+        public bool HasPreview { [MethodImpl(MethodImplOptions.NoInlining)] set { _hasPreview = value; } }
+        public int ResourceVersion { [MethodImpl(MethodImplOptions.NoInlining)] set { _resourceVersion = value; } }
+        public bool HasResources { [MethodImpl(MethodImplOptions.NoInlining)] set { _hasResources = value; } }
+        public bool UsesCompass { [MethodImpl(MethodImplOptions.NoInlining)] set { _usesCompass = value; } }
+        public bool UsesLocation { [MethodImpl(MethodImplOptions.NoInlining)] set { _usesLocation = value; } }
         public AppletStateType AppletState  { [MethodImpl(MethodImplOptions.NoInlining)] get { return _state; } [MethodImpl(MethodImplOptions.NoInlining)] set { _state = value; } }
 
         public string Id => _id;

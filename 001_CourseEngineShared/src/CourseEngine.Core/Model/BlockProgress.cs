@@ -10,7 +10,7 @@ namespace CourseEngine.Core.Models
 
     [DataContract]
     [Table("BlockReferenceStatus")]
-    public partial class BlockReferenceStatusV2
+    public class BlockReferenceStatusV2
     {
         private string _id ;
         private string _parentId ;
@@ -54,12 +54,12 @@ namespace CourseEngine.Core.Models
         public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _audioStudyDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
 
         [Ignore]
-        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenSlideCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
+        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
         [Ignore]
-        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenAudioSlideCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
+        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
         
         [Ignore]
-        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyEffort; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
+        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
                
         [DataMember]
         public string CurrentChildID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentChildID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildID = value; } }

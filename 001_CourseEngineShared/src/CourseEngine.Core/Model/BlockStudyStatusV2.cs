@@ -8,7 +8,7 @@ namespace CourseEngine.Core.Models
     using System.Runtime.CompilerServices;
 
     [Table("BlockStudyStatus")]
-    public partial class BlockStudyStatusV2
+    public class BlockStudyStatusV2
     {
         private string _id ;
         private string _parentId ;
@@ -35,11 +35,11 @@ namespace CourseEngine.Core.Models
         public string Id { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
         public string ParentId { [MethodImpl(MethodImplOptions.NoInlining)] get { return _parentId; } [MethodImpl(MethodImplOptions.NoInlining)] set { _parentId = value; } }
 
-        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] get { return _address; } [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
+        public string Address { [MethodImpl(MethodImplOptions.NoInlining)] set { _address = value; } }
         
         public int SequenceNumber { [MethodImpl(MethodImplOptions.NoInlining)] get { return _sequenceNumber; } [MethodImpl(MethodImplOptions.NoInlining)] set { _sequenceNumber = value; } }
                 
-        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] get { return _jsonData; } [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
+        public string JsonData { [MethodImpl(MethodImplOptions.NoInlining)] set { _jsonData = value; } }
 
         [Ignore]
         public string Status { [MethodImpl(MethodImplOptions.NoInlining)] get { return _status; } }
@@ -48,24 +48,24 @@ namespace CourseEngine.Core.Models
         public DateTime AudioStudyDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _audioStudyDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _audioStudyDate = value; } }
 
         [Ignore]
-        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenSlideCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
+        public int UnseenSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenSlideCount = value; } }
         [Ignore]
-        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenAudioSlideCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
+        public int UnseenAudioSlideCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioSlideCount = value; } }
         
         [Ignore]
-        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyEffort; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
+        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
                
-        public string CurrentChildID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentChildID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildID = value; } }
+        public string CurrentChildID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildID = value; } }
         public string CurrentSlideID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentSlideID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideID = value; } }
        
-        public int CurrentChildIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentChildIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildIndex = value; } }
-        public int CurrentSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentSlideIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideIndex = value; } }
-        public string CurrentFlashcardID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentFlashID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentFlashID = value; } }
-        public int CurrentFlashcardIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentFlashIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentFlashIndex = value; } }
-        public int CurrentAudioSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentAudioSlideIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioSlideIndex = value; } }
-        public int CurrentAudioFlashcardIndex { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentAudioFlashIndex; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioFlashIndex = value; } }
+        public int CurrentChildIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentChildIndex = value; } }
+        public int CurrentSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentSlideIndex = value; } }
+        public string CurrentFlashcardID { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentFlashID = value; } }
+        public int CurrentFlashcardIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentFlashIndex = value; } }
+        public int CurrentAudioSlideIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioSlideIndex = value; }  }
+        public int CurrentAudioFlashcardIndex { [MethodImpl(MethodImplOptions.NoInlining)] set { _currentAudioFlashIndex = value; }  }
 
-        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] get { return _timestamp; } [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
+        public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
 
         [Ignore]
         public string BlockId { get => _id; set => _id = value; }

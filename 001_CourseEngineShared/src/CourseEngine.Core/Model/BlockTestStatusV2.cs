@@ -10,7 +10,7 @@ namespace CourseEngine.Core.Models
 
     [DataContract]
     [Table("BlockTestStatus")]
-    public partial class BlockTestStatusV2
+    public class BlockTestStatusV2
     {
         private string _id ;
         private string _parentId ;
@@ -63,18 +63,18 @@ namespace CourseEngine.Core.Models
         public DateTime LastPendingTestDate { [MethodImpl(MethodImplOptions.NoInlining)] get { return _pendingTestDate; } [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestDate = value; } }
                 
         [Ignore]
-        public int UnseenQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenQuestionCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenQuestionCount = value; } }
+        public int UnseenQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenQuestionCount = value; } }
         [Ignore]
-        public int UnseenFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenFlashcardCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenFlashcardCount = value; } }
+        public int UnseenFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenFlashcardCount = value; } }
         [Ignore]
-        public int UnseenAudioFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _unseenAudioFlashcardCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioFlashcardCount = value; } }
+        public int UnseenAudioFlashcardCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _unseenAudioFlashcardCount = value; } }
         [Ignore]
-        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] get { return _studyEffort; } [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
+        public int StudyEffort { [MethodImpl(MethodImplOptions.NoInlining)] set { _studyEffort = value; } }
         [Ignore]
         public int TotalCorrect { [MethodImpl(MethodImplOptions.NoInlining)] get { return _totalCorrect; } [MethodImpl(MethodImplOptions.NoInlining)] set { _totalCorrect = value; } }
         [Ignore]
         public int TotalWrong { [MethodImpl(MethodImplOptions.NoInlining)] get { return _totalWrong; } [MethodImpl(MethodImplOptions.NoInlining)] set { _totalWrong = value; } }
-        public int IncorrectQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return _incorrectQuestionCount; } [MethodImpl(MethodImplOptions.NoInlining)] set { _incorrectQuestionCount = value; } }
+        public int IncorrectQuestionCount { [MethodImpl(MethodImplOptions.NoInlining)] set { _incorrectQuestionCount = value; } }
                
         [DataMember]
         public string CurrentQuestionID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _currentQuestionID; } [MethodImpl(MethodImplOptions.NoInlining)] set { _currentQuestionID = value; } }
@@ -85,7 +85,7 @@ namespace CourseEngine.Core.Models
         public bool PendingTest { [MethodImpl(MethodImplOptions.NoInlining)] get { return _pending; } [MethodImpl(MethodImplOptions.NoInlining)] set { _pending = value; } }
 
         [Ignore]
-        public List<QuestionStatusV2> PendingTestQuestions { [MethodImpl(MethodImplOptions.NoInlining)] get { return _pendingTestQuestions; } [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestQuestions = value; } }
+        public List<QuestionStatusV2> PendingTestQuestions { [MethodImpl(MethodImplOptions.NoInlining)] set { _pendingTestQuestions = value; } }
         [DataMember]
         public DateTime Timestamp { [MethodImpl(MethodImplOptions.NoInlining)] get { return _timestamp; } [MethodImpl(MethodImplOptions.NoInlining)] set { _timestamp = value; } }
 

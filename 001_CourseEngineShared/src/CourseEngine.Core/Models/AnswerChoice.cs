@@ -5,7 +5,7 @@ using SQLite;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public partial class AnswerChoice
+    public class AnswerChoice
     {
         private string _choice;
         private string _explanation;

@@ -6,7 +6,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("Flashcards")]
-    public partial class FlashcardV2
+    public class FlashcardV2
     {
         [DataMember]
         [PrimaryKey]

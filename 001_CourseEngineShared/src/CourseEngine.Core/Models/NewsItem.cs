@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public partial class NewsItem
+    public class NewsItem
     {
         [DataMember]
         public string Id { get; set; }

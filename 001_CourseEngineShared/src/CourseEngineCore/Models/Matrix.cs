@@ -3,7 +3,7 @@ using SQLite;
 namespace CourseEngine.Core.Models
 {
     [Table("Matrix")]
-    public partial class MatrixItem
+    public class MatrixItem
     {
         string _parent;
         public string Parent { get; set; }

@@ -11,6 +11,7 @@ using CourseEngine.Core.Enums;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using Foundation;
+using LANDELIN.Core;
 using LANDELIN.iOS.Helpers;
 using LANDELIN.iOS.Providers;
 using UIKit;

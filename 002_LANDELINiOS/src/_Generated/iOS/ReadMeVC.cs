@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Foundation;
 using UIKit;
 using CoreGraphics;
+using LANDELIN.Core.Manager;
 using CourseEngine.iOS.UI;
 
 namespace LANDELIN.iOS

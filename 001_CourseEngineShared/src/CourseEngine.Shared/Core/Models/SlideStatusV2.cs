@@ -7,7 +7,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("SlideStatus")]
-    public partial class SlideStatusV2
+    public class SlideStatusV2
     {
         private string _address;
         private bool _audioSeen;

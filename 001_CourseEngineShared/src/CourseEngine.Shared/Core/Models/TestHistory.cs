@@ -7,7 +7,7 @@ namespace CourseEngine.Core.Models
     /// <summary>
     /// Class that describes a completed test
     /// </summary>
-    public partial class TestHistory
+    public class TestHistory
     {
         private string _id;
         private string _folderId;

@@ -9,7 +9,7 @@ namespace CourseEngine.Core.Models
     /// <summary>
     /// Options for a selected test
     /// </summary>
-    public partial class TestOptions
+    public class TestOptions
     {
         private string _id;
         private int _questionCount;
@@ -60,7 +60,7 @@ namespace CourseEngine.Core.Models
         public bool IsMissedQuestions
         {
             get => _isMissedQuestions;
-            set { _isMissedQuestions = value; }
+            set { _isMissedQuestions= value; }
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("QuestionStatus")]
-    public partial class QuestionStatusV2
+    public class QuestionStatusV2
     {
         private string _id;
         private string _parentId;

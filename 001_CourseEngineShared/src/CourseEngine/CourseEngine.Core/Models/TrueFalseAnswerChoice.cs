@@ -5,7 +5,7 @@ using SQLite;
 namespace CourseEngine.Core.Models
 {
     [DataContract]
-    public partial class TrueFalseAnswerChoice
+    public class TrueFalseAnswerChoice
     {
         private string _explanation;
         private bool _isTrue;

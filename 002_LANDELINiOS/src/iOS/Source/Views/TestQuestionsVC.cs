@@ -2,12 +2,14 @@ using System;
 using Foundation;
 using UIKit;
 using CoreGraphics;
+using LANDELIN.Core;
 using System.Threading.Tasks;
 using CourseEngine.Core.Interfaces;
 using CourseEngine.Core.Models;
 using WebKit;
 using LANDELIN.iOS.Providers;
 using System.Collections.Generic;
+using Estimation;
 
 namespace LANDELIN.iOS {
     [Register("TestQuestionsVC")]

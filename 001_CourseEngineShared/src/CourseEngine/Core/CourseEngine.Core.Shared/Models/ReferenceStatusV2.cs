@@ -8,7 +8,7 @@ namespace CourseEngine.Core.Models
 {
     [DataContract]
     [Table("ReferenceStatus")]
-    public partial class ReferenceStatusV2
+    public class ReferenceStatusV2
     {
         #region Private properties
 
