@@ -145,21 +145,6 @@ namespace LANDELIN.iOS
             return cell;
         }
     }
-
-    static class QuestionListExtensions
-    {
-        /// <summary>Where app://jump takes a question: the question itself, by its id.</summary>
-        public class JumpTarget
-        {
-            public string NavigationOrder { get; set; }
-        }
-
-        extension (QuestionV2 q)
-        {
-            public JumpTarget Block => new JumpTarget { NavigationOrder = Uri.EscapeDataString (q.Id) };
-            public string UnitType => "question";
-        }
-    }
 }
 
 namespace LANDELIN.Core.Enums
