@@ -15,6 +15,8 @@ namespace Microsoft.AppCenter.Analytics
                 Events.Add((name, properties));
             System.Diagnostics.Debug.WriteLine("Analytics: " + name);
         }
+
+        public static void Track(string name, IDictionary<string, string> properties) => TrackEvent(name, properties);
     }
 }
 

@@ -5,7 +5,6 @@ using CourseEngine.Core;
 using CourseEngine.Core.Messages;
 using CourseEngine.Core.Models;
 using LANDELIN.iOS;
-using Microsoft.AppCenter.Analytics;
 using TinyIoC;
 using UIKit;
 using Xamarin.Essentials;
@@ -202,11 +201,6 @@ namespace LANDELIN.PhoneAndroid
             var frame = view.Frame;
             frame.X = (container.Bounds.Width - frame.Width) / 2;
             view.Frame = frame;
-        }
-
-        extension (Analytics)
-        {
-            public static void Track (string name, IDictionary<string, string> properties) => Analytics.TrackEvent (name, properties);
         }
     }
 }

@@ -73,14 +73,6 @@ namespace LANDELIN.iOS {
         }
     }
 
-    /// <summary>
-    /// A user's note on a slide or reference
-    /// </summary>
-    public partial class UserNote {
-        public string SlideId { get; set; }
-        public string Note { get; set; }
-    }
-
     public class NoteRepo {
         public UserNote GetItemBySlideId (string id) {
             string note = null;

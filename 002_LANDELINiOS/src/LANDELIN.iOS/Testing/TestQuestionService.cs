@@ -177,21 +177,4 @@ namespace LANDELIN.iOS
         public TestAlert(string title, string message) { _title = title; _message = message; }
         public void OK() => new UIAlertView(_title, _message, null, "OK").Show();
     }
-
-    public partial class UserNote
-    {
-        public string NotePlayPoint { get; set; }
-        public string NoteText => Note;
-    }
-
-    /// <summary>
-    /// The test screen's view of a question's note
-    /// </summary>
-    public static class TestQuestionExtensions
-    {
-        extension(QuestionV2 q)
-        {
-            public UserNote UserNote => q.Status.HasNotes ? new UserNote { Note = q.Status.UserNotes } : null;
-        }
-    }
 }

@@ -51,6 +51,9 @@ namespace CourseEngine.Core.Models
         [Ignore, JsonIgnore]
         public List<string> References => string.IsNullOrEmpty(ReferenceId) ? new List<string>() : new List<string> { ReferenceId };
 
+        [Ignore, JsonIgnore]
+        public UserNote UserNote => Status.HasNotes ? new UserNote { Note = Status.UserNotes } : null;
+
         /// <summary>
         /// The answer options: the answer choices, or True and False
         /// </summary>
@@ -153,4 +156,15 @@ namespace CourseEngine.Core.Models
     }
 
     public enum EstimationContentType { String, Decimal, Integer }
+
+    /// <summary>
+    /// A user's note on a slide, reference or question
+    /// </summary>
+    public class UserNote
+    {
+        public string SlideId { get; set; }
+        public string Note { get; set; }
+        public string NotePlayPoint { get; set; }
+        public string NoteText => Note;
+    }
 }
