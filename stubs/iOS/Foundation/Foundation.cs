@@ -86,6 +86,15 @@ namespace Foundation
             }
         }
 
+        /// <summary>How many observers the name has now (what a test reads to see that a closed screen let go of its own).</summary>
+        public int ObserverCount(string aName)
+        {
+            lock (observers)
+            {
+                return observers.Count(o => o.Name == aName);
+            }
+        }
+
         public void RemoveObservers(IEnumerable<NSObject> keys)
         {
             foreach (var k in keys ?? Enumerable.Empty<NSObject>())

@@ -32,6 +32,8 @@ namespace UIKit
         string title;
         internal bool appeared;
         internal XElement sceneElement;
+        internal bool movingFromParent;
+        internal bool beingDismissed;
 
         public UIViewController()
         {
@@ -72,6 +74,12 @@ namespace UIKit
         }
 
         public bool IsViewLoaded => view != null;
+
+        /// <summary>True while the controller disappears because it is popped from its navigation controller.</summary>
+        public bool IsMovingFromParentViewController => movingFromParent;
+
+        /// <summary>True while the controller, or the presented controller it is in, disappears because it is dismissed.</summary>
+        public bool IsBeingDismissed => beingDismissed || (parent?.IsBeingDismissed ?? false);
         public UIView ViewIfLoaded => view;
 
         /// <summary>
@@ -339,6 +347,7 @@ namespace UIKit
             var presenter = target.presenting;
             var under = presenter.PresentationRoot();
             bool covers = Covers(target) && !under.appeared;
+            target.beingDismissed = true;
             target.WillDisappearTree(animated);
             if (covers)
             {
@@ -348,6 +357,7 @@ namespace UIKit
             presenter.presented = null;
             target.presenting = null;
             target.DidDisappearTree(animated);
+            target.beingDismissed = false;
             if (covers)
             {
                 under.DidAppearTree(animated);
@@ -515,10 +525,12 @@ namespace UIKit
             if (appeared)
             {
                 _ = viewController.View;
+                from.movingFromParent = true;
                 from.WillDisappearTree(animated);
                 View.AddSubview(viewController.View);
                 viewController.WillAppearTree(animated);
                 from.DidDisappearTree(animated);
+                from.movingFromParent = false;
             }
             foreach (var c in popped)
             {
