@@ -65,6 +65,7 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public SlideTypes SlideType
         {
+            get { return _slideType; }
             set { _slideType = value; }
         }
 
@@ -79,6 +80,7 @@ namespace CourseEngine.Core.Models
         [Column("AudioURL")]
         public string AudioUrl
         {
+            get { return _audioUrl; }
             set { _audioUrl = value; }
         }
 
@@ -93,12 +95,14 @@ namespace CourseEngine.Core.Models
         [Column("ImageURL")]
         public string ImageUrl
         {
+            get { return _imageUrl; }
             set { _imageUrl = value; }
         }
 
         [DataMember]
         public int ImageHeight
         {
+            get { return _imageHeight; }
             set { _imageHeight = value; }
         }
 
@@ -134,6 +138,7 @@ namespace CourseEngine.Core.Models
         [Column("VideoURL")]
         public string VideoUrl
         {
+            get { return _videoUrl; }
             set { _videoUrl = value; }
         }
 
@@ -147,30 +152,35 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string XmlData
         {
+            get { return _xmlData; }
             set { _xmlData = value; }
         }
 
         [DataMember]
         public string LessonName
         {
+            get { return _lessonName; }
             set { _lessonName = value; }
         }
 
         [DataMember]
         public int LessonSequenceNumber
         {
+            get { return _lessonSequenceNumber; }
             set { _lessonSequenceNumber = value; }
         }
 
         [DataMember]
         public string UnitName
         {
+            get { return _unitName; }
             set { _unitName = value; }
         }
 
         [DataMember]
         public int UnitSequenceNumber
         {
+            get { return _unitSequenceNumber; }
             set { _unitSequenceNumber = value; }
         }
 
@@ -185,12 +195,14 @@ namespace CourseEngine.Core.Models
         [DataMember]
         public string Notes
         {
+            get { return _notes; }
             set { _notes = value; }
         }
 
         [DataMember]
         public bool Seen
         {
+            get { return _seen; }
             set { _seen = value; }
         }
 
