@@ -204,7 +204,8 @@ namespace CourseEngine.Core.Models
                     _userNotes = value._userNotes;
                     _bookmarked = value._bookmarked;
                     _bookmarkLabel = value._bookmarkLabel;
-                    _id = value._id;
+                    _hidden = value._hidden;
+                    _audioSeen = value._audioSeen;
                     _audioSeenCount = value._audioSeenCount;
                     _seenCount = value._seenCount;
                     _timestamp = value._timestamp;
@@ -254,6 +255,10 @@ namespace CourseEngine.Core.Models
             _userNotes = "";
             _hidden = false;
             _status = null;
+            _seenCount = 0;
+            _audioSeen = false;
+            _audioSeenCount = 0;
+            _timestamp = DateTime.Now;
         }
     }
 }
