@@ -51,7 +51,8 @@ namespace CourseEngine.Core
                 if (_current == null)
                 {
                     lock (locker)
-                        _current = new LearnModel();
+                        if (_current == null)
+                            _current = new LearnModel();
                 }
                 return _current;
             }
@@ -96,7 +97,8 @@ namespace CourseEngine.Core
             {
                 var lesson = _folders.FirstOrDefault(f => f.Blocks.FirstOrDefault(b => b.Entry.BlockId == stat.BlockId) != null);
                 
-                stat.CompletedPct = lesson.StudySlidesPct;
+                if (lesson != null)
+                    stat.CompletedPct = lesson.StudySlidesPct;
             }
 
             //  Roll topics into their lesson stats
@@ -145,7 +147,7 @@ namespace CourseEngine.Core
                     foreach (var unit in lesson.Children)
                     {
 
-                        pct = (int)(100 * (double)unit.StudySlides / (double)slides);
+                        pct = slides == 0 ? 0 : (int)(100 * (double)unit.StudySlides / (double)slides);
                         lesson.CompletedPct = lesson.CompletedPct + (pct * unit.CompletedPct) / 100;
 
                         pct = (int)(100 * (double)unit.ReferenceSlides / (double)refslides);
@@ -228,7 +230,7 @@ namespace CourseEngine.Core
 
                 //  Roll into course stats
                 lesson.ExamScore = score;
-                LearnBlockV2 category = lesson.Parent;
+                LearnBlockV2 category = lesson;
                 while (category.Parent != null)
                     category = category.Parent;
                 category.ExamScores[lesson.Id] = score;
@@ -429,7 +431,7 @@ namespace CourseEngine.Core
                         if (block.Summary.TocLevel == 4)
                         {
                             MessagingCenter.Current.Send<string>(block.Parent.Parent.ParentId, "StudyProgressCourse");
-                            block.Completed = true;
+                            block.Completed = status.UnseenSlideIds.Count == 0;
                             MessagingCenter.Current.Send<string>(block.Id, "StudyProgress");
                             MessagingCenter.Current.Send<string>(block.Parent.ParentId, "StudyProgress");
                             MessagingCenter.Current.Send<string>(block.Parent.Parent.ParentId, "StudyProgress");
@@ -582,7 +584,9 @@ namespace CourseEngine.Core
         public void UpdateBlockStudyStatus(BlockStudyStatusV2 status)
         {
             var block = _folders.FirstOrDefault(f => f.Id == status.BlockId);
-            var course = block.Parent;
+            if (block == null)
+                return;
+            var course = block;
             while (course.Parent != null)
             {
                 course = course.Parent;
@@ -602,21 +606,21 @@ namespace CourseEngine.Core
                 {
                     //  No audience layer
                     MessagingCenter.Current.Send<string>(block.Id, "StudyProgress");
-                    MessagingCenter.Current.Send<string>(lesson.Id, "StudyProgress");
+                    MessagingCenter.Current.Send<string>(lesson?.Id, "StudyProgress");
                     MessagingCenter.Current.Send<string>(course.Id, "StudyProgress");
                 }
                 else
                 {
                     //  Audience layer
                     MessagingCenter.Current.Send<string>(block.Id, "StudyProgress");
-                    MessagingCenter.Current.Send<string>(lesson.Id, "StudyProgress");
+                    MessagingCenter.Current.Send<string>(lesson?.Id, "StudyProgress");
                     MessagingCenter.Current.Send<string>(course.Id, "StudyProgress");
                 }
             }
             else
             {
                 MessagingCenter.Current.Send<string>(block.Id, "StudyProgress");
-                MessagingCenter.Current.Send<string>(lesson.Id, "StudyProgress");
+                MessagingCenter.Current.Send<string>(lesson?.Id, "StudyProgress");
                 MessagingCenter.Current.Send<string>(course.Id, "StudyProgress");
             }
             SaveStudyStatusToDisk(status);
@@ -627,7 +631,7 @@ namespace CourseEngine.Core
             var block = _folders.FirstOrDefault(f => f.Id == status.BlockId);
             if (block == null)
                 return;
-            var course = block.Parent;
+            var course = block;
             while (course.Parent != null)
             {
                 course = course.Parent;
@@ -646,21 +650,21 @@ namespace CourseEngine.Core
                 {
                     //  No audience layer
                     MessagingCenter.Current.Send<string>(block.Id, "ReferenceProgress");
-                    MessagingCenter.Current.Send<string>(lesson.Id, "ReferenceProgress");
+                    MessagingCenter.Current.Send<string>(lesson?.Id, "ReferenceProgress");
                     MessagingCenter.Current.Send<string>(course.Id, "ReferenceProgress");
                 }
                 else
                 {
                     //  Audience layer
                     MessagingCenter.Current.Send<string>(block.Id, "ReferenceProgress");
-                    MessagingCenter.Current.Send<string>(lesson.Id, "ReferenceProgress");
+                    MessagingCenter.Current.Send<string>(lesson?.Id, "ReferenceProgress");
                     MessagingCenter.Current.Send<string>(course.Id, "ReferenceProgress");
                 }
             }
             else
             {
                 MessagingCenter.Current.Send<string>(block.Id, "ReferenceProgress");
-                MessagingCenter.Current.Send<string>(lesson.Id, "ReferenceProgress");
+                MessagingCenter.Current.Send<string>(lesson?.Id, "ReferenceProgress");
                 MessagingCenter.Current.Send<string>(course.Id, "ReferenceProgress");
             }
             Task.Run(() => SaveReferenceStatusToDisk(status));
@@ -704,12 +708,14 @@ namespace CourseEngine.Core
 
         private void ResetStudyProgress()
         {
-            Task.Run(() => UpdateLearnBlocks(_folders.Where(f => f.Parent == null && f.Audience != null)));
+            var lessons = _folders.Where(f => f.Parent == null && f.Audience != null).ToList();
+            Task.Run(() => UpdateLearnBlocks(lessons));
         }
 
         private void ResetTestProgress()
         {
-            Task.Run(() => UpdateLearnBlocks(_folders.Where(f => f.Parent == null && f.Audience != null)));
+            var lessons = _folders.Where(f => f.Parent == null && f.Audience != null).ToList();
+            Task.Run(() => UpdateLearnBlocks(lessons));
         }
 
         private void ApplyPatchV1()
