@@ -74,9 +74,10 @@ namespace CourseEngine.Core.Models
                         };
                     else
                         _responseOptions = new List<ResponseOption>();
+                }
+                if (!IsMultipleSelectQuestion)
                     foreach (var o in _responseOptions)
                         o.UserSelected = o.ResponseID == Status.PendingUserChoice.ToString();
-                }
                 return _responseOptions;
             }
         }
@@ -88,7 +89,11 @@ namespace CourseEngine.Core.Models
             set
             {
                 if (value != null)
+                {
                     value.Status = Status;
+                    if (value.ResponseID != null)
+                        value.ResponseID = value.ResponseID;
+                }
                 _userResponse = value;
             }
         }
