@@ -109,7 +109,7 @@ namespace CourseEngine.Core
             }
         }
 
-        public static string DefaultFontSize { [MethodImpl(MethodImplOptions.NoInlining)] get => _useLargeFonts ? "14" : "12"; }
+        public static string DefaultFontSize { [MethodImpl(MethodImplOptions.NoInlining)] get => UseLargeFonts ? "14" : "12"; }
 
         public static bool AutoShowAnswers {
             [MethodImpl(MethodImplOptions.NoInlining)]
