@@ -31,7 +31,8 @@ namespace CourseEngine.Core
                 if (_current == null)
                 {
                     lock (locker)
-                        _current = new MatrixModel();
+                        if (_current == null)
+                            _current = new MatrixModel();
                 }
                 return _current;
             }
@@ -70,7 +71,7 @@ namespace CourseEngine.Core
             _matrix = new List<MatrixItem>(matrix.Matrix);
             foreach (var network in _matrix)
             {
-                if (network.RawPath != null)
+                if (network.RawPath != null && network.RawPath.Contains('/'))
                 {
                     var count = network.RawPath.Count(c => c == '/');
                     var parts = network.RawPath.Split('/');

@@ -34,7 +34,8 @@ namespace CourseEngine.Core
                 if (_current == null)
                 {
                     lock (locker)
-                        _current = new ResourceModel();
+                        if (_current == null)
+                            _current = new ResourceModel();
                 }
                 return _current;
             }

@@ -172,6 +172,8 @@ namespace CourseEngine.Core.Models
         {
             _correctCount = 0;
             _incorrectCount = 0;
+            _consecutiveCorrect = 0;
+            _lastAttemptncorrect = 0;
         }
 
         #endregion
