@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
 using Xunit;
@@ -25,6 +26,51 @@ namespace LANDELIN.Tests
             Assert.True(AppGlobal.AdvancedStudyMode);
             Assert.Equal("14", AppGlobal.DefaultFontSize);
             Assert.Equal(3, AppGlobal.StudyRate);
+        }
+
+        [Fact]
+        public void TheFontSizeFollowsTheStoredLargeFontsSetting()
+        {
+            using var home = new TestHome();
+            AppGlobal.UseLargeFonts = false;
+            Xamarin.Essentials.Preferences.Set("UseLargeFonts", true);
+
+            Assert.Equal("14", AppGlobal.DefaultFontSize);
+        }
+
+        [Fact]
+        public void ASlideKeepsItsMediaNotesAndXmlWhenStoredOrSerialized()
+        {
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(new Slide { AudioUrl = "wash.mp3", Notes = "soap", XmlData = "<x/>" });
+
+            Assert.Contains("\"AudioUrl\":\"wash.mp3\"", json);
+            Assert.Contains("\"Notes\":\"soap\"", json);
+            Assert.Contains("\"XmlData\":\"<x/>\"", json);
+            Assert.NotNull(new SQLite.TableMapping(typeof(Slide)).FindColumn("AudioURL"));
+        }
+
+        [Fact]
+        public void ASlideStatusTakenFromAStoredOneKeepsItsHiddenFlag()
+        {
+            var status = new SlideStatusV2();
+            status.Status = new SlideStatusV2 { Id = "L1U1S1", Hidden = true };
+
+            Assert.True(status.Hidden);
+        }
+
+        [Fact]
+        public void AnAnswerGivenThroughTheResponseMarksItsOptionAndReachesTheStatus()
+        {
+            var question = new QuestionV2 { Status = new QuestionStatusV2(), AnswerChoices = new List<AnswerChoice> { new AnswerChoice { Id = 1, Choice = "Five seconds" }, new AnswerChoice { Id = 2, Choice = "Twenty seconds", IsCorrect = true } } };
+            Assert.False(question.ResponseOptions[1].UserSelected);
+
+            question.UserResponse = new UserResponse();
+            question.UserResponse.ResponseID = "2";
+            Assert.True(question.ResponseOptions[1].UserSelected);
+            Assert.True(question.ResponseCorrect);
+
+            question.UserResponse = new UserResponse { ResponseID = "1" };
+            Assert.Equal(1, question.Status.PendingUserChoice);
         }
 
         [Fact]

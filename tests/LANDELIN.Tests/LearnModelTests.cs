@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using CourseEngine.Core;
 using CourseEngine.Core.Models;
@@ -84,6 +85,36 @@ namespace LANDELIN.Tests
             var lesson = model.Lessons.First(l => l.Id == "L1");
             Assert.Equal(new[] { "h6", "h5", "h4", "h3", "h2" }, lesson.TestHistory.Select(h => h.Id));
             Assert.Equal(100, lesson.ExamScore);
+        }
+
+        [Fact]
+        public void ACourseLevelTestKeepsItsHistoryAndStatusesOfTheCourseOrNoBlockAreTakenWithoutError()
+        {
+            using var home = new TestHome();
+            var model = home.StartCourse();
+            model.UpdateTestSession(new TestSession { Id = "s1", AssessmentUnitId = "course1", CourseId = "course1", State = TestSessionStates.Graded, ExamScore = 50 },
+                new TestHistory { Id = "h1", FolderId = "course1", QuestionCount = 2, NumberCorrect = 1, Date = DateTime.Now });
+            model.UpdateBlockStudyStatus(new BlockStudyStatusV2 { BlockId = "course1" });
+            model.UpdateBlockStudyStatus(new BlockStudyStatusV2 { BlockId = "no-such-unit" });
+
+            model = home.Restart();
+            Assert.Equal("h1", model.Lessons.First(l => l.Id == "course1").TestHistory[0].Id);
+        }
+
+        [Fact]
+        public void ABlockAtTheFourthLevelIsCompletedOnlyWhenAllItsSlidesAreSeen()
+        {
+            using var home = new TestHome();
+            home.StartCourse();
+            var blocks = Path.Combine(LANDELIN.iOS.Providers.FileSystemProvider.DataDirectory, "Content", "course1", "blocks.json");
+            File.WriteAllText(blocks, File.ReadAllText(blocks).Replace("\"TocLevel\": 3", "\"TocLevel\": 4"));
+            var model = home.Restart();
+            var unit = model.Units[0];
+
+            model.UpdateSlideSeenCount(unit.Blocks[0], true);
+            Assert.False(unit.Completed);
+            unit.Blocks.ForEach(s => model.UpdateSlideSeenCount(s, true));
+            Assert.True(unit.Completed);
         }
 
         [Fact]
