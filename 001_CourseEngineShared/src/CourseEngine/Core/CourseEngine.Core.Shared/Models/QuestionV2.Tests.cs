@@ -92,7 +92,7 @@ namespace CourseEngine.Core.Models
                 {
                     value.Status = Status;
                     if (value.ResponseID != null)
-                        value.ResponseID = value.ResponseID;
+                        value.ResponseID = value.ResponseID; // its setter hands the chosen ID on to the status
                 }
                 _userResponse = value;
             }
