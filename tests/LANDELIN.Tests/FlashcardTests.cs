@@ -150,5 +150,27 @@ namespace LANDELIN.Tests
             Assert.StartsWith("== RootVC", StandIn.Run("tap btnClose").TrimStart());
             Assert.True(caller.Refreshed > 0);
         }
+
+        [Fact]
+        public void ClosingTheCardsLeavesNoForegroundObserverBehind()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            int before = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+            RootVC.Instance.NavigationController.PresentViewController(new UINavigationController(new FlashcardVC(LearnModel.Current.ActiveResource.Blocks[0].Meblocks, null, false)), false, null);
+
+            StandIn.Run("tap btnClose");
+
+            Assert.Equal(before, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+        }
+
+        [Fact]
+        public void TheShareCommandPresentsTheShareSheet()
+        {
+            using var home = new TestHome();
+            OpenFlashcards(home);
+
+            Assert.StartsWith("== UIActivityViewController", StandIn.Run("js share card").TrimStart());
+        }
     }
 }

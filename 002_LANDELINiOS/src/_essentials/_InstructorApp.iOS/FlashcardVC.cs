@@ -31,6 +31,7 @@ namespace LANDELIN.iOS
         int THUMBNAIL_SPACING = 4;
         int THUMBNAIL_CORNER_RADIUS = 0;
         Boolean _scrollerReady = false;
+        NSObject _foregroundObserver;
 
         #endregion
 
@@ -147,7 +148,7 @@ namespace LANDELIN.iOS
                 }
             }
 
-            NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
 
             // button state
             layHints.Hidden = true;
@@ -313,7 +314,10 @@ namespace LANDELIN.iOS
                 }
             }
 
-            NSNotificationCenter.DefaultCenter.RemoveObservers(new[] { UIApplication.WillEnterForegroundNotification });
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+            {
+                NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
+            }
         }
 
         void HandleAppWillEnterForeground (NSNotification notification)
@@ -483,7 +487,7 @@ namespace LANDELIN.iOS
                 btnAnswer.Selected = true;
             } catch(Exception ex)
             {
-                System.Diagnostics.Debug.WriteLine("ShowSlide: " + ex.Message);
+                ShowAlert(ex.Message);
             }
         }
 
@@ -676,7 +680,7 @@ namespace LANDELIN.iOS
                 case "back":
                     break;
                 case "share":
-                    Task.Factory.StartNew(async () =>
+                    InvokeOnMainThread(async () =>
                     {
                         Globals.ShowActivityOverlay(true);
                         await Task.Delay(1000);
@@ -821,7 +825,7 @@ namespace LANDELIN.iOS
                             'nonewtest';
                         }";
 
-            string testSlideForCorrect = (await webView.EvaluateJavaScriptAsync(commentCorrect)).ToString();
+            string testSlideForCorrect = (await webView.EvaluateJavaScriptAsync(commentCorrect))?.ToString();
             System.Diagnostics.Debug.WriteLine(testSlideForCorrect);
             if (testSlideForCorrect == "true")
             {
