@@ -177,6 +177,39 @@ namespace LANDELIN.Tests
             Assert.Contains("txvNotes: \"rinse first\"", StandIn.Run("tap btnNotes"));
         }
 
+        static UIView SwipeArea(UIView view) =>
+            view.GestureRecognizers.Any(g => g is UISwipeGestureRecognizer) ? view : view.Subviews.Select(SwipeArea).FirstOrDefault(v => v != null);
+
+        [Fact]
+        public void HidingTheNotesPanelAgainLeavesTheSwipeAreaWhereItWas()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var area = SwipeArea(StartTest(2).View);
+            StandIn.Run("tap btnB");
+            var frame = area.Frame;
+
+            for (int i = 0; i < 2; i++)
+            {
+                StandIn.Run("tap btnNotes");
+                StandIn.Run("tap btnHideNotes");
+                System.Threading.Thread.Sleep(1500);
+            }
+
+            Assert.Equal(frame, area.Frame);
+        }
+
+        [Fact]
+        public void TheOptionsScreenOpensOnAWholeCourse()
+        {
+            using var home = new TestHome();
+            home.Launch();
+
+            RootVC.Instance.NavigationController.PushViewController(new TestOptionsVC(LearnModel.Current.ActiveResource), false);
+
+            Assert.Contains("btnMc:", StandIn.Screen());
+        }
+
         static CustomTestVC NewCustomQuiz(params int[] units)
         {
             StandIn.Run("tap btnTest");

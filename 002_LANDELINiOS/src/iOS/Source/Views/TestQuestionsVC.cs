@@ -33,6 +33,7 @@ namespace LANDELIN.iOS {
         private bool _scrollerReady;
         private EventHandler _correctHandler;
         private EventHandler _incorrectHandler;
+        private EventHandler _adFreeHandler;
         #endregion
 
         public TestQuestionsVC(TestSession session, IRefresh caller = null) : base("TestQuestionsVC", null) {
@@ -65,7 +66,7 @@ namespace LANDELIN.iOS {
             WireButtons();
 
             if (srvc.ShowAds && !srvc.IsSubscribed) {
-                CourseEngineApp.AdFreeUpdated += (sender, e) => {
+                CourseEngineApp.AdFreeUpdated += _adFreeHandler = (sender, e) => {
                     if (CourseEngineApp.Ads != null && this.View.ViewWithTag(9999) == null) {
                         // save the ad banner
                         var ad = CourseEngineApp.Ads.ContentView;
@@ -154,6 +155,9 @@ namespace LANDELIN.iOS {
             base.ViewWillDisappear(animated);
             UIApplication.SharedApplication.EndReceivingRemoteControlEvents();
             _caller?.Refresh();
+            if (IsMovingFromParentViewController || IsBeingDismissed) {
+                CourseEngineApp.AdFreeUpdated -= _adFreeHandler;
+            }
         }
 
         /// <summary>
@@ -223,7 +227,7 @@ namespace LANDELIN.iOS {
                 PresentViewController(alert, true, null);
             } else {
                 if (swipe) {
-                    if (srvc.Course.CourseTypeDesc == "Simulation" && srvc.CurrentSession.QuestionsAnsweredOrDefault[srvc.CurrentQuestion.Number - 1].UserResponse != null) {
+                    if (srvc.Course.CourseTypeDesc != "Simulation" || srvc.CurrentSession.QuestionsAnsweredOrDefault[srvc.CurrentQuestion.Number - 1].UserResponse != null) {
                         srvc.NextQuestion();
                         ShowSlide();
                     } else {
@@ -342,7 +346,7 @@ namespace LANDELIN.iOS {
                 btnIncorrect.Hidden = false;
                 btnNext.Hidden = false;
                 btnHints.Enabled = false;
-                btnAnswer.Hidden = false && (CourseEngineApp.ShowAnswerAndExplanationText == false);
+                btnAnswer.Hidden = CourseEngineApp.ShowAnswerAndExplanationText == false;
                 btnAnswer.Enabled = true;
                 btnGrade.Hidden = true;
                 btnRef.Hidden = false;
@@ -357,7 +361,7 @@ namespace LANDELIN.iOS {
             }
         }
 
-        private void SetAnswerChoice(int choice) {
+        private void SetAnswerChoice(int choice, string estimation = null) {
             if (srvc.CurrentQuestion.UserResponse == null) {
                 srvc.CurrentQuestion.UserResponse = new UserResponse();
             }
@@ -377,7 +381,7 @@ namespace LANDELIN.iOS {
                 srvc.CurrentQuestion.UserResponse.TextResponse = null;
                 if (CourseEngineApp.IsEstimationQuestion(srvc.CurrentQuestion))
                 {
-                    srvc.CurrentQuestion.UserResponse.EstimationResponse = srvc.CurrentQuestion.ResponseOptions[respCount].ResponseText;
+                    srvc.CurrentQuestion.UserResponse.EstimationResponse = estimation ?? srvc.CurrentQuestion.ResponseOptions[respCount].ResponseText;
                 }
             } else {
                 if (!srvc.CurrentQuestion.ResponseOptions[respCount].UserSelected) {
@@ -663,7 +667,7 @@ namespace LANDELIN.iOS {
                             {
                                 thisView.DecorateText(question.EstimationInputMask, thisView.Text);
                             }
-                            SetAnswerChoice(0);
+                            SetAnswerChoice(0, thisView.Text);
                         }
                     };
                     textView.ShouldReturn = delegate (UITextView arg)
@@ -966,6 +970,7 @@ namespace LANDELIN.iOS {
                         (CourseEngineApp.ShowAnswerAndExplanationText &&
                         srvc.CurrentQuestion.SelfGradeModeType == "NO_ANSWER")) &&
                         srvc.CurrentQuestion.QuestionType != "Self Grade" &&
+                        !laySelfScore.Hidden &&
                         !btnNext.IsFirstResponder) {
 
                         laySwipe.Frame = new CGRect(46, laySwipe.Frame.Y + 50, laySwipe.Frame.Width, laySwipe.Frame.Height + laySelfScore.Frame.Height);

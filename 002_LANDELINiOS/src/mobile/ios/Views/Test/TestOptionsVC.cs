@@ -173,7 +173,8 @@ namespace LANDELIN.iOS
             btnFlash.TouchDown += delegate {
                 initFlashcardList();
             };
-            btnAfh1.SetImage(UIImage.FromBundle(test.GetCourseType().GetAFHIcon()), UIControlState.Normal);
+            if (test != null)
+                btnAfh1.SetImage(UIImage.FromBundle(test.GetCourseType().GetAFHIcon()), UIControlState.Normal);
             btnAfh1.TintColor = bgColor;
             btnAfh1.SetTitleColor(bgColor, UIControlState.Normal);
             btnAfh1.Layer.CornerRadius = 5;
