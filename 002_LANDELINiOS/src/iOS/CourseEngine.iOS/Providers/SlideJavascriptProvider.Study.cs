@@ -101,9 +101,9 @@ namespace LANDELIN.iOS.Providers
 
         public Task Hiding(SlideAction action) => Step(action.value1, action.value2);
 
-        public Task Rotating(SlideAction action) => Step(action.value2, action.value2);
+        public Task Rotating(SlideAction action) => Step(action.value1, action.value2);
 
-        public Task Zooming(SlideAction action) => Step(action.value2, action.value2);
+        public Task Zooming(SlideAction action) => Step(action.value1, action.value2);
 
         async Task Step(double from, double to)
         {
@@ -169,7 +169,9 @@ namespace LANDELIN.iOS.Providers
             public object Eval(ScriptClient client, string expression)
             {
                 object result = null;
-                _provider._webObject?.EvaluateJavaScript($"{client.Target}.{expression}", (ret, err) => result = ret?.ToString());
+                var done = new ManualResetEventSlim(_provider._webObject == null);
+                _provider._webObject?.EvaluateJavaScript($"{client.Target}.{expression}", (ret, err) => { result = ret?.ToString(); done.Set(); });
+                done.Wait();
                 return result;
             }
         }

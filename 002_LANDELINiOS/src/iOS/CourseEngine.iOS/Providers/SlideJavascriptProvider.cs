@@ -112,7 +112,10 @@ namespace LANDELIN.iOS.Providers
                 this._webObject.EvaluateJavaScript(js, (ret, err) =>
                 {
                     result = ret?.ToString() ?? string.Empty;
-                    tcs.TrySetResult(ret);
+                    if (err != null)
+                        tcs.TrySetException(new Exception(err.LocalizedDescription));
+                    else
+                        tcs.TrySetResult(ret);
                     Log.Debug($"Controller: Executed '{js}' Result '{result}'");
                 });
                 result = (await tcs.Task)?.ToString() ?? string.Empty;
