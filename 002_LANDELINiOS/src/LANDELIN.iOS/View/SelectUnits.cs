@@ -58,7 +58,7 @@ namespace LANDELIN.iOS
         {
             base.ViewDidLoad();
     
-            NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, new Action<NSNotification>(HandleAppWillEnterForeground));
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, new Action<NSNotification>(HandleAppWillEnterForeground));
             btnBack.UserInteractionEnabled = (true);
             btnBack.TouchUpInside += new EventHandler(HandleBackTouched);
             btnClear.UserInteractionEnabled = (true);
@@ -89,7 +89,8 @@ namespace LANDELIN.iOS
         {
             base.ViewWillDisappear(animated);
 
-            NSNotificationCenter.DefaultCenter.RemoveObserver(UIApplication.WillEnterForegroundNotification);
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+                NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
         }
 
         private void HandleAppWillEnterForeground(NSNotification notification)
@@ -123,6 +124,7 @@ namespace LANDELIN.iOS
         // MARK: Properties
         private List<LearnBlockV2> _selectedUnits;
         private CustomTestVC _caller;
+        private NSObject _foregroundObserver;
 
         // MARK: Outlets
         [Outlet]

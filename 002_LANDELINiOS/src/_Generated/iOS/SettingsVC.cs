@@ -251,6 +251,7 @@ namespace LANDELIN.iOS
 
 		public override void ViewWillDisappear(bool animated)
 		{
+			base.ViewWillDisappear(animated);
             if (_resetToken != null)
 			{
 				CourseContext.MessageHub.Unsubscribe(_resetToken);

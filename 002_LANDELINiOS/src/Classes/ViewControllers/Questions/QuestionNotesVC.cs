@@ -16,6 +16,7 @@ namespace LANDELIN.iOS
 	public partial class QuestionNotesVC : UIViewController, IRefresh
 	{
 		List<QuestionV2> _questions;
+		NSObject _foregroundObserver;
 
 		public List<QuestionV2> Questions {	get { return _questions; } }
 		public static int FooterHeight { get { return (UserInterfaceIdiomIsPhone ? 78 : 100); } }
@@ -40,7 +41,7 @@ namespace LANDELIN.iOS
 			base.ViewDidLoad ();
 			
 			// Register to become active
-			NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
+			_foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
 
 			// Perform initial setup
 			ViewMaster.StyleViewController (this);
@@ -61,6 +62,8 @@ namespace LANDELIN.iOS
 		public override void ViewWillDisappear (bool animated)
 		{
 			base.ViewWillDisappear (animated);
+			if (IsMovingFromParentViewController || IsBeingDismissed)
+				NSNotificationCenter.DefaultCenter.RemoveObserver (_foregroundObserver);
 		}
 		#endregion
 

@@ -33,7 +33,7 @@ namespace LANDELIN.iOS
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();
-            NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, new Action<NSNotification>(HandleAppWillEnterForeground));
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, new Action<NSNotification>(HandleAppWillEnterForeground));
             btnCancel.UserInteractionEnabled = (true);
             btnCancel.TouchUpInside += new EventHandler(HandleCancelTouched);
             btnMc.UserInteractionEnabled = (true);
@@ -81,7 +81,8 @@ namespace LANDELIN.iOS
         {
             base.ViewWillDisappear(animated);
 
-            NSNotificationCenter.DefaultCenter.RemoveObserver(UIApplication.WillEnterForegroundNotification);
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+                NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
         }
 
         void HandleAppWillEnterForeground(NSNotification notification)
@@ -103,6 +104,7 @@ namespace LANDELIN.iOS
 
         // MARK: Properties
         private CustomTest _custom;
+        private NSObject _foregroundObserver;
 
         // MARK: Outlets
         [Outlet]

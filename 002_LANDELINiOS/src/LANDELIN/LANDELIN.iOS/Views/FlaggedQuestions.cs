@@ -15,6 +15,7 @@ namespace LANDELIN.iOS
     public partial class FlaggedQuestionsVC : UIViewController, IRefresh
     {
         List<QuestionV2> _questions;
+        NSObject _foregroundObserver;
 
         public List<QuestionV2> Questions
         {
@@ -47,7 +48,7 @@ namespace LANDELIN.iOS
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();
-            NSNotificationCenter.DefaultCenter.AddObserver(
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(
                 UIApplication.WillEnterForegroundNotification,
                 new Action<NSNotification>(HandleAppWillEnterForeground));
             btnAudio.UserInteractionEnabled = (true);
@@ -77,7 +78,8 @@ namespace LANDELIN.iOS
         public override void ViewWillDisappear(bool animated)
         {
             base.ViewWillDisappear(animated);
-            NSNotificationCenter.DefaultCenter.RemoveObserver(UIApplication.WillEnterForegroundNotification);
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+                NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
         }
 
         private void HandleAppWillEnterForeground(NSNotification notification)

@@ -15,6 +15,7 @@ namespace LANDELIN.iOS
     public partial class SearchQuestionsVC : UIViewController, IRefresh
     {
         List<QuestionV2> _questions;
+        NSObject _foregroundObserver;
 
         public List<QuestionV2> Questions
         {
@@ -52,7 +53,7 @@ namespace LANDELIN.iOS
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();
-            NSNotificationCenter.DefaultCenter.AddObserver(
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(
                 UIApplication.WillEnterForegroundNotification,
                 new Action<NSNotification>(HandleAppWillEnterForeground));
             btnBack.UserInteractionEnabled = (true);
@@ -87,7 +88,8 @@ namespace LANDELIN.iOS
         {
             base.ViewWillDisappear(animated);
 
-            NSNotificationCenter.DefaultCenter.RemoveObserver(UIApplication.WillEnterForegroundNotification);
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+                NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
         }
 
         public void Refresh()
