@@ -181,7 +181,7 @@ namespace LANDELIN.Tests
             view.GestureRecognizers.Any(g => g is UISwipeGestureRecognizer) ? view : view.Subviews.Select(SwipeArea).FirstOrDefault(v => v != null);
 
         [Fact]
-        public void HidingTheNotesPanelAgainLeavesTheSwipeAreaWhereItWas()
+        public void ShowingAndHidingTheNotesPanelLeavesTheSwipeAreaWhereItWas()
         {
             using var home = new TestHome();
             home.Launch();
