@@ -74,6 +74,15 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void ACustomTestRenamedThroughItsHeaderKeepsTheNewName()
+        {
+            var test = new CustomTest { Name = "Custom Quiz" };
+            test.Header.Title = "Hygiene Review";
+
+            Assert.Equal("Hygiene Review", test.Name);
+        }
+
+        [Fact]
         public void TestHistoryScoresTheShareAnsweredRight()
         {
             var history = new TestHistory { QuestionCount = 3, NumberCorrect = 2 };

@@ -45,7 +45,9 @@ namespace CourseEngine.Core.Models
     public class ContentHeader
     {
         readonly ContentV2 _content;
+        readonly CustomTest _test;
         public ContentHeader(ContentV2 content) { _content = content; }
-        public string Title { get => _content.Name; set => _content.Name = value; }
+        public ContentHeader(CustomTest test) : this(new ContentV2 { Name = test.Name }) { _test = test; }
+        public string Title { get => _content.Name; set { _content.Name = value; if (_test != null) _test.Name = value; } }
     }
 }

@@ -43,7 +43,7 @@ namespace CourseEngine.Core.Models
         /// <summary>
         /// The test's row in the test list: its title, last score, when it was last taken
         /// </summary>
-        public ContentHeader Header => new ContentHeader(new ContentV2 { Name = Name });
+        public ContentHeader Header => new ContentHeader(this);
 
         public double Percent => (TestStatus?.LastTestScore ?? 0) / 100.0;
 
