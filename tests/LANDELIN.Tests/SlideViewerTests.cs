@@ -156,5 +156,25 @@ namespace LANDELIN.Tests
             Assert.Contains("webView: Announcements", screen);
             Assert.Contains("== StudyVC", StandIn.Run("tap btnClose"));
         }
+
+        [Fact]
+        public void ALinkAmongTheFavouritesOpensTheLinkedFavouriteAndIgnoresOneThatIsNotListed()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            foreach (var id in new[] { "L1U1S2", "L1U2S1", "L1U2S2" })
+                LearnModel.Current.BookmarkSlide(LearnModel.Current.Units.SelectMany(u => u.Blocks).First(s => s.Id == id));
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("tap btnFavorites");
+            StandIn.Run("row 2");
+            StandIn.Run("tap btnGoTo");
+
+            Assert.Contains("lblSlide: L1U2S1", StandIn.Run("row 0"));
+            StandIn.Run("tap btnGotoStart");
+            StandIn.Run("tap btnGoTo");
+            var screen = StandIn.Run("row 0");
+            Assert.DoesNotContain("ERROR", screen);
+            Assert.Contains("lblSlide: L1U1S2", screen);
+        }
     }
 }

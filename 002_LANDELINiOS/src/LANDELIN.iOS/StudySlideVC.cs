@@ -465,8 +465,10 @@ namespace LANDELIN.iOS
                 }
             }
 
-            var dict = _slides.ToDictionary(_slides => _slides.SlideName, StringComparer.OrdinalIgnoreCase);
-            _index = dict[slideName].SlideSort;
+            var index = _slides.FindIndex(_slide => string.Equals(_slide.SlideName, slideName, StringComparison.OrdinalIgnoreCase));
+            if (index < 0)
+                return;
+            _index = index;
 
             GoToSlide(_index);
         }
