@@ -37,6 +37,18 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void TheNewsAreKeptForTheNextStart()
+        {
+            using var home = new TestHome();
+            Directory.CreateDirectory(Path.Combine(home.Path, "Documents", "Settings"));
+            File.WriteAllText(Path.Combine(home.Path, "Documents", "Settings", "notifications.json"), News);
+            home.Launch();
+
+            Assert.Contains("lblBadge: 2", home.Launch());
+            Assert.Equal(new[] { "3", "2", "1" }, RootVC.Instance.News.ConvertAll(n => n.Id));
+        }
+
+        [Fact]
         public void ARemoteNotificationMakesTheHomeScreenReadTheNewsAgain()
         {
             using var home = new TestHome();

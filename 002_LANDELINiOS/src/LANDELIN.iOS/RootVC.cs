@@ -325,10 +325,10 @@ namespace LANDELIN.iOS
 				{
 					lblBadge.Text = News.ToList().FindAll(x => !x.IsRead).Count.ToString();
 				}
-				lblBadge.Hidden = false;
+				lblBadge.Hidden = Int32.Parse(lblBadge.Text) < 1;
 			}
 
-			DeleteNews();
+			SaveNews(News);
 
 			// Prune demo notifications
 			if (Controller.ResetDate.HasValue)
