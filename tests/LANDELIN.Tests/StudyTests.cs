@@ -1,5 +1,6 @@
 using System.Linq;
 using CourseEngine.Core;
+using Foundation;
 using UIKit;
 using Xunit;
 
@@ -86,8 +87,22 @@ namespace LANDELIN.Tests
             StandIn.Run("tab tabMode 1");
             StandIn.Run("tab tabMode 0");
 
-            Assert.Contains("segment: [0] Reference", StandIn.Run("segment segment 0"));
+            Assert.Contains("segment: [1] Reference", StandIn.Run("segment segment 1"));
             Assert.Contains("== ReferenceSlideVC", StandIn.Run("row 0"));
+        }
+
+        [Fact]
+        public void TheStudyScreenKeepsThePhoneLayoutAndOneForegroundObserverWhenItComesBack()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            var observers = NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+
+            Assert.Equal(UIScreen.MainScreen.Bounds.Width, StandIn.Visible.View.Subviews.OfType<UITableView>().Single().Frame.Width);
+            StandIn.Run("tap btnSearch");
+            StandIn.Run("tap btnBack");
+            Assert.Equal(observers, NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
         }
     }
 }

@@ -23,6 +23,7 @@ namespace LANDELIN.iOS {
         StudyViewModeTypes _viewMode;
         StudySortModeTypes _sortMode;
         TinyMessenger.TinyMessageSubscriptionToken _refreshToken = null;
+        NSObject _foregroundObserver;
 
         [Outlet]
         UIButton btnFavorites { get; set; }
@@ -132,7 +133,7 @@ namespace LANDELIN.iOS {
                 tv.Frame = frame;
             }
 
-            if (UserInterfaceIdiomIsPhone)
+            if (!UserInterfaceIdiomIsPhone)
                 InitPadUI ();
 
 
@@ -141,7 +142,7 @@ namespace LANDELIN.iOS {
         public override void ViewWillAppear (bool animated) {
             base.ViewWillAppear (animated);
             layPopup.Hidden = true;
-            NSNotificationCenter.DefaultCenter.AddObserver (new NSString ("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver (new NSString ("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
 
             ViewModel.ViewDataReset ();
         }
@@ -152,7 +153,7 @@ namespace LANDELIN.iOS {
 
         public override void ViewWillDisappear (bool animated) {
             base.ViewWillDisappear (animated);
-            NSNotificationCenter.DefaultCenter.RemoveObserver (this);
+            NSNotificationCenter.DefaultCenter.RemoveObserver (_foregroundObserver);
         }
 
         /// <summary>
@@ -206,6 +207,8 @@ namespace LANDELIN.iOS {
 
             NavigationController.VisibleViewController.Title = null;
 
+            // one segment goes, once: while the control still holds a segment for every view mode
+            if (segment.NumberOfSegments == Enum.GetValues (typeof (StudyViewModeTypes)).Length)
             switch ((int)(tabMode.Items[0]?.Tag ?? 0)) {
                 case 1:
                     segment.RemoveSegmentAtIndex (0, false);
