@@ -176,5 +176,19 @@ namespace LANDELIN.Tests
             Assert.DoesNotContain("ERROR", screen);
             Assert.Contains("lblSlide: L1U1S2", screen);
         }
+
+        [Fact]
+        public void TheAnnouncementsPageKeepsThePhoneLayoutAndLeavesNoObserverWhenClosed()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            var observers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+            StandIn.Run("tap btnNews");
+
+            Assert.Equal(UIScreen.MainScreen.Bounds.Width, StandIn.Visible.View.Subviews.OfType<WebKit.WKWebView>().Single().Frame.Width);
+            StandIn.Run("tap btnClose");
+            Assert.Equal(observers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+        }
     }
 }

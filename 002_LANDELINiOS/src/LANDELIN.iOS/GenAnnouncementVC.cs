@@ -9,6 +9,7 @@ namespace LANDELIN.iOS {
     [Register ("GenAnnouncementVC")]
     public class GenAnnouncementVC : UIViewController, IWKNavigationDelegate {
         string _url;
+        NSObject _foregroundObserver;
 
         [Outlet]
         UIButton btnClose { get; set; }
@@ -54,13 +55,13 @@ namespace LANDELIN.iOS {
                 NSUrl folderUri = NSUrl.FromFilename (folder);
                 webView.LoadFileUrl (uri, folderUri);
             }
-            if (UserInterfaceIdiomIsPhone)
+            if (!UserInterfaceIdiomIsPhone)
                 InitPadUI ();
         }
 
         public override void ViewWillAppear (bool animated) {
             base.ViewWillAppear (animated);
-            NSNotificationCenter.DefaultCenter.AddObserver (new NSString ("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver (new NSString ("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
         }
 
         public override void ViewDidLayoutSubviews () {
@@ -69,7 +70,7 @@ namespace LANDELIN.iOS {
 
         public override void ViewWillDisappear (bool animated) {
             base.ViewWillDisappear (animated);
-            NSNotificationCenter.DefaultCenter.RemoveObserver (this);
+            NSNotificationCenter.DefaultCenter.RemoveObserver (_foregroundObserver);
         }
 
         private void LayoutSafe () {
