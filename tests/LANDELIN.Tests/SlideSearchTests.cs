@@ -71,5 +71,21 @@ namespace LANDELIN.Tests
             Assert.DoesNotContain("[0.1]", notes);
             Assert.Contains("== StudySlideVC", StandIn.Run("row 0"));
         }
+
+        [Fact]
+        public void TheNotesAndFlaggedSlidesListsLeaveNoObserverBehindWhenClosed()
+        {
+            using var home = new TestHome();
+            OpenStudy(home);
+            var notesObservers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground");
+            var flaggedObservers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+
+            StandIn.Run("tap btnNotes");
+            StandIn.Run("tap btnBack");
+            StandIn.Run("tap btnFavorites");
+            StandIn.Run("tap btnBack");
+            Assert.Equal(notesObservers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground"));
+            Assert.Equal(flaggedObservers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+        }
     }
 }

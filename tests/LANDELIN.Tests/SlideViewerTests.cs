@@ -190,5 +190,17 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnClose");
             Assert.Equal(observers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
         }
+
+        [Fact]
+        public void ClosingTheReferenceLeavesNoObserverBehind()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+            var observers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground");
+            StandIn.Run("tap btnRef");
+
+            StandIn.Run("tap btnClose");
+            Assert.Equal(observers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground"));
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace LANDELIN.iOS
     {
         private ReferenceV2 _slide;
         private SlideJavascriptProvider _javascriptProvider;
+        private NSObject _foregroundObserver;
 
         public ReferenceVC(string refId) : base ("ReferenceVC", null)
 		{
@@ -36,7 +37,7 @@ namespace LANDELIN.iOS
 		{
 			base.ViewDidLoad();
 
-            NSNotificationCenter.DefaultCenter.AddObserver((NSString)"HandleAppWillEnterForeground", HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver((NSString)"HandleAppWillEnterForeground", HandleAppWillEnterForeground);
 
             btnClose.TouchUpInside += btnClose_TouchUpInside;
             btnFavorite.TouchUpInside += btnFavorite_TouchUpInside;
@@ -82,6 +83,8 @@ namespace LANDELIN.iOS
 		public override void ViewWillDisappear(bool animated)
 		{
 			base.ViewWillDisappear(animated);
+			if (IsMovingFromParentViewController || IsBeingDismissed)
+				NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
 		}
 
         void HandleAppWillEnterForeground(NSNotification notification)

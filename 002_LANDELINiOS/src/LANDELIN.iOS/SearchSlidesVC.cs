@@ -14,6 +14,7 @@ namespace LANDELIN.iOS
 		private List<SlideV2> _slides;
 		private List<ReferenceV2> _refs;
 		private List<QuestionV2> _questions;
+		private NSObject _foregroundObserver;
 		public List<SlideV2> Slides
 		{
 			get
@@ -57,7 +58,7 @@ namespace LANDELIN.iOS
 		{
 			base.ViewDidLoad();
 
-            NSNotificationCenter.DefaultCenter.AddObserver((NSString)"HandleAppWillEnterForeground", HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver((NSString)"HandleAppWillEnterForeground", HandleAppWillEnterForeground);
 
             tv.Source = new SlideSearchTableSource(this);
             tv.RegisterNibForCellReuse(SlideSearchCell.SearchNib, "cell_id1");
@@ -87,6 +88,8 @@ namespace LANDELIN.iOS
 		public override void ViewWillDisappear(bool animated)
 		{
 			base.ViewWillDisappear(animated);
+			if (IsMovingFromParentViewController || IsBeingDismissed)
+				NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
 		}
 
 		#region "IRefresh"

@@ -30,6 +30,7 @@ namespace LANDELIN.iOS {
 		private List<SlideV2> _slides;
 		private List<ReferenceV2> _refs;
 		private List<QuestionV2> _questions;
+		private NSObject _foregroundObserver;
 
 		public static int FooterHeight {
 			get {
@@ -74,7 +75,7 @@ namespace LANDELIN.iOS {
 
 			Refresh();
 
-			NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
+			_foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
 		}
 
 		public override void ViewDidLayoutSubviews() {
@@ -83,6 +84,7 @@ namespace LANDELIN.iOS {
 
 		public override void ViewWillDisappear(bool animated) {
 			base.ViewWillDisappear(animated);
+			NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
 		}
 
 		void HandleAppWillEnterForeground(NSNotification notification) {

@@ -24,6 +24,7 @@ namespace LANDELIN.iOS {
 
 		private List<LearnBlockV2> _units;
 		private LearnBlockV2 _lesson;
+		private NSObject _foregroundObserver;
 
 		public LessonUnitsVC(LearnBlockV2 lesson, List<LearnBlockV2> units) : base() {
 			_lesson = lesson;
@@ -68,7 +69,7 @@ namespace LANDELIN.iOS {
 			tv.TableFooterView = footerPaddedView;
 			tv.BackgroundColor = UIColor.Clear;
 
-			NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
+			_foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
 		}
 
 		public override void ViewWillAppear(bool animated) {
@@ -83,6 +84,8 @@ namespace LANDELIN.iOS {
 
 		public override void ViewWillDisappear(bool animated) {
 			base.ViewWillDisappear(animated);
+			if (IsMovingFromParentViewController || IsBeingDismissed)
+				NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
 		}
 
 		void HandleAppWillEnterForeground(NSNotification notification) {
