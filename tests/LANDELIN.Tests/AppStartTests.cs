@@ -60,6 +60,17 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void AnAppletControllerWithoutScreensOfItsOwnIsShownWithoutAnError()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap iLearn");
+            StandIn.Run("tap btnHome");
+
+            RootVC.Instance.ShowApplet("menu");
+        }
+
+        [Fact]
         public void TheMenuButtonOpensAndClosesTheMenu()
         {
             using var home = new TestHome();

@@ -152,6 +152,7 @@ namespace LANDELIN.iOS
 			}
 
 			// Init controller
+			t1.Wait();
 			var filters = Settings.Default.Filter.Split(',');
 			var folder = DataSources.Categories[DataSources.Category];
 			Controller.Instance.InitData(snippetDate: Settings.Default.LastRun, type: Controller.GetMasterFileType(), profile: folder, filters: filters);
@@ -558,7 +559,7 @@ namespace LANDELIN.iOS
 									control.ChildViewControllers.Length > 0 ? control.ChildViewControllers[0] : control;
 			uin.PushViewController(root, false);
 
-			root.ChildViewControllers[0].RemoveFromParentViewController();
+			root.ChildViewControllers.FirstOrDefault()?.RemoveFromParentViewController();
 			control.RemoveFromParentViewController();
 
 			Controller.Instance.CurrentAppFilename = "";
