@@ -87,5 +87,21 @@ namespace LANDELIN.Tests
             Assert.Equal(notesObservers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground"));
             Assert.Equal(flaggedObservers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
         }
+
+        [Fact]
+        public void ASlideRowClearsTheUnitOfAnUntitledSlideAndTakesNoSlideOrReference()
+        {
+            using var home = new TestHome();
+            home.StartCourse();
+            var cell = (LANDELIN.iOS.SlideCellView)LANDELIN.iOS.SlideCellView.Nib.Instantiate(null, null)[0];
+            var unit = cell.ContentView.Subviews.OfType<UILabel>().ToArray()[1];
+
+            cell.Slide = LearnModel.Current.Units[0].Blocks[0];
+            Assert.Equal("Handwashing", unit.Text);
+            cell.Slide = new CourseEngine.Core.Models.SlideV2 { slideReferenceId = "L1U1S1", displayedText = "Storage" };
+            Assert.Equal("", unit.Text);
+            cell.Slide = null;
+            cell.Reference = null;
+        }
     }
 }

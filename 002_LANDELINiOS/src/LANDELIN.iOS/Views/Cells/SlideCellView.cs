@@ -40,10 +40,14 @@ namespace LANDELIN.iOS {
 						this.lblUnit.Text = _slide.localisedLearnBlockNameV2.Replace("\r\n", " ").Replace("\n", " ").Replace("<br>", " ");
 						this.lblUnit.Font = UIFont.BoldSystemFontOfSize(14);
 					}
-					else
+					else {
+						this.lblUnit.Text = "";
 						this.lblUnit.Font = UIFont.SystemFontOfSize(14);
+					}
 				}
 
+				if (_slide == null)
+					return;
                 if (_slide.typeString == "MainSlide") {
                     var user = App.BLL.Slides.GetUserForHighlightedSlides();
                     var slideLastAccess = App.BLL.Slides.CacheImplementation().GetLastAccessDate(user, "Slide", value.id.ToString());
@@ -79,7 +83,8 @@ namespace LANDELIN.iOS {
 				} else
 					this.lblUnit.Font = UIFont.SystemFontOfSize(14);
 
-				this.lblSlide.Text = _reference.highlightedTitle.Replace("\r\n", " ").Replace("\n", " ").Replace("<br>", " ");
+				if (_reference != null)
+					this.lblSlide.Text = _reference.highlightedTitle.Replace("\r\n", " ").Replace("\n", " ").Replace("<br>", " ");
 			}
 		}
 
