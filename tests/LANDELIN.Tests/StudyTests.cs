@@ -104,5 +104,20 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnBack");
             Assert.Equal(observers, NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
         }
+
+        [Fact]
+        public void ALessonRowShowsTheProgressOfEachLessonItIsGivenInTurn()
+        {
+            using var home = new TestHome();
+            var lesson = home.StartCourse().ActiveResource.Blocks[0];
+            var cell = (LANDELIN.iOS.LessonCellView)LANDELIN.iOS.LessonCellView.Nib.Instantiate(null, null)[0];
+            var labels = cell.ContentView.Subviews.OfType<UILabel>().ToArray();
+
+            cell.Lesson = new CourseEngine.Core.Models.LearnBlockV2 { Name = "No slides yet" };
+            Assert.Equal(new[] { "", "--" }, new[] { labels[1].Text, labels[2].Text });
+            cell.Lesson = lesson;
+            Assert.Equal(new[] { "0%", "" }, new[] { labels[1].Text, labels[2].Text });
+            Assert.False(cell.ContentView.Subviews.OfType<UIProgressView>().Single().Hidden);
+        }
     }
 }

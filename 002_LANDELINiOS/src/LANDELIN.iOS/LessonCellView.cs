@@ -40,9 +40,12 @@ namespace LANDELIN.iOS {
                 if (seenPct != null) {
                     lblPercent.Text = $"{seenPct.ToString ()}%";
                     prgProgress.SetProgress (seenPct.Value / 100.0f, false);
+                    prgProgress.Hidden = false;
+                    lblSeen.Text = "";
                     lblSeen.TextColor = UIColor.Blue;
                 }
                 else {
+                    lblPercent.Text = "";
                     prgProgress.Hidden = true;
                     lblSeen.Text = "--";
                     lblSeen.TextColor = new UIColor (182.0f / 255.0f, 182.0f / 255.0f, 182.0f / 255.0f, 1);
