@@ -113,6 +113,7 @@ namespace LANDELIN.Tests
             var cell = (LANDELIN.iOS.LessonCellView)LANDELIN.iOS.LessonCellView.Nib.Instantiate(null, null)[0];
             var labels = cell.ContentView.Subviews.OfType<UILabel>().ToArray();
 
+            cell.Lesson = lesson;
             cell.Lesson = new CourseEngine.Core.Models.LearnBlockV2 { Name = "No slides yet" };
             Assert.Equal(new[] { "", "--" }, new[] { labels[1].Text, labels[2].Text });
             cell.Lesson = lesson;
