@@ -37,6 +37,7 @@ namespace LANDELIN.iOS
         private int THUMBNAIL_SPACING = 5;
         private int THUMBNAIL_CORNER_RADIUS = 10;
         private bool _scrollerReady = false;
+        private bool _highlightsWired = false;
 
         #endregion
 
@@ -357,7 +358,7 @@ namespace LANDELIN.iOS
             // Update the rest of the header fields
             foreach (var _unit in App.Selected.Units)
             {
-                if (_unit.Id == _slides[_index].UnitId)
+                if (_unit.Id == _slides[_index].UnitId && !_favorites && !_search)
                 {
                     lblUnit.Text = _unit.Name;
                 }
@@ -594,7 +595,7 @@ namespace LANDELIN.iOS
             btnNext.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
             // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
             btnGotoEnd.Frame = new CGRect(iconSize * 2 + 20, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
-            if (_notes == false)
+            if (_notes == false && !_highlightsWired)
             {
                 btnNext.TouchDown += (_, __) => laySlides.BackgroundColor = CEColor.EdSlideBkgHighlight.ToUIColor();
                 btnNext.TouchUpInside += (_, __) => laySlides.BackgroundColor = CEColor.EdSlideBkg.ToUIColor();
@@ -612,12 +613,13 @@ namespace LANDELIN.iOS
             btnPrior.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
             // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
             btnGotoStart.Frame = new CGRect(4, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
-            if (_notes == false)
+            if (_notes == false && !_highlightsWired)
             {
                 btnPrior.TouchDown += (_, __) => laySlides.BackgroundColor = CEColor.EdSlideBkgHighlight.ToUIColor();
                 btnPrior.TouchUpInside += (_, __) => laySlides.BackgroundColor = CEColor.EdSlideBkg.ToUIColor();
                 btnPrior.TouchUpOutside += (_, __) => laySlides.BackgroundColor = CEColor.EdSlideBkg.ToUIColor();
             }
+            _highlightsWired = true;
 
             // round some buttons
             layGoTo.Frame = new CGRect(x, deviceHeight - iconSize - margin, iconSize, iconSize);
