@@ -79,7 +79,7 @@ namespace LANDELIN.iOS
             {
                 UIApplication.SharedApplication.UnregisterForRemoteNotifications ();
             }
-            if (UidHelpers.MajorVersion >= 8)
+            if (enabled && UidHelpers.MajorVersion >= 8)
             {
                 UIApplication.SharedApplication.RegisterForRemoteNotifications ();
             }
@@ -169,7 +169,10 @@ namespace LANDELIN.iOS
                 for (int i = 0; File.Exists (Providers.FileSystemProvider.LocalDataDatabase + ".lock"); i++)
                 {
                     if (i > 2000)
+                    {
+                        UIApplication.SharedApplication.EndBackgroundTask (backgroundTaskId);
                         throw new Exception ("Waited a long time for database write to complete but it's taking too long.");
+                    }
                     System.Threading.Thread.Sleep (10);
                 }
                 UIApplication.SharedApplication.EndBackgroundTask (backgroundTaskId);
