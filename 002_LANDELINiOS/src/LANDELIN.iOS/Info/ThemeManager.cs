@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using CourseEngine.Core;
 using UIKit;
@@ -46,23 +47,27 @@ namespace CourseEngine.iOS.UI
         /// </summary>
         public static void Apply()
         {
+            Themed.RemoveAll(view => !view.Alive);
             foreach (var view in Themed)
                 view.Apply();
         }
 
         /// <summary>
         /// A view with its style, and the styles of its labels by their kinds, coloured now and on each Apply
+        /// while its screen keeps it
         /// </summary>
         public class ThemableView
         {
-            readonly UIView _view;
+            readonly WeakReference<UIView> _view;
             string _style;
 
             public ThemableView(UIView view)
             {
-                _view = view;
+                _view = new WeakReference<UIView>(view);
                 Themed.Add(this);
             }
+
+            internal bool Alive => _view.TryGetTarget(out _);
 
             public string Style
             {
@@ -74,10 +79,12 @@ namespace CourseEngine.iOS.UI
 
             internal void Apply()
             {
+                if (!_view.TryGetTarget(out var view))
+                    return;
                 if (_style != null)
-                    StyleSubview(_view, _style);
+                    StyleSubview(view, _style);
                 if (SubviewStyles != null && SubviewStyles.TryGetValue("LabelText", out var text))
-                    foreach (var label in _view.Subviews)
+                    foreach (var label in view.Subviews)
                         if (label is UILabel l)
                             StyleTextView(l, text);
             }
