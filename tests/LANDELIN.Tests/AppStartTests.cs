@@ -37,6 +37,18 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void TheNewsAreKeptForTheNextStart()
+        {
+            using var home = new TestHome();
+            Directory.CreateDirectory(Path.Combine(home.Path, "Documents", "Settings"));
+            File.WriteAllText(Path.Combine(home.Path, "Documents", "Settings", "notifications.json"), News);
+            home.Launch();
+
+            Assert.Contains("lblBadge: 2", home.Launch());
+            Assert.Equal(new[] { "3", "2", "1" }, RootVC.Instance.News.ConvertAll(n => n.Id));
+        }
+
+        [Fact]
         public void ARemoteNotificationMakesTheHomeScreenReadTheNewsAgain()
         {
             using var home = new TestHome();
@@ -45,6 +57,17 @@ namespace LANDELIN.Tests
             File.WriteAllText(Path.Combine(Controller.SettingsPath, "notifications.json"), News);
 
             Assert.Contains("lblBadge: 2", StandIn.Run("push bell-4"));
+        }
+
+        [Fact]
+        public void AnAppletControllerWithoutScreensOfItsOwnIsShownWithoutAnError()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap iLearn");
+            StandIn.Run("tap btnHome");
+
+            RootVC.Instance.ShowApplet("menu");
         }
 
         [Fact]

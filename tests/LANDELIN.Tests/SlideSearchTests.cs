@@ -71,5 +71,37 @@ namespace LANDELIN.Tests
             Assert.DoesNotContain("[0.1]", notes);
             Assert.Contains("== StudySlideVC", StandIn.Run("row 0"));
         }
+
+        [Fact]
+        public void TheNotesAndFlaggedSlidesListsLeaveNoObserverBehindWhenClosed()
+        {
+            using var home = new TestHome();
+            OpenStudy(home);
+            var notesObservers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground");
+            var flaggedObservers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+
+            StandIn.Run("tap btnNotes");
+            StandIn.Run("tap btnBack");
+            StandIn.Run("tap btnFavorites");
+            StandIn.Run("tap btnBack");
+            Assert.Equal(notesObservers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground"));
+            Assert.Equal(flaggedObservers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+        }
+
+        [Fact]
+        public void ASlideRowClearsTheUnitOfAnUntitledSlideAndTakesNoSlideOrReference()
+        {
+            using var home = new TestHome();
+            home.StartCourse();
+            var cell = (LANDELIN.iOS.SlideCellView)LANDELIN.iOS.SlideCellView.Nib.Instantiate(null, null)[0];
+            var unit = cell.ContentView.Subviews.OfType<UILabel>().ToArray()[1];
+
+            cell.Slide = LearnModel.Current.Units[0].Blocks[0];
+            Assert.Equal("Handwashing", unit.Text);
+            cell.Slide = new CourseEngine.Core.Models.SlideV2 { slideReferenceId = "L1U1S1", displayedText = "Storage" };
+            Assert.Equal("", unit.Text);
+            cell.Slide = null;
+            cell.Reference = null;
+        }
     }
 }

@@ -156,5 +156,51 @@ namespace LANDELIN.Tests
             Assert.Contains("webView: Announcements", screen);
             Assert.Contains("== StudyVC", StandIn.Run("tap btnClose"));
         }
+
+        [Fact]
+        public void ALinkAmongTheFavouritesOpensTheLinkedFavouriteAndIgnoresOneThatIsNotListed()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            foreach (var id in new[] { "L1U1S2", "L1U2S1", "L1U2S2" })
+                LearnModel.Current.BookmarkSlide(LearnModel.Current.Units.SelectMany(u => u.Blocks).First(s => s.Id == id));
+            StandIn.Run("tap btnStudy");
+            StandIn.Run("tap btnFavorites");
+            StandIn.Run("row 2");
+            StandIn.Run("tap btnGoTo");
+
+            Assert.Contains("lblSlide: L1U2S1", StandIn.Run("row 0"));
+            StandIn.Run("tap btnGotoStart");
+            StandIn.Run("tap btnGoTo");
+            var screen = StandIn.Run("row 0");
+            Assert.DoesNotContain("ERROR", screen);
+            Assert.Contains("lblSlide: L1U1S2", screen);
+        }
+
+        [Fact]
+        public void TheAnnouncementsPageKeepsThePhoneLayoutAndLeavesNoObserverWhenClosed()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnStudy");
+            var observers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+            StandIn.Run("tap btnNews");
+
+            Assert.Equal(UIScreen.MainScreen.Bounds.Width, StandIn.Visible.View.Subviews.OfType<WebKit.WKWebView>().Single().Frame.Width);
+            StandIn.Run("tap btnClose");
+            Assert.Equal(observers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+        }
+
+        [Fact]
+        public void ClosingTheReferenceLeavesNoObserverBehind()
+        {
+            using var home = new TestHome();
+            OpenFirstUnit(home);
+            var observers = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground");
+            StandIn.Run("tap btnRef");
+
+            StandIn.Run("tap btnClose");
+            Assert.Equal(observers, Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("HandleAppWillEnterForeground"));
+        }
     }
 }
