@@ -47,6 +47,7 @@ namespace LANDELIN.iOS
         List<System.Threading.CancellationTokenSource> _tokens;
 
         string _activeId;
+        NSObject _foregroundObserver;
 
         // Constructor
         public AudioFlashcardVC(List<QuestionV2> slides, IRefresh caller, int index = 0, bool isFixed = false) : base()
@@ -77,7 +78,7 @@ namespace LANDELIN.iOS
             base.ViewDidLoad();
             _javascriptProvider = new SlideJavascriptProvider(webView, this);
             _javascriptProvider.Localhost.AddEventListener(this, "zoomImage");
-            NSNotificationCenter.DefaultCenter.AddObserver(new NSString("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(new NSString("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
         }
         public override void ViewWillAppear(bool animated)
         {
@@ -102,7 +103,11 @@ namespace LANDELIN.iOS
         {
             base.ViewWillDisappear(animated);
             this.ClosePage();
-            _scrollerReady = false;
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+            {
+                _scrollerReady = false;
+                NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
+            }
         }
 
         void HandleAppWillEnterForeground(NSNotification notification)
@@ -292,7 +297,7 @@ namespace LANDELIN.iOS
                     UITapGestureRecognizer imageTap = new UITapGestureRecognizer((gesture) =>
                     {
                         FafSound.Play(FafSound.BTN_NAV);
-                        GoToSlide(idx, true);
+                        GoToSlide((int)stc.Tag, true);
                     });
                     stc.AddGestureRecognizer(imageTap);
 
