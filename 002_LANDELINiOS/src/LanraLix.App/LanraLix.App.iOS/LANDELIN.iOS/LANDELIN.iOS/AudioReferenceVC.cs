@@ -34,6 +34,8 @@ namespace LANDELIN.iOS
         private List<CancellationTokenSource> _tokens;
         private string _activeId;
         private string _pauseAddress;
+        private NSObject _foregroundObserver;
+        private UISwipeGestureRecognizer _swipeLeft, _swipeRight;
 
         public static int FooterHeight { get; } = (UserInterfaceIdiomIsPhone ? 212 : 124) + 18;
         static bool UserInterfaceIdiomIsPhone { get { return UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone; } }
@@ -85,10 +87,10 @@ namespace LANDELIN.iOS
 
             NavigationItem.Title = App.Localize("Reference");
 
-            NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
 
-            laySwipe.AddGestureRecognizer(new UISwipeGestureRecognizer(SwipeLeft) { Direction = UISwipeGestureRecognizerDirection.Left });
-            laySwipe.AddGestureRecognizer(new UISwipeGestureRecognizer(SwipeRight) { Direction = UISwipeGestureRecognizerDirection.Right });
+            laySwipe.AddGestureRecognizer(_swipeLeft ??= new UISwipeGestureRecognizer(SwipeLeft) { Direction = UISwipeGestureRecognizerDirection.Left });
+            laySwipe.AddGestureRecognizer(_swipeRight ??= new UISwipeGestureRecognizer(SwipeRight) { Direction = UISwipeGestureRecognizerDirection.Right });
         }
 
         public override void ViewDidLayoutSubviews()
@@ -111,7 +113,7 @@ namespace LANDELIN.iOS
 
         public override void ViewWillDisappear(bool animated)
         {
-            NSNotificationCenter.DefaultCenter.RemoveObserver(this, UIApplication.WillEnterForegroundNotification);
+            NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
             base.ViewWillDisappear(animated);
 
             CancelSpeech();
@@ -202,9 +204,8 @@ namespace LANDELIN.iOS
             var offset = _index * (THUMBNAIL_WIDTH + THUMBNAIL_SPACING) + THUMBNAIL_SPACING;
             var center = (float)layScroll.Frame.Width / 2;
             var position = (float)offset + THUMBNAIL_WIDTH / 2;
-            var x = animated ? layScroll.ContentOffset.X : 0;
             var y = 0;
-            layScroll.SetContentOffset(new CGPoint(x + position - center, y), animated);
+            layScroll.SetContentOffset(new CGPoint(position - center, y), animated);
 
             InvokeOnMainThread(async () =>
             {
@@ -222,7 +223,7 @@ namespace LANDELIN.iOS
                 lblChapter.TextColor = UIColor.Gray;
                 lblSection.TextColor = UIColor.Gray;
 
-                var str = Encoding.ASCII.GetString(Convert.FromBase64String(_slides[_index].Data));
+                var str = Encoding.UTF8.GetString(Convert.FromBase64String(_slides[_index].Data));
                 webView.LoadHtmlString(str, new NSUrl(@"", true));
             });
         }
