@@ -32,6 +32,7 @@ namespace LANDELIN.iOS
 		StudySortModeTypes _sortMode;
 
 		TinyMessageSubscriptionToken _refreshToken;
+		EventHandler _popupPressed;
 
 		public List<LearnBlockV2> Lessons { get { return _lessons; } }
 		public Dictionary<string, List<LearnBlockV2>> Units {  get { return _units; } }
@@ -282,15 +283,16 @@ namespace LANDELIN.iOS
 					BeginInvokeOnMainThread((System.Action)delegate
 					{
 						// Get current preview items and remove them all
-						if (vc.layPopup.Subviews.Length > 0)
-							foreach (var v in vc.layPopup.Subviews)
+						var previews = vc.layPopup.Subviews;
+						if (previews.Length > 0)
+							foreach (var v in previews)
 								v.RemoveFromSuperview();
 
 						setPopupOnce = false;
 
 						// Consider popup on default views
-						if (vc.layPopup.Subviews.Length > 0)
-							foreach (var uiV in vc.layPopup.Subviews)
+						if (previews.Length > 0)
+							foreach (var uiV in previews)
 								if (uiV is UIActivityIndicatorView) { setPopupOnce = true; break; }
 
 						// Need to remove popup
@@ -328,7 +330,8 @@ namespace LANDELIN.iOS
 										});
 
 										// Setup popup click area
-										vc.btnPopup.TouchUpInside += delegate { 
+										vc.btnPopup.TouchUpInside -= vc._popupPressed;
+										vc.btnPopup.TouchUpInside += vc._popupPressed = delegate { 
 											// Remove popup button
 											vc.btnPopup.RemoveFromSuperview();
 
