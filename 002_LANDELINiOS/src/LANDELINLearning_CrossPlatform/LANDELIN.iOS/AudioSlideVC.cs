@@ -34,6 +34,7 @@ namespace LANDELIN.iOS
         private List<CancellationTokenSource> _tokens;
         private string _activeId;
         private string _pauseAddress;
+        private NSObject _foregroundObserver, _resignObserver;
 
         [Outlet]
         private UIButton btnClose { get; set; }
@@ -127,8 +128,8 @@ namespace LANDELIN.iOS
                 SlideV2 slide;
                 WireAudio();
 
-                NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification,  HandleAppWillEnterForeground);
-                NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillResignActiveNotification, notification => CancelSpeech());
+                _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification,  HandleAppWillEnterForeground);
+                _resignObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillResignActiveNotification, notification => CancelSpeech());
 
                 if ((_slides == null) || (_slides.Count == 0))
                 {
@@ -187,7 +188,7 @@ namespace LANDELIN.iOS
                         else if (mobileWidth < m_l_w || mobileHeight < m_l_h)
                             webView.ScrollView.SetZoomScale(m_l_w / l_p_w, true);
                         else if (mobileWidth < l_p_w || mobileHeight < l_p_h)
-                            return;
+                            { } // the page's own size: no zoom
                         else if (mobileWidth < l_l_w || mobileHeight < l_l_h)
                             webView.ScrollView.SetZoomScale(l_l_w / l_p_w, true);
                     }
@@ -197,7 +198,7 @@ namespace LANDELIN.iOS
                     if (View.Bounds.Width < l_l_w || View.Bounds.Height < l_l_h)
                         webView.ScrollView.SetZoomScale(l_l_w / l_p_w, true);
                     else
-                        return;
+                        { } // the page's own size: no zoom
                 }
 
                 UpdateTopBottomViewVisibilities();
@@ -255,13 +256,15 @@ namespace LANDELIN.iOS
         public override void ViewWillDisappear(bool animated)
         {
             CancelSpeech();
-            foreach (var tok in _tokens)
-            {
-                if (!tok.IsCancellationRequested)
-                    tok.Cancel();
-            }
+            lock (_tokens)
+                foreach (var tok in _tokens)
+                {
+                    if (!tok.IsCancellationRequested)
+                        tok.Cancel();
+                }
 
-            NSNotificationCenter.DefaultCenter.RemoveObserver(this);
+            if (IsMovingFromParentViewController || IsBeingDismissed)
+                NSNotificationCenter.DefaultCenter.RemoveObservers(new[] { _foregroundObserver, _resignObserver });
             base.ViewWillDisappear(animated);
         }
 
@@ -410,7 +413,7 @@ namespace LANDELIN.iOS
                 Task.Run(async () =>
                 {
                     await Task.Delay(1000);
-                    CalledFromScript(args);
+                    InvokeOnMainThread(() => CalledFromScript(args));
                 });
             }
             else
@@ -445,6 +448,7 @@ namespace LANDELIN.iOS
                 SlideJavascriptProvider.SlideAction action = new SlideJavascriptProvider.SlideAction(args);
                 if (action != null)
                 {
+                    lock (_tokens) _tokens.Add(tokenSource);
                     Task task = Task.Run(async () =>
                     {
                         if ((action.origin != null) && (action.origin.Comprehension != null))
@@ -477,9 +481,9 @@ namespace LANDELIN.iOS
                             }
                             await _javascriptProvider.Zooming(action);
                         }
-                        _tokens.Remove(tokenSource);
+                        _javascriptProvider = null;
+                        lock (_tokens) _tokens.Remove(tokenSource);
                     });
-                    _tokens.Add(tokenSource);
                 }
             }
         }
