@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using CourseEngine.Core;
+using Foundation;
 using LANDELIN.iOS;
 using UIKit;
 using Xunit;
@@ -175,5 +177,91 @@ namespace LANDELIN.Tests
             home.Launch();
             Assert.DoesNotContain("btnGotIt", StandIn.Run("tap btnAudio"));
         }
+
+        [Fact]
+        public void AFlashcardThumbnailOpensItsOwnCardAndNextStepsOneCardAfterAZoom()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 1");
+            StandIn.Run("row 0");
+            StandIn.Run("js zoomImage - - image pic.png:- - data Zoomed");
+            StandIn.Run("back");
+
+            Assert.Contains("lblChapter: 2 of 4", StandIn.Run("tap btnNext"));
+            Tree(StandIn.Visible.View).SelectMany(v => v.GestureRecognizers).OfType<UITapGestureRecognizer>().First(g => g.View.Tag == 0).Fire();
+            Assert.Contains("lblChapter: 1 of 4", StandIn.Screen());
+        }
+
+        [Fact]
+        public void ClosingTheNarratedSlidesFlashcardsAndReferencesLeavesNoForegroundObserverBehind()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("row 0");
+            var count = NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+
+            StandIn.Run("row 0");
+            StandIn.Run("tap btnClose");
+            Assert.Equal(count, NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+
+            StandIn.Run("back");
+            count = NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+            foreach (var mode in new[] { "1", "2" })
+            {
+                StandIn.Run("segment segment " + mode);
+                StandIn.Run("row 0");
+                StandIn.Run("tap btnClose");
+                Assert.Equal(count, NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+            }
+        }
+
+        [Fact]
+        public void TheReferenceModeShowsAccentedTextKeepsItsStripInPlaceAndSwipesOnceAfterComingBack()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            LearnModel.Current.ActiveResource.Blocks[0].Loblocks.First().Html = "<p>Cook to 74 °C</p>";
+            StandIn.Run("tap btnAudio");
+            StandIn.Run("segment segment 2");
+
+            Assert.Contains("webView: Cook to 74 °C", StandIn.Run("row 0"));
+            var strip = Tree(StandIn.Visible.View).OfType<UIScrollView>().Last();
+            var start = strip.ContentOffset;
+            StandIn.Run("tap btnGotoStart");
+            Assert.Equal(start, strip.ContentOffset);
+
+            StandIn.Visible.NavigationController.PushViewController(new UIViewController(), false);
+            StandIn.Run("back");
+            Assert.Equal(2, Tree(StandIn.Visible.View).Sum(v => v.GestureRecognizers.OfType<UISwipeGestureRecognizer>().Count()));
+        }
+
+        [Fact]
+        public void WithThePreviewPopupATapOpensOnlyTheLastSelectedUnit()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            AppSettings.Instance.FlashcardSelectionMode = "Popup";
+            try
+            {
+                StandIn.Run("tap btnAudio");
+                StandIn.Run("segment segment 1");
+                StandIn.Run("row 0");
+                StandIn.Run("row 1");
+
+                var popup = (UIButton)typeof(AudioVC).GetProperty("btnPopup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AudioVC.Instance);
+                popup.SendActionForControlEvents(UIControlEvent.TouchUpInside);
+
+                Assert.Single(StandIn.Visible.NavigationController.ViewControllers.OfType<AudioFlashcardVC>());
+            }
+            finally
+            {
+                AppSettings.Instance.FlashcardSelectionMode = "Off";
+            }
+        }
+
+        static IEnumerable<UIView> Tree(UIView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
     }
 }
