@@ -31,6 +31,8 @@ namespace LANDELIN.iOS
         int THUMBNAIL_CORNER_RADIUS = UserInterfaceIdiomIsPhone ? 5 : 10;
         static bool UserInterfaceIdiomIsPhone => UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone;
         bool _scrollerReady = false;
+        bool _safeAreaConstraints;
+        NSObject _foregroundObserver;
 
         public ReferenceSlideVC(List<ReferenceV2> slides, IRefresh caller, int index = 0)
         {
@@ -82,7 +84,7 @@ namespace LANDELIN.iOS
                 webView.Configuration.UserContentController.AddScriptMessageHandler(_javascriptProvider, "callback");
                 webView.LoadFileUrl(url, readAccessUrl);
                 // Detect background/foreground load to refresh the web view html
-                NSNotificationCenter.DefaultCenter.AddObserver(
+                _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(
                     new NSString("UIApplicationWillEnterForegroundNotification"),
                     HandleAppWillEnterForeground);
 
@@ -142,8 +144,9 @@ namespace LANDELIN.iOS
                     layPrior.TranslatesAutoresizingMaskIntoConstraints = false;
                     layNext.TranslatesAutoresizingMaskIntoConstraints = false;
                     laySwipe.TranslatesAutoresizingMaskIntoConstraints = false;
-                    if (NavigationController.InterfaceOrientation == UIInterfaceOrientation.LandscapeLeft || NavigationController.InterfaceOrientation == UIInterfaceOrientation.LandscapeRight)
+                    if (!_safeAreaConstraints && (NavigationController.InterfaceOrientation == UIInterfaceOrientation.LandscapeLeft || NavigationController.InterfaceOrientation == UIInterfaceOrientation.LandscapeRight))
                     {
+                        _safeAreaConstraints = true;
                         layPrior.LeadingAnchor.ConstraintGreaterThanOrEqualTo(View.SafeAreaLayoutGuide.LeadingAnchor).Active = true;
                         layNext.TrailingAnchor.ConstraintLessThanOrEqualTo(View.SafeAreaLayoutGuide.TrailingAnchor).Active = true;
                         laySwipe.LeadingAnchor.ConstraintGreaterThanOrEqualTo(View.SafeAreaLayoutGuide.LeadingAnchor).Active = true;
@@ -165,6 +168,7 @@ namespace LANDELIN.iOS
                 base.ViewDidLayoutSubviews();
                 if (_scrollerReady || _slides.Count < 10)
                     return;
+                _scrollerReady = true;
                 // forces the constraints set in the storyboard to be applied on iOS 11 early enough so the width and scroll functionality works correctly
                 await Task.Delay(1);
                 var idx = 0;
@@ -247,7 +251,6 @@ namespace LANDELIN.iOS
                 var rightconst = Math.Max(vside <= _index ? 9999999L : (long)((vside - 1 - _index) * (THUMBNAIL_SPACING + THUMBNAIL_WIDTH) + (layScroll.Frame.Width % (THUMBNAIL_SPACING + THUMBNAIL_WIDTH))), 0);
                 layScrollContainer.LeadingAnchor.ConstraintEqualTo(layScroll.LeadingAnchor, leftconst).Active = leftconst > 0;
                 layScrollContainer.TrailingAnchor.ConstraintEqualTo(layScroll.TrailingAnchor, -rightconst).Active = rightconst > 0;
-                _scrollerReady = true;
             }
             catch (Exception ex)
             {
@@ -261,6 +264,8 @@ namespace LANDELIN.iOS
             try
             {
                 base.ViewWillDisappear(animated);
+                if (IsMovingFromParentViewController || IsBeingDismissed)
+                    NSNotificationCenter.DefaultCenter.RemoveObserver(_foregroundObserver);
                 _caller.Refresh();
                 // Clear local cache of images
                 NSError error;
@@ -514,6 +519,8 @@ namespace LANDELIN.iOS
                 layScroll.Hidden = true;
                 lblUnit.Hidden = false;
             }
+            else
+                layScroll.Hidden = false;
             layPrior.Hidden = false;
             layNext.Hidden = false;
             layNotes.Hidden = true;
