@@ -19,6 +19,7 @@ namespace LANDELIN.iOS
 	{
 		LearnBlockV2 _lesson;
 		List<LearnBlockV2> _units;
+		NSObject _foregroundObserver;
 
 		public LearnBlockV2 Lesson { get { return _lesson; } }
 		public List<LearnBlockV2> Units {	get { return _units; } }
@@ -45,7 +46,7 @@ namespace LANDELIN.iOS
 			base.ViewDidLoad ();
 
 			// Register to become active
-			NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
+			_foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
 
 			// Perform initial setup
 			ViewMaster.StyleViewController (this);
@@ -73,6 +74,8 @@ namespace LANDELIN.iOS
 		public override void ViewWillDisappear (bool animated)
 		{
 			base.ViewWillDisappear (animated);
+			if (IsMovingFromParentViewController || IsBeingDismissed)
+				NSNotificationCenter.DefaultCenter.RemoveObserver (_foregroundObserver);
 		}
 		#endregion
 
