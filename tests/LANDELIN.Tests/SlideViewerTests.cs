@@ -1,5 +1,14 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using CourseEngine.Core;
+using CourseEngine.Core.Interfaces;
+using Foundation;
+using LANDELIN.iOS;
+using LANDELIN.iOS.Controls;
 using UIKit;
 using Xunit;
 
@@ -156,5 +165,67 @@ namespace LANDELIN.Tests
             Assert.Contains("webView: Announcements", screen);
             Assert.Contains("== StudyVC", StandIn.Run("tap btnClose"));
         }
+
+        [Fact]
+        public void ClosingTheReferenceViewerLeavesNoForegroundObserverBehind()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var count = NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
+
+            StandIn.Visible.NavigationController.PushViewController(new ReferenceSlideVC(LearnModel.Current.ActiveResource.Blocks[0].Loblocks.ToList(), new Caller()), false);
+            Assert.Contains("lblSlide: 1 of 2", StandIn.Screen());
+            StandIn.Run("tap btnClose");
+
+            Assert.Equal(count, NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification"));
+        }
+
+        [Fact]
+        public void TheReferenceViewersThumbnailsAreBuiltOnceWhenTheLayoutComesAgainDuringTheBuild()
+        {
+            using var home = new TestHome();
+            home.Launch();
+            var reference = LearnModel.Current.ActiveResource.Blocks[0].Loblocks.First();
+            reference.ImageUrl = "thumb.png";
+            File.WriteAllBytes(Path.Combine(Controller.ContentPath, LearnModel.Current.ActiveResource.Id, "thumb.png"), new byte[1]);
+            var viewer = new ReferenceSlideVC(Enumerable.Repeat(reference, 10).ToList(), new Caller());
+            var previous = SynchronizationContext.Current;
+            var loop = new PostedWork();
+            SynchronizationContext.SetSynchronizationContext(loop);
+            try
+            {
+                StandIn.Visible.NavigationController.PushViewController(viewer, false);
+                viewer.ViewDidLayoutSubviews();
+                loop.Run();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.Equal(10, Tree(viewer.View).OfType<FilledButton>().Count());
+        }
+
+        sealed class Caller : IRefresh
+        {
+            public void Refresh() { }
+        }
+
+        /// <summary>Runs posted continuations one at a time on the test's thread, as the main thread does.</summary>
+        sealed class PostedWork : SynchronizationContext
+        {
+            readonly BlockingCollection<(SendOrPostCallback work, object state)> _posted = new BlockingCollection<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => _posted.Add((d, state));
+
+            /// <summary>Waits for the first continuation, then runs the ones that follow it closely.</summary>
+            public void Run()
+            {
+                for (var wait = TimeSpan.FromSeconds(5); _posted.TryTake(out var posted, wait); wait = TimeSpan.FromMilliseconds(200))
+                    posted.work(posted.state);
+            }
+        }
+
+        static IEnumerable<UIView> Tree(UIView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
     }
 }
