@@ -5,6 +5,7 @@ using System.Threading;
 using CourseEngine.Core;
 using Foundation;
 using LANDELIN.iOS;
+using LANDELIN.iOS.Providers;
 using UIKit;
 using Xunit;
 
@@ -56,6 +57,18 @@ namespace LANDELIN.Tests
             ((AudioSlideVC)StandIn.Visible).CalledFromScript(new Dictionary<string, string> { { "comprehension", "reveal" }, { "value1", "0" }, { "value2", "2" } });
 
             Assert.True(SpinWait.SpinUntil(() => StandIn.Screen().Contains("lblSlide: 3 of 3"), 5000));
+        }
+
+        [Fact]
+        public void ARotateAndAZoomStepFromTheirStartValueToTheirEndValue()
+        {
+            var shown = new List<double>();
+            var provider = new SlideJavascriptProvider(new List<string>(), CancellationToken.None) { showSlide = n => shown.Add(n) };
+
+            provider.Rotating(new SlideJavascriptProvider.SlideAction(new Dictionary<string, string> { { "spatial", "rotate" }, { "value1", "0" }, { "value2", "2" } })).Wait();
+            provider.Zooming(new SlideJavascriptProvider.SlideAction(new Dictionary<string, string> { { "procedural", "zoom" }, { "value1", "3" }, { "value2", "1" } })).Wait();
+
+            Assert.Equal(new double[] { 0, 1, 2, 3, 2, 1 }, shown);
         }
 
         [Fact]
