@@ -49,6 +49,17 @@ namespace LANDELIN.Tests
         }
 
         [Fact]
+        public void TheDeviceTokenIsKeptAsItsBytesInHex()
+        {
+            using var home = new TestHome();
+            home.Launch();
+
+            AppDelegate.Instance.RegisteredForRemoteNotifications(UIApplication.SharedApplication, Foundation.NSData.FromArray(new byte[] { 0x0a, 0x1b, 0x2c, 0x3d, 0x4e }));
+
+            Assert.Equal("0a1b2c3d4e", CourseEngine.Implementations.Applications.Impl.PushToken);
+        }
+
+        [Fact]
         public void ARemoteNotificationMakesTheHomeScreenReadTheNewsAgain()
         {
             using var home = new TestHome();

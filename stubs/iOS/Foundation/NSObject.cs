@@ -193,23 +193,10 @@ namespace Foundation
 
         public static NSData FromArray(byte[] buffer) => new NSData((byte[])buffer.Clone());
 
-        /// <summary>The bytes in hex, four to a group, in angle brackets: "&lt;0a1b2c3d 4e5f&gt;".</summary>
-        public override string Description
-        {
-            get
-            {
-                var sb = new System.Text.StringBuilder("<");
-                for (int i = 0; i < bytes.Length; i++)
-                {
-                    if (i > 0 && i % 4 == 0)
-                    {
-                        sb.Append(' ');
-                    }
-                    sb.Append(bytes[i].ToString("x2"));
-                }
-                return sb.Append('>').ToString();
-            }
-        }
+        public byte[] ToArray() => (byte[])bytes.Clone();
+
+        /// <summary>The length and the bytes in hex, as iOS 13 and later describe data: "{length = 6, bytes = 0x0a1b2c3d4e5f}".</summary>
+        public override string Description => "{length = " + bytes.Length + ", bytes = 0x" + Convert.ToHexString(bytes).ToLowerInvariant() + "}";
     }
 
     public partial class NSError : NSObject

@@ -96,7 +96,7 @@ namespace LANDELIN.iOS
         public override void RegisteredForRemoteNotifications (UIApplication application, NSData deviceToken)
         {
             // Get current device token
-            var DeviceToken = deviceToken.Description;
+            var DeviceToken = string.Concat (deviceToken.ToArray ().Select (b => b.ToString ("x2")));
             if (!string.IsNullOrWhiteSpace (DeviceToken))
             {
                 DeviceToken = DeviceToken.Trim ('<').Trim ('>').Replace (" ", "");
