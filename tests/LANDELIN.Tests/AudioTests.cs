@@ -203,7 +203,7 @@ namespace LANDELIN.Tests
             StandIn.Run("back");
 
             Assert.Contains("lblChapter: 2 of 4", StandIn.Run("tap btnNext"));
-            Tree(StandIn.Visible.View).SelectMany(v => v.GestureRecognizers).OfType<UITapGestureRecognizer>().First(g => g.View.Tag == 0).Fire();
+            TestHome.Tree(StandIn.Visible.View).SelectMany(v => v.GestureRecognizers).OfType<UITapGestureRecognizer>().First(g => g.View.Tag == 0).Fire();
             Assert.Contains("lblChapter: 1 of 4", StandIn.Screen());
         }
 
@@ -241,14 +241,14 @@ namespace LANDELIN.Tests
             StandIn.Run("segment segment 2");
 
             Assert.Contains("webView: Cook to 74 °C", StandIn.Run("row 0"));
-            var strip = Tree(StandIn.Visible.View).OfType<UIScrollView>().Last();
+            var strip = TestHome.Tree(StandIn.Visible.View).OfType<UIScrollView>().Last();
             var start = strip.ContentOffset;
             StandIn.Run("tap btnGotoStart");
             Assert.Equal(start, strip.ContentOffset);
 
             StandIn.Visible.NavigationController.PushViewController(new UIViewController(), false);
             StandIn.Run("back");
-            Assert.Equal(2, Tree(StandIn.Visible.View).Sum(v => v.GestureRecognizers.OfType<UISwipeGestureRecognizer>().Count()));
+            Assert.Equal(2, TestHome.Tree(StandIn.Visible.View).Sum(v => v.GestureRecognizers.OfType<UISwipeGestureRecognizer>().Count()));
         }
 
         [Fact]
@@ -274,7 +274,5 @@ namespace LANDELIN.Tests
                 AppSettings.Instance.FlashcardSelectionMode = "Off";
             }
         }
-
-        static IEnumerable<UIView> Tree(UIView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
     }
 }

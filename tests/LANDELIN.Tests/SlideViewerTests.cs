@@ -249,7 +249,7 @@ namespace LANDELIN.Tests
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
 
-            Assert.Equal(10, Tree(viewer.View).OfType<FilledButton>().Count());
+            Assert.Equal(10, TestHome.Tree(viewer.View).OfType<FilledButton>().Count());
         }
 
         sealed class Caller : IRefresh
@@ -271,7 +271,5 @@ namespace LANDELIN.Tests
                     posted.work(posted.state);
             }
         }
-
-        static IEnumerable<UIView> Tree(UIView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -56,6 +57,11 @@ namespace LANDELIN.Tests
                     screen = UIKit.StandIn.Run(command);
             return screen;
         }
+
+        /// <summary>
+        /// The view and every view under it.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<UIKit.UIView> Tree(UIKit.UIView view) => new[] { view }.Concat(view.Subviews.SelectMany(Tree));
 
         public void Dispose()
         {
