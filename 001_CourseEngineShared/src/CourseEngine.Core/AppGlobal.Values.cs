@@ -37,7 +37,7 @@ namespace CourseEngine.Core
         }
 
         static readonly SettingValue<int> MasteredQuestionCutoffValue = new SettingValue<int>("MasteredQuestionCutoff", 3);
-        static readonly SettingValue<bool> IstantGradeQuestionsValue = new SettingValue<bool>("InstantGradeQuestions", false);
+        static readonly SettingValue<bool> InstantGradeQuestionsValue = new SettingValue<bool>("InstantGradeQuestions", false);
         static readonly SettingValue<bool> ShuffleQuestionsValue = new SettingValue<bool>("ShuffleQuestions", false);
         static readonly SettingValue<bool> ShuffleAudioValue = new SettingValue<bool>("ShuffleAudio", false);
         static readonly SettingValue<bool> ShowNavBarValue = new SettingValue<bool>("ShowNavBar", true);

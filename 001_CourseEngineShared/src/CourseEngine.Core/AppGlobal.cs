@@ -35,12 +35,12 @@ namespace CourseEngine.Core
         }
         public static bool InstantGradeQuestions {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get => IstantGradeQuestionsValue.Value;
+            get => InstantGradeQuestionsValue.Value;
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _instantGrade = value;
-                IstantGradeQuestionsValue.Value = _instantGrade;
+                InstantGradeQuestionsValue.Value = _instantGrade;
                 Log.Current.Information("Instant Grade Questions changed.", new { instantGradeQuestions = _instantGrade });
             }
         }

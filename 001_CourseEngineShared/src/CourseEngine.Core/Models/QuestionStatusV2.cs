@@ -19,7 +19,7 @@ namespace CourseEngine.Core.Models
         private int _correctCount;
         private int _incorrectCount;
         private int _consecutiveCorrect;
-        private int _lastAttemptncorrect;
+        private int _lastAttemptIncorrect;
         private int _lastUserChoice;
         private int _pendingUserChoice;
         private int _pendingCorrectChoice;
@@ -65,7 +65,7 @@ namespace CourseEngine.Core.Models
             set { _incorrectCount = value; }
         }
         [DataMember]
-        public int LastAttemptIncorrect { get => _lastAttemptncorrect; set => _lastAttemptncorrect = value; }
+        public int LastAttemptIncorrect { get => _lastAttemptIncorrect; set => _lastAttemptIncorrect = value; }
         [DataMember]
         public int LastUserChoice { get => _lastUserChoice; set => _lastUserChoice = value; }
         [DataMember, Ignore]
@@ -173,7 +173,7 @@ namespace CourseEngine.Core.Models
             _correctCount = 0;
             _incorrectCount = 0;
             _consecutiveCorrect = 0;
-            _lastAttemptncorrect = 0;
+            _lastAttemptIncorrect = 0;
         }
 
         #endregion
