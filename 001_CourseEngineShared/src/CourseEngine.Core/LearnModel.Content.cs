@@ -142,7 +142,7 @@ namespace CourseEngine.Core
         private void UpdateLearnBlocks(IEnumerable<LearnBlockV2> blocks)
         {
             foreach (var block in blocks.ToList())
-                SaveLearnBlockToDisk1(block);
+                SaveLearnBlockToDisk(block);
         }
 
         public void SaveReferenceStatusToDisk(BlockReferenceStatusV2 block)

@@ -32,7 +32,7 @@ namespace CourseEngine.Core
             foreach (var block in _folders.Where(b => b.Completed).ToList())
             {
                 block.Completed = false;
-                SaveLearnBlockToDisk1(block);
+                SaveLearnBlockToDisk(block);
             }
         }
 
@@ -47,7 +47,7 @@ namespace CourseEngine.Core
                 block.ExamScores.Clear();
                 block.TestHistory = Enumerable.Range(0, 5).Select(i => new TestHistory()).ToList();
                 block.TestCompleted = false;
-                SaveLearnBlockToDisk1(block);
+                SaveLearnBlockToDisk(block);
                 foreach (var question in block.Questions)
                 {
                     question.Status.Clear();

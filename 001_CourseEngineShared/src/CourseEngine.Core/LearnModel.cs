@@ -234,7 +234,7 @@ namespace CourseEngine.Core
                 while (category.Parent != null)
                     category = category.Parent;
                 category.ExamScores[lesson.Id] = score;
-                SaveLearnBlockToDisk1(lesson);
+                SaveLearnBlockToDisk(lesson);
             }
         }
 
@@ -679,7 +679,7 @@ namespace CourseEngine.Core
         {
             _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, _customTest.Id + ".ctest", "_learn", _customTest);
         }
-        public void SaveLearnBlockToDisk1(LearnBlockV2 block)
+        public void SaveLearnBlockToDisk(LearnBlockV2 block)
         {
             var now = DateTime.Now;
             if (block.Completed)
@@ -688,7 +688,6 @@ namespace CourseEngine.Core
                 block.TestCompletionDate = now;
             _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".json", "_learn", block);
         }
-        void SaveLearnBlockToDisk(LearnBlockV2 block) => SaveLearnBlockToDisk1(block);
 
         public void SaveTestSessionToDisk(TestSession session)
         {
@@ -736,7 +735,7 @@ namespace CourseEngine.Core
                     Summary = _folders.FirstOrDefault()?.Summary,
                     Audience = _folders.FirstOrDefault()?.Audience
                 };
-                Task.Run(() => SaveLearnBlockToDisk1(_mkts1Lesson));
+                Task.Run(() => SaveLearnBlockToDisk(_mkts1Lesson));
                 _folders.Add(_mkts1Lesson);
             } 
             else
@@ -760,7 +759,7 @@ namespace CourseEngine.Core
                     Summary = _folders.FirstOrDefault()?.Summary,
                     Audience = _folders.FirstOrDefault()?.Audience
                 };
-                Task.Run(() => SaveLearnBlockToDisk1(_mkts2Lesson));
+                Task.Run(() => SaveLearnBlockToDisk(_mkts2Lesson));
                 _folders.Add(_mkts2Lesson);
             } 
             else
@@ -784,7 +783,7 @@ namespace CourseEngine.Core
                     Summary = _folders.FirstOrDefault()?.Summary,
                     Audience = _folders.FirstOrDefault()?.Audience
                 };
-                Task.Run(() => SaveLearnBlockToDisk1(_mkts3Lesson));
+                Task.Run(() => SaveLearnBlockToDisk(_mkts3Lesson));
                 _folders.Add(_mkts3Lesson);
             }
             else
