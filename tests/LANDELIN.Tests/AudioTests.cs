@@ -236,7 +236,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            LearnModel.Current.ActiveResource.Blocks[0].Loblocks.First().Html = "<p>Cook to 74 °C</p>";
+            LearnModel.Current.ActiveResource.Blocks[0].ChildReferences.First().Html = "<p>Cook to 74 °C</p>";
             StandIn.Run("tap btnAudio");
             StandIn.Run("segment segment 2");
 

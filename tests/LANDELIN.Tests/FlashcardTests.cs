@@ -20,7 +20,7 @@ namespace LANDELIN.Tests
         static List<QuestionV2> OpenFlashcards(TestHome home, IRefresh caller = null, bool missed = false)
         {
             home.Launch();
-            var questions = LearnModel.Current.ActiveResource.Blocks[0].Meblocks;
+            var questions = LearnModel.Current.ActiveResource.Blocks[0].AllQuestions;
             RootVC.Instance.NavigationController.PresentViewController(new UINavigationController(new FlashcardVC(questions, caller, missed)), false, null);
             return questions;
         }
@@ -65,7 +65,7 @@ namespace LANDELIN.Tests
             Assert.Contains("btnFavorite: Favorite (selected)", StandIn.Run("tap btnFavorite"));
 
             Assert.True(cards[0].Status.Bookmarked);
-            Assert.True(home.Restart().ActiveResource.Blocks[0].Meblocks[0].Bookmarked);
+            Assert.True(home.Restart().ActiveResource.Blocks[0].AllQuestions[0].Bookmarked);
         }
 
         [Fact]
@@ -73,7 +73,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            var questions = LearnModel.Current.ActiveResource.Blocks[0].Meblocks;
+            var questions = LearnModel.Current.ActiveResource.Blocks[0].AllQuestions;
             LearnModel.Current.MarkFlashcard(questions[2], false);
 
             RootVC.Instance.NavigationController.PushViewController(new FlashcardVC(questions, null, true), false);
@@ -112,7 +112,7 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnTest");
             StandIn.Run("row 1");
             StandIn.Run("tap btnFlash");
-            var card = LearnModel.Current.ActiveResource.Blocks[1].Meblocks[0];
+            var card = LearnModel.Current.ActiveResource.Blocks[1].AllQuestions[0];
 
             StandIn.Run("swipe right");
             StandIn.Run("tap btnAnswer");
@@ -157,7 +157,7 @@ namespace LANDELIN.Tests
             using var home = new TestHome();
             home.Launch();
             int before = Foundation.NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
-            RootVC.Instance.NavigationController.PresentViewController(new UINavigationController(new FlashcardVC(LearnModel.Current.ActiveResource.Blocks[0].Meblocks, null, false)), false, null);
+            RootVC.Instance.NavigationController.PresentViewController(new UINavigationController(new FlashcardVC(LearnModel.Current.ActiveResource.Blocks[0].AllQuestions, null, false)), false, null);
 
             StandIn.Run("tap btnClose");
 

@@ -24,7 +24,7 @@ namespace LANDELIN.Tests
             Assert.Equal("L1U1R1", unit.Blocks[0].ReferenceID);
             Assert.Equal(3, unit.Questions[0].AnswerChoices.Count);
             Assert.False(unit.Questions[1].TrueFalseAnswer.IsTrue);
-            Assert.Single(unit.Sblocks);
+            Assert.Single(unit.References);
             Assert.Contains(model.Lessons, b => b.Id == Constants.Capabilities.MKTS1_ID);
         }
 

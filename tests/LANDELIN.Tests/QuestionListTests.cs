@@ -35,7 +35,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            var questions = LearnModel.Current.ActiveResource.Blocks[0].Meblocks;
+            var questions = LearnModel.Current.ActiveResource.Blocks[0].AllQuestions;
             Open(new FlashcardVC(questions, null, 1));
             StandIn.Run("tap btnFavorite");
             StandIn.Run("tap btnClose");
@@ -57,7 +57,7 @@ namespace LANDELIN.Tests
             using var home = new TestHome();
             home.Launch();
             var lesson = LearnModel.Current.ActiveResource.Blocks[1];
-            LearnModel.Current.BookmarkQuestion(lesson.Meblocks[0]);
+            LearnModel.Current.BookmarkQuestion(lesson.AllQuestions[0]);
             Open(new FlaggedQuestionsVC());
             StandIn.Run("tap btnTest");
             StandIn.Run("tap btnB");
@@ -85,7 +85,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            var question = LearnModel.Current.ActiveResource.Blocks[1].Meblocks.Last();
+            var question = LearnModel.Current.ActiveResource.Blocks[1].AllQuestions.Last();
             LearnModel.Current.SetQuestionNotes(question, "keep off the floor");
             Open(new QuestionNotesVC());
 

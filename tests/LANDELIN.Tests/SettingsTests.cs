@@ -93,7 +93,7 @@ namespace LANDELIN.Tests
             model.UpdateSlideSeenCount(unit.Blocks[0], true);
             unit.ExamScore = 80;
             unit.TestHistory[0] = new CourseEngine.Core.Models.TestHistory { BlockId = unit.Id, QuestionCount = 5, NumberCorrect = 4 };
-            model.ActiveResource.Blocks[0].Meblocks[0].Status.LastAttemptIncorrect = 1;
+            model.ActiveResource.Blocks[0].AllQuestions[0].Status.LastAttemptIncorrect = 1;
             Assert.True(unit.StudySlidesPct > 0);
 
             StandIn.Run("tap btnSettings");

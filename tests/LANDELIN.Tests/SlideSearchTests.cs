@@ -23,7 +23,7 @@ namespace LANDELIN.Tests
 
             var screen = StandIn.Run("text barSearch WASH hands");
 
-            var expected = LearnModel.Current.ActiveResource.Blocks.SelectMany(l => l.Oblocks)
+            var expected = LearnModel.Current.ActiveResource.Blocks.SelectMany(l => l.ChildSlides)
                 .Count(s => s.Text.ToLower().Contains("wash") && s.Text.ToLower().Contains("hands"));
             Assert.Equal(expected, Regex.Matches(screen, @"\[0\.\d+\]").Count);
             Assert.Contains("[0.0] Safe Food Handling | 1. Why wash hands | Handwashing", screen);

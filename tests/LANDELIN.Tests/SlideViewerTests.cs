@@ -119,7 +119,7 @@ namespace LANDELIN.Tests
             StandIn.Run("text txvNotes see chapter two");
             StandIn.Run("tap btnSaveNotes");
 
-            var reference = home.Restart().ActiveResource.Blocks[0].Loblocks.First(r => r.Id == "L1U1R1");
+            var reference = home.Restart().ActiveResource.Blocks[0].ChildReferences.First(r => r.Id == "L1U1R1");
 
             Assert.True(reference.Bookmarked);
             Assert.Equal("see chapter two", reference.Note);
@@ -149,7 +149,7 @@ namespace LANDELIN.Tests
             StandIn.Run("row 0");
 
             Assert.Contains("btnFavorite: Remove Favorite", StandIn.Run("tap btnFavorite"));
-            Assert.True(home.Restart().ActiveResource.Blocks[0].Loblocks.First().Bookmarked);
+            Assert.True(home.Restart().ActiveResource.Blocks[0].ChildReferences.First().Bookmarked);
         }
 
         [Fact]
@@ -219,7 +219,7 @@ namespace LANDELIN.Tests
             home.Launch();
             var count = NSNotificationCenter.DefaultCenter.ObserverCount("UIApplicationWillEnterForegroundNotification");
 
-            StandIn.Visible.NavigationController.PushViewController(new ReferenceSlideVC(LearnModel.Current.ActiveResource.Blocks[0].Loblocks.ToList(), new Caller()), false);
+            StandIn.Visible.NavigationController.PushViewController(new ReferenceSlideVC(LearnModel.Current.ActiveResource.Blocks[0].ChildReferences.ToList(), new Caller()), false);
             Assert.Contains("lblSlide: 1 of 2", StandIn.Screen());
             StandIn.Run("tap btnClose");
 
@@ -231,7 +231,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            var reference = LearnModel.Current.ActiveResource.Blocks[0].Loblocks.First();
+            var reference = LearnModel.Current.ActiveResource.Blocks[0].ChildReferences.First();
             reference.ImageUrl = "thumb.png";
             File.WriteAllBytes(Path.Combine(Controller.ContentPath, LearnModel.Current.ActiveResource.Id, "thumb.png"), new byte[1]);
             var viewer = new ReferenceSlideVC(Enumerable.Repeat(reference, 10).ToList(), new Caller());

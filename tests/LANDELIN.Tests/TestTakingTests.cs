@@ -63,7 +63,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            LearnModel.Current.ActiveResource.Blocks[0].Meblocks[2].Status.LastAttemptIncorrect = 1;
+            LearnModel.Current.ActiveResource.Blocks[0].AllQuestions[2].Status.LastAttemptIncorrect = 1;
 
             var session = Options("tap btnMissedTest");
 
@@ -163,7 +163,7 @@ namespace LANDELIN.Tests
             StandIn.Run("tap btnFavorite");
             home.Restart();
 
-            Assert.True(LearnModel.Current.ActiveResource.Blocks[0].Meblocks.First(q => q.Id == vc.Session.Questions[0].Id).Status.Bookmarked);
+            Assert.True(LearnModel.Current.ActiveResource.Blocks[0].AllQuestions.First(q => q.Id == vc.Session.Questions[0].Id).Status.Bookmarked);
         }
 
         [Fact]
@@ -171,7 +171,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            LearnModel.Current.SetQuestionNotes(LearnModel.Current.ActiveResource.Blocks[0].Meblocks[0], "rinse first");
+            LearnModel.Current.SetQuestionNotes(LearnModel.Current.ActiveResource.Blocks[0].AllQuestions[0], "rinse first");
             StartTest(2);
 
             Assert.Contains("txvNotes: \"rinse first\"", StandIn.Run("tap btnNotes"));

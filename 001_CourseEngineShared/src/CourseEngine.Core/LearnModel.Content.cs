@@ -75,7 +75,7 @@ namespace CourseEngine.Core
             {
                 reference.Entry = blocks.FirstOrDefault(b => b.Id == reference.BlockId);
                 reference.Status = _fileHelper.GetObject<ReferenceStatusV2>(db, FolderType.Profiles, reference.SlideId + ".rfs", ProfileFolder) ?? new ReferenceStatusV2 { Id = reference.SlideId, ParentId = reference.BlockId };
-                reference.Entry?.Sblocks.Add(reference);
+                reference.Entry?.References.Add(reference);
             }
             foreach (var question in Read<QuestionV2>("questions.json").OrderBy(q => q.SequenceNumber))
             {
@@ -100,14 +100,14 @@ namespace CourseEngine.Core
                 block.StudyStatus.CourseId = content.CourseId;
                 _studyStatuses.Add(block.StudyStatus);
             }
-            foreach (var block in blocks.Where(b => b.Sblocks.Count > 0))
+            foreach (var block in blocks.Where(b => b.References.Count > 0))
             {
                 block.ReferenceStatus = _fileHelper.GetObject<BlockReferenceStatusV2>(db, FolderType.Profiles, block.BlockId + ".rs", ProfileFolder)
                     ?? new BlockReferenceStatusV2
                     {
                         BlockId = block.BlockId,
-                        UnseenSlideIds = block.Sblocks.Select(r => r.SlideId).ToList(),
-                        UnseenAudioSlideIds = block.Sblocks.Select(r => r.SlideId).ToList()
+                        UnseenSlideIds = block.References.Select(r => r.SlideId).ToList(),
+                        UnseenAudioSlideIds = block.References.Select(r => r.SlideId).ToList()
                     };
                 _refStatuses.Add(block.ReferenceStatus);
             }
@@ -120,7 +120,7 @@ namespace CourseEngine.Core
             {
                 block.SlideCount = block.StudySlides;
                 block.ReferenceSlideCount = block.ReferenceSlides;
-                block.QuestionCount = block.Meblocks.Count;
+                block.QuestionCount = block.AllQuestions.Count;
             }
             var course = blocks.FirstOrDefault(b => b.Id == content.CourseId);
             content.Blocks = course?.Children ?? new List<LearnBlockV2>();
@@ -169,11 +169,11 @@ namespace CourseEngine.Core
         {
             foreach (var block in _activeContent.Blocks)
             {
-                foreach (var slide in block.Blocks.Concat(block.Oblocks))
+                foreach (var slide in block.Blocks.Concat(block.ChildSlides))
                     SaveSlideStatusToDisk(slide);
-                foreach (var reference in block.Sblocks.Concat(block.Loblocks))
+                foreach (var reference in block.References.Concat(block.ChildReferences))
                     SaveReferenceStatusToDisk(reference);
-                foreach (var question in block.Meblocks)
+                foreach (var question in block.AllQuestions)
                     SaveQuestionStatusToDisk(question);
             }
         }

@@ -25,8 +25,8 @@ namespace CourseEngine.Core
             foreach (var block in _folders.Where(b => b.ReferenceStatus != null))
             {
                 var status = block.ReferenceStatus;
-                status.UnseenSlideIds = block.Sblocks.Select(r => r.SlideId).ToList();
-                status.UnseenAudioSlideIds = block.Sblocks.Select(r => r.SlideId).ToList();
+                status.UnseenSlideIds = block.References.Select(r => r.SlideId).ToList();
+                status.UnseenAudioSlideIds = block.References.Select(r => r.SlideId).ToList();
                 SaveReferenceStatusToDisk(status);
             }
             foreach (var block in _folders.Where(b => b.Completed).ToList())

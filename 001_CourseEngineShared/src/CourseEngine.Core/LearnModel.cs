@@ -296,7 +296,7 @@ namespace CourseEngine.Core
                 {
                     slide.Bookmarked = false;
                 }
-                foreach (var slide in block.Oblocks)
+                foreach (var slide in block.ChildSlides)
                 {
                     slide.Bookmarked = false;
                 }
@@ -308,11 +308,11 @@ namespace CourseEngine.Core
             var course = _activeContent as ContentV2;
             Parallel.ForEach(course.Blocks, (block) =>
             {
-                foreach (var reference in block.Sblocks)
+                foreach (var reference in block.References)
                 {
                     reference.Bookmarked = false;
                 }
-                foreach (var reference in block.Loblocks)
+                foreach (var reference in block.ChildReferences)
                 {
                     reference.Bookmarked = false;
                 }
@@ -324,7 +324,7 @@ namespace CourseEngine.Core
             var course = _activeContent as ContentV2;
             Parallel.ForEach(course.Blocks, (block) =>
             {
-                foreach (var question in block.Meblocks)
+                foreach (var question in block.AllQuestions)
                 {
                     question.Bookmarked = false;
                 }
@@ -349,7 +349,7 @@ namespace CourseEngine.Core
                 {
                     slide.Note = null;
                 }
-                foreach (var slide in block.Oblocks)
+                foreach (var slide in block.ChildSlides)
                 {
                     slide.Note = null;
                 }
@@ -369,11 +369,11 @@ namespace CourseEngine.Core
             var course = _activeContent as ContentV2;
             Parallel.ForEach(course.Blocks, (block) =>
             {
-                foreach (var reference in block.Sblocks)
+                foreach (var reference in block.References)
                 {
                     reference.Note = null;
                 }
-                foreach (var reference in block.Loblocks)
+                foreach (var reference in block.ChildReferences)
                 {
                     reference.Note = null;
                 }
@@ -393,7 +393,7 @@ namespace CourseEngine.Core
             var course = _activeContent as ContentV2;
             Parallel.ForEach(course.Blocks, (block) =>
             {
-                foreach (var question in block.Meblocks)
+                foreach (var question in block.AllQuestions)
                 {
                     question.Note = null;
                 }

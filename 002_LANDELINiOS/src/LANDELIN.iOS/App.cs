@@ -46,7 +46,7 @@ namespace LANDELIN.iOS {
         /// Opens the narrated slide with that id over its unit's slides
         /// </summary>
         public static void SetSlide (UIViewController caller, string slideId, bool animated) {
-            var slide = LearnModel.Current.ActiveResource?.Blocks.SelectMany (b => b.Blocks.Concat (b.Oblocks)).FirstOrDefault (s => s.SlideId == slideId);
+            var slide = LearnModel.Current.ActiveResource?.Blocks.SelectMany (b => b.Blocks.Concat (b.ChildSlides)).FirstOrDefault (s => s.SlideId == slideId);
             var nav = AppDelegate.Instance.MainWindow.RootViewController as UINavigationController;
             if (slide?.Entry == null || nav == null)
                 return;

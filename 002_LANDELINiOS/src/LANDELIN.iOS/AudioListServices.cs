@@ -129,9 +129,9 @@ namespace LANDELIN.PhoneAndroid
                 return;
             UIViewController vc;
             if (list.ViewMode == StudyViewModeTypes.Reference)
-                vc = new AudioReferenceVC (block.Sblocks.Concat (block.Loblocks).ToList (), list);
+                vc = new AudioReferenceVC (block.References.Concat (block.ChildReferences).ToList (), list);
             else
-                vc = new AudioFlashcardVC (block.Meblocks, list);
+                vc = new AudioFlashcardVC (block.AllQuestions, list);
             var nav = list.TabBarController?.NavigationController ?? list.NavigationController;
             nav.PushViewController (vc, true);
         }

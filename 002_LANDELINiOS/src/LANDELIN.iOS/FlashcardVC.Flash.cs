@@ -320,7 +320,7 @@ namespace LANDELIN.iOS
 
         class CourseReferences
         {
-            public Dictionary<string, ReferenceV2> references => LearnModel.Current.Lessons.SelectMany (b => b.Sblocks).GroupBy (r => r.SlideId).ToDictionary (g => g.Key, g => g.First ());
+            public Dictionary<string, ReferenceV2> references => LearnModel.Current.Lessons.SelectMany (b => b.References).GroupBy (r => r.SlideId).ToDictionary (g => g.Key, g => g.First ());
         }
 
         class CourseButtonBarItem

@@ -16,7 +16,7 @@ namespace LANDELIN.iOS
         public ContentV2 Content { get; set; }
 
         /// <summary>The course's questions, lesson by lesson.</summary>
-        public List<QuestionV2> Questions => Content.Blocks.SelectMany (b => b.Meblocks).ToList ();
+        public List<QuestionV2> Questions => Content.Blocks.SelectMany (b => b.AllQuestions).ToList ();
 
         /// <summary>The questions whose text holds every word searched for.</summary>
         public List<QuestionV2> Search (string term)
@@ -99,7 +99,7 @@ namespace LANDELIN.iOS
         public TestSession CreateTest ()
         {
             List<QuestionV2> flagged = Questions;
-            LearnBlockV2 lesson = LearnModel.Current.ActiveResource.Blocks.First (l => l.Meblocks.Contains (flagged[0]));
+            LearnBlockV2 lesson = LearnModel.Current.ActiveResource.Blocks.First (l => l.AllQuestions.Contains (flagged[0]));
             TestSession session = TestSessions.Create (lesson, new TestOptions { Id = lesson.Id, QuestionCount = flagged.Count, Folders = new List<LearnBlockV2> { lesson } }, false);
             session.Questions = flagged;
             return session;

@@ -64,9 +64,9 @@ namespace LANDELIN.iOS {
 
         public List<SlideV2> Slides => Lessons.SelectMany (l => l.AllSlides).ToList ();
 
-        public List<ReferenceV2> References => Lessons.SelectMany (l => l.Sblocks.Concat (l.Loblocks)).ToList ();
+        public List<ReferenceV2> References => Lessons.SelectMany (l => l.References.Concat (l.ChildReferences)).ToList ();
 
-        public List<QuestionV2> Questions => Lessons.SelectMany (l => l.Meblocks).ToList ();
+        public List<QuestionV2> Questions => Lessons.SelectMany (l => l.AllQuestions).ToList ();
 
         public ReferenceV2 GetReferenceById (string id) {
             return References.FirstOrDefault (r => r.Id == id);

@@ -350,10 +350,10 @@ namespace LANDELIN.iOS {
                         vc.NavigationController.PushViewController (new LessonUnitsVC (lesson, vc.Units[lesson.Id]), true);
                         break;
                     case StudyViewModeTypes.Flashcards:
-                        vc.NavigationController.PushViewController (new FlashcardVC (lesson.Meblocks, vc, 0), true);
+                        vc.NavigationController.PushViewController (new FlashcardVC (lesson.AllQuestions, vc, 0), true);
                         break;
                     case StudyViewModeTypes.Reference:
-                        var references = lesson.Sblocks.Concat (lesson.Loblocks).ToList ();
+                        var references = lesson.References.Concat (lesson.ChildReferences).ToList ();
                         vc.NavigationController.PushViewController (new ReferenceSlideVC (references, vc, 0), true);
                         break;
                 }

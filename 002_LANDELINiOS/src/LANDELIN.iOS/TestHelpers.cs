@@ -21,8 +21,8 @@ namespace LANDELIN.iOS
     /// </summary>
     public static class TestBlockExtensions
     {
-        public static bool HasProgress(this LearnBlockV2 block) => block.Meblocks.Any(q => !q.Status.Unseen);
-        public static TestProgress GetProgress(this LearnBlockV2 block) => new TestProgress(block.Meblocks);
+        public static bool HasProgress(this LearnBlockV2 block) => block.AllQuestions.Any(q => !q.Status.Unseen);
+        public static TestProgress GetProgress(this LearnBlockV2 block) => new TestProgress(block.AllQuestions);
         /// <summary>A lesson of flashcards (block type "flashcard") or of multiple-choice questions</summary>
         public static CourseType GetCourseType(this LearnBlockV2 block) => block.BlockType == "flashcard" ? CourseType.FlashCard : CourseType.MultipleChoice;
         public static DateTime GetDateTime(this LearnBlockV2 block) => block.AccessDate;
@@ -103,7 +103,7 @@ namespace LANDELIN.iOS
             test.FolderIdentifiers = test.Units.Select(u => u.Id).ToList();
         }
 
-        public static void CalcTestItemCount(CustomTest test, TestSettings settings) => settings.CountedTestItems = Math.Min(settings.TestLength, test.Units.Sum(u => u.Meblocks.Count));
+        public static void CalcTestItemCount(CustomTest test, TestSettings settings) => settings.CountedTestItems = Math.Min(settings.TestLength, test.Units.Sum(u => u.AllQuestions.Count));
 
         public static void CreateTest(CustomTest test, TestSettings settings)
         {

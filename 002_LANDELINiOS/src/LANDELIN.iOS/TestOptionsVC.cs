@@ -317,7 +317,7 @@ namespace LANDELIN.iOS
 
         async Task<int> initFlashcardList()
         {
-            var FC = new FlashcardVC(_folder.Meblocks, this, false);
+            var FC = new FlashcardVC(_folder.AllQuestions, this, false);
             var vC = new UINavigationController(FC);
             PresentViewController(vC, false, null);
             return 0;
@@ -348,7 +348,7 @@ namespace LANDELIN.iOS
         {
             int count;
             if (!int.TryParse(txtCount.Text, out count) || count <= 0)
-                count = _folder.Meblocks.Count;
+                count = _folder.AllQuestions.Count;
             return new TestOptions { Id = _folder.Id, QuestionCount = count, Shuffle = swShuffle.On, IsMissedQuestions = missed, Folders = new System.Collections.Generic.List<LearnBlockV2> { _folder } };
         }
 

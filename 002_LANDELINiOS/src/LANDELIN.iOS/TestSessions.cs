@@ -35,7 +35,7 @@ namespace LANDELIN.iOS
 
         static TestSession Create(string assessmentId, string courseId, TestLevelTypes level, TestOptions options, bool feedback)
         {
-            var questions = options.Folders.SelectMany(f => f.Meblocks).ToList();
+            var questions = options.Folders.SelectMany(f => f.AllQuestions).ToList();
             if (options.IsMissedQuestions)
                 questions = questions.Where(q => q.Status.LastAttemptIncorrect > 0).ToList();
             if (questions.Count == 0)

@@ -53,7 +53,7 @@ namespace CourseEngine.Core.Models
         /// Questions last answered wrong
         /// </summary>
         [Ignore, JsonIgnore]
-        public int Incorrect => Meblocks.Count(q => q.Status.LastAttemptIncorrect > 0);
+        public int Incorrect => AllQuestions.Count(q => q.Status.LastAttemptIncorrect > 0);
 
         /// <summary>
         /// The row of a custom test in the test list

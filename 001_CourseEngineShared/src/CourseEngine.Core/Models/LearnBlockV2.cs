@@ -171,25 +171,25 @@ namespace CourseEngine.Core.Models
         /// The slides of the block's children
         /// </summary>
         [Ignore, JsonIgnore]
-        public IEnumerable<SlideV2> Oblocks => Children.SelectMany(c => c.Blocks.Concat(c.Oblocks));
+        public IEnumerable<SlideV2> ChildSlides => Children.SelectMany(c => c.Blocks.Concat(c.ChildSlides));
 
         /// <summary>
         /// The block's own references
         /// </summary>
         [Ignore, JsonIgnore]
-        public List<ReferenceV2> Sblocks { get; set; } = new List<ReferenceV2>();
+        public List<ReferenceV2> References { get; set; } = new List<ReferenceV2>();
 
         /// <summary>
         /// The references of the block's children
         /// </summary>
         [Ignore, JsonIgnore]
-        public IEnumerable<ReferenceV2> Loblocks => Children.SelectMany(c => c.Sblocks.Concat(c.Loblocks));
+        public IEnumerable<ReferenceV2> ChildReferences => Children.SelectMany(c => c.References.Concat(c.ChildReferences));
 
         /// <summary>
         /// The questions of the block and its children
         /// </summary>
         [Ignore, JsonIgnore]
-        public List<QuestionV2> Meblocks => Questions.Concat(Children.SelectMany(c => c.Meblocks)).ToList();
+        public List<QuestionV2> AllQuestions => Questions.Concat(Children.SelectMany(c => c.AllQuestions)).ToList();
 
         /// <summary>
         /// The block's own questions
@@ -198,16 +198,16 @@ namespace CourseEngine.Core.Models
         public List<QuestionV2> Questions { get; set; } = new List<QuestionV2>();
 
         [Ignore, JsonIgnore]
-        public int StudySlides => Blocks.Count + Oblocks.Count();
+        public int StudySlides => Blocks.Count + ChildSlides.Count();
 
         [Ignore, JsonIgnore]
-        public int StudySlidesPct => PercentOf(Blocks.Concat(Oblocks).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
+        public int StudySlidesPct => PercentOf(Blocks.Concat(ChildSlides).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
 
         [Ignore, JsonIgnore]
-        public int ReferenceSlides => Sblocks.Count + Loblocks.Count();
+        public int ReferenceSlides => References.Count + ChildReferences.Count();
 
         [Ignore, JsonIgnore]
-        public int ReferenceSlidesPct => PercentOf(Sblocks.Concat(Loblocks).Count(r => r.Entry?.ReferenceStatus != null && !r.Entry.ReferenceStatus.UnseenSlideIds.Contains(r.SlideId)), ReferenceSlides);
+        public int ReferenceSlidesPct => PercentOf(References.Concat(ChildReferences).Count(r => r.Entry?.ReferenceStatus != null && !r.Entry.ReferenceStatus.UnseenSlideIds.Contains(r.SlideId)), ReferenceSlides);
 
         static int PercentOf(int part, int total) => total == 0 ? 0 : 100 * part / total;
     }
