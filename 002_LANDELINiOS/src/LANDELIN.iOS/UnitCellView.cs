@@ -49,7 +49,7 @@ namespace LANDELIN.iOS {
 
 				this.lblPercent.Text = ((int)(value.SeenPercentage + 0.5)) + "%";
 				this.prgProgress.SetProgress(value.SeenPercentage / 100.0f, false);
-				this.lblMkts.Text = value.completeness.ToString("N2") + "/200";
+				this.lblMkts.Text = value.MktsEarned.ToString("N2") + "/200";
 				this.lblSeen.Text = value.SlidesSeen.ToString(""); ;
 			}
 		}

@@ -69,13 +69,13 @@ namespace CourseEngine.Core.Models
         /// The block's exam score (points of 200), from its test status
         /// </summary>
         [Ignore, JsonIgnore]
-        public double completeness { get; private set; }
+        public double MktsEarned { get; private set; }
 
         public void RefreshSeenPercentage() => SeenPercentage = StudySlidesPct;
 
         public void RefreshSlidesSeen() => SlidesSeen = AllSlides.Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId));
 
-        public void RefreshMktsEarned() => completeness = ExamScore;
+        public void RefreshMktsEarned() => MktsEarned = ExamScore;
 
         public void RefreshCompleteness() => CompletedPct = StudySlidesPct;
 
