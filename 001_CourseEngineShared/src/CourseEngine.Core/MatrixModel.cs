@@ -44,7 +44,7 @@ namespace CourseEngine.Core
             _fileHelper = VirtualFileSystem.Current;
             _db = _fileHelper.GetDatabaseConnection();
 
-            _version = applet.V;
+            _version = applet.Version;
             _appletId = applet.Id;
             BuildMatrix();
         }
@@ -67,7 +67,7 @@ namespace CourseEngine.Core
         {
             var path = _fileHelper.Path;
             var parent = _fileHelper.GetFolder(_db, FolderType.Courses, _appletId);
-            var matrix = _fileHelper.GetObject<ResourceV1>(_db, FolderType.Courses, "matrix.json", parent.RemoteId) as ResourceV1;
+            var matrix = _fileHelper.GetObject<ResourceV1>(_db, FolderType.Courses, "matrix.json", parent.RemoteId);
             _matrix = new List<MatrixItem>(matrix.Matrix);
             foreach (var network in _matrix)
             {

@@ -35,7 +35,6 @@ namespace CourseEngine.Core.Models
         public AppletStateType AppletState  { [MethodImpl(MethodImplOptions.NoInlining)] get { return _state; } [MethodImpl(MethodImplOptions.NoInlining)] set { _state = value; } }
 
         public string Id => _id;
-        public int V => _version;
         public string Description { get; set; }
         public string ImgSrc { get; set; }
         public string NavTo { get; set; }
