@@ -209,7 +209,7 @@ namespace LANDELIN.iOS
                 int i = 1;
                 foreach (QuestionV2 s in _slides)
                 {
-                    if (s.note)
+                    if (s.HasNotes)
                     {
                         UIView cover = new UIView(new CGRect(x, padding, THUMBNAIL_WIDTH, layScroll.Frame.Height - (padding * 2)));
                         layScrollContainer.AddSubview(cover);
@@ -244,7 +244,7 @@ namespace LANDELIN.iOS
                         }
                     }
 
-                    TaskFacadeV2.DownloadImageAsync(s.af + "2.png", x, padding * 2, THUMBNAIL_WIDTH, layScroll.Frame.Height - (padding * 2), i++);
+                    TaskFacadeV2.DownloadImageAsync(s.Id + "2.png", x, padding * 2, THUMBNAIL_WIDTH, layScroll.Frame.Height - (padding * 2), i++);
                     x += THUMBNAIL_WIDTH + THUMBNAIL_SPACING;
                 }
                 layScroll.ContentSize = new CGSize(x - THUMBNAIL_SPACING + layScroll.Frame.Width - padding, layScroll.Frame.Height);
@@ -352,7 +352,7 @@ namespace LANDELIN.iOS
                 // the page defines a nextSlide function; call it and capture its return value
                 string value = _javascriptProvider.NextSlide ();
                 if (value != "end" && value != "redirect" && value != null) {
-                    _links.Add (_slides [_index].ri);
+                    _links.Add (_slides [_index].ReferenceId);
                 }
                 btnNext.Selected = false;
                 await Task.Delay (100);
@@ -375,7 +375,7 @@ namespace LANDELIN.iOS
                 if (slide.locked == false) {
                     if (slide.correct == false) {
 
-                        TaskFacadeV2.SetCorrect (slide.qi);
+                        TaskFacadeV2.SetCorrect (slide);
                         _updateSlide = slide;
                         slide.correct = null;
                     } else if (slide.correct == null) {
@@ -449,7 +449,7 @@ namespace LANDELIN.iOS
                     QuestionV2 slide = _slides[_index];
                     if (slide.correct == false)
                     {
-                        TaskFacadeV2.SetCorrect(slide.qi);
+                        TaskFacadeV2.SetCorrect(slide);
                         _updateSlide = slide;
                         slide.correct = null;
                         SharedSoundProviders.Correct.Play();
@@ -703,7 +703,7 @@ namespace LANDELIN.iOS
                     });
                     break;
                 case "missedQuestion":
-                    TaskFacadeV2.SetCorrect(_slides[_index].qi);
+                    TaskFacadeV2.SetCorrect(_slides[_index]);
                     _updateSlide = _slides[_index];
                     break;
                 case "next":
@@ -778,14 +778,14 @@ namespace LANDELIN.iOS
             {
                 if (_slides[_index].correct == false)
                 {
-                    TaskFacadeV2.SetCorrect(_slides[_index].qi);
+                    TaskFacadeV2.SetCorrect(_slides[_index]);
                     _updateSlide = _slides[_index];
                     _slides[_index].correct = null;
                     SharedSoundProviders.Correct.Play();
                 }
                 else if (_slides[_index].correct == null)
                 {
-                    TaskFacadeV2.SetCorrect(_slides[_index].qi);
+                    TaskFacadeV2.SetCorrect(_slides[_index]);
                     _slides[_index].correct = false;
                 }
                 btnAnswer.Selected = !btnAnswer.Selected;
@@ -842,7 +842,7 @@ namespace LANDELIN.iOS
         {
             await Task.Delay(100);
             btnFavorite.Selected = !btnFavorite.Selected;
-            SGlobals.db.UpdateFavoriteQuestion(_slides[_index].qi, btnFavorite.Selected);
+            SGlobals.db.UpdateFavoriteQuestion(_slides[_index], btnFavorite.Selected);
             _slides[_index].favorite = btnFavorite.Selected.GetHashCode();
 
             Refresh();
@@ -852,7 +852,7 @@ namespace LANDELIN.iOS
         {
             await Task.Delay(100);
             RefreshLinks();
-            GoToLink(_slides[_index].ri);
+            GoToLink(_slides[_index].ReferenceId);
             HideAll();
         }
 
@@ -988,7 +988,7 @@ namespace LANDELIN.iOS
             {
                 try
                 {
-                    SGlobals.db.SetNote(_slides[_index].qi, txvNotes.Text);
+                    SGlobals.db.SetNote(_slides[_index], txvNotes.Text);
                     SGlobals.db.NoteSlides();
                     SGlobals.db.UnreadNotesBadge();
                 }

@@ -17,16 +17,7 @@ namespace CourseEngine.Core.Models
         public string siid => GrandParentIndex + "." + ParentIndex + "." + SequenceNumber;
 
         [Ignore, JsonIgnore]
-        public QuestionV2 qi => this;
-
-        [Ignore, JsonIgnore]
-        public string ri => ReferenceId;
-
-        [Ignore, JsonIgnore]
-        public string af => Id;
-
-        [Ignore, JsonIgnore]
-        public bool note => Status.HasNotes;
+        public bool HasNotes => Status.HasNotes;
 
         [Ignore, JsonIgnore]
         public bool locked => false;
