@@ -73,7 +73,7 @@ namespace LANDELIN.iOS
 
 				lblTitle.Text = value.Header.Title;
 				lblPercent.Text = String.Format("{0:0}%", value.Percent * 100);
-				lblAccessDate.Text = value.VTest.AccessDate.ToString("g");
+				lblAccessDate.Text = value.LastResult.AccessDate.ToString("g");
 
 				if (UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Pad)
 				{

@@ -47,7 +47,7 @@ namespace CourseEngine.Core.Models
 
         public double Percent => (TestStatus?.LastTestScore ?? 0) / 100.0;
 
-        public CustomTestResult VTest => new CustomTestResult { AccessDate = TestStatus?.LastCompletedTestDate ?? default };
+        public CustomTestResult LastResult => new CustomTestResult { AccessDate = TestStatus?.LastCompletedTestDate ?? default };
 
         public ContentStatus Status => ContentStatus.Processed;
     }
