@@ -476,7 +476,7 @@ namespace LANDELIN.iOS
                         {
                             if (_javascriptProvider == null)
                             {
-                                _javascriptProvider = new SlideJavascriptProvider(_slides[_index].Proceduals, tokenSource.Token); // create the provider
+                                _javascriptProvider = new SlideJavascriptProvider(_slides[_index].Procedurals, tokenSource.Token); // create the provider
                                 _javascriptProvider.showSlide += showSlide; // assign the delegate
                             }
                             await _javascriptProvider.Zooming(action);

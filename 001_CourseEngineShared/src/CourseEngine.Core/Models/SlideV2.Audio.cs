@@ -88,6 +88,6 @@ namespace CourseEngine.Core.Models
         public List<string> Spatials { get; } = new List<string>();
 
         [Ignore, JsonIgnore]
-        public List<string> Proceduals { get; } = new List<string>();
+        public List<string> Procedurals { get; } = new List<string>();
     }
 }
