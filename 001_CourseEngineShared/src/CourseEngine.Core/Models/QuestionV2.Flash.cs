@@ -5,7 +5,7 @@ using SQLite;
 namespace CourseEngine.Core.Models
 {
     /// <summary>
-    /// The flashcard screen's view of a question: its card number, reference, note and favourite, and the card's
+    /// The flashcard screen's view of a question: its card number, whether it has notes, its favourite, and the card's
     /// state while the flashcards are shown (answer revealed, got or not); where the question lists jump to it.
     /// </summary>
     public partial class QuestionV2
