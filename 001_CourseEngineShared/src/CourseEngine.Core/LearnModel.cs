@@ -289,8 +289,7 @@ namespace CourseEngine.Core
         }
         public void ClearAllSlideBookmarks()
         {
-            var course = _activeContent as ContentV2;
-            Parallel.ForEach(course.Blocks, (block) =>
+            Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
                 foreach (var slide in block.Blocks)
                 {
@@ -305,8 +304,7 @@ namespace CourseEngine.Core
         }
         public void ClearAllReferenceBookmarks()
         {
-            var course = _activeContent as ContentV2;
-            Parallel.ForEach(course.Blocks, (block) =>
+            Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
                 foreach (var reference in block.References)
                 {
@@ -321,8 +319,7 @@ namespace CourseEngine.Core
         }
         public void ClearAllQuestionBookmarks()
         {
-            var course = _activeContent as ContentV2;
-            Parallel.ForEach(course.Blocks, (block) =>
+            Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
                 foreach (var question in block.AllQuestions)
                 {
@@ -342,8 +339,7 @@ namespace CourseEngine.Core
         }
         public void ClearAllSlideNotes()
         {
-            var course = _activeContent as ContentV2;
-            Parallel.ForEach(course.Blocks, (block) =>
+            Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
                 foreach (var slide in block.Blocks)
                 {
@@ -366,8 +362,7 @@ namespace CourseEngine.Core
         }
         public void ClearAllReferenceNotes()
         {
-            var course = _activeContent as ContentV2;
-            Parallel.ForEach(course.Blocks, (block) =>
+            Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
                 foreach (var reference in block.References)
                 {
@@ -390,8 +385,7 @@ namespace CourseEngine.Core
         }
         public void ClearAllQuestionNotes()
         {
-            var course = _activeContent as ContentV2;
-            Parallel.ForEach(course.Blocks, (block) =>
+            Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
                 foreach (var question in block.AllQuestions)
                 {
@@ -415,8 +409,7 @@ namespace CourseEngine.Core
                 }
                 SaveStudyStatusToDisk(status);
                 var block = _folders.FirstOrDefault(f => f.Id == slide.BlockId);
-                var course = _activeContent as ContentV2;
-                var rules = course.Rules;
+                var rules = _activeContent.Rules;
 
                 if (block.Summary.TocLevel == 4)
                 {
