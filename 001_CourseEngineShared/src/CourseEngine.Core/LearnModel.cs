@@ -670,7 +670,7 @@ namespace CourseEngine.Core
 
         public void SaveCustomTest()
         {
-            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, _customTest.Id + ".ctest", "_learn", _customTest);
+            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, _customTest.Id + ".ctest", ProfileFolder, _customTest);
         }
         public void SaveLearnBlockToDisk(LearnBlockV2 block)
         {
@@ -679,22 +679,22 @@ namespace CourseEngine.Core
                 block.CompletionDate = now;
             if (block.TestCompleted)
                 block.TestCompletionDate = now;
-            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".json", "_learn", block);
+            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".json", ProfileFolder, block);
         }
 
         public void SaveTestSessionToDisk(TestSession session)
         {
-            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, session.SessionGuid + ".test", "_learn", session);
+            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, session.SessionGuid + ".test", ProfileFolder, session);
         }
 
         public void SaveStudyStatusToDisk(BlockStudyStatusV2 block)
         {
-            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".ss", "_learn", block);
+            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".ss", ProfileFolder, block);
         }
 
         public void SaveTestStatusToDisk(BlockTestStatusV2 block)
         {
-            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".sts", "_learn", block);
+            _fileHelper.SaveObject(_fileHelper.GetDatabaseConnection(), FolderType.Profiles, block.BlockId + ".sts", ProfileFolder, block);
         }
 
 
