@@ -8,7 +8,7 @@ namespace CourseEngine.Core.Extensions
         /// <summary>
         /// Plain text of an HTML string: tags removed, entities decoded, white space collapsed.
         /// </summary>
-        public static string StripSpaces(this string html)
+        public static string StripHtml(this string html)
         {
             if (html == null)
                 return null;

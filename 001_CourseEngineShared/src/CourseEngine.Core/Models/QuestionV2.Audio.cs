@@ -24,11 +24,11 @@ namespace CourseEngine.Core.Models
 
         /// <summary>The card's front: the question</summary>
         [Ignore, JsonIgnore]
-        public SpokenText Question => new SpokenText((Flashcard?.HTML ?? Html).StripSpaces());
+        public SpokenText Question => new SpokenText((Flashcard?.HTML ?? Html).StripHtml());
 
         /// <summary>The card's back: the answer</summary>
         [Ignore, JsonIgnore]
-        public SpokenText Answer => new SpokenText(Flashcard?.Answer.StripSpaces() ?? "");
+        public SpokenText Answer => new SpokenText(Flashcard?.Answer.StripHtml() ?? "");
     }
 
     /// <summary>

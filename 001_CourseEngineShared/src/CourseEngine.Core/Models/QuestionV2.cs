@@ -37,7 +37,7 @@ namespace CourseEngine.Core.Models
         {
             get
             {
-                return Html.StripSpaces();
+                return Html.StripHtml();
             }
         } // = TEXT
 
@@ -50,7 +50,7 @@ namespace CourseEngine.Core.Models
         {
             get
             {
-                return Notes != null ? Notes.StripSpaces() : null;
+                return Notes != null ? Notes.StripHtml() : null;
             }
         } // = NOTES
 
@@ -63,7 +63,7 @@ namespace CourseEngine.Core.Models
         {
             get
             {
-                return Hints != null ? Hints.StripSpaces() : null;
+                return Hints != null ? Hints.StripHtml() : null;
             }
         } // = HINTS
 

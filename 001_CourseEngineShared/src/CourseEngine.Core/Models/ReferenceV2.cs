@@ -81,7 +81,7 @@ namespace CourseEngine.Core.Models
         [Ignore]
         public string Text
         {
-            get { return _html.StripSpaces(); }
+            get { return _html.StripHtml(); }
         }
 
         [DataMember]

@@ -69,7 +69,7 @@ namespace CourseEngine.Core.Models
         public string Html
         {
             get => _html;
-            set { if (_html != value) { _html = value; _text = value.StripSpaces(); } }
+            set { if (_html != value) { _html = value; _text = value.StripHtml(); } }
         }
 
         [JsonIgnore]
