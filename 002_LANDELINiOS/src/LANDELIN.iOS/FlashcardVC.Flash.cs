@@ -116,11 +116,11 @@ namespace LANDELIN.iOS
             }
             else if (_missed)
             {
-                lblSlide.Text = "Missed " + slide.siid + " (" + (_index + 1) + " of " + _slides.Count + ")";
+                lblSlide.Text = "Missed " + slide.DisplayId + " (" + (_index + 1) + " of " + _slides.Count + ")";
             }
             else
             {
-                lblSlide.Text = "Question " + slide.siid + " (" + (_index + 1) + " of " + _slides.Count + ")";
+                lblSlide.Text = "Question " + slide.DisplayId + " (" + (_index + 1) + " of " + _slides.Count + ")";
             }
             lblUnit.Text = slide.ParentName;
             lblSlide.TextColor = slide.Missed ? new UIColor (142f / 255f, 0, 0, 1) : UIColor.White;
@@ -462,7 +462,7 @@ namespace LANDELIN.iOS
             public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
             {
                 var cell = new UITableViewCell (UITableViewCellStyle.Default, "GoTo");
-                cell.TextLabel.Text = "Question " + vc._slides[indexPath.Row].siid;
+                cell.TextLabel.Text = "Question " + vc._slides[indexPath.Row].DisplayId;
                 return cell;
             }
             public override void RowSelected (UITableView tableView, NSIndexPath indexPath)

@@ -113,22 +113,22 @@ namespace LANDELIN.iOS
                 {
                     if (_missed)
                     {
-                        lblSlide.Text = _slides[_index].siid;
+                        lblSlide.Text = _slides[_index].DisplayId;
                     }
                     else
                     {
-                        lblSlide.Text = "Question " + _slides[_index].siid + " (" + (_index + 1) + " of " + _slides.Count + ")";
+                        lblSlide.Text = "Question " + _slides[_index].DisplayId + " (" + (_index + 1) + " of " + _slides.Count + ")";
                     }
                 }
                 else
                 {
                     if (_missed)
                     {
-                        lblSlide.Text = "Missed " + _slides[_index].siid;
+                        lblSlide.Text = "Missed " + _slides[_index].DisplayId;
                     }
                     else
                     {
-                        lblSlide.Text = "Question " + _slides[_index].siid + " (" + (_index + 1) + " of " + _slides.Count + ")";
+                        lblSlide.Text = "Question " + _slides[_index].DisplayId + " (" + (_index + 1) + " of " + _slides.Count + ")";
                     }
                 }
 
@@ -306,11 +306,11 @@ namespace LANDELIN.iOS
             {
                 if (_updateSlide.correct == true)
                 {
-                    _caller.Refresh(_updateSlide.siid);
+                    _caller.Refresh(_updateSlide.DisplayId);
                 }
                 else
                 {
-                    _caller.Refresh(_slides[_index].siid);
+                    _caller.Refresh(_slides[_index].DisplayId);
                 }
             }
 
@@ -358,7 +358,7 @@ namespace LANDELIN.iOS
                 await Task.Delay (100);
 
                 if (value == "end") {
-                    int index = _slides.FindIndex (s => s.siid == _slides [_index].siid);
+                    int index = _slides.FindIndex (s => s.DisplayId == _slides [_index].DisplayId);
                     if (++index == _slides.Count) {
                         CourseButtonBarItem cbi = Globals.ThemeButtonBarItemsForStoryboardId ("RefNude").First (s => s.Identifier == "r21");
                         var frc = GetViewController<FlashcardVC> ();
@@ -889,7 +889,7 @@ namespace LANDELIN.iOS
                     foreach (UIView u in layHints.Subviews)
                     {
                         u.Hidden = true;
-                        if (u.Tag == SGlobals.db.GetCurrentHintLevel(_slides[_index].siid) + 1)
+                        if (u.Tag == SGlobals.db.GetCurrentHintLevel(_slides[_index].DisplayId) + 1)
                         {
                             currVisible = u;
                         }
@@ -913,13 +913,13 @@ namespace LANDELIN.iOS
 
                 try
                 {
-                    SGlobals.db.SetCurrentHintLevel(_slides[_index].siid, (SGlobals.db.GetCurrentHintLevel(_slides[_index].siid) + 1));
+                    SGlobals.db.SetCurrentHintLevel(_slides[_index].DisplayId, (SGlobals.db.GetCurrentHintLevel(_slides[_index].DisplayId) + 1));
                 }
                 catch (Exception ex)
                 {
                     ShowAlert(ex.Message, () =>
                     {
-                        SGlobals.db.SetCurrentHintLevel(_slides[_index].siid, (SGlobals.db.GetCurrentHintLevel(_slides[_index].siid) + 1));
+                        SGlobals.db.SetCurrentHintLevel(_slides[_index].DisplayId, (SGlobals.db.GetCurrentHintLevel(_slides[_index].DisplayId) + 1));
                     });
                 }
                     
@@ -941,7 +941,7 @@ namespace LANDELIN.iOS
                 foreach (UIView u in layHints.Subviews)
                 {
                     u.Hidden = true;
-                    if (u.Tag == SGlobals.db.GetCurrentHintLevel(_slides[_index].siid) + 1)
+                    if (u.Tag == SGlobals.db.GetCurrentHintLevel(_slides[_index].DisplayId) + 1)
                     {
                         currVisible = u;
                     }

@@ -13,8 +13,11 @@ namespace CourseEngine.Core.Models
         bool _marked;
         bool? _correct;
 
+        /// <summary>
+        /// The question's id as the screen shows it: lesson.unit.number
+        /// </summary>
         [Ignore, JsonIgnore]
-        public string siid => GrandParentIndex + "." + ParentIndex + "." + SequenceNumber;
+        public string DisplayId => GrandParentIndex + "." + ParentIndex + "." + SequenceNumber;
 
         [Ignore, JsonIgnore]
         public bool HasNotes => Status.HasNotes;
