@@ -69,7 +69,7 @@ namespace LANDELIN.iOS
             {
                 // the same card again: show it as it stands
                 _javascriptProvider.Show (slide);
-                if (slide.ai > -1)
+                if (slide.AnswerState > -1)
                 {
                     _javascriptProvider.ShowingAnswer = true;
                 }
@@ -95,7 +95,7 @@ namespace LANDELIN.iOS
         {
             if (_shown != null)
             {
-                _shown.ai = -1;
+                _shown.AnswerState = -1;
             }
             _shown = null;
         }
@@ -135,7 +135,7 @@ namespace LANDELIN.iOS
             QuestionV2 slide = _slides[index];
             // the answer shown, the card stands missed (as ViewDidLoad sets the first) until ShowAnswer marks it got
             slide.correct = false;
-            slide.ai = 0;
+            slide.AnswerState = 0;
             LearnModel.Current.UpdateFlashcardViewed (slide);
         }
 
@@ -398,13 +398,13 @@ namespace LANDELIN.iOS
         static class TaskFacadeV2
         {
             // a card showing its answer changes its mark: one standing missed (correct == false) is marked got, else missed;
-            // marked again while its answer is shown (ai 1), the mark replaces the one before
+            // marked again while its answer is shown (AnswerState 1), the mark replaces the one before
             public static void SetCorrect (QuestionV2 question)
             {
-                if (question.ai < 0)
+                if (question.AnswerState < 0)
                     return;
                 bool correct = question.correct == false;
-                if (question.ai > 0)
+                if (question.AnswerState > 0)
                 {
                     if (correct)
                         question.Status.IncorrectCount--;
@@ -412,7 +412,7 @@ namespace LANDELIN.iOS
                         question.Status.CorrectCount--;
                 }
                 LearnModel.Current.MarkFlashcard (question, correct);
-                question.ai = 1;
+                question.AnswerState = 1;
             }
 
             // thumbnails are not downloaded: nothing is fetched over the network

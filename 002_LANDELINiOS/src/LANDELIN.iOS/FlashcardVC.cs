@@ -158,7 +158,7 @@ namespace LANDELIN.iOS
             layScroll.Hidden = true;
             layDropdown.Hidden = true;
 
-            Boolean showingAnswer = _slides[_index].ai > -1;
+            Boolean showingAnswer = _slides[_index].AnswerState > -1;
             Boolean showNotes = Globals.NOTES == NotePlacement.QUESTION || Globals.NOTES == NotePlacement.ANSWER;
             if (showingAnswer)
             {
@@ -337,7 +337,7 @@ namespace LANDELIN.iOS
 
         void SwipeLeft ()
         {
-            if (_slides [_index].ai < 0) {
+            if (_slides [_index].AnswerState < 0) {
                 return;
             } else {
                 NextSlide (true);
@@ -573,7 +573,7 @@ namespace LANDELIN.iOS
         void ShowNotes ()
         {
             layNotesHolder.Hidden = false;
-            float height = (Globals.NOTES == NotePlacement.ANSWER && _slides [_index].ai == -1) ? 0 : 100f;
+            float height = (Globals.NOTES == NotePlacement.ANSWER && _slides [_index].AnswerState == -1) ? 0 : 100f;
             layNotesHolder.Frame = new CGRect (19, View.Frame.Height - height, layNotesHolder.Frame.Width, 120);
             btnNotes.Selected = true;
             _notes = true;

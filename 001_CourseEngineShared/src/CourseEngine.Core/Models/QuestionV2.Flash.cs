@@ -53,10 +53,10 @@ namespace CourseEngine.Core.Models
         }
 
         /// <summary>
-        /// The answer chosen on the card (-1: none)
+        /// Where the card stands: -1 its answer hidden, 0 its answer shown, 1 shown and marked
         /// </summary>
         [Ignore, JsonIgnore]
-        public int ai { get; set; } = -1;
+        public int AnswerState { get; set; } = -1;
 
         /// <summary>
         /// Where app://jump takes a question: the question itself, by its id
