@@ -20,8 +20,8 @@ namespace LANDELIN.Tests
             Assert.Equal(4, model.Units.Count);
             var unit = model.Units[0];
             Assert.Equal("L1", unit.Parent.Id);
-            Assert.Equal(3, unit.Blocks.Count);
-            Assert.Equal("L1U1R1", unit.Blocks[0].ReferenceID);
+            Assert.Equal(3, unit.Slides.Count);
+            Assert.Equal("L1U1R1", unit.Slides[0].ReferenceID);
             Assert.Equal(3, unit.Questions[0].AnswerChoices.Count);
             Assert.False(unit.Questions[1].TrueFalseAnswer.IsTrue);
             Assert.Single(unit.References);
@@ -33,7 +33,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             var model = home.StartCourse();
-            var slide = model.Units[0].Blocks[1];
+            var slide = model.Units[0].Slides[1];
             var question = model.Units[1].Questions[0];
             model.BookmarkSlide(slide);
             model.SetSlideNotes(slide, "Twenty seconds of soap");
@@ -42,15 +42,15 @@ namespace LANDELIN.Tests
 
             model = home.Restart();
 
-            Assert.True(model.Units[0].Blocks[1].Bookmarked);
-            Assert.Equal("Twenty seconds of soap", model.Units[0].Blocks[1].Note);
+            Assert.True(model.Units[0].Slides[1].Bookmarked);
+            Assert.Equal("Twenty seconds of soap", model.Units[0].Slides[1].Note);
             Assert.False(model.Units[1].Questions[0].Bookmarked);
 
             model.ClearAllSlideBookmarks();
             model.ClearAllSlideNotes();
             model = home.Restart();
-            Assert.False(model.Units[0].Blocks[1].Bookmarked);
-            Assert.Null(model.Units[0].Blocks[1].Note);
+            Assert.False(model.Units[0].Slides[1].Bookmarked);
+            Assert.Null(model.Units[0].Slides[1].Note);
         }
 
         [Fact]
@@ -61,8 +61,8 @@ namespace LANDELIN.Tests
             var unit = model.Units[0];
             Assert.Equal(0, unit.StudySlidesPct);
 
-            model.UpdateSlideSeenCount(unit.Blocks[0], true);
-            model.UpdateSlideSeenCount(unit.Blocks[0], true);
+            model.UpdateSlideSeenCount(unit.Slides[0], true);
+            model.UpdateSlideSeenCount(unit.Slides[0], true);
 
             Assert.Equal(33, unit.StudySlidesPct);
             Assert.Equal(20, unit.Parent.StudySlidesPct);
@@ -111,9 +111,9 @@ namespace LANDELIN.Tests
             var model = home.Restart();
             var unit = model.Units[0];
 
-            model.UpdateSlideSeenCount(unit.Blocks[0], true);
+            model.UpdateSlideSeenCount(unit.Slides[0], true);
             Assert.False(unit.Completed);
-            unit.Blocks.ForEach(s => model.UpdateSlideSeenCount(s, true));
+            unit.Slides.ForEach(s => model.UpdateSlideSeenCount(s, true));
             Assert.True(unit.Completed);
         }
 

@@ -30,7 +30,7 @@ namespace LANDELIN.Tests
             using var home = new TestHome();
             home.Launch();
             var model = LearnModel.Current;
-            var slide = model.Units[0].Blocks[0];
+            var slide = model.Units[0].Slides[0];
             var question = model.Units[0].Questions[0];
             model.SetSlideNotes(slide, "my slide note");
             model.BookmarkSlide(slide);
@@ -47,7 +47,7 @@ namespace LANDELIN.Tests
             Assert.True(slide.Bookmarked);
             Assert.Equal("my question note", question.Note);
             Assert.Equal(1, resets);
-            Assert.Null(home.Restart().Units[0].Blocks[0].Note);
+            Assert.Null(home.Restart().Units[0].Slides[0].Note);
         }
 
         [Fact]
@@ -55,7 +55,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            var slide = LearnModel.Current.Units[0].Blocks[0];
+            var slide = LearnModel.Current.Units[0].Slides[0];
             LearnModel.Current.SetSlideNotes(slide, "kept");
 
             StandIn.Run("tap btnSettings");
@@ -71,7 +71,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            var slide = LearnModel.Current.Units[0].Blocks[0];
+            var slide = LearnModel.Current.Units[0].Slides[0];
             LearnModel.Current.SetSlideNotes(slide, "kept");
 
             StandIn.Run("tap btnSettings");
@@ -90,7 +90,7 @@ namespace LANDELIN.Tests
             home.Launch();
             var model = LearnModel.Current;
             var unit = model.Units[0];
-            model.UpdateSlideSeenCount(unit.Blocks[0], true);
+            model.UpdateSlideSeenCount(unit.Slides[0], true);
             unit.ExamScore = 80;
             unit.TestHistory[0] = new CourseEngine.Core.Models.TestHistory { BlockId = unit.Id, QuestionCount = 5, NumberCorrect = 4 };
             model.ActiveResource.Blocks[0].AllQuestions[0].Status.LastAttemptIncorrect = 1;

@@ -96,7 +96,7 @@ namespace LANDELIN.Tests
             var cell = (LANDELIN.iOS.SlideCellView)LANDELIN.iOS.SlideCellView.Nib.Instantiate(null, null)[0];
             var unit = cell.ContentView.Subviews.OfType<UILabel>().ToArray()[1];
 
-            cell.Slide = LearnModel.Current.Units[0].Blocks[0];
+            cell.Slide = LearnModel.Current.Units[0].Slides[0];
             Assert.Equal("Handwashing", unit.Text);
             cell.Slide = new CourseEngine.Core.Models.SlideV2 { slideReferenceId = "L1U1S1", displayedText = "Storage" };
             Assert.Equal("", unit.Text);

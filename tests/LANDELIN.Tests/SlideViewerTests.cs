@@ -52,7 +52,7 @@ namespace LANDELIN.Tests
             StandIn.Run("text txvNotes Scrub for twenty seconds");
             StandIn.Run("tap btnSaveNotes");
 
-            var slide = home.Restart().Units.First(u => u.Id == "L1U1").Blocks.First(s => s.Id == "L1U1S2");
+            var slide = home.Restart().Units.First(u => u.Id == "L1U1").Slides.First(s => s.Id == "L1U1S2");
 
             Assert.True(slide.Bookmarked);
             Assert.Equal("Scrub for twenty seconds", slide.Note);
@@ -70,7 +70,7 @@ namespace LANDELIN.Tests
 
             Assert.DoesNotContain("(selected)", StandIn.Run("tap btnFavorite"));
             Assert.Contains("txvNotes: \"\"", StandIn.Run("tap btnDeleteNotes"));
-            var slide = LearnModel.Current.Units.First(u => u.Id == "L1U1").Blocks[0];
+            var slide = LearnModel.Current.Units.First(u => u.Id == "L1U1").Slides[0];
             Assert.False(slide.Bookmarked);
             Assert.True(string.IsNullOrEmpty(slide.Note));
         }
@@ -172,7 +172,7 @@ namespace LANDELIN.Tests
             using var home = new TestHome();
             home.Launch();
             foreach (var id in new[] { "L1U1S2", "L1U2S1", "L1U2S2" })
-                LearnModel.Current.BookmarkSlide(LearnModel.Current.Units.SelectMany(u => u.Blocks).First(s => s.Id == id));
+                LearnModel.Current.BookmarkSlide(LearnModel.Current.Units.SelectMany(u => u.Slides).First(s => s.Id == id));
             StandIn.Run("tap btnStudy");
             StandIn.Run("tap btnFavorites");
             StandIn.Run("row 2");

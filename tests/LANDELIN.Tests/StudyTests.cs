@@ -55,12 +55,12 @@ namespace LANDELIN.Tests
             using var home = new TestHome();
             home.Launch();
             var unit = LearnModel.Current.Units.First(u => u.Id == "L1U1");
-            unit.Blocks.ForEach(s => LearnModel.Current.UpdateSlideSeenCount(s, true));
+            unit.Slides.ForEach(s => LearnModel.Current.UpdateSlideSeenCount(s, true));
 
             StandIn.Run("tap btnStudy");
             var screen = StandIn.Run("row 0");
 
-            Assert.Contains($"100% | 1. Handwashing | {unit.Blocks.Count}", screen);
+            Assert.Contains($"100% | 1. Handwashing | {unit.Slides.Count}", screen);
             Assert.Contains("0% | 2. Temperature Control | 0", screen);
         }
 
@@ -69,7 +69,7 @@ namespace LANDELIN.Tests
         {
             using var home = new TestHome();
             home.Launch();
-            LearnModel.Current.Units.First(u => u.Id == "L1U1").Blocks.ForEach(s => LearnModel.Current.UpdateSlideSeenCount(s, true));
+            LearnModel.Current.Units.First(u => u.Id == "L1U1").Slides.ForEach(s => LearnModel.Current.UpdateSlideSeenCount(s, true));
             StandIn.Run("tap btnStudy");
 
             var screen = StandIn.Run("tab tabMode 1");

@@ -69,7 +69,7 @@ namespace CourseEngine.Core
             {
                 slide.Entry = blocks.FirstOrDefault(b => b.Id == slide.BlockId);
                 slide.Status = _fileHelper.GetObject<SlideStatusV2>(db, FolderType.Profiles, slide.SlideId + ".sls", ProfileFolder) ?? new SlideStatusV2 { Id = slide.SlideId, ParentId = slide.BlockId };
-                slide.Entry?.Blocks.Add(slide);
+                slide.Entry?.Slides.Add(slide);
             }
             foreach (var reference in Read<ReferenceV2>("references.json").OrderBy(r => r.SequenceNumber))
             {
@@ -86,14 +86,14 @@ namespace CourseEngine.Core
                 question.Status = _fileHelper.GetObject<QuestionStatusV2>(db, FolderType.Profiles, question.QuestionId + ".qs", ProfileFolder) ?? new QuestionStatusV2 { Id = question.QuestionId, ParentId = question.BlockId };
                 blocks.FirstOrDefault(b => b.Id == question.BlockId)?.Questions.Add(question);
             }
-            foreach (var block in blocks.Where(b => b.Blocks.Count > 0))
+            foreach (var block in blocks.Where(b => b.Slides.Count > 0))
             {
                 block.StudyStatus = _fileHelper.GetObject<BlockStudyStatusV2>(db, FolderType.Profiles, block.BlockId + ".ss", ProfileFolder)
                     ?? new BlockStudyStatusV2
                     {
                         BlockId = block.BlockId,
-                        UnseenSlideIds = block.Blocks.Select(s => s.SlideId).ToList(),
-                        UnseenAudioSlideIds = block.Blocks.Select(s => s.SlideId).ToList(),
+                        UnseenSlideIds = block.Slides.Select(s => s.SlideId).ToList(),
+                        UnseenAudioSlideIds = block.Slides.Select(s => s.SlideId).ToList(),
                         UnseenFlashcardIds = block.Questions.Select(q => q.QuestionId).ToList(),
                         UnseenAudioFlashcardIds = block.Questions.Select(q => q.QuestionId).ToList()
                     };
@@ -169,7 +169,7 @@ namespace CourseEngine.Core
         {
             foreach (var block in _activeContent.Blocks)
             {
-                foreach (var slide in block.Blocks.Concat(block.ChildSlides))
+                foreach (var slide in block.Slides.Concat(block.ChildSlides))
                     SaveSlideStatusToDisk(slide);
                 foreach (var reference in block.References.Concat(block.ChildReferences))
                     SaveReferenceStatusToDisk(reference);

@@ -16,8 +16,8 @@ namespace CourseEngine.Core
             foreach (var block in _folders.Where(b => b.StudyStatus != null))
             {
                 var status = block.StudyStatus;
-                status.UnseenSlideIds = block.Blocks.Select(s => s.SlideId).ToList();
-                status.UnseenAudioSlideIds = block.Blocks.Select(s => s.SlideId).ToList();
+                status.UnseenSlideIds = block.Slides.Select(s => s.SlideId).ToList();
+                status.UnseenAudioSlideIds = block.Slides.Select(s => s.SlideId).ToList();
                 status.UnseenFlashcardIds = block.Questions.Select(q => q.QuestionId).ToList();
                 status.UnseenAudioFlashcardIds = block.Questions.Select(q => q.QuestionId).ToList();
                 SaveStudyStatusToDisk(status);

@@ -95,7 +95,7 @@ namespace CourseEngine.Core
             //  Calculate unit completion and add to lesson
             foreach (var stat in _studyStatuses.Where(s => s.CourseId != null))
             {
-                var lesson = _folders.FirstOrDefault(f => f.Blocks.FirstOrDefault(b => b.Entry.BlockId == stat.BlockId) != null);
+                var lesson = _folders.FirstOrDefault(f => f.Slides.FirstOrDefault(b => b.Entry.BlockId == stat.BlockId) != null);
                 
                 if (lesson != null)
                     stat.CompletedPct = lesson.StudySlidesPct;
@@ -291,7 +291,7 @@ namespace CourseEngine.Core
         {
             Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
-                foreach (var slide in block.Blocks)
+                foreach (var slide in block.Slides)
                 {
                     slide.Bookmarked = false;
                 }
@@ -341,7 +341,7 @@ namespace CourseEngine.Core
         {
             Parallel.ForEach(_activeContent.Blocks, (block) =>
             {
-                foreach (var slide in block.Blocks)
+                foreach (var slide in block.Slides)
                 {
                     slide.Note = null;
                 }

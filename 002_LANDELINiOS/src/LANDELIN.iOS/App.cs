@@ -46,11 +46,11 @@ namespace LANDELIN.iOS {
         /// Opens the narrated slide with that id over its unit's slides
         /// </summary>
         public static void SetSlide (UIViewController caller, string slideId, bool animated) {
-            var slide = LearnModel.Current.ActiveResource?.Blocks.SelectMany (b => b.Blocks.Concat (b.ChildSlides)).FirstOrDefault (s => s.SlideId == slideId);
+            var slide = LearnModel.Current.ActiveResource?.Blocks.SelectMany (b => b.Slides.Concat (b.ChildSlides)).FirstOrDefault (s => s.SlideId == slideId);
             var nav = AppDelegate.Instance.MainWindow.RootViewController as UINavigationController;
             if (slide?.Entry == null || nav == null)
                 return;
-            nav.PushViewController (new AudioSlideVC (slide.Entry.Blocks, caller as CourseEngine.Core.Interfaces.IRefresh, slide.Entry.Blocks.IndexOf (slide)), animated);
+            nav.PushViewController (new AudioSlideVC (slide.Entry.Slides, caller as CourseEngine.Core.Interfaces.IRefresh, slide.Entry.Slides.IndexOf (slide)), animated);
         }
 
         /// <summary>

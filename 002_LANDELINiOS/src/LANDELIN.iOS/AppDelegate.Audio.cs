@@ -22,7 +22,7 @@ namespace LANDELIN.iOS
             if (block.Children.Count > 0)
                 vc = new AudioLessonUnitsVC (block, block.Children.ToList ());
             else
-                vc = new AudioSlideVC (block.Blocks.ToList (), top as IRefresh ?? AudioVC.Instance);
+                vc = new AudioSlideVC (block.Slides.ToList (), top as IRefresh ?? AudioVC.Instance);
             if (push)
                 nav.PushViewController (vc, true);
             else

@@ -13,7 +13,7 @@ namespace LANDELIN.iOS
     {
         public static void Show (LearnBlockV2 unit, UILabel title, UILabel percent, UILabel accessDate, UILabel seen, UILabel mkts, UIProgressView progress)
         {
-            var slides = unit.Blocks.Concat (unit.ChildSlides).ToList ();
+            var slides = unit.Slides.Concat (unit.ChildSlides).ToList ();
             var heard = slides.Count (s => s.IsComplete);
             var pct = slides.Count == 0 ? 0 : heard * 100 / slides.Count;
             var date = unit.StudyStatus?.AudioStudyDate ?? default (DateTime);

@@ -36,7 +36,7 @@ namespace CourseEngine.Core.Models
         /// The block's slides (its own, then its children's)
         /// </summary>
         [Ignore, JsonIgnore]
-        public List<SlideV2> AllSlides => Blocks.Concat(ChildSlides).ToList();
+        public List<SlideV2> AllSlides => Slides.Concat(ChildSlides).ToList();
 
         /// <summary>
         /// The percentage of the block's slides seen, null when the block has no slides

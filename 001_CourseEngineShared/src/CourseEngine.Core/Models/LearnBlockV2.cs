@@ -165,13 +165,13 @@ namespace CourseEngine.Core.Models
         /// The block's own slides
         /// </summary>
         [Ignore, JsonIgnore]
-        public List<SlideV2> Blocks { get; set; } = new List<SlideV2>();
+        public List<SlideV2> Slides { get; set; } = new List<SlideV2>();
 
         /// <summary>
         /// The slides of the block's children
         /// </summary>
         [Ignore, JsonIgnore]
-        public IEnumerable<SlideV2> ChildSlides => Children.SelectMany(c => c.Blocks.Concat(c.ChildSlides));
+        public IEnumerable<SlideV2> ChildSlides => Children.SelectMany(c => c.Slides.Concat(c.ChildSlides));
 
         /// <summary>
         /// The block's own references
@@ -198,10 +198,10 @@ namespace CourseEngine.Core.Models
         public List<QuestionV2> Questions { get; set; } = new List<QuestionV2>();
 
         [Ignore, JsonIgnore]
-        public int StudySlides => Blocks.Count + ChildSlides.Count();
+        public int StudySlides => Slides.Count + ChildSlides.Count();
 
         [Ignore, JsonIgnore]
-        public int StudySlidesPct => PercentOf(Blocks.Concat(ChildSlides).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
+        public int StudySlidesPct => PercentOf(Slides.Concat(ChildSlides).Count(s => s.Entry?.StudyStatus != null && !s.Entry.StudyStatus.UnseenSlideIds.Contains(s.SlideId)), StudySlides);
 
         [Ignore, JsonIgnore]
         public int ReferenceSlides => References.Count + ChildReferences.Count();

@@ -43,7 +43,7 @@ namespace CourseEngine.Core.Models
         [Ignore, JsonIgnore]
         public string Name1
         {
-            get => _name1 ?? (Entry == null ? "" : $"{Entry.Blocks.IndexOf(this) + 1} of {Entry.Blocks.Count}");
+            get => _name1 ?? (Entry == null ? "" : $"{Entry.Slides.IndexOf(this) + 1} of {Entry.Slides.Count}");
             set => _name1 = value;
         }
 

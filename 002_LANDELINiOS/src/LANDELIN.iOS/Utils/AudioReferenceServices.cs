@@ -24,7 +24,7 @@ namespace LANDELIN.iOS.Utils
         public void SelectSlide (UIViewController caller, long lesson, long unit, long slide)
         {
             var block = LearnModel.Current.ActiveResource?.Blocks.ElementAtOrDefault ((int)lesson - 1)?.Children.ElementAtOrDefault ((int)unit - 1);
-            var item = block?.Blocks.ElementAtOrDefault ((int)slide - 1);
+            var item = block?.Slides.ElementAtOrDefault ((int)slide - 1);
             if (item != null)
                 App.SetSlide (caller, item.SlideId, true);
         }
