@@ -65,21 +65,20 @@ namespace CourseEngine.Core
 
         private void BuildMatrix()
         {
-            var path = _fileHelper.Path;
             var parent = _fileHelper.GetFolder(_db, FolderType.Courses, _appletId);
             var matrix = _fileHelper.GetObject<ResourceV1>(_db, FolderType.Courses, "matrix.json", parent.RemoteId);
             _matrix = new List<MatrixItem>(matrix.Matrix);
-            foreach (var network in _matrix)
+            foreach (var item in _matrix)
             {
-                if (network.RawPath != null && network.RawPath.Contains('/'))
+                if (item.RawPath != null && item.RawPath.Contains('/'))
                 {
-                    var count = network.RawPath.Count(c => c == '/');
-                    var parts = network.RawPath.Split('/');
+                    var count = item.RawPath.Count(c => c == '/');
+                    var parts = item.RawPath.Split('/');
                     var folder = parts[count - 1];
-                    network.Parent = _fileHelper.GetFolder(_db, FolderType.Courses, folder);
+                    item.Parent = _fileHelper.GetFolder(_db, FolderType.Courses, folder);
                 }
                 else
-                    network.Parent = parent;
+                    item.Parent = parent;
             }
         }
     }
