@@ -137,7 +137,7 @@ namespace CourseEngine.Core
             }
 
             //  Update showcase lesson stats
-            foreach (var lesson in _folders.Where(f => f.CourseId == CourseEngine.Core.Constants.Capabilities.MKTS1_ID || f.CourseId == CourseEngine.Core.Constants.Capabilities.MKTS2_ID || f.CourseId == CourseEngine.Core.Constants.Capabilities.MKTS3_ID))
+            foreach (var lesson in _folders.Where(f => f.CourseId == Constants.Capabilities.MKTS1_ID || f.CourseId == Constants.Capabilities.MKTS2_ID || f.CourseId == Constants.Capabilities.MKTS3_ID))
             {
                 int pct = 0;
                 int slides = lesson.StudySlides;
