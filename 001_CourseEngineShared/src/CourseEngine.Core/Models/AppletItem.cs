@@ -19,7 +19,7 @@ namespace CourseEngine.Core.Models
         private bool _usesLocation;
         private bool _hasResources;
         private int _resourceVersion = 0;
-        private AppletStateType _state = 0;
+        private AppletStateType _state = AppletStateType.Running;
 
         public Dictionary<string, object> OpenOptions { [MethodImpl(MethodImplOptions.NoInlining)] set { _openOptions = value; } }
         public string ID { [MethodImpl(MethodImplOptions.NoInlining)] get { return _id; } [MethodImpl(MethodImplOptions.NoInlining)] set { _id = value; } }
