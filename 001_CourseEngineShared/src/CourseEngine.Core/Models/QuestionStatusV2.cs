@@ -49,7 +49,7 @@ namespace CourseEngine.Core.Models
             } 
             set
             {
-                _correctCount = value; ;
+                _correctCount = value;
             }
         }
         [DataMember]
