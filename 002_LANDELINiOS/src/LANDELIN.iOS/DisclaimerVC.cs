@@ -35,7 +35,7 @@ namespace LANDELIN.iOS
         public override void ViewDidLoad () {
             base.ViewDidLoad ();
 
-            btnAccept.TouchUpInside += gc;
+            btnAccept.TouchUpInside += btnAccept_TouchUpInside;
             webView.LoadHtmlString (ResourceLoader.GetString ("disclaimer.html"), null);
             LayoutSafe();
         }
@@ -68,7 +68,7 @@ namespace LANDELIN.iOS
             }
         }
 
-        void gc (object sender, EventArgs e) {
+        void btnAccept_TouchUpInside (object sender, EventArgs e) {
             DismissViewController (true, null);
         }
     }

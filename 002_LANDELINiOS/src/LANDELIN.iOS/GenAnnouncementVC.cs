@@ -43,8 +43,8 @@ namespace LANDELIN.iOS {
 
         public override void ViewDidLoad () {
             base.ViewDidLoad ();
-            btnRefresh.TouchUpInside += gh;
-            btnClose.TouchUpInside += gi;
+            btnRefresh.TouchUpInside += btnRefresh_TouchUpInside;
+            btnClose.TouchUpInside += btnClose_TouchUpInside;
             LayoutSafe ();
             if (_url.StartsWith ("http"))
                 webView.LoadRequest (new NSUrlRequest (new NSUrl (_url)));
@@ -173,11 +173,11 @@ namespace LANDELIN.iOS {
             }
         }
 
-        void gh (object sender, EventArgs e) {
+        void btnRefresh_TouchUpInside (object sender, EventArgs e) {
             webView.Reload ();
         }
 
-        void gi (object sender, EventArgs e) {
+        void btnClose_TouchUpInside (object sender, EventArgs e) {
             DismissViewController (true, null);
         }
     }

@@ -107,12 +107,12 @@ namespace LANDELIN.iOS {
 
         public override void ViewDidLoad () {
             base.ViewDidLoad ();
-            btnSearch.TouchUpInside += gt;
-            btnNotes.TouchUpInside += gu;
-            tabMode.ItemSelected += gv;
-            btnFavorites.TouchUpInside += gw;
-            btnNews.TouchUpInside += gx;
-            btnPopup.TouchUpInside += gy;
+            btnSearch.TouchUpInside += btnSearch_TouchUpInside;
+            btnNotes.TouchUpInside += btnNotes_TouchUpInside;
+            tabMode.ItemSelected += tabMode_ItemSelected;
+            btnFavorites.TouchUpInside += btnFavorites_TouchUpInside;
+            btnNews.TouchUpInside += btnNews_TouchUpInside;
+            btnPopup.TouchUpInside += btnPopup_TouchUpInside;
             ViewModel.Init (this);
 
             _refreshToken = TinyIoCContainer.Current.Resolve<ITinyMessengerHub> ().Subscribe<RefreshContentMessage> ((evt) => {
@@ -280,18 +280,18 @@ namespace LANDELIN.iOS {
             }
         }
 
-        void gt (object sender, EventArgs e) {
+        void btnSearch_TouchUpInside (object sender, EventArgs e) {
 
             var vc = new SearchSlidesVC ();
             NavigationController.PushViewController (vc, true);
         }
 
-        void gu (object sender, EventArgs e) {
+        void btnNotes_TouchUpInside (object sender, EventArgs e) {
             var vc = new SlideNotesVC ();
             NavigationController.PushViewController (vc, true);
         }
 
-        void gv (object sender, UITabBarItemEventArgs e) {
+        void tabMode_ItemSelected (object sender, UITabBarItemEventArgs e) {
             var item = e.Item;
             var mode = (StudySortModeTypes)(int)item.Tag;
             if (mode == StudySortModeTypes.StudySortModeEBooks) {
@@ -306,18 +306,18 @@ namespace LANDELIN.iOS {
             ViewModel.ViewDataReset ();
         }
 
-        void gw (object sender, EventArgs e) {
+        void btnFavorites_TouchUpInside (object sender, EventArgs e) {
             var vc = new FlaggedSlidesVC ();
             NavigationController.PushViewController (vc, true);
         }
 
-        void gx (object sender, EventArgs e) {
+        void btnNews_TouchUpInside (object sender, EventArgs e) {
             var path = System.IO.Path.Combine (ResourceLoader.getApplicationDirectory (), "Courses/ANNOUNCEMENTS-HTM/ANNOUNCEMENTS-HTMS/announcements.htm");
             var vc = new GenAnnouncementVC (path);
             NavigationController.PresentViewController (vc, true, null);
         }
 
-        void gy (object sender, EventArgs e) {
+        void btnPopup_TouchUpInside (object sender, EventArgs e) {
             layPopup.Hidden = !layPopup.Hidden;
         }
 

@@ -48,7 +48,7 @@ namespace LANDELIN.iOS {
 
         public override void ViewDidLoad () {
             base.ViewDidLoad ();
-            btnBack.TouchUpInside += fy;
+            btnBack.TouchUpInside += btnBack_TouchUpInside;
             if (_image != null) {
                 imageView.Image = _image;
                 if (imageView.Image.Size.Width < View.Frame.Width)
@@ -121,7 +121,7 @@ namespace LANDELIN.iOS {
             }
         }
 
-        void fy (object sender, EventArgs e) {
+        void btnBack_TouchUpInside (object sender, EventArgs e) {
             DismissViewController (true, null);
         }
     }
