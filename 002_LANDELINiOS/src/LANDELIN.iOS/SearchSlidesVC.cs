@@ -77,7 +77,7 @@ namespace LANDELIN.iOS
             AppState.CurrentUser.LastActivity = DateTime.UtcNow;
             Repo.Main.AddOrUpdate(AppState.CurrentUser);
             Refresh();
-            Cs.ShowKeywords(barSearch.Text);
+            Search.ShowKeywords(barSearch.Text);
         }
 
 		public override void ViewDidLayoutSubviews()
@@ -132,7 +132,7 @@ namespace LANDELIN.iOS
 
         void barSearch_TextChanged(object sender, UISearchBarTextChangedEventArgs e)
         {
-            Cs.ShowKeywords(e.SearchText);
+            Search.ShowKeywords(e.SearchText);
         }
 
         void barSearch_CancelButtonClicked(object sender, EventArgs e)

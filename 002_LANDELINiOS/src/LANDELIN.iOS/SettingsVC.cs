@@ -298,7 +298,7 @@ namespace LANDELIN.iOS
 			swResetTest.On = UIBool.On == Settings.ResetExamProgress;
 			swClearQuestionNotes.On = UIBool.On == Settings.ResetQuestionNote;
 			swClearSlideNotes.On = UIBool.On == Settings.ResetSlideNote;
-			swClearRefNotes.On = UIBool.On == Settings.ResetReferencelNote;
+			swClearRefNotes.On = UIBool.On == Settings.ResetReferenceNote;
 			swClearFavQuestions.On = UIBool.On == Settings.ResetQuestionFavorite;
 			swClearFavSlides.On = UIBool.On == Settings.ResetSlideFavorite;
 			swClearFavRefs.On = UIBool.On == Settings.ResetReferenceFavorite;
@@ -551,7 +551,7 @@ namespace LANDELIN.iOS
 			Settings.ResetExamProgress = swResetTest.On ? UIBool.On : UIBool.Off;
 			Settings.ResetQuestionNote = swClearQuestionNotes.On ? UIBool.On : UIBool.Off;
 			Settings.ResetSlideNote = swClearSlideNotes.On ? UIBool.On : UIBool.Off;
-			Settings.ResetReferencelNote = swClearRefNotes.On ? UIBool.On : UIBool.Off;
+			Settings.ResetReferenceNote = swClearRefNotes.On ? UIBool.On : UIBool.Off;
 			Settings.ResetQuestionFavorite = swClearFavQuestions.On ? UIBool.On : UIBool.Off;
 			Settings.ResetSlideFavorite = swClearFavSlides.On ? UIBool.On : UIBool.Off;
 			Settings.ResetReferenceFavorite = swClearFavRefs.On ? UIBool.On : UIBool.Off;

@@ -14,12 +14,12 @@ namespace LANDELIN.iOS {
 
         AppState AppState { get; } = new AppState ();
 
-        SlideSearch _cs;
+        SlideSearch _search;
 
         /// <summary>
         /// The search over the course's slides
         /// </summary>
-        SlideSearch Cs => _cs ??= new SlideSearch (this);
+        SlideSearch Search => _search ??= new SlideSearch (this);
 
         /// <summary>
         /// The slides found by the last search
@@ -137,7 +137,7 @@ namespace LANDELIN.iOS {
         /// <summary>
         /// A note's text as the page the notes list shows
         /// </summary>
-        public static string TaskBeenDone (string note) {
+        public static string NotePage (string note) {
             return $"<html><body style='font-family:-apple-system;font-size:14px'>{note}</body></html>";
         }
     }

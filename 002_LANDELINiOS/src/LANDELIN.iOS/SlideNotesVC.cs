@@ -185,7 +185,7 @@ namespace LANDELIN.iOS
 				{
 					var entry = vc.Repo.Note.GetItemAt(indexPath.Row);
 					c.ReadView.ScrollView.Bounces = false;
-					c.ReadView.LoadHtmlString(Appearance.TaskBeenDone(entry.Note.Replace("&nbsp;", "").Replace("&nbsp", "")), null);
+					c.ReadView.LoadHtmlString(Appearance.NotePage(entry.Note.Replace("&nbsp;", "").Replace("&nbsp", "")), null);
 				}
 			}
 

@@ -57,7 +57,7 @@ namespace LANDELIN.Core.Manager
         public static UIBool ResetExamProgress { get => AppGlobal.ResetTestResults.ToUIBool(); set => AppGlobal.ResetTestResults = value == UIBool.On; }
         public static UIBool ResetQuestionNote { get => AppGlobal.ResetQuestionNotes.ToUIBool(); set => AppGlobal.ResetQuestionNotes = value == UIBool.On; }
         public static UIBool ResetSlideNote { get => AppGlobal.ResetSlideNotes.ToUIBool(); set => AppGlobal.ResetSlideNotes = value == UIBool.On; }
-        public static UIBool ResetReferencelNote { get => AppGlobal.ResetReferenceNotes.ToUIBool(); set => AppGlobal.ResetReferenceNotes = value == UIBool.On; }
+        public static UIBool ResetReferenceNote { get => AppGlobal.ResetReferenceNotes.ToUIBool(); set => AppGlobal.ResetReferenceNotes = value == UIBool.On; }
         public static UIBool ResetQuestionFavorite { get => AppGlobal.ResetQuestionFavorites.ToUIBool(); set => AppGlobal.ResetQuestionFavorites = value == UIBool.On; }
         public static UIBool ResetSlideFavorite { get => AppGlobal.ResetSlideFavorites.ToUIBool(); set => AppGlobal.ResetSlideFavorites = value == UIBool.On; }
         public static UIBool ResetReferenceFavorite { get => AppGlobal.ResetReferenceFavorites.ToUIBool(); set => AppGlobal.ResetReferenceFavorites = value == UIBool.On; }
@@ -88,7 +88,7 @@ namespace LANDELIN.Core.Manager
                 model.ClearAllQuestionNotes();
             if (Settings.ResetSlideNote == UIBool.On)
                 model.ClearAllSlideNotes();
-            if (Settings.ResetReferencelNote == UIBool.On)
+            if (Settings.ResetReferenceNote == UIBool.On)
                 model.ClearAllReferenceNotes();
             if (Settings.ResetQuestionFavorite == UIBool.On)
                 model.ClearAllQuestionBookmarks();
