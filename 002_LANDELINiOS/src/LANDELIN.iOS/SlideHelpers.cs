@@ -79,7 +79,7 @@ namespace LANDELIN.iOS {
     /// <summary>
     /// Writes the page's saved data to a text file
     /// </summary>
-    public class System_File_Copy {
+    public class TextFileWriter {
         public const string TEMP = "temp";
 
         public static void CreateNewTextFile (string path) {

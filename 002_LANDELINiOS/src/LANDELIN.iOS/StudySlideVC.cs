@@ -762,10 +762,10 @@ namespace LANDELIN.iOS
                                         {
                                             if (!System.IO.File.Exists(loc + "user.txt"))
                                             {
-                                                System_File_Copy.CreateNewTextFile(loc + "user.txt");
+                                                TextFileWriter.CreateNewTextFile(loc + "user.txt");
                                             }
-                                            System_File_Copy _System_File_Copy = new System_File_Copy();
-                                            _System_File_Copy.Copy(System_File_Copy.TEMP, loc + "user.txt", serialized);
+                                            TextFileWriter writer = new TextFileWriter();
+                                            writer.Copy(TextFileWriter.TEMP, loc + "user.txt", serialized);
 
                                             return serialized;
 
