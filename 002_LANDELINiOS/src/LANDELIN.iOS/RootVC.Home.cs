@@ -44,7 +44,7 @@ namespace LANDELIN.iOS
 		/// <summary>
 		/// The ad banner of the popup: no ad service runs here, so there is none.
 		/// </summary>
-		AdPopup PHR => null;
+		AdPopup AdPopup => null;
 
 		// The open menu: the width of the screen below the status bar (iPad) or the screen's lower part (iPhone)
 		CGRect LayPopupRegular => new CGRect(0, 20, View.Frame.Width, View.Frame.Height - 20);

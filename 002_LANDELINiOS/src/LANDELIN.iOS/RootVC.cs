@@ -426,20 +426,20 @@ namespace LANDELIN.iOS
 
 			this.Subscribe<RefreshContentMessage>(OnRefreshContent);
 
-			if (PHR != null)
+			if (AdPopup != null)
 			{
-				PHR.BannerView.AdReceived += (sender, e) =>
+				AdPopup.BannerView.AdReceived += (sender, e) =>
 				{
 					if (e)
 					{
 						layPopup.Hidden = true;
 
-						layControllers.Frame = PHR.PopupFrame;
+						layControllers.Frame = AdPopup.PopupFrame;
 
 						// Dismiss button
-						CGRect dismissFrame = PHR.dismissButton.Frame;
-						dismissFrame.Y = PHR.BannerView.Frame.Y - (dismissFrame.Height / 2);
-						PHR.dismissButton.Frame = dismissFrame;
+						CGRect dismissFrame = AdPopup.dismissButton.Frame;
+						dismissFrame.Y = AdPopup.BannerView.Frame.Y - (dismissFrame.Height / 2);
+						AdPopup.dismissButton.Frame = dismissFrame;
 
 						// Container
 						layControllers.Hidden = true;
