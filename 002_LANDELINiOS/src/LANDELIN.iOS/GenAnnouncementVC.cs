@@ -142,7 +142,7 @@ namespace LANDELIN.iOS {
 
         [Export ("webView:didFailProvisionalNavigation:withError:")]
         public void DidFailProvisionalNavigation (WKWebView webView, WKNavigation navigation, NSError error) {
-            var msg = String.Format ("<font color='#AAAAAA'><div style='text-align:center;'>{0}<br />&nbsp;<br />{1}</div></font>", Course.D ("XDLG_UNAB"), Course.D ("XDLG_TRYL"));
+            var msg = String.Format ("<font color='#AAAAAA'><div style='text-align:center;'>{0}<br />&nbsp;<br />{1}</div></font>", Course.DialogText ("XDLG_UNAB"), Course.DialogText ("XDLG_TRYL"));
             webView.LoadHtmlString (msg, null);
         }
 

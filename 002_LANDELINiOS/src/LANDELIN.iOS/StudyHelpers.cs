@@ -92,7 +92,7 @@ namespace LANDELIN.iOS {
         /// <summary>
         /// The course's dialog text for a key
         /// </summary>
-        public static string D (string key) {
+        public static string DialogText (string key) {
             return Strings.Localize (key);
         }
     }
