@@ -21,16 +21,16 @@ namespace LANDELIN.iOS
 
     public static class UserNotification
     {
-        public enum enum_status { NotDetermined, Denied, Authorized }
+        public enum AuthorizationStatus { NotDetermined, Denied, Authorized }
     }
 
     public static class Notifications
     {
-        public static Task<UserNotification.enum_status> CheckAuthorization()
+        public static Task<UserNotification.AuthorizationStatus> CheckAuthorization()
         {
-            var result = new TaskCompletionSource<UserNotification.enum_status>();
+            var result = new TaskCompletionSource<UserNotification.AuthorizationStatus>();
             UNUserNotificationCenter.Current.RequestAuthorization(UNAuthorizationOptions.Alert, (granted, error) =>
-                result.TrySetResult(granted ? UserNotification.enum_status.Authorized : UserNotification.enum_status.Denied));
+                result.TrySetResult(granted ? UserNotification.AuthorizationStatus.Authorized : UserNotification.AuthorizationStatus.Denied));
             return result.Task;
         }
     }

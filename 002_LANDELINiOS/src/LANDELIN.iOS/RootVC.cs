@@ -140,8 +140,8 @@ namespace LANDELIN.iOS
 			Task.Run(async () => await Controller.SetupMenuController(new MenuController(), Settings.Default.ShowSGT)).Wait();
 
 			// Check notification setting
-			var usn = Task.Run(async () => await Notifications.CheckAuthorization()).Result;
-			if (usn != UserNotification.enum_status.Authorized)
+			var status = Task.Run(async () => await Notifications.CheckAuthorization()).Result;
+			if (status != UserNotification.AuthorizationStatus.Authorized)
 			{
 				var defaults = new NSUserDefaults("group.com.landelin.daemon", NSUserDefaultsType.SuiteName);
 				defaults.RemoveObject("notifications");
