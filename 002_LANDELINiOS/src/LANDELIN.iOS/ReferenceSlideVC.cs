@@ -173,9 +173,9 @@ namespace LANDELIN.iOS
                 await Task.Delay(1);
                 var idx = 0;
                 Links.Clear();
-                foreach (var v2 in _slides)
+                foreach (var reference in _slides)
                 {
-                    var link = ReferenceV2Service.GetLocalImageWithSize(v2.Link, THUMBNAIL_WIDTH);
+                    var link = ReferenceV2Service.GetLocalImageWithSize(reference.Link, THUMBNAIL_WIDTH);
                     if (string.IsNullOrEmpty(link))
                         continue;
                     UIButton button;
@@ -183,15 +183,15 @@ namespace LANDELIN.iOS
                     // iPhone - empty/no image, a filled circle, or small unfilled square
                     if (UserInterfaceIdiomIsPhone)
                     {
-                        if (string.IsNullOrEmpty(v2.Link))
+                        if (string.IsNullOrEmpty(reference.Link))
                         {
                             button = new CirclesButton(frame);
                         }
-                        else if (v2.ReferenceID == _slides[_index].ReferenceID)
+                        else if (reference.ReferenceID == _slides[_index].ReferenceID)
                         {
                             button = new FilledButton(frame);
                         }
-                        else if (v2.FavoriteCourseID > 0m || v2.NotesCourseID > 0m && !App.Authenticated || v2.NotesCourseID > 0m && App.Authenticated && v2.NotesCourseID == CourseService.CurrentCourse.CourseID)
+                        else if (reference.FavoriteCourseID > 0m || reference.NotesCourseID > 0m && !App.Authenticated || reference.NotesCourseID > 0m && App.Authenticated && reference.NotesCourseID == CourseService.CurrentCourse.CourseID)
                         {
                             button = new SquareButton(frame);
                         }
@@ -204,11 +204,11 @@ namespace LANDELIN.iOS
                     // iPad - empty/no image, a filled corners, or unfilled corners
                     else
                     {
-                        if (string.IsNullOrEmpty(v2.Link))
+                        if (string.IsNullOrEmpty(reference.Link))
                         {
                             button = new CornersButton(frame);
                         }
-                        else if (v2.ReferenceID == _slides[_index].ReferenceID)
+                        else if (reference.ReferenceID == _slides[_index].ReferenceID)
                         {
                             button = new FilledCornersButton(frame);
                         }
