@@ -121,11 +121,11 @@ namespace LANDELIN.iOS {
 
 				foreach (var folderFlag in flagBookmarks) {
 					if (folderFlag.bookmarks.Count > 0) {
-						var flag = new SlideV2();
-						flag.slideReferenceId = folderFlag.bookmarks[0].slideReferenceId;
-						flag.displayedText = folderFlag.name;
+						var folderSlide = new SlideV2();
+						folderSlide.slideReferenceId = folderFlag.bookmarks[0].slideReferenceId;
+						folderSlide.displayedText = folderFlag.name;
 
-						_slides.Add(flag);
+						_slides.Add(folderSlide);
 					}
 				}
 				
