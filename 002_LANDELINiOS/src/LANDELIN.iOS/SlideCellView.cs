@@ -52,7 +52,7 @@ namespace LANDELIN.iOS {
                     var user = App.BLL.Slides.GetUserForHighlightedSlides();
                     var slideLastAccess = App.BLL.Slides.CacheImplementation().GetLastAccessDate(user, "Slide", value.id.ToString());
 
-                    if (slideLastAccess.Date == new DateTime(2017, 9, 1, 0, 0, 1, DateTimeKind.Utc).Date) {
+                    if (slideLastAccess.Date == AccessDates.Never.Date) {
                         this.lblSlide.Text = (_slide.sortOrder > 0 ? _slide.sortOrder + ". " : "") +
                             _slide.displayedText.Replace("\r\n", " ").Replace("\n", " ").Replace("<br>", " ");
                     } else {

@@ -41,8 +41,8 @@ namespace LANDELIN.iOS {
 				var user = App.BLL.Slides.GetUserForHighlightedSlides();
 				var unitLastAccess = App.BLL.Slides.CacheImplementation().GetLastAccessDate(user, "LearnUnit", value.id.ToString());
 
-				if (App.BLL.Slides.CacheImplementation().GetFirstAccessDate(user, "LearnUnit", value.id.ToString()).Date == new DateTime(2017, 9, 1, 0, 0, 1, DateTimeKind.Utc).Date ||
-					unitLastAccess.Date == new DateTime(2017, 9, 1, 0, 0, 1, DateTimeKind.Utc).Date)
+				if (App.BLL.Slides.CacheImplementation().GetFirstAccessDate(user, "LearnUnit", value.id.ToString()).Date == AccessDates.Never.Date ||
+					unitLastAccess.Date == AccessDates.Never.Date)
 					this.lblAccessDate.Text = "";
 				else
 					this.lblAccessDate.Text = unitLastAccess.ToString("d MMM") + " at " + unitLastAccess.ToString("HH:mm");
