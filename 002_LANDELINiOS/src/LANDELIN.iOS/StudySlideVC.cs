@@ -383,7 +383,7 @@ namespace LANDELIN.iOS
                     (float)indLoading.Frame.Size.Width,
                     (float)indLoading.Frame.Size.Height);
 
-                UIView tb = (UIView)this.View.ViewWithTag(idx);
+                UIView tb = this.View.ViewWithTag(idx);
                 if (tb != null)
                 {
                     layScrollContainer.BackgroundColor = CEColor.EdSlideBkg.ToUIColor();
