@@ -279,8 +279,7 @@ namespace LANDELIN.iOS
 			}
 
 			var json = File.ReadAllText(fln);
-			var nr = JsonUtility.FromJson<List<NewsItem>>(json);
-			News = nr;
+			News = JsonUtility.FromJson<List<NewsItem>>(json);
 			News.Sort((x, y) => DateTime.Parse(y.CreateDate).CompareTo(DateTime.Parse(x.CreateDate)));
 
 			// Save for later
