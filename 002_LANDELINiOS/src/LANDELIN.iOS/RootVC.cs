@@ -125,13 +125,11 @@ namespace LANDELIN.iOS
 			var t1 = Task.Run(async () => await IOUtility.RunCommand(() => FileUtility.CopyDirectory(NSBundle.MainBundle.BundlePath + $"/{CourseEngine.Core.Enums.DirectoryType.Content}", Controller.ContentPath, overwrite: false)));
 
 			_firstStart = !File.Exists(Controller.SettingsPath + "/settings.json");
-			var t2 = Task.Run(async () => await new SettingsData().InitDataAsync(snippetDate: runDate));
-			var initSettings = t2.Result;
+			var initSettings = Task.Run(async () => await new SettingsData().InitDataAsync(snippetDate: runDate)).Result;
 
 			Controller.Instance.TrackingData.SetContext(initSettings.Data);
 
-			var t3 = Task.Run(async () => await Controller.Instance.TrackingData.InitDataAsync());
-			var initTracking = t3.Result;
+			var initTracking = Task.Run(async () => await Controller.Instance.TrackingData.InitDataAsync()).Result;
 
 			JsonUtility.JsonPath = Controller.ContentPath;
 			var t4 = Task.Run(async () => await Credential.InitDataAsync());
@@ -289,9 +287,9 @@ namespace LANDELIN.iOS
 			if (AppDelegate.Notifications?.ItemsToDelete?.Count > 0)
 			{
 				var filtered = News.FindAll(x => AppDelegate.Notifications.ItemsToDelete.Contains(x.CreateDate));
-				foreach (var nr1 in filtered)
+				foreach (var item in filtered)
 				{
-					News.Remove(nr1);
+					News.Remove(item);
 				}
 			}
 
@@ -526,10 +524,9 @@ namespace LANDELIN.iOS
 		public void ShowMenu(int footerHeight)
 		{
 			var nav = _controllers.First() as UINavigationController;
-			var nav1 = nav_popup;
 
 			nav.PushViewController(Controller.Controllers.First(), false);
-			nav1.PopViewController(false);
+			nav_popup.PopViewController(false);
 
 			Controller.Instance.CurrentDataSource = DataSources.UPDATE;
 			Controller.Instance.CurrentAppFilename = "";
