@@ -195,9 +195,7 @@ namespace LANDELIN.iOS {
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath) {
 				switch (indexPath.Section) {
 					case (0):
-						var si = vc.Slides[indexPath.Row];
-
-						((SlideCellView) cell).Slide = si;
+						((SlideCellView) cell).Slide = vc.Slides[indexPath.Row];
 						
 						break;
 

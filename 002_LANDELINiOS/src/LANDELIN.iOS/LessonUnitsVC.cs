@@ -191,10 +191,7 @@ namespace LANDELIN.iOS {
 			public override void WillDisplay(UITableView tableView, UITableViewCell cell, NSIndexPath indexPath) {
 				switch (indexPath.Section) {
 					case 0:
-						var lb = vc.Units[indexPath.Row];
-
-						var c = ((UnitCellView) cell);
-						c.Unit = lb;
+						((UnitCellView) cell).Unit = vc.Units[indexPath.Row];
 						break;
 
 					default:
