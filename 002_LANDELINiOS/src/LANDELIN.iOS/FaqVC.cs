@@ -81,8 +81,7 @@ namespace LANDELIN.iOS
 
             public override void RowSelected(UITableView tableView, Foundation.NSIndexPath indexPath)
             {
-                var answer = explanations[indexPath.Row];
-                vc.ShowFaq(questions[indexPath.Row], answer);
+                vc.ShowFaq(questions[indexPath.Row], explanations[indexPath.Row]);
             }
         }
 
@@ -149,8 +148,7 @@ namespace LANDELIN.iOS
             btnDismiss.TouchUpInside += btnDismiss_TouchUpInside;
             btnPopup.TouchUpInside += btnPopup_TouchUpInside;
             tv.RegisterNibForCellReuse(FaqCell.Nib, FaqCell.Key);
-            var s = new FaqTableSource(this);
-            tv.Source = s;
+            tv.Source = new FaqTableSource(this);
 
             tv.EstimatedRowHeight = 100;
             tv.RowHeight = UITableView.AutomaticDimension;
