@@ -745,7 +745,7 @@ namespace LANDELIN.iOS
                 {
                     case "serialization":
                         {
-                            var serialC = _javascriptProvider.Clients["children"].Last();
+                            var childClient = _javascriptProvider.Clients["children"].Last();
                             switch (args["serialization"])
                             {
                                 // NOTES from installed courses can no longer be updated where those
@@ -777,7 +777,7 @@ namespace LANDELIN.iOS
                                         }
                                     });
 
-                                    serialC.Send("serialization", _result);
+                                    childClient.Send("serialization", _result);
                                     break;
 
                                 case "restore":
@@ -799,8 +799,7 @@ namespace LANDELIN.iOS
         {
             BeginInvokeOnMainThread(async () =>
             {
-                var serialC = _javascriptProvider.Clients["children"].Last();
-                serialC.Send("notes", notes);
+                _javascriptProvider.Clients["children"].Last().Send("notes", notes);
             });
         }
         #endregion UI Events
@@ -1020,8 +1019,7 @@ namespace LANDELIN.iOS
             public override void RowSelected(UITableView tableView, Foundation.NSIndexPath indexPath)
             {
                 tableView.CellAt(indexPath).Selected = false;
-                string _curCell = vc.Links[indexPath.Row];
-                vc.GoToLink(_curCell);
+                vc.GoToLink(vc.Links[indexPath.Row]);
             }
         }
         #endregion
