@@ -439,15 +439,15 @@ namespace LANDELIN.iOS
                     else
                         ctr = beforeCtr - 5 + Math.Min(Links.Count - afterCtr, 9);
                 }
-                var tmp = 1;
+                var buttonNumber = 1;
                 foreach (var c in layScrollContainer.Subviews)
                 {
                     if (c is UIButton)
                     {
                         var button = c as UIButton;
-                        if (tmp <= ctr || (Links.Count - tmp) < (10 - ctr - 1))
+                        if (buttonNumber <= ctr || (Links.Count - buttonNumber) < (10 - ctr - 1))
                             button.Hidden = true;
-                        tmp++;
+                        buttonNumber++;
                     }
                 }
             }

@@ -185,17 +185,17 @@ namespace LANDELIN.iOS
 
         void btnSaveNotes_TouchUpInside(object sender, EventArgs e)
         {
-            var n = Repo.Note.GetItemBySlideId(_slide.Id);
-            if (n == null)
+            var note = Repo.Note.GetItemBySlideId(_slide.Id);
+            if (note == null)
             {
-                n = Repo.Note.CreateNote(_slide.Id, txvNotes.Text);
+                note = Repo.Note.CreateNote(_slide.Id, txvNotes.Text);
             }
             else
 			{
-                n.Note = txvNotes.Text;
+                note.Note = txvNotes.Text;
             }
 
-            Repo.Main.AddOrUpdate(n);
+            Repo.Main.AddOrUpdate(note);
         }
 
         void btnDeleteNotes_TouchUpInside(object sender, EventArgs e)
