@@ -474,22 +474,22 @@ namespace LANDELIN.iOS
                 }
                 if (UserInterfaceIdiomIsPhone)
                 {
-                    var idx2 = 0;
+                    var buttonIdx = 0;
                     foreach (var c in layScrollContainer.Subviews)
                     {
                         if (c is FilledButton)
                         {
                             var button = c as FilledButton;
-                            if (button.Button.CurrentImage != null && idx == idx2)
+                            if (button.Button.CurrentImage != null && idx == buttonIdx)
                             {
                                 button.SetImage(button.Button.CurrentImage, UIControlState.Normal);
                                 button.ImageView.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
-                                var frame = new CGRect(idx2 * (THUMBNAIL_WIDTH + THUMBNAIL_SPACING), 0, THUMBNAIL_WIDTH - THUMBNAIL_SPACING, THUMBNAIL_WIDTH - THUMBNAIL_SPACING);
+                                var frame = new CGRect(buttonIdx * (THUMBNAIL_WIDTH + THUMBNAIL_SPACING), 0, THUMBNAIL_WIDTH - THUMBNAIL_SPACING, THUMBNAIL_WIDTH - THUMBNAIL_SPACING);
                                 button.Frame = frame;
                                 button.ImageEdgeInsets = new UIEdgeInsets(0, 0, 0, 0);
                                 break;
                             }
-                            idx2++;
+                            buttonIdx++;
                         }
                     }
                 }
