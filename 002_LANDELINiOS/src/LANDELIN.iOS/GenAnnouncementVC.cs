@@ -74,9 +74,9 @@ namespace LANDELIN.iOS {
         }
 
         private void LayoutSafe () {
-            var v = UIApplication.SharedApplication.KeyWindow;
-            if (v != null) {
-                var top = v.SafeAreaInsets.Top;
+            var window = UIApplication.SharedApplication.KeyWindow;
+            if (window != null) {
+                var top = window.SafeAreaInsets.Top;
                 if (top > 0) {
                     var frame = laySafe.Frame;
                     frame.Y = top - 4;

@@ -252,10 +252,8 @@ namespace LANDELIN.iOS
 		// Layout stuff
 		private void LayoutSafe()
 		{
-			var r = SafeLeft.ActualSafeArea;
-			var w = r.Width;
-			var h = r.Height;
-			CGRect frame = new CGRect(0, 0, w, h);
+			var safeArea = SafeLeft.ActualSafeArea;
+			CGRect frame = new CGRect(0, 0, safeArea.Width, safeArea.Height);
 
 			SafeTop.Frame = frame;
 			SafeBottom.Frame = frame;
