@@ -122,7 +122,7 @@ namespace LANDELIN.iOS
 				runDate = DateTime.Parse(Settings.Default.LastRun);
 
 			// Initialize models
-			var t1 = Task.Run(async () => await IOUtility.RunCommand(() => FileUtility.CopyDirectory(NSBundle.MainBundle.BundlePath + $"/{CourseEngine.Core.Enums.DirectoryType.Content}", Controller.ContentPath, overwrite: false)));
+			var copyContent = Task.Run(async () => await IOUtility.RunCommand(() => FileUtility.CopyDirectory(NSBundle.MainBundle.BundlePath + $"/{CourseEngine.Core.Enums.DirectoryType.Content}", Controller.ContentPath, overwrite: false)));
 
 			_firstStart = !File.Exists(Controller.SettingsPath + "/settings.json");
 			var initSettings = Task.Run(async () => await new SettingsData().InitDataAsync(snippetDate: runDate)).Result;
@@ -150,7 +150,7 @@ namespace LANDELIN.iOS
 			}
 
 			// Init controller
-			t1.Wait();
+			copyContent.Wait();
 			var filters = Settings.Default.Filter.Split(',');
 			var folder = DataSources.Categories[DataSources.Category];
 			Controller.Instance.InitData(snippetDate: Settings.Default.LastRun, type: Controller.GetMasterFileType(), profile: folder, filters: filters);
