@@ -107,7 +107,7 @@ namespace pdgdev.iOS
         public static UIColor Black => UIColor.Black;
         public static UIColor White => UIColor.White;
         public static UIColor Blue => UIColor.FromRGB(0, 122, 255);
-        public static double TempInterval => 0.3;
+        public static double AnimationDuration => 0.3;
 
         static bool IsPhone => UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Phone;
 

@@ -480,7 +480,7 @@ namespace LANDELIN.iOS
 
 			bgView.Frame = View.Frame;
 			bgView.Hidden = false;
-			UIView.Animate(Ui.TempInterval, 0.2f, UIViewAnimationOptions.CurveEaseOut,
+			UIView.Animate(Ui.AnimationDuration, 0.2f, UIViewAnimationOptions.CurveEaseOut,
 				() =>
 				{
 					layPopup.Frame = frame;
@@ -498,7 +498,7 @@ namespace LANDELIN.iOS
 				new CGRect(-btnPopup.Frame.Width - 5, View.Frame.Height - footerHeight - _currentOffset,
 					btnPopup.Frame.Width, btnPopup.Frame.Height));
 
-			UIView.Animate(Ui.TempInterval, 0.2f, UIViewAnimationOptions.CurveEaseOut,
+			UIView.Animate(Ui.AnimationDuration, 0.2f, UIViewAnimationOptions.CurveEaseOut,
 				() =>
 				{
 					layPopup.Frame = frame;
