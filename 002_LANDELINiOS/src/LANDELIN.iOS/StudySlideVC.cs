@@ -356,11 +356,11 @@ namespace LANDELIN.iOS
             RefreshLinks();
 
             // Update the rest of the header fields
-            foreach (var _unit in App.Selected.Units)
+            foreach (var unit in App.Selected.Units)
             {
-                if (_unit.Id == _slides[_index].UnitId && !_favorites && !_search)
+                if (unit.Id == _slides[_index].UnitId && !_favorites && !_search)
                 {
-                    lblUnit.Text = _unit.Name;
+                    lblUnit.Text = unit.Name;
                 }
             }
             lblSlide.Text = _slides[_index].SlideName;
@@ -466,7 +466,7 @@ namespace LANDELIN.iOS
                 }
             }
 
-            var index = _slides.FindIndex(_slide => string.Equals(_slide.SlideName, slideName, StringComparison.OrdinalIgnoreCase));
+            var index = _slides.FindIndex(slide => string.Equals(slide.SlideName, slideName, StringComparison.OrdinalIgnoreCase));
             if (index < 0)
                 return;
             _index = index;
@@ -591,7 +591,7 @@ namespace LANDELIN.iOS
                 iconSize * 4 + marginBetweenIcons + marginBetweenSwipes,
                 iconSize * 4);
             x = Convert.ToSingle(layNext.Frame.X);
-            // has to be the button within - or UIButton bug!!
+            // has to be the button within - or UIButtonb u g!!
             btnNext.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
             // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
             btnGotoEnd.Frame = new CGRect(iconSize * 2 + 20, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
