@@ -591,9 +591,9 @@ namespace LANDELIN.iOS
                 iconSize * 4 + marginBetweenIcons + marginBetweenSwipes,
                 iconSize * 4);
             x = Convert.ToSingle(layNext.Frame.X);
-            // has to be the button within - or UIButtonb u g!!
+            // has to be the button within - or UIButton bug!!
             btnNext.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
-            // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
+            // Has to be on top of UIButton bug so that the touch input isn't blocked!!!
             btnGotoEnd.Frame = new CGRect(iconSize * 2 + 20, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
             if (_notes == false && !_highlightsWired)
             {
@@ -609,9 +609,9 @@ namespace LANDELIN.iOS
                 iconSize * 4);
             x = Convert.ToSingle(layPrior.Frame.X + 20);
 
-            // has to be the button within - or UIButtonb u g!! 
+            // has to be the button within - or UIButton bug!! 
             btnPrior.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
-            // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
+            // Has to be on top of UIButton bug so that the touch input isn't blocked!!!
             btnGotoStart.Frame = new CGRect(4, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
             if (_notes == false && !_highlightsWired)
             {
