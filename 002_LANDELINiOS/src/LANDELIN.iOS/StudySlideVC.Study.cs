@@ -59,7 +59,7 @@ namespace LANDELIN.iOS {
         /// <summary>
         /// Puts a thumbnail per slide in the scroller (tagged with the slide's index), each going to its slide
         /// </summary>
-        void GeneratePreviewsAsync (int index) {
+        void GeneratePreviews (int index) {
             for (int i = 0; i < _slides.Count; i++) {
                 var idx = i;
                 var thumb = new UIButton (new CGRect (i * (THUMBNAIL_WIDTH + THUMBNAIL_SPACING), 0, THUMBNAIL_WIDTH, THUMBNAIL_WIDTH)) { Tag = i };

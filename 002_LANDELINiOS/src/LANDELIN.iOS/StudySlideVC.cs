@@ -238,7 +238,7 @@ namespace LANDELIN.iOS
         {
             if (_scrollerReady == false)
             {
-                GeneratePreviewsAsync(_index);
+                GeneratePreviews(_index);
                 _scrollerReady = true;
             }
         }
