@@ -55,9 +55,9 @@ namespace LANDELIN.iOS
             _javascriptProvider.InitWeb(webView);
 
             //- Load any saved notes in the text view
-            var notes = Repo.Note.GetItemBySlideId(_slide.Id);
-            if (notes != null)
-                txvNotes.Text = notes.Note;
+            var note = Repo.Note.GetItemBySlideId(_slide.Id);
+            if (note != null)
+                txvNotes.Text = note.Note;
 
             ShowSlide();
             InitPadUI();
@@ -131,10 +131,9 @@ namespace LANDELIN.iOS
 
         private void ShowNotes()
 		{
-            var vWidth = View.Bounds.Width;
+            var width = View.Bounds.Width;
             var vHeight = View.Bounds.Height;
 
-            var width = vWidth;
             var holderHeight = 400;
 
             layNotesHolder.Frame = new CoreGraphics.CGRect(0, vHeight - holderHeight, width, holderHeight);
