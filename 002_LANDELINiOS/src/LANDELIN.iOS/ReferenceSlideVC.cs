@@ -218,9 +218,7 @@ namespace LANDELIN.iOS
                         }
                     }
                     Links.Add(link);
-                    var task = NativeImagingService.SetImageTask(link);
-                    await task;
-                    var image = (UIImage)task.Result;
+                    var image = (UIImage)await NativeImagingService.SetImageTask(link);
                     button.SetImage(image, UIControlState.Normal);
                     button.ImageView.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
                     button.ImageEdgeInsets = new UIEdgeInsets(0, 0, 0, 0);
