@@ -700,8 +700,7 @@ namespace LANDELIN.iOS
                     Debug.WriteLine("iOS StudySlideVC.CalledFromScript: " + args);
                     if (args.StartsWith("http"))
                     {
-                        var URL = new NSUrl(args);
-                        UIApplication.SharedApplication.OpenUrl(URL);
+                        UIApplication.SharedApplication.OpenUrl(new NSUrl(args));
                     }
                     else
                     {
