@@ -118,7 +118,7 @@ namespace LANDELIN.iOS
 			EssentialsController.Instance.OnAudioCompleted += (s, e) => Controller.Instance.AudioPlayerMessage.Publish(new TempMessage { Value = "eof" });
 
 			DateTime runDate = DateTime.Now;
-			if (JsonUtility.ParseDateIso8601(Settings.Default.LastRun, out DateTime temp))
+			if (JsonUtility.ParseDateIso8601(Settings.Default.LastRun, out _))
 				runDate = DateTime.Parse(Settings.Default.LastRun);
 
 			// Initialize models
