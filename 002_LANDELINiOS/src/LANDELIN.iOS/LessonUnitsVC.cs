@@ -117,7 +117,7 @@ namespace LANDELIN.iOS {
 				}
 
 				this.Lesson.RefreshCompleteness();
-				Task t = Task.Factory.StartNew(() => {
+				Task.Factory.StartNew(() => {
 					Lesson.Save();
 				});
 
