@@ -383,8 +383,8 @@ namespace LANDELIN.iOS
                     (float)indLoading.Frame.Size.Width,
                     (float)indLoading.Frame.Size.Height);
 
-                UIView tb = this.View.ViewWithTag(idx);
-                if (tb != null)
+                UIView thumb = this.View.ViewWithTag(idx);
+                if (thumb != null)
                 {
                     layScrollContainer.BackgroundColor = CEColor.EdSlideBkg.ToUIColor();
 
@@ -392,10 +392,10 @@ namespace LANDELIN.iOS
                     float totalWidth = (float)this.layScroll.ContentSize.Width;
                     float visibleWidth = (float)this.layScroll.Frame.Width;
                     RectangleF bounds = new RectangleF(
-                        Convert.ToSingle((tb.Frame.X + (tb.Frame.Width / 2)) - (visibleWidth / 2)),
+                        Convert.ToSingle((thumb.Frame.X + (thumb.Frame.Width / 2)) - (visibleWidth / 2)),
                         0.0f,
                         visibleWidth,
-                        Convert.ToSingle(tb.Frame.Height)
+                        Convert.ToSingle(thumb.Frame.Height)
                     );
 
                     if (bounds.X > totalWidth - visibleWidth)
