@@ -35,7 +35,7 @@ namespace LANDELIN.iOS
         public override void ViewDidLoad () {
             base.ViewDidLoad ();
 
-            btnAccept.TouchUpInside += gc;
+            btnAccept.TouchUpInside += btnAccept_TouchUpInside;
             webView.LoadHtmlString (ResourceLoader.GetString ("disclaimer.html"), null);
             LayoutSafe();
         }
@@ -45,9 +45,9 @@ namespace LANDELIN.iOS
         }
 
         private void LayoutSafe () {
-            var v = UIApplication.SharedApplication.KeyWindow;
-            if (v != null) {
-                var top = v.SafeAreaInsets.Top;
+            var window = UIApplication.SharedApplication.KeyWindow;
+            if (window != null) {
+                var top = window.SafeAreaInsets.Top;
                 if (top > 0) {
                     var frame = laySafe.Frame;
                     frame.Y = top - 4;
@@ -68,7 +68,7 @@ namespace LANDELIN.iOS
             }
         }
 
-        void gc (object sender, EventArgs e) {
+        void btnAccept_TouchUpInside (object sender, EventArgs e) {
             DismissViewController (true, null);
         }
     }

@@ -43,8 +43,8 @@ namespace LANDELIN.iOS {
 
         public override void ViewDidLoad () {
             base.ViewDidLoad ();
-            btnRefresh.TouchUpInside += gh;
-            btnClose.TouchUpInside += gi;
+            btnRefresh.TouchUpInside += btnRefresh_TouchUpInside;
+            btnClose.TouchUpInside += btnClose_TouchUpInside;
             LayoutSafe ();
             if (_url.StartsWith ("http"))
                 webView.LoadRequest (new NSUrlRequest (new NSUrl (_url)));
@@ -74,9 +74,9 @@ namespace LANDELIN.iOS {
         }
 
         private void LayoutSafe () {
-            var v = UIApplication.SharedApplication.KeyWindow;
-            if (v != null) {
-                var top = v.SafeAreaInsets.Top;
+            var window = UIApplication.SharedApplication.KeyWindow;
+            if (window != null) {
+                var top = window.SafeAreaInsets.Top;
                 if (top > 0) {
                     var frame = laySafe.Frame;
                     frame.Y = top - 4;
@@ -142,7 +142,7 @@ namespace LANDELIN.iOS {
 
         [Export ("webView:didFailProvisionalNavigation:withError:")]
         public void DidFailProvisionalNavigation (WKWebView webView, WKNavigation navigation, NSError error) {
-            var msg = String.Format ("<font color='#AAAAAA'><div style='text-align:center;'>{0}<br />&nbsp;<br />{1}</div></font>", Course.D ("XDLG_UNAB"), Course.D ("XDLG_TRYL"));
+            var msg = String.Format ("<font color='#AAAAAA'><div style='text-align:center;'>{0}<br />&nbsp;<br />{1}</div></font>", Course.DialogText ("XDLG_UNAB"), Course.DialogText ("XDLG_TRYL"));
             webView.LoadHtmlString (msg, null);
         }
 
@@ -173,11 +173,11 @@ namespace LANDELIN.iOS {
             }
         }
 
-        void gh (object sender, EventArgs e) {
+        void btnRefresh_TouchUpInside (object sender, EventArgs e) {
             webView.Reload ();
         }
 
-        void gi (object sender, EventArgs e) {
+        void btnClose_TouchUpInside (object sender, EventArgs e) {
             DismissViewController (true, null);
         }
     }

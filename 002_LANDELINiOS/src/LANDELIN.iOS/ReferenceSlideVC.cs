@@ -173,9 +173,9 @@ namespace LANDELIN.iOS
                 await Task.Delay(1);
                 var idx = 0;
                 Links.Clear();
-                foreach (var v2 in _slides)
+                foreach (var reference in _slides)
                 {
-                    var link = ReferenceV2Service.GetLocalImageWithSize(v2.Link, THUMBNAIL_WIDTH);
+                    var link = ReferenceV2Service.GetLocalImageWithSize(reference.Link, THUMBNAIL_WIDTH);
                     if (string.IsNullOrEmpty(link))
                         continue;
                     UIButton button;
@@ -183,15 +183,15 @@ namespace LANDELIN.iOS
                     // iPhone - empty/no image, a filled circle, or small unfilled square
                     if (UserInterfaceIdiomIsPhone)
                     {
-                        if (string.IsNullOrEmpty(v2.Link))
+                        if (string.IsNullOrEmpty(reference.Link))
                         {
                             button = new CirclesButton(frame);
                         }
-                        else if (v2.ReferenceID == _slides[_index].ReferenceID)
+                        else if (reference.ReferenceID == _slides[_index].ReferenceID)
                         {
                             button = new FilledButton(frame);
                         }
-                        else if (v2.FavoriteCourseID > 0m || v2.NotesCourseID > 0m && !App.Authenticated || v2.NotesCourseID > 0m && App.Authenticated && v2.NotesCourseID == CourseService.CurrentCourse.CourseID)
+                        else if (reference.FavoriteCourseID > 0m || reference.NotesCourseID > 0m && !App.Authenticated || reference.NotesCourseID > 0m && App.Authenticated && reference.NotesCourseID == CourseService.CurrentCourse.CourseID)
                         {
                             button = new SquareButton(frame);
                         }
@@ -204,11 +204,11 @@ namespace LANDELIN.iOS
                     // iPad - empty/no image, a filled corners, or unfilled corners
                     else
                     {
-                        if (string.IsNullOrEmpty(v2.Link))
+                        if (string.IsNullOrEmpty(reference.Link))
                         {
                             button = new CornersButton(frame);
                         }
-                        else if (v2.ReferenceID == _slides[_index].ReferenceID)
+                        else if (reference.ReferenceID == _slides[_index].ReferenceID)
                         {
                             button = new FilledCornersButton(frame);
                         }
@@ -218,9 +218,7 @@ namespace LANDELIN.iOS
                         }
                     }
                     Links.Add(link);
-                    var task = NativeImagingService.SetImageTask(link);
-                    await task;
-                    var image = (UIImage)task.Result;
+                    var image = (UIImage)await NativeImagingService.SetImageTask(link);
                     button.SetImage(image, UIControlState.Normal);
                     button.ImageView.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
                     button.ImageEdgeInsets = new UIEdgeInsets(0, 0, 0, 0);
@@ -439,15 +437,15 @@ namespace LANDELIN.iOS
                     else
                         ctr = beforeCtr - 5 + Math.Min(Links.Count - afterCtr, 9);
                 }
-                var tmp = 1;
+                var buttonNumber = 1;
                 foreach (var c in layScrollContainer.Subviews)
                 {
                     if (c is UIButton)
                     {
                         var button = c as UIButton;
-                        if (tmp <= ctr || (Links.Count - tmp) < (10 - ctr - 1))
+                        if (buttonNumber <= ctr || (Links.Count - buttonNumber) < (10 - ctr - 1))
                             button.Hidden = true;
-                        tmp++;
+                        buttonNumber++;
                     }
                 }
             }
@@ -474,22 +472,22 @@ namespace LANDELIN.iOS
                 }
                 if (UserInterfaceIdiomIsPhone)
                 {
-                    var idx2 = 0;
+                    var buttonIdx = 0;
                     foreach (var c in layScrollContainer.Subviews)
                     {
                         if (c is FilledButton)
                         {
                             var button = c as FilledButton;
-                            if (button.Button.CurrentImage != null && idx == idx2)
+                            if (button.Button.CurrentImage != null && idx == buttonIdx)
                             {
                                 button.SetImage(button.Button.CurrentImage, UIControlState.Normal);
                                 button.ImageView.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
-                                var frame = new CGRect(idx2 * (THUMBNAIL_WIDTH + THUMBNAIL_SPACING), 0, THUMBNAIL_WIDTH - THUMBNAIL_SPACING, THUMBNAIL_WIDTH - THUMBNAIL_SPACING);
+                                var frame = new CGRect(buttonIdx * (THUMBNAIL_WIDTH + THUMBNAIL_SPACING), 0, THUMBNAIL_WIDTH - THUMBNAIL_SPACING, THUMBNAIL_WIDTH - THUMBNAIL_SPACING);
                                 button.Frame = frame;
                                 button.ImageEdgeInsets = new UIEdgeInsets(0, 0, 0, 0);
                                 break;
                             }
-                            idx2++;
+                            buttonIdx++;
                         }
                     }
                 }

@@ -118,20 +118,18 @@ namespace LANDELIN.iOS
 			EssentialsController.Instance.OnAudioCompleted += (s, e) => Controller.Instance.AudioPlayerMessage.Publish(new TempMessage { Value = "eof" });
 
 			DateTime runDate = DateTime.Now;
-			if (JsonUtility.ParseDateIso8601(Settings.Default.LastRun, out DateTime temp))
+			if (JsonUtility.ParseDateIso8601(Settings.Default.LastRun, out _))
 				runDate = DateTime.Parse(Settings.Default.LastRun);
 
 			// Initialize models
-			var t1 = Task.Run(async () => await IOUtility.RunCommand(() => FileUtility.CopyDirectory(NSBundle.MainBundle.BundlePath + $"/{CourseEngine.Core.Enums.DirectoryType.Content}", Controller.ContentPath, overwrite: false)));
+			var copyContent = Task.Run(async () => await IOUtility.RunCommand(() => FileUtility.CopyDirectory(NSBundle.MainBundle.BundlePath + $"/{CourseEngine.Core.Enums.DirectoryType.Content}", Controller.ContentPath, overwrite: false)));
 
 			_firstStart = !File.Exists(Controller.SettingsPath + "/settings.json");
-			var t2 = Task.Run(async () => await new SettingsData().InitDataAsync(snippetDate: runDate));
-			var initSettings = t2.Result;
+			var initSettings = Task.Run(async () => await new SettingsData().InitDataAsync(snippetDate: runDate)).Result;
 
 			Controller.Instance.TrackingData.SetContext(initSettings.Data);
 
-			var t3 = Task.Run(async () => await Controller.Instance.TrackingData.InitDataAsync());
-			var initTracking = t3.Result;
+			var initTracking = Task.Run(async () => await Controller.Instance.TrackingData.InitDataAsync()).Result;
 
 			JsonUtility.JsonPath = Controller.ContentPath;
 			var t4 = Task.Run(async () => await Credential.InitDataAsync());
@@ -140,8 +138,8 @@ namespace LANDELIN.iOS
 			Task.Run(async () => await Controller.SetupMenuController(new MenuController(), Settings.Default.ShowSGT)).Wait();
 
 			// Check notification setting
-			var usn = Task.Run(async () => await Notifications.CheckAuthorization()).Result;
-			if (usn != UserNotification.enum_status.Authorized)
+			var status = Task.Run(async () => await Notifications.CheckAuthorization()).Result;
+			if (status != UserNotification.AuthorizationStatus.Authorized)
 			{
 				var defaults = new NSUserDefaults("group.com.landelin.daemon", NSUserDefaultsType.SuiteName);
 				defaults.RemoveObject("notifications");
@@ -152,7 +150,7 @@ namespace LANDELIN.iOS
 			}
 
 			// Init controller
-			t1.Wait();
+			copyContent.Wait();
 			var filters = Settings.Default.Filter.Split(',');
 			var folder = DataSources.Categories[DataSources.Category];
 			Controller.Instance.InitData(snippetDate: Settings.Default.LastRun, type: Controller.GetMasterFileType(), profile: folder, filters: filters);
@@ -254,10 +252,8 @@ namespace LANDELIN.iOS
 		// Layout stuff
 		private void LayoutSafe()
 		{
-			var r = SafeLeft.ActualSafeArea;
-			var w = r.Width;
-			var h = r.Height;
-			CGRect frame = new CGRect(0, 0, w, h);
+			var safeArea = SafeLeft.ActualSafeArea;
+			CGRect frame = new CGRect(0, 0, safeArea.Width, safeArea.Height);
 
 			SafeTop.Frame = frame;
 			SafeBottom.Frame = frame;
@@ -279,8 +275,7 @@ namespace LANDELIN.iOS
 			}
 
 			var json = File.ReadAllText(fln);
-			var nr = JsonUtility.FromJson<List<NewsItem>>(json);
-			News = nr;
+			News = JsonUtility.FromJson<List<NewsItem>>(json);
 			News.Sort((x, y) => DateTime.Parse(y.CreateDate).CompareTo(DateTime.Parse(x.CreateDate)));
 
 			// Save for later
@@ -290,9 +285,9 @@ namespace LANDELIN.iOS
 			if (AppDelegate.Notifications?.ItemsToDelete?.Count > 0)
 			{
 				var filtered = News.FindAll(x => AppDelegate.Notifications.ItemsToDelete.Contains(x.CreateDate));
-				foreach (var nr1 in filtered)
+				foreach (var item in filtered)
 				{
-					News.Remove(nr1);
+					News.Remove(item);
 				}
 			}
 
@@ -426,20 +421,20 @@ namespace LANDELIN.iOS
 
 			this.Subscribe<RefreshContentMessage>(OnRefreshContent);
 
-			if (PHR != null)
+			if (AdPopup != null)
 			{
-				PHR.BannerView.AdReceived += (sender, e) =>
+				AdPopup.BannerView.AdReceived += (sender, e) =>
 				{
 					if (e)
 					{
 						layPopup.Hidden = true;
 
-						layControllers.Frame = PHR.PopupFrame;
+						layControllers.Frame = AdPopup.PopupFrame;
 
 						// Dismiss button
-						CGRect dismissFrame = PHR.dismissButton.Frame;
-						dismissFrame.Y = PHR.BannerView.Frame.Y - (dismissFrame.Height / 2);
-						PHR.dismissButton.Frame = dismissFrame;
+						CGRect dismissFrame = AdPopup.dismissButton.Frame;
+						dismissFrame.Y = AdPopup.BannerView.Frame.Y - (dismissFrame.Height / 2);
+						AdPopup.dismissButton.Frame = dismissFrame;
 
 						// Container
 						layControllers.Hidden = true;
@@ -485,7 +480,7 @@ namespace LANDELIN.iOS
 
 			bgView.Frame = View.Frame;
 			bgView.Hidden = false;
-			UIView.Animate(Ui.TempInterval, 0.2f, UIViewAnimationOptions.CurveEaseOut,
+			UIView.Animate(Ui.AnimationDuration, 0.2f, UIViewAnimationOptions.CurveEaseOut,
 				() =>
 				{
 					layPopup.Frame = frame;
@@ -503,7 +498,7 @@ namespace LANDELIN.iOS
 				new CGRect(-btnPopup.Frame.Width - 5, View.Frame.Height - footerHeight - _currentOffset,
 					btnPopup.Frame.Width, btnPopup.Frame.Height));
 
-			UIView.Animate(Ui.TempInterval, 0.2f, UIViewAnimationOptions.CurveEaseOut,
+			UIView.Animate(Ui.AnimationDuration, 0.2f, UIViewAnimationOptions.CurveEaseOut,
 				() =>
 				{
 					layPopup.Frame = frame;
@@ -527,10 +522,9 @@ namespace LANDELIN.iOS
 		public void ShowMenu(int footerHeight)
 		{
 			var nav = _controllers.First() as UINavigationController;
-			var nav1 = nav_popup;
 
 			nav.PushViewController(Controller.Controllers.First(), false);
-			nav1.PopViewController(false);
+			nav_popup.PopViewController(false);
 
 			Controller.Instance.CurrentDataSource = DataSources.UPDATE;
 			Controller.Instance.CurrentAppFilename = "";

@@ -238,7 +238,7 @@ namespace LANDELIN.iOS
         {
             if (_scrollerReady == false)
             {
-                GeneratePreviewsAsync(_index);
+                GeneratePreviews(_index);
                 _scrollerReady = true;
             }
         }
@@ -356,11 +356,11 @@ namespace LANDELIN.iOS
             RefreshLinks();
 
             // Update the rest of the header fields
-            foreach (var _unit in App.Selected.Units)
+            foreach (var unit in App.Selected.Units)
             {
-                if (_unit.Id == _slides[_index].UnitId && !_favorites && !_search)
+                if (unit.Id == _slides[_index].UnitId && !_favorites && !_search)
                 {
-                    lblUnit.Text = _unit.Name;
+                    lblUnit.Text = unit.Name;
                 }
             }
             lblSlide.Text = _slides[_index].SlideName;
@@ -383,8 +383,8 @@ namespace LANDELIN.iOS
                     (float)indLoading.Frame.Size.Width,
                     (float)indLoading.Frame.Size.Height);
 
-                UIView tb = (UIView)this.View.ViewWithTag(idx);
-                if (tb != null)
+                UIView thumb = this.View.ViewWithTag(idx);
+                if (thumb != null)
                 {
                     layScrollContainer.BackgroundColor = CEColor.EdSlideBkg.ToUIColor();
 
@@ -392,10 +392,10 @@ namespace LANDELIN.iOS
                     float totalWidth = (float)this.layScroll.ContentSize.Width;
                     float visibleWidth = (float)this.layScroll.Frame.Width;
                     RectangleF bounds = new RectangleF(
-                        Convert.ToSingle((tb.Frame.X + (tb.Frame.Width / 2)) - (visibleWidth / 2)),
+                        Convert.ToSingle((thumb.Frame.X + (thumb.Frame.Width / 2)) - (visibleWidth / 2)),
                         0.0f,
                         visibleWidth,
-                        Convert.ToSingle(tb.Frame.Height)
+                        Convert.ToSingle(thumb.Frame.Height)
                     );
 
                     if (bounds.X > totalWidth - visibleWidth)
@@ -466,7 +466,7 @@ namespace LANDELIN.iOS
                 }
             }
 
-            var index = _slides.FindIndex(_slide => string.Equals(_slide.SlideName, slideName, StringComparison.OrdinalIgnoreCase));
+            var index = _slides.FindIndex(slide => string.Equals(slide.SlideName, slideName, StringComparison.OrdinalIgnoreCase));
             if (index < 0)
                 return;
             _index = index;
@@ -593,7 +593,7 @@ namespace LANDELIN.iOS
             x = Convert.ToSingle(layNext.Frame.X);
             // has to be the button within - or UIButton bug!!
             btnNext.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
-            // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
+            // Has to be on top of UIButton bug so that the touch input isn't blocked!!!
             btnGotoEnd.Frame = new CGRect(iconSize * 2 + 20, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
             if (_notes == false && !_highlightsWired)
             {
@@ -609,9 +609,9 @@ namespace LANDELIN.iOS
                 iconSize * 4);
             x = Convert.ToSingle(layPrior.Frame.X + 20);
 
-            // has to be the button within - or UIButtonb u g!! 
+            // has to be the button within - or UIButton bug!! 
             btnPrior.Frame = new CGRect(0, 0, iconSize * 2 + 5, iconSize * 4);
-            // Has to be on top of UIButtonb u g so that the touch input isn't blocked!!!
+            // Has to be on top of UIButton bug so that the touch input isn't blocked!!!
             btnGotoStart.Frame = new CGRect(4, iconSize * ((float)4 / 3) / 2, iconSize, iconSize);
             if (_notes == false && !_highlightsWired)
             {
@@ -700,8 +700,7 @@ namespace LANDELIN.iOS
                     Debug.WriteLine("iOS StudySlideVC.CalledFromScript: " + args);
                     if (args.StartsWith("http"))
                     {
-                        var URL = new NSUrl(args);
-                        UIApplication.SharedApplication.OpenUrl(URL);
+                        UIApplication.SharedApplication.OpenUrl(new NSUrl(args));
                     }
                     else
                     {
@@ -745,7 +744,7 @@ namespace LANDELIN.iOS
                 {
                     case "serialization":
                         {
-                            var serialC = _javascriptProvider.Clients["children"].Last();
+                            var childClient = _javascriptProvider.Clients["children"].Last();
                             switch (args["serialization"])
                             {
                                 // NOTES from installed courses can no longer be updated where those
@@ -762,10 +761,10 @@ namespace LANDELIN.iOS
                                         {
                                             if (!System.IO.File.Exists(loc + "user.txt"))
                                             {
-                                                System_File_Copy.CreateNewTextFile(loc + "user.txt");
+                                                TextFileWriter.CreateNewTextFile(loc + "user.txt");
                                             }
-                                            System_File_Copy _System_File_Copy = new System_File_Copy();
-                                            _System_File_Copy.Copy(System_File_Copy.TEMP, loc + "user.txt", serialized);
+                                            TextFileWriter writer = new TextFileWriter();
+                                            writer.Copy(TextFileWriter.TEMP, loc + "user.txt", serialized);
 
                                             return serialized;
 
@@ -777,7 +776,7 @@ namespace LANDELIN.iOS
                                         }
                                     });
 
-                                    serialC.Send("serialization", _result);
+                                    childClient.Send("serialization", _result);
                                     break;
 
                                 case "restore":
@@ -799,8 +798,7 @@ namespace LANDELIN.iOS
         {
             BeginInvokeOnMainThread(async () =>
             {
-                var serialC = _javascriptProvider.Clients["children"].Last();
-                serialC.Send("notes", notes);
+                _javascriptProvider.Clients["children"].Last().Send("notes", notes);
             });
         }
         #endregion UI Events
@@ -1020,8 +1018,7 @@ namespace LANDELIN.iOS
             public override void RowSelected(UITableView tableView, Foundation.NSIndexPath indexPath)
             {
                 tableView.CellAt(indexPath).Selected = false;
-                string _curCell = vc.Links[indexPath.Row];
-                vc.GoToLink(_curCell);
+                vc.GoToLink(vc.Links[indexPath.Row]);
             }
         }
         #endregion
