@@ -112,7 +112,7 @@ namespace LANDELIN.iOS
             if (_search)
             {
                 SSearchResult search = Globals.runningSearch.results[_index];
-                lblSlide.Text = "Question " + new QuestionIdV2 (search.sa, search.da, search.qa) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
+                lblSlide.Text = "Question " + new QuestionIdV2 (search.grandParentIndex, search.parentIndex, search.sequenceNumber) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
             }
             else if (_missed)
             {
@@ -300,9 +300,9 @@ namespace LANDELIN.iOS
         class SSearchResult
         {
             public QuestionV2 question;
-            public int sa => question.GrandParentIndex;
-            public int da => question.ParentIndex;
-            public int qa => question.SequenceNumber;
+            public int grandParentIndex => question.GrandParentIndex;
+            public int parentIndex => question.ParentIndex;
+            public int sequenceNumber => question.SequenceNumber;
         }
 
         class SSearch
@@ -313,9 +313,9 @@ namespace LANDELIN.iOS
 
         class QuestionIdV2
         {
-            readonly int _s, _d, _q;
-            public QuestionIdV2 (int s, int d, int q) { _s = s; _d = d; _q = q; }
-            public override string ToString () => _s + "." + _d + "." + _q;
+            readonly int _grandParentIndex, _parentIndex, _sequenceNumber;
+            public QuestionIdV2 (int grandParentIndex, int parentIndex, int sequenceNumber) { _grandParentIndex = grandParentIndex; _parentIndex = parentIndex; _sequenceNumber = sequenceNumber; }
+            public override string ToString () => _grandParentIndex + "." + _parentIndex + "." + _sequenceNumber;
         }
 
         class CourseReferences

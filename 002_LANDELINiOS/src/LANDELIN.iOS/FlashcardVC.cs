@@ -105,7 +105,7 @@ namespace LANDELIN.iOS
             if (_search)
             {
                 SSearchResult search = Globals.runningSearch.results[_index];
-                lblSlide.Text = "Question " + new QuestionIdV2(search.sa, search.da, search.qa) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
+                lblSlide.Text = "Question " + new QuestionIdV2(search.grandParentIndex, search.parentIndex, search.sequenceNumber) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
             }
             else
             {
