@@ -22,8 +22,7 @@ namespace LANDELIN.iOS
             get
             {
                 if (AppSettings.SelectedCourse == null) return null;
-                List <QuestionV2> results = ((CourseV2)AppSettings.SelectedCourse).Flagged;
-                return results;
+                return AppSettings.SelectedCourse.Flagged;
             }
         }
 

@@ -28,8 +28,7 @@ namespace LANDELIN.iOS
                     return null;
                 }
 
-                List<QuestionV2> results = ((CourseV2)AppSettings.SelectedCourse).Search(searchTerm);
-                return results;
+                return AppSettings.SelectedCourse.Search(searchTerm);
             }
         }
 

@@ -21,8 +21,7 @@ namespace LANDELIN.iOS
         {
             get
             {
-                List<LearnBlockV2> list = ((CourseV2)AppSettings.SelectedCourse).GetAllUnassessedBlocks();
-                return list;
+                return AppSettings.SelectedCourse.GetAllUnassessedBlocks();
             }
         }
 
@@ -31,7 +30,7 @@ namespace LANDELIN.iOS
             get
             {
                 Dictionary<string, List<LearnBlockV2>> dict = new Dictionary<string, List<LearnBlockV2>>();
-                foreach (var item in ((CourseV2)AppSettings.SelectedCourse).Units)
+                foreach (var item in AppSettings.SelectedCourse.Units)
                 {
                     dict.Add(item.Name, item.Lessons.ToList());
                 }
