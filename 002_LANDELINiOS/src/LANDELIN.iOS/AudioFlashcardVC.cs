@@ -464,7 +464,7 @@ namespace LANDELIN.iOS
         {
             if (args.ContainsKey("abCode"))
             {
-                this.PerformSegue((string)args["abCode"], this);
+                this.PerformSegue(args["abCode"], this);
             }
         }
     }

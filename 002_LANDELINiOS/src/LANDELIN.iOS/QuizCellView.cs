@@ -87,7 +87,7 @@ namespace LANDELIN.iOS
 
 					if(quizMkts.Count() == 1)
 					{
-						lblMkts.Text = "Market " + (int)quizMkts.First();
+						lblMkts.Text = "Market " + quizMkts.First();
 
 						lblMkts.Hidden = false;
 
@@ -96,14 +96,14 @@ namespace LANDELIN.iOS
 
 					if(quizMkts.Count() == 2)
 					{
-						lblMkts.Text = "Market " + (int)quizMkts.First() + " and " + (int)quizMkts.Last();
+						lblMkts.Text = "Market " + quizMkts.First() + " and " + quizMkts.Last();
 
 						lblMkts.Hidden = false;
 
 						return;
 					}
 
-					lblMkts.Text = "Market " + (int)quizMkts.First() + " Through " + (int)quizMkts.Last();
+					lblMkts.Text = "Market " + quizMkts.First() + " Through " + quizMkts.Last();
 
 					lblMkts.Hidden = false;
 
@@ -120,7 +120,7 @@ namespace LANDELIN.iOS
 				{
 					var attempts = quizzes.SelectMany(e => DataAccess.Instance().GetQuizResults(e.ID));
 					lblSeen.Text = String.Format("{0} Attempt(s)", attempts.Count());
-					lblIncorrect.Text = String.Format("{0} Incorrect", attempts.Sum(e => Math.Max((int)e.Answered - (int)(e.Duration / 5), 0)));
+					lblIncorrect.Text = String.Format("{0} Incorrect", attempts.Sum(e => Math.Max(e.Answered - (int)(e.Duration / 5), 0)));
 				}
 
 				if (UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Pad)

@@ -289,11 +289,11 @@ namespace LANDELIN.iOS
             }
             if (value.GetCourseType().ValueEqualsAny(CourseType.FlashCard, CourseType.AdvancedFlashcard))
             {
-                btnAfh1.SetTitle(" " + (int)value.QuestionCount + " AFH Cards", UIControlState.Normal);
+                btnAfh1.SetTitle(" " + value.QuestionCount + " AFH Cards", UIControlState.Normal);
             }
             else
             {
-                btnAfh1.SetTitle(" " + (int)value.QuestionCount + " Questions", UIControlState.Normal);
+                btnAfh1.SetTitle(" " + value.QuestionCount + " Questions", UIControlState.Normal);
             }
             lblAccessDate.Hidden = false;
             lblAccessDate.Text = "Last Accessed: " + AppHelpers.DateTimeToRelativeString(value.GetDateTime());

@@ -757,7 +757,7 @@ namespace LANDELIN.iOS {
                         lblIncorrectExplanation.Hidden = false;
 
                         lblCorrectExplanation.Hidden = false;
-                        lblCorrectExplanation.Text = question.ResponseOptions[(int)question.ResponseOptions.FindIndex(r => r.ResponseCorrectness == true)].ResponseExplanation;
+                        lblCorrectExplanation.Text = question.ResponseOptions[question.ResponseOptions.FindIndex(r => r.ResponseCorrectness == true)].ResponseExplanation;
                         lblCorrectExplanation.TextColor = UIColor.Black;
                     } else if (response.UserSelected) {
                         lblCorrectExplanation.Text = response.ResponseExplanation;

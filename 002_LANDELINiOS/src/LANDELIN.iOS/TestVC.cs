@@ -439,7 +439,7 @@ namespace LANDELIN.iOS
 							}
 						}
 						else
-							package.Percent = (((double)((double)contentProcessed / (double)total)) + 0.25);
+							package.Percent = (((double)contentProcessed / (double)total) + 0.25);
 
 						BenchmarkHelpers.LogTrace("RefreshMessage 8");
 
