@@ -112,9 +112,9 @@ namespace LANDELIN.iOS
                     }
                 case UIButton _:
                     {
-                        var uic_blue = UIColor.FromRGB(0, 155, 255);
-                        var uic = (UIButton)v;
-                        uic.SetTitleColor(uic_blue, UIControlState.Normal);
+                        var blue = UIColor.FromRGB(0, 155, 255);
+                        var button = (UIButton)v;
+                        button.SetTitleColor(blue, UIControlState.Normal);
                         break;
                     }
                 case UIView _ when v.Subviews != null && v.Subviews.Length != 0:
