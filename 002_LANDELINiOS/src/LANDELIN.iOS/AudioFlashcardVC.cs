@@ -78,7 +78,7 @@ namespace LANDELIN.iOS
             base.ViewDidLoad();
             _javascriptProvider = new SlideJavascriptProvider(webView, this);
             _javascriptProvider.Localhost.AddEventListener(this, "zoomImage");
-            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(new NSString("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
         }
         public override void ViewWillAppear(bool animated)
         {
