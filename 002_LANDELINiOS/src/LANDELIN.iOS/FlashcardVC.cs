@@ -361,10 +361,10 @@ namespace LANDELIN.iOS
                     int index = _slides.FindIndex (s => s.siid == _slides [_index].siid);
                     if (++index == _slides.Count) {
                         CourseButtonBarItem cbi = Globals.ThemeButtonBarItemsForStoryboardId ("RefNude").First (s => s.Identifier == "r21");
-                        var frc = GetViewController<FlashcardVC> ();
-                        var frchld = new FlashcardHolderVC (_slides, cbi, _caller);
-                        frchld.Flashcard = frc;
-                        NavigationController.PushViewController (frchld, false);
+                        var flashcard = GetViewController<FlashcardVC> ();
+                        var holder = new FlashcardHolderVC (_slides, cbi, _caller);
+                        holder.Flashcard = flashcard;
+                        NavigationController.PushViewController (holder, false);
                         Globals.PlayBackupMusic ();
                     } else {
                         GoToSlide (index);
@@ -476,11 +476,11 @@ namespace LANDELIN.iOS
                         string entries = Globals.ResourceToDestinationItemEntries(ResourceType.END_OF_SECTION__SCORED);
                         nextCbi = new ButtonBarItems(new UIImage("top_menu_override2.png"), "course_menu", entries);
                     }
-                    var flp = GetViewController<FlashcardHolderVC>();
-                    flp.Add(nextCbi);
-                    var flc = GetViewController<FlashcardHolderVC>().Flashcard;
-                    flp.ButtonBar.Items = flp.DefaultButtonBarItems;
-                    flp.Update(flc);
+                    var holder = GetViewController<FlashcardHolderVC>();
+                    holder.Add(nextCbi);
+                    var flashcard = GetViewController<FlashcardHolderVC>().Flashcard;
+                    holder.ButtonBar.Items = holder.DefaultButtonBarItems;
+                    holder.Update(flashcard);
                 }
 
                 _javascriptProvider.ShowingAnswer = true;
