@@ -357,9 +357,9 @@ namespace LANDELIN.iOS
                             argsDict.Add(anop.Split(' ')[2], anop.Split(' ')[3]);
                         };
 
-                        WebViewVC zim = new WebViewVC(UIImage.FromFile(argsDict["image"]), argsDict["data"]);
-                        zim.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
-                        PresentViewController(zim, true, null);
+                        WebViewVC zoom = new WebViewVC(UIImage.FromFile(argsDict["image"]), argsDict["data"]);
+                        zoom.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
+                        PresentViewController(zoom, true, null);
                     }
                     catch
                     {
@@ -368,14 +368,14 @@ namespace LANDELIN.iOS
                     break;
                 case "focusTextbox":
                     FafSound.Play(FafSound.BTN_CLICK);
-                    TextInputModal icto = (TextInputModal)this.Storyboard.InstantiateViewController("textInputModal");
-                    icto.KeyboardType = args.StartsWith("(op0)") ? UIKeyboardType.EmailAddress : UIKeyboardType.Default;
-                    icto.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
-                    icto.ActiveValue = args.IndexOf("(op1)") >= 0 ? args.Substring(5, args.IndexOf("(op1)") - 5) : args.Substring(4);
-                    icto.LaunchAddErrors = args.IndexOf("(op1)") >= 0 ? args.Substring(args.IndexOf("(op1)") + 5) : null;
-                    icto.ActiveAddress = $"{args}";
-                    icto.Page = this;
-                    PresentViewController(icto, true, null);
+                    TextInputModal textInput = (TextInputModal)this.Storyboard.InstantiateViewController("textInputModal");
+                    textInput.KeyboardType = args.StartsWith("(op0)") ? UIKeyboardType.EmailAddress : UIKeyboardType.Default;
+                    textInput.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
+                    textInput.ActiveValue = args.IndexOf("(op1)") >= 0 ? args.Substring(5, args.IndexOf("(op1)") - 5) : args.Substring(4);
+                    textInput.LaunchAddErrors = args.IndexOf("(op1)") >= 0 ? args.Substring(args.IndexOf("(op1)") + 5) : null;
+                    textInput.ActiveAddress = $"{args}";
+                    textInput.Page = this;
+                    PresentViewController(textInput, true, null);
                     break;
                 case "playSound":
                     if (EngineSetup.AudioUse == AudioUse.InSlide)
