@@ -47,7 +47,7 @@ namespace LANDELIN.iOS
         }
 
         /// <summary>Stops the narration</summary>
-        void DismissTimer ()
+        void StopNarration ()
         {
             TextToSpeechProvider.CancelSpeech ();
             _playing = false;

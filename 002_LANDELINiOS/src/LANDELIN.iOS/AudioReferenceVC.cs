@@ -48,7 +48,7 @@ namespace LANDELIN.iOS
 
             Title = App.Localize("Reference");
 
-            DismissTimer();
+            StopNarration();
             NavigationItem.HidesBackButton = true;
             if (NavigationController != null)
             {
@@ -175,7 +175,7 @@ namespace LANDELIN.iOS
 
         public void CancelSpeech()
         {
-            DismissTimer();
+            StopNarration();
         }
 
         private void ShowSlide()
