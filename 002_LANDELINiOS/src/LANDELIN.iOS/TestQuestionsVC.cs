@@ -1006,10 +1006,10 @@ namespace LANDELIN.iOS {
         #region IJavascriptListener implementation
         public void CalledFromScript(string args) {
             InvokeOnMainThread(() => {
-                var deets = ((webView.NavigationDelegate) as TestWebViewDelegate);
-                if (deets != null) {
-                    deets.Link = Links[0];
-                    deets.Links = Links;
+                var navigationDelegate = ((webView.NavigationDelegate) as TestWebViewDelegate);
+                if (navigationDelegate != null) {
+                    navigationDelegate.Link = Links[0];
+                    navigationDelegate.Links = Links;
                 }
                 webView.LoadHtmlString(new NSString(args), NSBundle.MainBundle.BundleUrl);
             });
