@@ -352,9 +352,9 @@ namespace LANDELIN.iOS
                     try
                     {
                         Dictionary<string, string> argsDict = new Dictionary<string, string>();
-                        foreach (string anop in args.Split(new Char[] { ':' }))
+                        foreach (string entry in args.Split(new Char[] { ':' }))
                         {
-                            argsDict.Add(anop.Split(' ')[2], anop.Split(' ')[3]);
+                            argsDict.Add(entry.Split(' ')[2], entry.Split(' ')[3]);
                         };
 
                         WebViewVC zoom = new WebViewVC(UIImage.FromFile(argsDict["image"]), argsDict["data"]);
