@@ -12,17 +12,17 @@ namespace LANDELIN.iOS
     {
         static Action _finished;
 
-        static AVSpeechSynthesizer _heard;
+        static AVSpeechSynthesizer _observed;
 
         static AVSpeechSynthesizer Synthesizer
         {
             get
             {
                 var speech = CourseEngine.Implementations.Sound.Impl?.Speech;
-                if (speech != null && speech != _heard)
+                if (speech != null && speech != _observed)
                 {
                     speech.DidFinishSpeechUtterance += (sender, e) => Finished ();
-                    _heard = speech;
+                    _observed = speech;
                 }
                 return speech;
             }
