@@ -136,14 +136,14 @@ namespace LANDELIN.iOS
                     _slides = new List<SlideV2>();
                     _slides.Add(new SlideV2
                     {
-                        Chapter = S.GetValue("empty.chapter"),
-                        Section = S.GetValue("empty.section"),
+                        Chapter = Strings.Localize("empty.chapter"),
+                        Section = Strings.Localize("empty.section"),
                         Name1 = Title,
                         Name2 = Title,
                         Name3 = Title,
-                        note1 = S.GetValue("empty.slide.note0"),
-                        note2 = S.GetValue("empty.slide.note1"),
-                        note3 = S.GetValue("empty.slide.note2")
+                        note1 = Strings.Localize("empty.slide.note0"),
+                        note2 = Strings.Localize("empty.slide.note1"),
+                        note3 = Strings.Localize("empty.slide.note2")
                     });
                     _index = 0;
 
@@ -216,11 +216,11 @@ namespace LANDELIN.iOS
                     if (slide == null)
                     {
                         slide = new SlideV2();
-                        slide.Content = S.GetValue("empty.slide");
+                        slide.Content = Strings.Localize("empty.slide");
                     }
 
                     if (string.IsNullOrWhiteSpace(slide.Content))
-                        slide.Content = S.GetValue("empty.slide");
+                        slide.Content = Strings.Localize("empty.slide");
 
                     webView.LoadHtmlString(slide.Content, NSBundle.MainBundle.GetUrlForResource("AudioNarration", "htm"));
                 }

@@ -9,14 +9,6 @@ using UIKit;
 namespace LANDELIN.iOS.Views
 {
     /// <summary>
-    /// The narrated slides' words by key, from the app's one table (Strings).
-    /// </summary>
-    public static class S
-    {
-        public static string GetValue (string key) => Strings.Localize (key);
-    }
-
-    /// <summary>
     /// The user's account as the narrated slides ask for it: the stand-ins answer unpaid and signed out.
     /// </summary>
     public class AccountState
