@@ -309,9 +309,9 @@ namespace LANDELIN.iOS
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     var component = args.Split('|');
-                    _App.DefaultSlideId = _slides[_index].Id;
-                    _App.DefaultChapter = _slides[_index].Chapter;
-                    ((CourseNavigator)_App.CourseNavigator).SelectSlide(this, long.Parse(component.First()), long.Parse(component[1]), long.Parse(component.Last()));
+                    AudioReferenceState.DefaultSlideId = _slides[_index].Id;
+                    AudioReferenceState.DefaultChapter = _slides[_index].Chapter;
+                    AudioReferenceState.CourseNavigator.SelectSlide(this, long.Parse(component.First()), long.Parse(component[1]), long.Parse(component.Last()));
                 });
             }
             else if (args == "playPauseAudio")
@@ -322,7 +322,7 @@ namespace LANDELIN.iOS
                 else
                     ExecuteJavascriptFunction("if (pause) { pause(); }");
             }
-            else if (args.Contains("setTime") && _App.IsFullscreen)
+            else if (args.Contains("setTime") && AudioReferenceState.IsFullscreen)
             {
                 var components = args.Split('|');
                 var time = double.Parse(components.Last(), CultureInfo.InvariantCulture) / 1000;

@@ -10,7 +10,7 @@ namespace LANDELIN.iOS.Utils
     /// <summary>
     /// Where the course was left: the slide and chapter last opened from a reference, and its navigator.
     /// </summary>
-    public static class _App
+    public static class AudioReferenceState
     {
         public static string DefaultSlideId { get; set; }
         public static int DefaultChapter { get; set; }
