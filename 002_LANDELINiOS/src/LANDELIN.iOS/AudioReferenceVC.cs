@@ -327,7 +327,7 @@ namespace LANDELIN.iOS
                 var components = args.Split('|');
                 var time = double.Parse(components.Last(), CultureInfo.InvariantCulture) / 1000;
 
-                _CoreMediaPlayer.ClearCrash();
+                ReferencePlayer.ResetPosition();
 
                 if (!_playing)
                 {
@@ -335,7 +335,7 @@ namespace LANDELIN.iOS
                     ExecuteJavascriptFunction("if (play) { play(); }");
                 }
 
-                _CoreMediaPlayer.Play(TimeSpan.FromSeconds(time));
+                ReferencePlayer.Play(TimeSpan.FromSeconds(time));
             }
         }
 

@@ -33,11 +33,11 @@ namespace LANDELIN.iOS.Utils
     /// <summary>
     /// The references' media player: the narration is spoken, no sound file is played.
     /// </summary>
-    public static class _CoreMediaPlayer
+    public static class ReferencePlayer
     {
         public static TimeSpan Position { get; private set; }
 
-        public static void ClearCrash () => Position = TimeSpan.Zero;
+        public static void ResetPosition () => Position = TimeSpan.Zero;
 
         public static void Play (TimeSpan from) => Position = from;
     }
