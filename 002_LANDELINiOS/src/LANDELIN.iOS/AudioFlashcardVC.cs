@@ -238,7 +238,7 @@ namespace LANDELIN.iOS
 
             btnClose.TouchUpInside += delegate
             {
-                FafSound.Play(FafSound.BTN_CLOSE);
+                ButtonSound.Play(ButtonSound.BTN_CLOSE);
                 ClosePage();
             };
             btnClose.Hidden = false;
@@ -296,7 +296,7 @@ namespace LANDELIN.iOS
                     stc.Tag = idx;
                     UITapGestureRecognizer imageTap = new UITapGestureRecognizer((gesture) =>
                     {
-                        FafSound.Play(FafSound.BTN_NAV);
+                        ButtonSound.Play(ButtonSound.BTN_NAV);
                         GoToSlide((int)stc.Tag, true);
                     });
                     stc.AddGestureRecognizer(imageTap);
@@ -340,7 +340,7 @@ namespace LANDELIN.iOS
 
         public void CalledFromScript(string args)
         {
-            FafSound.Play(FafSound.BTN_NAV);
+            ButtonSound.Play(ButtonSound.BTN_NAV);
             ClosePage(args);
         }
         public void CalledFromScript(string cmd, string args)
@@ -348,7 +348,7 @@ namespace LANDELIN.iOS
             switch (cmd)
             {
                 case "zoomImage":
-                    FafSound.Play(FafSound.BTN_CLICK);
+                    ButtonSound.Play(ButtonSound.BTN_CLICK);
                     try
                     {
                         Dictionary<string, string> argsDict = new Dictionary<string, string>();
@@ -367,7 +367,7 @@ namespace LANDELIN.iOS
                     }
                     break;
                 case "focusTextbox":
-                    FafSound.Play(FafSound.BTN_CLICK);
+                    ButtonSound.Play(ButtonSound.BTN_CLICK);
                     TextInputModal textInput = (TextInputModal)this.Storyboard.InstantiateViewController("textInputModal");
                     textInput.KeyboardType = args.StartsWith("(op0)") ? UIKeyboardType.EmailAddress : UIKeyboardType.Default;
                     textInput.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
@@ -380,7 +380,7 @@ namespace LANDELIN.iOS
                 case "playSound":
                     if (EngineSetup.AudioUse == AudioUse.InSlide)
                     {
-                        FafSound.Play(FafSound.BTN_CLICK);
+                        ButtonSound.Play(ButtonSound.BTN_CLICK);
                        _updateSlide = _slides[_index];
                         _speakType = AudioSpeakTypes.Question;
                         if (_updateSlide.Layout == SlideLayout.Back_to_top)
@@ -394,17 +394,17 @@ namespace LANDELIN.iOS
                         else
                             SpeakText(_updateSlide.Question.Text, _updateSlide.Id);
                     }
-                    else FafSound.Play(FafSound.BTN_NOTALLOWED);
+                    else ButtonSound.Play(ButtonSound.BTN_NOTALLOWED);
                     break;
                 case "answerSound":
                     if (EngineSetup.AudioUse == AudioUse.InSlide)
                     {
-                        FafSound.Play(FafSound.BTN_CLICK);
+                        ButtonSound.Play(ButtonSound.BTN_CLICK);
                         _updateSlide = _slides[_index];
                         _speakType = AudioSpeakTypes.Answer;
                         SpeakText(_updateSlide.Answer.Text, _updateSlide.Id);
                     }
-                    else FafSound.Play(FafSound.BTN_NOTALLOWED);
+                    else ButtonSound.Play(ButtonSound.BTN_NOTALLOWED);
                     break;
                 case "shareSound":
                     if (args == "" || args == null || args == "undefined")

@@ -13,7 +13,7 @@ namespace LANDELIN.iOS.Helpers
     /// <summary>
     /// The interface's click sounds. There is no sound file in the bundle: the sound played last is kept.
     /// </summary>
-    public static class FafSound
+    public static class ButtonSound
     {
         public const string BTN_CLOSE = "btn_close";
         public const string BTN_NAV = "btn_nav";
