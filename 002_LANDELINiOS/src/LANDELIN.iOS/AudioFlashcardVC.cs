@@ -288,22 +288,22 @@ namespace LANDELIN.iOS
                     container.Layer.BorderColor = UIColor.White.CGColor;
                     container.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
                     container.Frame = new CGRect(THUMBNAIL_SPACING + lastFrame.Right, 16, THUMBNAIL_WIDTH, layScrollContainer.Frame.Height - 74);
-                    UIScrollView stc = new UIScrollView();
-                    stc.Frame = new CGRect(-1, -1, container.Frame.Width + 1, container.Frame.Height + 1);
-                    stc.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
-                    stc.BackgroundColor = UIColor.Clear;
-                    stc.Alpha = 1.0f;
-                    stc.Tag = idx;
+                    UIScrollView scrollView = new UIScrollView();
+                    scrollView.Frame = new CGRect(-1, -1, container.Frame.Width + 1, container.Frame.Height + 1);
+                    scrollView.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
+                    scrollView.BackgroundColor = UIColor.Clear;
+                    scrollView.Alpha = 1.0f;
+                    scrollView.Tag = idx;
                     UITapGestureRecognizer imageTap = new UITapGestureRecognizer((gesture) =>
                     {
                         ButtonSound.Play(ButtonSound.BTN_NAV);
-                        GoToSlide((int)stc.Tag, true);
+                        GoToSlide((int)scrollView.Tag, true);
                     });
-                    stc.AddGestureRecognizer(imageTap);
+                    scrollView.AddGestureRecognizer(imageTap);
 
                     UIImageView iv = new UIImageView();
                     iv.Tag = idx;
-                    iv.Frame = stc.Frame;
+                    iv.Frame = scrollView.Frame;
                     iv.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
                     iv.BackgroundColor = UIColor.Clear;
                     iv.Image = UIImage.FromBundle("placeholder");
@@ -311,11 +311,11 @@ namespace LANDELIN.iOS
                     iv.ClipsToBounds = true;
                     lastFrame = container.Frame;
 
-                    container.AddSubview(stc);
+                    container.AddSubview(scrollView);
                     container.AddSubview(iv);
                     layScrollContainer.AddSubview(container);
 
-                    stc.AddSubview(iv);
+                    scrollView.AddSubview(iv);
 
                     WebkitOutput.ViewRenderInstructions images = Renderer.GetUrlToRender(slide, FoundationalQuestionType.Front);
                     for (var i = 0; i < images.instructions.Count; i++)
