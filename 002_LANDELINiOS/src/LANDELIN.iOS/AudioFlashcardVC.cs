@@ -323,8 +323,8 @@ namespace LANDELIN.iOS
                         var ins = images.instructions[i];
                         if (ins.IndexOf("setLaunchMedia") >= 3)
                         {
-                            string temp = ins.Split('(')[1].Split(')')[0];
-                            string path = EngineSetup.GetFilePath($"{temp.Substring(1, temp.Length - 2)}");
+                            string quotedImage = ins.Split('(')[1].Split(')')[0];
+                            string path = EngineSetup.GetFilePath($"{quotedImage.Substring(1, quotedImage.Length - 2)}");
                             readBytesFromFile(path).ContinueWith(async y =>
                             {
                                 await this.RenderContainer(iv,  y.Result, true, true);
