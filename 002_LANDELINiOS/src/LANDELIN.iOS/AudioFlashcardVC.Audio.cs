@@ -62,14 +62,14 @@ namespace LANDELIN.iOS
         }
 
         /// <summary>Shows the card's question in the page and its place in the deck</summary>
-        void RenderAndRecord (WKWebView web)
+        void ShowCard (WKWebView web)
         {
             var card = _slides [_index];
             web.LoadHtmlString (card.Flashcard?.HTML ?? card.Html, NSBundle.MainBundle.BundleUrl);
             lblChapter.Text = $"{_index + 1} of {_slides.Count}";
         }
 
-        void SwitchTagLabelEntry (int x, int width, UILabel label, string text)
+        void PlaceLabel (int x, int width, UILabel label, string text)
         {
             label.Frame = new CGRect (x, label.Frame.Y, width, label.Frame.Height);
             label.Text = text;

@@ -179,8 +179,8 @@ namespace LANDELIN.iOS
             lblSlide.Text = slide.Name;
             var tags = slide.Tags.Length > 0;
             lblSection.Hidden = !tags;
-            SwitchTagLabelEntry((int)lblSlide.Frame.X, (int)lblSlide.Frame.Width, lblSection, tags ? slide.Tags : "");
-            this.RenderAndRecord(this.webView);
+            PlaceLabel((int)lblSlide.Frame.X, (int)lblSlide.Frame.Width, lblSection, tags ? slide.Tags : "");
+            this.ShowCard(this.webView);
         }
 
         void GoToSlide(int idx, bool animated = false)
