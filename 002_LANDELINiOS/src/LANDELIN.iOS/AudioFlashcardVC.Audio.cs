@@ -81,7 +81,7 @@ namespace LANDELIN.iOS
             return new CGRect (frame.X, frame.Y, View.Bounds.Width - 2 * frame.X, View.Bounds.Height - frame.Y - FooterHeight);
         }
 
-        async Task<byte []> readBytesFromFile (string path) =>
+        async Task<byte []> ReadFileBytes (string path) =>
             File.Exists (path) ? await File.ReadAllBytesAsync (path) : new byte [0];
 
         Task RenderContainer (UIImageView view, byte [] data, bool fill, bool clip)

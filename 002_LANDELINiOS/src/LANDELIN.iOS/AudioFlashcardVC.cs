@@ -325,7 +325,7 @@ namespace LANDELIN.iOS
                         {
                             string quotedImage = ins.Split('(')[1].Split(')')[0];
                             string path = EngineSetup.GetFilePath($"{quotedImage.Substring(1, quotedImage.Length - 2)}");
-                            readBytesFromFile(path).ContinueWith(async y =>
+                            ReadFileBytes(path).ContinueWith(async y =>
                             {
                                 await this.RenderContainer(iv,  y.Result, true, true);
                             });
