@@ -317,9 +317,9 @@ namespace LANDELIN.iOS
 
         async Task<int> initFlashcardList()
         {
-            var FC = new FlashcardVC(_folder.Meblocks, this, false);
-            var vC = new UINavigationController(FC);
-            PresentViewController(vC, false, null);
+            var flashcards = new FlashcardVC(_folder.Meblocks, this, false);
+            var nav = new UINavigationController(flashcards);
+            PresentViewController(nav, false, null);
             return 0;
         }
 
@@ -327,8 +327,8 @@ namespace LANDELIN.iOS
         {
             Session = TestSessions.Create(_folder, ReadOptions(missed), swFeedback.On);
             if (Session == null) return 0;
-            var vC = new TestQuestionsVC(Session, this);
-            NavigationController.PushViewController(vC, false);
+            var questions = new TestQuestionsVC(Session, this);
+            NavigationController.PushViewController(questions, false);
             return 0;
         }
 
@@ -336,8 +336,8 @@ namespace LANDELIN.iOS
         {
             Session = TestSessions.Create(_folder, ReadOptions(false), swFeedback.On);
             if (Session == null) return 0;
-            var vC = new TestQuestionsVC(Session, this);
-            NavigationController.PushViewController(vC, false);
+            var questions = new TestQuestionsVC(Session, this);
+            NavigationController.PushViewController(questions, false);
             return 0;
         }
 
