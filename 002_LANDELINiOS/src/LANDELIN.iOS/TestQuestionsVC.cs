@@ -850,8 +850,8 @@ namespace LANDELIN.iOS {
                     PresentViewController(nav, true, null);
                 } else {
                     if (srvc.IsUserInterfaceIdiomPhone) {
-                        var prvc = ParentViewController.PresentedViewController;
-                        if (prvc != null) {
+                        var presented = ParentViewController.PresentedViewController;
+                        if (presented != null) {
                             ParentViewController.DismissViewController(true, null);
                         }
                         _navController.PopViewController(false);
@@ -880,8 +880,8 @@ namespace LANDELIN.iOS {
                 var q = idx == -1 ? null : srvc.GoToSlide(idx);
                 if (srvc.IsUserInterfaceIdiomPhone) {
                     if (q == null) {
-                        var prvc = ParentViewController.PresentedViewController;
-                        if (prvc != null) {
+                        var presented = ParentViewController.PresentedViewController;
+                        if (presented != null) {
                             ParentViewController.DismissViewController(true, null);
                         }
                         _navController.PopViewController(false);
