@@ -360,9 +360,9 @@ namespace LANDELIN.iOS
                 if (value == "end") {
                     int index = _slides.FindIndex (s => s.siid == _slides [_index].siid);
                     if (++index == _slides.Count) {
-                        CourseButtonBarItem cbi = Globals.ThemeButtonBarItemsForStoryboardId ("RefNude").First (s => s.Identifier == "r21");
+                        CourseButtonBarItem barItem = Globals.ThemeButtonBarItemsForStoryboardId ("RefNude").First (s => s.Identifier == "r21");
                         var flashcard = GetViewController<FlashcardVC> ();
-                        var holder = new FlashcardHolderVC (_slides, cbi, _caller);
+                        var holder = new FlashcardHolderVC (_slides, barItem, _caller);
                         holder.Flashcard = flashcard;
                         NavigationController.PushViewController (holder, false);
                         Globals.PlayBackupMusic ();
@@ -382,9 +382,9 @@ namespace LANDELIN.iOS
                         slide.correct = false;
                     }
                 }
-                FlashcardHolderVC fhvc = this.ParentViewController as FlashcardHolderVC;
-                if (fhvc != null) {
-                    if (fhvc.Title == "Missed Questions") {
+                FlashcardHolderVC parentHolder = this.ParentViewController as FlashcardHolderVC;
+                if (parentHolder != null) {
+                    if (parentHolder.Title == "Missed Questions") {
                         Refresh ();
                     }
                 }
