@@ -258,13 +258,13 @@ namespace LANDELIN.iOS
             if (value == null) return;
             if (value.HasProgress())
             {
-                var t = value.GetProgress();
+                var progress = value.GetProgress();
                 layStatus.Hidden = layProgress.Hidden = false;
-                int totalQuestions = (value.GetCourseType().ValueEqualsAny(CourseType.FlashCard, CourseType.AdvancedFlashcard)) ? t.TotalSeen : t.TotalQuestions;
-                float totalCorrect = t.TotalCorrect;
-                float totalResponses = t.TotalResponses;
-                int totalPoints = (int)t.TotalPoints;
-                int seen = t.SeenQuestions;
+                int totalQuestions = (value.GetCourseType().ValueEqualsAny(CourseType.FlashCard, CourseType.AdvancedFlashcard)) ? progress.TotalSeen : progress.TotalQuestions;
+                float totalCorrect = progress.TotalCorrect;
+                float totalResponses = progress.TotalResponses;
+                int totalPoints = (int)progress.TotalPoints;
+                int seen = progress.SeenQuestions;
                 int accuracy = 0;
                 if (totalQuestions > 0)
                 {
@@ -277,9 +277,9 @@ namespace LANDELIN.iOS
                     float percentCorrect = totalCorrect * 100f / totalResponses;
                     accuracy = (int)percentCorrect;
                 }
-                lblSeen.Text = t.SeenQuestions + " of " + totalQuestions + " Questions";
+                lblSeen.Text = progress.SeenQuestions + " of " + totalQuestions + " Questions";
                 lblScore.Text = accuracy + "% Accuracy";
-                lblIncorrect.Text = t.IncorrectQuestions + " Incorrect Answers";
+                lblIncorrect.Text = progress.IncorrectQuestions + " Incorrect Answers";
                 lblTitle.Text = value.Name;
             }
             else
