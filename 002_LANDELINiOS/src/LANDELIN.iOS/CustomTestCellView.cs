@@ -95,7 +95,7 @@ namespace LANDELIN.iOS
 		{
 			base.LayoutSubviews ();
 
-			var u = UIScreen.MainScreen;
+			var screen = UIScreen.MainScreen;
 			var padding = 12;
 
 			if (UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Pad)
@@ -111,7 +111,7 @@ namespace LANDELIN.iOS
 				var titleWidth = (this.Frame.Width - CanvasSizes.Size.Width - (padding * 2));	// this if the highest priority						
 				var titleX = padding;
 
-				if (u.Bounds.Width == 320 || u.Bounds.Width == 375)
+				if (screen.Bounds.Width == 320 || screen.Bounds.Width == 375)
 				{
 					lblPercent.Font = lblPercent.Font.WithSize (14);
 

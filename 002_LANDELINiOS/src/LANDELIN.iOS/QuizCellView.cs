@@ -168,7 +168,7 @@ namespace LANDELIN.iOS
 		{
 			base.LayoutSubviews ();
 
-			UIScreen u = UIScreen.MainScreen;
+			UIScreen screen = UIScreen.MainScreen;
 
 			var padding = 12;
 			var titleWidth = (this.Frame.Width - CanvasSizes.Size.Width - (padding * 2));	// this if the highest priority						
@@ -189,7 +189,7 @@ namespace LANDELIN.iOS
 			}
 			else
 			{
-				if (u.Bounds.Width == 320)
+				if (screen.Bounds.Width == 320)
 				{
 					lblTitle.Font = lblTitle.Font.WithSize(14);
 
