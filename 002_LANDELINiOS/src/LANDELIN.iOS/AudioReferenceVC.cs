@@ -223,8 +223,8 @@ namespace LANDELIN.iOS
                 lblChapter.TextColor = UIColor.Gray;
                 lblSection.TextColor = UIColor.Gray;
 
-                var str = Encoding.UTF8.GetString(Convert.FromBase64String(_slides[_index].Data));
-                webView.LoadHtmlString(str, new NSUrl(@"", true));
+                var html = Encoding.UTF8.GetString(Convert.FromBase64String(_slides[_index].Data));
+                webView.LoadHtmlString(html, new NSUrl(@"", true));
             });
         }
 
