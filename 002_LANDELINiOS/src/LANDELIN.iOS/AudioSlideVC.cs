@@ -167,14 +167,14 @@ namespace LANDELIN.iOS
                 // Content Mode
                 string width, height;
                 float mobileWidth, mobileHeight;
-                const float m_p_w = 408;
-                const float m_p_h = 724;
-                const float m_l_w = 726;
-                const float m_l_h = 394;
-                const float l_p_w = 819;
-                const float l_p_h = 1024;
-                const float l_l_w = 1024;
-                const float l_l_h = 769;
+                const float smallPortraitWidth = 408;
+                const float smallPortraitHeight = 724;
+                const float smallLandscapeWidth = 726;
+                const float smallLandscapeHeight = 394;
+                const float largePortraitWidth = 819;
+                const float largePortraitHeight = 1024;
+                const float largeLandscapeWidth = 1024;
+                const float largeLandscapeHeight = 769;
 
                 width = Preferences.Get("width", "");
                 height = Preferences.Get("height", "");
@@ -183,20 +183,20 @@ namespace LANDELIN.iOS
                 {
                     if (!UserInterfaceIdiomIsPhone)
                     {
-                        if (mobileWidth < m_p_w || mobileHeight < m_p_h)
-                            webView.ScrollView.SetZoomScale(m_p_w / l_p_w, true);
-                        else if (mobileWidth < m_l_w || mobileHeight < m_l_h)
-                            webView.ScrollView.SetZoomScale(m_l_w / l_p_w, true);
-                        else if (mobileWidth < l_p_w || mobileHeight < l_p_h)
+                        if (mobileWidth < smallPortraitWidth || mobileHeight < smallPortraitHeight)
+                            webView.ScrollView.SetZoomScale(smallPortraitWidth / largePortraitWidth, true);
+                        else if (mobileWidth < smallLandscapeWidth || mobileHeight < smallLandscapeHeight)
+                            webView.ScrollView.SetZoomScale(smallLandscapeWidth / largePortraitWidth, true);
+                        else if (mobileWidth < largePortraitWidth || mobileHeight < largePortraitHeight)
                             { } // the page's own size: no zoom
-                        else if (mobileWidth < l_l_w || mobileHeight < l_l_h)
-                            webView.ScrollView.SetZoomScale(l_l_w / l_p_w, true);
+                        else if (mobileWidth < largeLandscapeWidth || mobileHeight < largeLandscapeHeight)
+                            webView.ScrollView.SetZoomScale(largeLandscapeWidth / largePortraitWidth, true);
                     }
                 }
                 else if (!UserInterfaceIdiomIsPhone)
                 {
-                    if (View.Bounds.Width < l_l_w || View.Bounds.Height < l_l_h)
-                        webView.ScrollView.SetZoomScale(l_l_w / l_p_w, true);
+                    if (View.Bounds.Width < largeLandscapeWidth || View.Bounds.Height < largeLandscapeHeight)
+                        webView.ScrollView.SetZoomScale(largeLandscapeWidth / largePortraitWidth, true);
                     else
                         { } // the page's own size: no zoom
                 }
