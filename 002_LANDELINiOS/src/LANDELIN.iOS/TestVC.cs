@@ -123,9 +123,9 @@ namespace LANDELIN.iOS
 					}
 					StudyGuide.CreateTest(test, testSettings);
 
-					var ktests = Kryptonite.Instance.CustomTests ?? new List<CustomTest>();
-					ktests.Add(test);
-					Kryptonite.Instance.CustomTests = ktests;
+					var customTests = Kryptonite.Instance.CustomTests ?? new List<CustomTest>();
+					customTests.Add(test);
+					Kryptonite.Instance.CustomTests = customTests;
 					Kryptonite.Instance.Save();
 
 					vc.ShowItems();
