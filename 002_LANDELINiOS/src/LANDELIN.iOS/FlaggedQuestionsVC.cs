@@ -126,10 +126,10 @@ namespace LANDELIN.iOS
                 if (indexPath.Row < vc.Questions.Count)
                 {
                     var qnum = vc.Questions[indexPath.Row].Block.NavigationOrder;
-                    var utype = vc.Questions[indexPath.Row].UnitType;
+                    var unitType = vc.Questions[indexPath.Row].UnitType;
 
                     Core.Navigation.Navigator nav = new Core.Navigation.Navigator();
-                    nav.HandleHyperlink(new Uri("app://jump?" + utype.ToString() + "=" + qnum));
+                    nav.HandleHyperlink(new Uri("app://jump?" + unitType.ToString() + "=" + qnum));
                 }
 
             }
