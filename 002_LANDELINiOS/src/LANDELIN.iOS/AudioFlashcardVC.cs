@@ -388,8 +388,8 @@ namespace LANDELIN.iOS
                         else if (_updateSlide.Layout == SlideLayout.Back_Image || _updateSlide.Layout == SlideLayout.Back_Text)
                         {
                             _updateSlide = _slides[_index];
-                            var findAClone = _slides.Find(f => f.GroupId == _updateSlide.GroupId && (f.Layout == SlideLayout.Front_Text || f.Layout == SlideLayout.Front_Image));
-                            SpeakText(findAClone != null ? findAClone.Answer.Text : _updateSlide.Question.Text, _updateSlide.Id);
+                            var frontCard = _slides.Find(f => f.GroupId == _updateSlide.GroupId && (f.Layout == SlideLayout.Front_Text || f.Layout == SlideLayout.Front_Image));
+                            SpeakText(frontCard != null ? frontCard.Answer.Text : _updateSlide.Question.Text, _updateSlide.Id);
                         }
                         else
                             SpeakText(_updateSlide.Question.Text, _updateSlide.Id);
