@@ -662,12 +662,11 @@ namespace LANDELIN.iOS {
                         var tv = (UIPlainTextView)sender;
                         if (!string.IsNullOrWhiteSpace(tv.Text))
                         {
-                            var thisView = (UIPlainTextView)sender;
                             if(question.DecorateElementsOnInput != false)
                             {
-                                thisView.DecorateText(question.EstimationInputMask, thisView.Text);
+                                tv.DecorateText(question.EstimationInputMask, tv.Text);
                             }
-                            SetAnswerChoice(0, thisView.Text);
+                            SetAnswerChoice(0, tv.Text);
                         }
                     };
                     textView.ShouldReturn = delegate (UITextView arg)
