@@ -22,9 +22,9 @@ namespace LANDELIN.iOS
             progress.Progress = pct / 100f;
             accessDate.Text = date == default (DateTime) ? "Not listened" : date.ToString ("d");
             seen.Text = $"{heard} of {slides.Count} heard";
-            var category = unit.Parent != null && unit.Parent.Parent == null && unit.Parent.Id.StartsWith ("mkts");
-            mkts.Hidden = !category;
-            mkts.Text = category ? unit.Parent.Name : "";
+            var isMktsUnit = unit.Parent != null && unit.Parent.Parent == null && unit.Parent.Id.StartsWith ("mkts");
+            mkts.Hidden = !isMktsUnit;
+            mkts.Text = isMktsUnit ? unit.Parent.Name : "";
         }
     }
 }
