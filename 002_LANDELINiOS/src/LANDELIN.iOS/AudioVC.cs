@@ -292,8 +292,8 @@ namespace LANDELIN.iOS
 
 						// Consider popup on default views
 						if (previews.Length > 0)
-							foreach (var uiV in previews)
-								if (uiV is UIActivityIndicatorView) { setPopupOnce = true; break; }
+							foreach (var preview in previews)
+								if (preview is UIActivityIndicatorView) { setPopupOnce = true; break; }
 
 						// Need to remove popup
 						if (!setPopupOnce && vc.layPopup != null)
