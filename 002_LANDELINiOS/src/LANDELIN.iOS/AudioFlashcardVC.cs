@@ -78,7 +78,7 @@ namespace LANDELIN.iOS
             base.ViewDidLoad();
             _javascriptProvider = new SlideJavascriptProvider(webView, this);
             _javascriptProvider.Localhost.AddEventListener(this, "zoomImage");
-            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(new NSString("UIApplicationWillEnterForegroundNotification"), HandleAppWillEnterForeground);
+            _foregroundObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillEnterForegroundNotification, HandleAppWillEnterForeground);
         }
         public override void ViewWillAppear(bool animated)
         {
@@ -179,8 +179,8 @@ namespace LANDELIN.iOS
             lblSlide.Text = slide.Name;
             var tags = slide.Tags.Length > 0;
             lblSection.Hidden = !tags;
-            SwitchTagLabelEntry((int)lblSlide.Frame.X, (int)lblSlide.Frame.Width, lblSection, tags ? slide.Tags : "");
-            this.RenderAndRecord(this.webView);
+            PlaceLabel((int)lblSlide.Frame.X, (int)lblSlide.Frame.Width, lblSection, tags ? slide.Tags : "");
+            this.ShowCard(this.webView);
         }
 
         void GoToSlide(int idx, bool animated = false)
@@ -238,7 +238,7 @@ namespace LANDELIN.iOS
 
             btnClose.TouchUpInside += delegate
             {
-                FafSound.Play(FafSound.BTN_CLOSE);
+                ButtonSound.Play(ButtonSound.BTN_CLOSE);
                 ClosePage();
             };
             btnClose.Hidden = false;
@@ -288,22 +288,22 @@ namespace LANDELIN.iOS
                     container.Layer.BorderColor = UIColor.White.CGColor;
                     container.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
                     container.Frame = new CGRect(THUMBNAIL_SPACING + lastFrame.Right, 16, THUMBNAIL_WIDTH, layScrollContainer.Frame.Height - 74);
-                    UIScrollView stc = new UIScrollView();
-                    stc.Frame = new CGRect(-1, -1, container.Frame.Width + 1, container.Frame.Height + 1);
-                    stc.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
-                    stc.BackgroundColor = UIColor.Clear;
-                    stc.Alpha = 1.0f;
-                    stc.Tag = idx;
+                    UIScrollView scrollView = new UIScrollView();
+                    scrollView.Frame = new CGRect(-1, -1, container.Frame.Width + 1, container.Frame.Height + 1);
+                    scrollView.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
+                    scrollView.BackgroundColor = UIColor.Clear;
+                    scrollView.Alpha = 1.0f;
+                    scrollView.Tag = idx;
                     UITapGestureRecognizer imageTap = new UITapGestureRecognizer((gesture) =>
                     {
-                        FafSound.Play(FafSound.BTN_NAV);
-                        GoToSlide((int)stc.Tag, true);
+                        ButtonSound.Play(ButtonSound.BTN_NAV);
+                        GoToSlide((int)scrollView.Tag, true);
                     });
-                    stc.AddGestureRecognizer(imageTap);
+                    scrollView.AddGestureRecognizer(imageTap);
 
                     UIImageView iv = new UIImageView();
                     iv.Tag = idx;
-                    iv.Frame = stc.Frame;
+                    iv.Frame = scrollView.Frame;
                     iv.Layer.CornerRadius = THUMBNAIL_CORNER_RADIUS;
                     iv.BackgroundColor = UIColor.Clear;
                     iv.Image = UIImage.FromBundle("placeholder");
@@ -311,11 +311,11 @@ namespace LANDELIN.iOS
                     iv.ClipsToBounds = true;
                     lastFrame = container.Frame;
 
-                    container.AddSubview(stc);
+                    container.AddSubview(scrollView);
                     container.AddSubview(iv);
                     layScrollContainer.AddSubview(container);
 
-                    stc.AddSubview(iv);
+                    scrollView.AddSubview(iv);
 
                     WebkitOutput.ViewRenderInstructions images = Renderer.GetUrlToRender(slide, FoundationalQuestionType.Front);
                     for (var i = 0; i < images.instructions.Count; i++)
@@ -323,9 +323,9 @@ namespace LANDELIN.iOS
                         var ins = images.instructions[i];
                         if (ins.IndexOf("setLaunchMedia") >= 3)
                         {
-                            string temp = ins.Split('(')[1].Split(')')[0];
-                            string path = EngineSetup.GetFilePath($"{temp.Substring(1, temp.Length - 2)}");
-                            readBytesFromFile(path).ContinueWith(async y =>
+                            string quotedImage = ins.Split('(')[1].Split(')')[0];
+                            string path = EngineSetup.GetFilePath($"{quotedImage.Substring(1, quotedImage.Length - 2)}");
+                            ReadFileBytes(path).ContinueWith(async y =>
                             {
                                 await this.RenderContainer(iv,  y.Result, true, true);
                             });
@@ -340,7 +340,7 @@ namespace LANDELIN.iOS
 
         public void CalledFromScript(string args)
         {
-            FafSound.Play(FafSound.BTN_NAV);
+            ButtonSound.Play(ButtonSound.BTN_NAV);
             ClosePage(args);
         }
         public void CalledFromScript(string cmd, string args)
@@ -348,18 +348,18 @@ namespace LANDELIN.iOS
             switch (cmd)
             {
                 case "zoomImage":
-                    FafSound.Play(FafSound.BTN_CLICK);
+                    ButtonSound.Play(ButtonSound.BTN_CLICK);
                     try
                     {
                         Dictionary<string, string> argsDict = new Dictionary<string, string>();
-                        foreach (string anop in args.Split(new Char[] { ':' }))
+                        foreach (string entry in args.Split(new Char[] { ':' }))
                         {
-                            argsDict.Add(anop.Split(' ')[2], anop.Split(' ')[3]);
+                            argsDict.Add(entry.Split(' ')[2], entry.Split(' ')[3]);
                         };
 
-                        WebViewVC zim = new WebViewVC(UIImage.FromFile(argsDict["image"]), argsDict["data"]);
-                        zim.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
-                        PresentViewController(zim, true, null);
+                        WebViewVC zoom = new WebViewVC(UIImage.FromFile(argsDict["image"]), argsDict["data"]);
+                        zoom.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
+                        PresentViewController(zoom, true, null);
                     }
                     catch
                     {
@@ -367,20 +367,20 @@ namespace LANDELIN.iOS
                     }
                     break;
                 case "focusTextbox":
-                    FafSound.Play(FafSound.BTN_CLICK);
-                    TextInputModal icto = (TextInputModal)this.Storyboard.InstantiateViewController("textInputModal");
-                    icto.KeyboardType = args.StartsWith("(op0)") ? UIKeyboardType.EmailAddress : UIKeyboardType.Default;
-                    icto.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
-                    icto.ActiveValue = args.IndexOf("(op1)") >= 0 ? args.Substring(5, args.IndexOf("(op1)") - 5) : args.Substring(4);
-                    icto.LaunchAddErrors = args.IndexOf("(op1)") >= 0 ? args.Substring(args.IndexOf("(op1)") + 5) : null;
-                    icto.ActiveAddress = $"{args}";
-                    icto.Page = this;
-                    PresentViewController(icto, true, null);
+                    ButtonSound.Play(ButtonSound.BTN_CLICK);
+                    TextInputModal textInput = (TextInputModal)this.Storyboard.InstantiateViewController("textInputModal");
+                    textInput.KeyboardType = args.StartsWith("(op0)") ? UIKeyboardType.EmailAddress : UIKeyboardType.Default;
+                    textInput.ModalPresentationStyle = UIUserInterfaceIdiom.Pad == UIDevice.CurrentDevice.UserInterfaceIdiom ? UIModalPresentationStyle.FormSheet : UIModalPresentationStyle.FullScreen;
+                    textInput.ActiveValue = args.IndexOf("(op1)") >= 0 ? args.Substring(5, args.IndexOf("(op1)") - 5) : args.Substring(4);
+                    textInput.LaunchAddErrors = args.IndexOf("(op1)") >= 0 ? args.Substring(args.IndexOf("(op1)") + 5) : null;
+                    textInput.ActiveAddress = $"{args}";
+                    textInput.Page = this;
+                    PresentViewController(textInput, true, null);
                     break;
                 case "playSound":
                     if (EngineSetup.AudioUse == AudioUse.InSlide)
                     {
-                        FafSound.Play(FafSound.BTN_CLICK);
+                        ButtonSound.Play(ButtonSound.BTN_CLICK);
                        _updateSlide = _slides[_index];
                         _speakType = AudioSpeakTypes.Question;
                         if (_updateSlide.Layout == SlideLayout.Back_to_top)
@@ -388,23 +388,23 @@ namespace LANDELIN.iOS
                         else if (_updateSlide.Layout == SlideLayout.Back_Image || _updateSlide.Layout == SlideLayout.Back_Text)
                         {
                             _updateSlide = _slides[_index];
-                            var findAClone = _slides.Find(f => f.GroupId == _updateSlide.GroupId && (f.Layout == SlideLayout.Front_Text || f.Layout == SlideLayout.Front_Image));
-                            SpeakText(findAClone != null ? findAClone.Answer.Text : _updateSlide.Question.Text, _updateSlide.Id);
+                            var frontCard = _slides.Find(f => f.GroupId == _updateSlide.GroupId && (f.Layout == SlideLayout.Front_Text || f.Layout == SlideLayout.Front_Image));
+                            SpeakText(frontCard != null ? frontCard.Answer.Text : _updateSlide.Question.Text, _updateSlide.Id);
                         }
                         else
                             SpeakText(_updateSlide.Question.Text, _updateSlide.Id);
                     }
-                    else FafSound.Play(FafSound.BTN_NOTALLOWED);
+                    else ButtonSound.Play(ButtonSound.BTN_NOTALLOWED);
                     break;
                 case "answerSound":
                     if (EngineSetup.AudioUse == AudioUse.InSlide)
                     {
-                        FafSound.Play(FafSound.BTN_CLICK);
+                        ButtonSound.Play(ButtonSound.BTN_CLICK);
                         _updateSlide = _slides[_index];
                         _speakType = AudioSpeakTypes.Answer;
                         SpeakText(_updateSlide.Answer.Text, _updateSlide.Id);
                     }
-                    else FafSound.Play(FafSound.BTN_NOTALLOWED);
+                    else ButtonSound.Play(ButtonSound.BTN_NOTALLOWED);
                     break;
                 case "shareSound":
                     if (args == "" || args == null || args == "undefined")
@@ -464,7 +464,7 @@ namespace LANDELIN.iOS
         {
             if (args.ContainsKey("abCode"))
             {
-                this.PerformSegue((string)args["abCode"], this);
+                this.PerformSegue(args["abCode"], this);
             }
         }
     }

@@ -48,7 +48,7 @@ namespace LANDELIN.iOS
 
             Title = App.Localize("Reference");
 
-            DismissTimer();
+            StopNarration();
             NavigationItem.HidesBackButton = true;
             if (NavigationController != null)
             {
@@ -175,7 +175,7 @@ namespace LANDELIN.iOS
 
         public void CancelSpeech()
         {
-            DismissTimer();
+            StopNarration();
         }
 
         private void ShowSlide()
@@ -223,8 +223,8 @@ namespace LANDELIN.iOS
                 lblChapter.TextColor = UIColor.Gray;
                 lblSection.TextColor = UIColor.Gray;
 
-                var str = Encoding.UTF8.GetString(Convert.FromBase64String(_slides[_index].Data));
-                webView.LoadHtmlString(str, new NSUrl(@"", true));
+                var html = Encoding.UTF8.GetString(Convert.FromBase64String(_slides[_index].Data));
+                webView.LoadHtmlString(html, new NSUrl(@"", true));
             });
         }
 
@@ -309,9 +309,9 @@ namespace LANDELIN.iOS
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     var component = args.Split('|');
-                    _App.DefaultSlideId = _slides[_index].Id;
-                    _App.DefaultChapter = _slides[_index].Chapter;
-                    ((CourseNavigator)_App.CourseNavigator).SelectSlide(this, long.Parse(component.First()), long.Parse(component[1]), long.Parse(component.Last()));
+                    AudioReferenceState.DefaultSlideId = _slides[_index].Id;
+                    AudioReferenceState.DefaultChapter = _slides[_index].Chapter;
+                    AudioReferenceState.CourseNavigator.SelectSlide(this, long.Parse(component.First()), long.Parse(component[1]), long.Parse(component.Last()));
                 });
             }
             else if (args == "playPauseAudio")
@@ -322,12 +322,12 @@ namespace LANDELIN.iOS
                 else
                     ExecuteJavascriptFunction("if (pause) { pause(); }");
             }
-            else if (args.Contains("setTime") && _App.IsFullscreen)
+            else if (args.Contains("setTime") && AudioReferenceState.IsFullscreen)
             {
                 var components = args.Split('|');
                 var time = double.Parse(components.Last(), CultureInfo.InvariantCulture) / 1000;
 
-                _CoreMediaPlayer.ClearCrash();
+                ReferencePlayer.ResetPosition();
 
                 if (!_playing)
                 {
@@ -335,7 +335,7 @@ namespace LANDELIN.iOS
                     ExecuteJavascriptFunction("if (play) { play(); }");
                 }
 
-                _CoreMediaPlayer.Play(TimeSpan.FromSeconds(time));
+                ReferencePlayer.Play(TimeSpan.FromSeconds(time));
             }
         }
 

@@ -22,8 +22,7 @@ namespace LANDELIN.iOS
             get
             {
                 if (AppSettings.SelectedCourse == null) return null;
-                List <QuestionV2> results = ((CourseV2)AppSettings.SelectedCourse).Flagged;
-                return results;
+                return AppSettings.SelectedCourse.Flagged;
             }
         }
 
@@ -127,10 +126,10 @@ namespace LANDELIN.iOS
                 if (indexPath.Row < vc.Questions.Count)
                 {
                     var qnum = vc.Questions[indexPath.Row].Block.NavigationOrder;
-                    var utype = vc.Questions[indexPath.Row].UnitType;
+                    var unitType = vc.Questions[indexPath.Row].UnitType;
 
                     Core.Navigation.Navigator nav = new Core.Navigation.Navigator();
-                    nav.HandleHyperlink(new Uri("app://jump?" + utype.ToString() + "=" + qnum));
+                    nav.HandleHyperlink(new Uri("app://jump?" + unitType.ToString() + "=" + qnum));
                 }
 
             }

@@ -105,7 +105,7 @@ namespace LANDELIN.iOS
             if (_search)
             {
                 SSearchResult search = Globals.runningSearch.results[_index];
-                lblSlide.Text = "Question " + new QuestionIdV2(search.sa, search.da, search.qa) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
+                lblSlide.Text = "Question " + new QuestionIdV2(search.grandParentIndex, search.parentIndex, search.sequenceNumber) + " (Search " + (_index + 1) + " of " + Globals.runningSearch.results.Count + ")";
             }
             else
             {
@@ -360,11 +360,11 @@ namespace LANDELIN.iOS
                 if (value == "end") {
                     int index = _slides.FindIndex (s => s.DisplayId == _slides [_index].DisplayId);
                     if (++index == _slides.Count) {
-                        CourseButtonBarItem cbi = Globals.ThemeButtonBarItemsForStoryboardId ("RefNude").First (s => s.Identifier == "r21");
-                        var frc = GetViewController<FlashcardVC> ();
-                        var frchld = new FlashcardHolderVC (_slides, cbi, _caller);
-                        frchld.Flashcard = frc;
-                        NavigationController.PushViewController (frchld, false);
+                        CourseButtonBarItem barItem = Globals.ThemeButtonBarItemsForStoryboardId ("RefNude").First (s => s.Identifier == "r21");
+                        var flashcard = GetViewController<FlashcardVC> ();
+                        var holder = new FlashcardHolderVC (_slides, barItem, _caller);
+                        holder.Flashcard = flashcard;
+                        NavigationController.PushViewController (holder, false);
                         Globals.PlayBackupMusic ();
                     } else {
                         GoToSlide (index);
@@ -382,9 +382,9 @@ namespace LANDELIN.iOS
                         slide.correct = false;
                     }
                 }
-                FlashcardHolderVC fhvc = this.ParentViewController as FlashcardHolderVC;
-                if (fhvc != null) {
-                    if (fhvc.Title == "Missed Questions") {
+                FlashcardHolderVC parentHolder = this.ParentViewController as FlashcardHolderVC;
+                if (parentHolder != null) {
+                    if (parentHolder.Title == "Missed Questions") {
                         Refresh ();
                     }
                 }
@@ -476,11 +476,11 @@ namespace LANDELIN.iOS
                         string entries = Globals.ResourceToDestinationItemEntries(ResourceType.END_OF_SECTION__SCORED);
                         nextCbi = new ButtonBarItems(new UIImage("top_menu_override2.png"), "course_menu", entries);
                     }
-                    var flp = GetViewController<FlashcardHolderVC>();
-                    flp.Add(nextCbi);
-                    var flc = GetViewController<FlashcardHolderVC>().Flashcard;
-                    flp.ButtonBar.Items = flp.DefaultButtonBarItems;
-                    flp.Update(flc);
+                    var holder = GetViewController<FlashcardHolderVC>();
+                    holder.Add(nextCbi);
+                    var flashcard = GetViewController<FlashcardHolderVC>().Flashcard;
+                    holder.ButtonBar.Items = holder.DefaultButtonBarItems;
+                    holder.Update(flashcard);
                 }
 
                 _javascriptProvider.ShowingAnswer = true;

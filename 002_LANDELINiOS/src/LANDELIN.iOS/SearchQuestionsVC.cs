@@ -28,8 +28,7 @@ namespace LANDELIN.iOS
                     return null;
                 }
 
-                List<QuestionV2> results = ((CourseV2)AppSettings.SelectedCourse).Search(searchTerm);
-                return results;
+                return AppSettings.SelectedCourse.Search(searchTerm);
             }
         }
 
@@ -113,9 +112,9 @@ namespace LANDELIN.iOS
                     }
                 case UIButton _:
                     {
-                        var uic_blue = UIColor.FromRGB(0, 155, 255);
-                        var uic = (UIButton)v;
-                        uic.SetTitleColor(uic_blue, UIControlState.Normal);
+                        var blue = UIColor.FromRGB(0, 155, 255);
+                        var button = (UIButton)v;
+                        button.SetTitleColor(blue, UIControlState.Normal);
                         break;
                     }
                 case UIView _ when v.Subviews != null && v.Subviews.Length != 0:
@@ -160,10 +159,10 @@ namespace LANDELIN.iOS
                 if (indexPath.Row < vc.Questions.Count)
                 {
                     var qnum = vc.Questions[indexPath.Row].Block.NavigationOrder;
-                    var utype = vc.Questions[indexPath.Row].UnitType;
+                    var unitType = vc.Questions[indexPath.Row].UnitType;
 
                     Core.Navigation.Navigator nav = new Core.Navigation.Navigator();
-                    nav.HandleHyperlink(new Uri("app://jump?" + utype.ToString() + "=" + qnum));
+                    nav.HandleHyperlink(new Uri("app://jump?" + unitType.ToString() + "=" + qnum));
                 }
             }
         }

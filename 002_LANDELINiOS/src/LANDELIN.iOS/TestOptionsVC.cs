@@ -258,13 +258,13 @@ namespace LANDELIN.iOS
             if (value == null) return;
             if (value.HasProgress())
             {
-                var t = value.GetProgress();
+                var progress = value.GetProgress();
                 layStatus.Hidden = layProgress.Hidden = false;
-                int totalQuestions = (value.GetCourseType().ValueEqualsAny(CourseType.FlashCard, CourseType.AdvancedFlashcard)) ? t.TotalSeen : t.TotalQuestions;
-                float totalCorrect = t.TotalCorrect;
-                float totalResponses = t.TotalResponses;
-                int totalPoints = (int)t.TotalPoints;
-                int seen = t.SeenQuestions;
+                int totalQuestions = (value.GetCourseType().ValueEqualsAny(CourseType.FlashCard, CourseType.AdvancedFlashcard)) ? progress.TotalSeen : progress.TotalQuestions;
+                float totalCorrect = progress.TotalCorrect;
+                float totalResponses = progress.TotalResponses;
+                int totalPoints = (int)progress.TotalPoints;
+                int seen = progress.SeenQuestions;
                 int accuracy = 0;
                 if (totalQuestions > 0)
                 {
@@ -277,9 +277,9 @@ namespace LANDELIN.iOS
                     float percentCorrect = totalCorrect * 100f / totalResponses;
                     accuracy = (int)percentCorrect;
                 }
-                lblSeen.Text = t.SeenQuestions + " of " + totalQuestions + " Questions";
+                lblSeen.Text = progress.SeenQuestions + " of " + totalQuestions + " Questions";
                 lblScore.Text = accuracy + "% Accuracy";
-                lblIncorrect.Text = t.IncorrectQuestions + " Incorrect Answers";
+                lblIncorrect.Text = progress.IncorrectQuestions + " Incorrect Answers";
                 lblTitle.Text = value.Name;
             }
             else
@@ -289,11 +289,11 @@ namespace LANDELIN.iOS
             }
             if (value.GetCourseType().ValueEqualsAny(CourseType.FlashCard, CourseType.AdvancedFlashcard))
             {
-                btnAfh1.SetTitle(" " + (int)value.QuestionCount + " AFH Cards", UIControlState.Normal);
+                btnAfh1.SetTitle(" " + value.QuestionCount + " AFH Cards", UIControlState.Normal);
             }
             else
             {
-                btnAfh1.SetTitle(" " + (int)value.QuestionCount + " Questions", UIControlState.Normal);
+                btnAfh1.SetTitle(" " + value.QuestionCount + " Questions", UIControlState.Normal);
             }
             lblAccessDate.Hidden = false;
             lblAccessDate.Text = "Last Accessed: " + AppHelpers.DateTimeToRelativeString(value.GetDateTime());
@@ -317,9 +317,9 @@ namespace LANDELIN.iOS
 
         async Task<int> initFlashcardList()
         {
-            var FC = new FlashcardVC(_folder.AllQuestions, this, false);
-            var vC = new UINavigationController(FC);
-            PresentViewController(vC, false, null);
+            var flashcards = new FlashcardVC(_folder.AllQuestions, this, false);
+            var nav = new UINavigationController(flashcards);
+            PresentViewController(nav, false, null);
             return 0;
         }
 
@@ -327,8 +327,8 @@ namespace LANDELIN.iOS
         {
             Session = TestSessions.Create(_folder, ReadOptions(missed), swFeedback.On);
             if (Session == null) return 0;
-            var vC = new TestQuestionsVC(Session, this);
-            NavigationController.PushViewController(vC, false);
+            var questions = new TestQuestionsVC(Session, this);
+            NavigationController.PushViewController(questions, false);
             return 0;
         }
 
@@ -336,8 +336,8 @@ namespace LANDELIN.iOS
         {
             Session = TestSessions.Create(_folder, ReadOptions(false), swFeedback.On);
             if (Session == null) return 0;
-            var vC = new TestQuestionsVC(Session, this);
-            NavigationController.PushViewController(vC, false);
+            var questions = new TestQuestionsVC(Session, this);
+            NavigationController.PushViewController(questions, false);
             return 0;
         }
 

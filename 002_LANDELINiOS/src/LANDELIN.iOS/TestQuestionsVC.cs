@@ -662,12 +662,11 @@ namespace LANDELIN.iOS {
                         var tv = (UIPlainTextView)sender;
                         if (!string.IsNullOrWhiteSpace(tv.Text))
                         {
-                            var thisView = (UIPlainTextView)sender;
                             if(question.DecorateElementsOnInput != false)
                             {
-                                thisView.DecorateText(question.EstimationInputMask, thisView.Text);
+                                tv.DecorateText(question.EstimationInputMask, tv.Text);
                             }
-                            SetAnswerChoice(0, thisView.Text);
+                            SetAnswerChoice(0, tv.Text);
                         }
                     };
                     textView.ShouldReturn = delegate (UITextView arg)
@@ -757,7 +756,7 @@ namespace LANDELIN.iOS {
                         lblIncorrectExplanation.Hidden = false;
 
                         lblCorrectExplanation.Hidden = false;
-                        lblCorrectExplanation.Text = question.ResponseOptions[(int)question.ResponseOptions.FindIndex(r => r.ResponseCorrectness == true)].ResponseExplanation;
+                        lblCorrectExplanation.Text = question.ResponseOptions[question.ResponseOptions.FindIndex(r => r.ResponseCorrectness == true)].ResponseExplanation;
                         lblCorrectExplanation.TextColor = UIColor.Black;
                     } else if (response.UserSelected) {
                         lblCorrectExplanation.Text = response.ResponseExplanation;
@@ -850,8 +849,8 @@ namespace LANDELIN.iOS {
                     PresentViewController(nav, true, null);
                 } else {
                     if (srvc.IsUserInterfaceIdiomPhone) {
-                        var prvc = ParentViewController.PresentedViewController;
-                        if (prvc != null) {
+                        var presented = ParentViewController.PresentedViewController;
+                        if (presented != null) {
                             ParentViewController.DismissViewController(true, null);
                         }
                         _navController.PopViewController(false);
@@ -880,8 +879,8 @@ namespace LANDELIN.iOS {
                 var q = idx == -1 ? null : srvc.GoToSlide(idx);
                 if (srvc.IsUserInterfaceIdiomPhone) {
                     if (q == null) {
-                        var prvc = ParentViewController.PresentedViewController;
-                        if (prvc != null) {
+                        var presented = ParentViewController.PresentedViewController;
+                        if (presented != null) {
                             ParentViewController.DismissViewController(true, null);
                         }
                         _navController.PopViewController(false);
@@ -1006,10 +1005,10 @@ namespace LANDELIN.iOS {
         #region IJavascriptListener implementation
         public void CalledFromScript(string args) {
             InvokeOnMainThread(() => {
-                var deets = ((webView.NavigationDelegate) as TestWebViewDelegate);
-                if (deets != null) {
-                    deets.Link = Links[0];
-                    deets.Links = Links;
+                var navigationDelegate = ((webView.NavigationDelegate) as TestWebViewDelegate);
+                if (navigationDelegate != null) {
+                    navigationDelegate.Link = Links[0];
+                    navigationDelegate.Links = Links;
                 }
                 webView.LoadHtmlString(new NSString(args), NSBundle.MainBundle.BundleUrl);
             });

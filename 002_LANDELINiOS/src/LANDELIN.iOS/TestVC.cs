@@ -123,9 +123,9 @@ namespace LANDELIN.iOS
 					}
 					StudyGuide.CreateTest(test, testSettings);
 
-					var ktests = Kryptonite.Instance.CustomTests ?? new List<CustomTest>();
-					ktests.Add(test);
-					Kryptonite.Instance.CustomTests = ktests;
+					var customTests = Kryptonite.Instance.CustomTests ?? new List<CustomTest>();
+					customTests.Add(test);
+					Kryptonite.Instance.CustomTests = customTests;
 					Kryptonite.Instance.Save();
 
 					vc.ShowItems();
@@ -439,7 +439,7 @@ namespace LANDELIN.iOS
 							}
 						}
 						else
-							package.Percent = (((double)((double)contentProcessed / (double)total)) + 0.25);
+							package.Percent = (((double)contentProcessed / (double)total) + 0.25);
 
 						BenchmarkHelpers.LogTrace("RefreshMessage 8");
 
